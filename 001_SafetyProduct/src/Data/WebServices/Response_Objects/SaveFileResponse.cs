@@ -1,0 +1,13 @@
+using Newtonsoft.Json;
+namespace SafetyProduct.Data.WebServices.Response_Objects
+{
+    public class SaveFileResponse : ResponseObject
+    {
+        [JsonProperty("FileStorageKey")]
+        public string FileStorageKey { get; set; }
+        [JsonProperty("FileType")]
+        public string FileType { get; set; }
+        [JsonProperty("Content")]
+        public string Content { get; set; }
+    }
+}

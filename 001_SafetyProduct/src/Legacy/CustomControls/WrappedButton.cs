@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace SafetyProduct.Legacy.CustomControls
+{
+    public class WrappedButton : Button
+    {
+    }
+}

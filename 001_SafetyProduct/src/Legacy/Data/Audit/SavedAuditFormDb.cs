@@ -1,0 +1,37 @@
+using System;
+using SQLite;
+namespace SafetyProduct.Legacy.Data.Audit
+{
+    internal class SavedAuditFormDb : DataItem
+    {
+        [PrimaryKey]
+        public long InstanceID { get; set; }
+        public long ActiveFormId { get; set; }
+        public long UserID { get; set; }
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public bool IsComplete { get; set; }
+        public string GPS { get; set; } = string.Empty;
+        public string Location { get; set; }
+        public string Notes { get; set; } = string.Empty;
+        public string TrackingID { get; set; }
+        public string FacilityID { get; set; }
+        public int SuperintendentID { get; set; }
+        public long FacilityLocationID { get; set; }
+        public DateTime CreatedDate { get; set; }
+        public string ImageIDs { get; set; }
+        public string Categories { get; set; }
+        public bool IsTempInstanceID { get; set; }
+        public int AuditFormTypeId { get; set; }
+        public int? AssetCatogoryId { get; set; }
+        public int? AssetId { get; set; }
+        public bool IsThisFormIsUnsaved { get; set; }
+        public int FacilitiesLocationId { get; set; }
+
+        public override long ID
+        {
+            get;
+            set;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+namespace SafetyProduct.Legacy.Data.Models
+{
+    public class BodyPartsModel
+    {
+        public bool Forehead { get; set; }
+        public bool Eyes { get; set; }
+        public bool Mouth { get; set; }
+        public bool Neck { get; set; }
+        public bool Chest { get; set; }
+        public bool Stomach { get; set; }
+        public bool Groin { get; set; }
+        public bool Front_Left_Thigh { get; set; }
+        public bool Front_Left_Knee { get; set; }
+        public bool Front_Left_Lower_Leg { get; set; }
+        public bool Front_Left_Foot { get; set; }
+        public bool Left_Toes { get; set; }
+        public bool Front_Right_Thigh { get; set; }
+        public bool Front_Right_Knee { get; set; }
+        public bool Front_Right_Lower_Leg { get; set; }
+        public bool Front_Right_Foot { get; set; }
+        public bool Right_Toes { get; set; }
+        public bool Front_Left_Shoulder { get; set; }
+        public bool Front_Left_Upper_Arm { get; set; }
+        public bool Front_Left_Elbow { get; set; }
+        public bool Front_Left_Forearm { get; set; }
+        public bool Front_Left_Palm { get; set; }
+        public bool Front_Left_Fingers { get; set; }
+        public bool Front_Right_Shoulder { get; set; }
+        public bool Front_Right_Upper_Arm { get; set; }
+        public bool Front_Right_Elbow { get; set; }
+        public bool Front_Right_Forearm { get; set; }
+        public bool Front_Right_Palm { get; set; }
+        public bool Front_Right_Fingers { get; set; }
+        public bool Back_Head { get; set; }
+        public bool Back_Neck { get; set; }
+        public bool Center_Back { get; set; }
+        public bool Lower_Back { get; set; }
+        public bool Buttocks { get; set; }
+        public bool Back_Right_Thigh { get; set; }
+        public bool Back_Right_Knee { get; set; }
+        public bool Back_Right_Lower_Leg { get; set; }
+        public bool Right_Ankle { get; set; }
+        public bool Back_Left_Thigh { get; set; }
+        public bool Back_Left_Knee { get; set; }
+        public bool Back_Left_Lower_Leg { get; set; }
+        public bool Left_Ankle { get; set; }
+        public bool Back_Right_Shoulder { get; set; }
+        public bool Back_Right_Upper_Arm { get; set; }
+        public bool Back_Right_Elbow { get; set; }
+        public bool Back_Right_Forearm { get; set; }
+        public bool Back_Right_Hand { get; set; }
+        public bool Back_Right_Fingers { get; set; }
+        public bool Back_Left_Shoulder { get; set; }
+        public bool Back_Left_Upper_Arm { get; set; }
+        public bool Back_Left_Elbow { get; set; }
+        public bool Back_Left_Forearm { get; set; }
+        public bool Back_Left_Hand { get; set; }
+        public bool Back_Left_Fingers { get; set; }
+        public bool Nose { get; set; }
+        public bool Right_Ear { get; set; }
+        public bool Left_Ear { get; set; }
+        public bool Front_Right_Wrist { get; set; }
+        public bool Front_Left_Wrist { get; set; }
+        public bool Back_Right_Wrist { get; set; }
+        public bool Back_Left_Wrist { get; set; }
+        public bool Right_Hip { get; set; }
+        public bool Left_Hip { get; set; }
+        public bool Back_Top_Head { get; set; }
+        public bool Front_Right_Ankle { get; set; }
+        public bool Front_Left_Ankle { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace SafetyProduct
+{
+    public class ResizablePersonnelViewCell : ViewCell
+    {
+        public ResizablePersonnelViewCell()
+        {
+            var isAndroid = Device.RuntimePlatform == "iOS";
+        }
+    }
+}

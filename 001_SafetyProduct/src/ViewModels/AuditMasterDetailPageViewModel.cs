@@ -1,0 +1,16 @@
+using SafetyProduct.Legacy.Data.Audit;
+using Prism.Navigation;
+using SafetyProduct.ViewModels.Audit.Reports;
+using SafetyProduct.ViewModels.Incidents;
+using SafetyProduct.Enums;
+
+namespace SafetyProduct.ViewModels
+{
+    public class AuditMasterDetailPageViewModel : NewBaseViewModel
+    {
+        public AuditMasterDetailPageViewModel(INavigationService navigationService)
+            : base(navigationService)
+        {
+        }
+    }
+}

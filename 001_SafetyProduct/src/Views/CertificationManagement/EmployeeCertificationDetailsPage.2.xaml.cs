@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SafetyProduct.Views.CertificationManagement
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class EmployeeCertificationDetailsPage : ContentPage
+    {
+        public EmployeeCertificationDetailsPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+using SafetyProduct.ViewModels.SDS;
+using SafetyProduct.Common;
+using SafetyProduct.Models;
+
+namespace SafetyProduct.Views.SDS
+{
+	public partial class SDSMaterialsListPage : ContentPage
+	{
+		SDSMaterialsListPageViewModel _viewModel;
+
+		public SDSMaterialsListPage()
+		{
+			InitializeComponent();
+		}
+
+		protected override void OnAppearing()
+		{
+			base.OnAppearing();
+
+			// Status already applied search result ! so init status.
+			searchBar.Text = string.Empty;
+		}
+
+		protected override void OnBindingContextChanged()
+		{
+			base.OnBindingContextChanged();
+
+			_viewModel = this.BindingContext as SDSMaterialsListPageViewModel;
+		}
+
+		void searchBar_SearchButtonPressed(object sender, EventArgs e)
+		{
+			if( _viewModel != null )
+			{
+				_viewModel.OnSearchCommandAsync();
+			}
+		}
+	}
+}
