@@ -46,6 +46,9 @@ namespace SafetyProduct
             return default;
         }
 
+        public static TEnum ToEnum<TEnum>(this int val, TEnum defaultValue)
+                where TEnum : struct, IComparable, IFormattable, IConvertible => val.ToEnum((TEnum?)defaultValue);
+
         public class IncidentType
         {
             public string IncidentName { get; set; }

@@ -814,7 +814,7 @@ namespace SafetyProduct.Data.WebServices
         ///     This is used to get the location of the captions.
         ///     For example, by default, the first element element in the data structure is destined for the first image path
         /// </param>
-        public static void UploadMedia(MediaTypeEnumeration mType, string filename, int imageIndex, PhotoData photoData, string description = "")
+        public static void UploadMedia(MediaTypeEnumeration mType, string filename, int imageIndex = -1, PhotoData photoData = null, string description = "")
         {
 
             MessagingCenter.Send(new UploadModel { IsUploading = true }, "Uploading");

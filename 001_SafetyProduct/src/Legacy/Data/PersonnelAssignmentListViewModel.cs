@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
+using Prism.Ioc;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Services;
 using SafetyProduct.Data.Remote.Services.Audit;
@@ -29,6 +30,12 @@ namespace SafetyProduct.Legacy.Data
         public DateTimeOffset? TimeStampSecondSignature { get; set; }
 
         readonly IAuditService _auditService;
+
+        public PersonnelAssignmentListViewModel(INavigation navigation, PersonnelAssignmentViewModel parentVM, bool isNew) : base(navigation)
+        {
+            _parentVM = parentVM;
+            _auditService = (Application.Current as App).Container.Resolve<IAuditService>();
+        }
 
         ImageSource _firstImageSource;
         ImageSource _secondImageSource;

@@ -14,7 +14,7 @@ using SafetyProduct.Views.PopupPages;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Device = SafetyProduct.Helpers.Devices.Device;
-using ResX = SafetyProduct.Resources.AppContent;
+using ResX = SafetyProduct.Resources.LocalizationStrings;
 
 namespace SafetyProduct.Legacy.CustomControls.QuestionViews
 {

@@ -979,7 +979,7 @@ namespace SafetyProduct.Legacy.Data.Audit
 
             CurrentStatementData.Answers.TryGetValue(StatementProperties.WhatWasDamaged, out string whatWasDamaged);
 
-            if (whatWasDamaged?.ToLower() == Enums.EnumHelper.ToName(Enums.WhatWasDamaged.Other).ToLower())
+            if (whatWasDamaged?.ToLower() == SafetyProduct.Enums.EnumHelper.ToName(SafetyProduct.Enums.WhatWasDamaged.Other).ToLower())
                 SharedInstance.RemoveFromSkipList(QuestionID.PropertyItemDamagedThirdParty);
         }
 

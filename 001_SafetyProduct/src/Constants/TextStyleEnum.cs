@@ -1,0 +1,6 @@
+namespace SafetyProduct.Constants
+{
+    public enum TextStyleEnum
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace SafetyProduct.Contracts.CustomPermissions
+{
+    public interface IReadMediaImagesPermission
+    {
+    }
+}

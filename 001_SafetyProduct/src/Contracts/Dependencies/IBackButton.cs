@@ -1,0 +1,9 @@
+using System;
+
+namespace SafetyProduct.Contracts.Dependencies
+{
+    public interface IBackButton
+    {
+        void SetBackButtonAction(Action backAction);
+    }
+}

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace SafetyProduct.Contracts.Dependencies
+{
+    public interface IDeviceInfoLegacy
+    {
+        Size ScreenSize { get; }
+    }
+}

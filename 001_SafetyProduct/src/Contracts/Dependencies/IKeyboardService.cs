@@ -1,0 +1,7 @@
+namespace SafetyProduct.Contracts.Dependencies
+{
+    public interface IKeyboardService
+    {
+        void DismissKeyboard();
+    }
+}

@@ -1,0 +1,7 @@
+namespace SafetyProduct.Contracts.LocalisationServices
+{
+    public interface ILocalizationService
+    {
+        void SetCurrentLanguage(int languageId);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace SafetyProduct.Contracts.Logout
+{
+    public interface ILogoutService
+    {
+        Task LogoutUserAndCleanAllDataAsync();
+    }
+}

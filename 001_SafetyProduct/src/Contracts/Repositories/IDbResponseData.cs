@@ -1,0 +1,7 @@
+namespace SafetyProduct.Contracts.Repositories
+{
+    public interface IDbResponseData<T> : IDbResponse
+    {
+        T Data { get; }
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Plugin.Media.Abstractions;
+using SafetyProduct.Legacy.Data.Audit;
+
+namespace SafetyProduct.Contracts.Services
+{
+    public interface IPhotoHelperService
+    {
+        Task ShowFullPhotoAsync(string imageUrl);
+        Task UploadImageListPhotosAsync(List<AuditQuestion> questions);
+        Task<MediaFile> ChooseOrTakeCameraPhotoAsync();
+        Task<MediaFile> TakePhotoAsync();
+        Task<MediaFile> ChoosePhotoAsync();
+    }
+}

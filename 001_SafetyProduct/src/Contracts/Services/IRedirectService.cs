@@ -1,0 +1,11 @@
+using System.Threading.Tasks;
+
+namespace SafetyProduct.Contracts.Services
+{
+    public interface IRedirectService
+    {
+        Task OpenForgotPasswordPageAsync();
+        Task OpenPrivacyPolicyAsync();
+        Task OpenTermsAndConditionsAsync();
+    }
+}

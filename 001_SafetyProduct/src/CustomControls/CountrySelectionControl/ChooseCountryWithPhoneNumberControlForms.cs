@@ -1,0 +1,6 @@
+namespace SafetyProduct.CustomControls.CountrySelectionControl
+{
+    public class ChooseCountryWithPhoneNumberControlForms : ChooseCountryWithPhoneNumberControl
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace SafetyProduct.CustomControls
+{
+    public class SYLARIACurrencyEntry : Entry
+    {
+        public SYLARIACurrencyEntry()
+        {
+            Keyboard = Keyboard.Numeric;
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace SafetyProduct.Custom_Rendered
+{
+    public class BindablePicker : Picker
+    {
+    }
+}

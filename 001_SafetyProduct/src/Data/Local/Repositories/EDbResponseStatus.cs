@@ -1,0 +1,9 @@
+namespace SafetyProduct.Data.Local.Repositories
+{
+    public enum EDbResponseStatus
+    {
+        Ok,
+        NotFound,
+        Error
+    }
+}

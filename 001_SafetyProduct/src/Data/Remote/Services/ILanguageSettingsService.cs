@@ -1,0 +1,9 @@
+using System.Threading.Tasks;
+
+namespace SafetyProduct.Data.Remote.Services
+{
+    public interface ILanguageSettingsService
+    {
+        Task<IResponseData<bool?>> SaveLanguageAsync(int languageId);
+    }
+}

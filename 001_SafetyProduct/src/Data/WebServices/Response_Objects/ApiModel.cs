@@ -1,0 +1,6 @@
+namespace SafetyProduct.Data.WebServices.Response_Objects
+{
+    public class ApiModel
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace SafetyProduct.Enums
+{
+    public enum CredentialsFilterType
+    {
+        Credentials,
+        Facility,
+        Employee
+    }
+}

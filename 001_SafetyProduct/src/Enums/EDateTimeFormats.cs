@@ -1,0 +1,12 @@
+namespace SafetyProduct.Enums
+{
+    public enum EDateTimeFormats
+    {
+        OnlyDate,
+        OnlyDateWithoutBrakets,
+        DateTimeShort,
+        DateAndTime,
+        FullDayMonthTime,
+        DateAndTimeWithoutBrakets
+    }
+}

@@ -1,0 +1,8 @@
+namespace SafetyProduct.Enums
+{
+    public enum SwitcherButtonStatus
+    {
+        Activated,
+        Deactivated
+    }
+}

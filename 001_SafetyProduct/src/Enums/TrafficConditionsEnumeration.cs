@@ -1,0 +1,6 @@
+namespace SafetyProduct.Enums
+{
+    public enum TrafficConditionsEnumeration
+    {
+    }
+}

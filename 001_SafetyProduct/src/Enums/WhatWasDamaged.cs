@@ -1,0 +1,8 @@
+namespace SafetyProduct.Enums
+{
+    public enum WhatWasDamaged
+    {
+        CompanyAsset,
+        Other
+    }
+}

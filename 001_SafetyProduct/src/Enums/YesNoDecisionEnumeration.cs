@@ -1,0 +1,9 @@
+namespace SafetyProduct.Enums
+{
+    public enum YesNoDecisionEnumeration
+    {
+        Yes,
+        No,
+        IDontKnow
+    }
+}

@@ -1,0 +1,7 @@
+namespace SafetyProduct.Helpers
+{
+    public static class BindableUI
+    {
+        public static bool UseSafeMode { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace SafetyProduct.Helpers.Devices
+{
+    public static class Device
+    {
+    }
+}

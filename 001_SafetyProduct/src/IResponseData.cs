@@ -1,0 +1,7 @@
+namespace SafetyProduct
+{
+    public interface IResponseData<T> : IResponse
+    {
+        T Data { get; set; }
+    }
+}

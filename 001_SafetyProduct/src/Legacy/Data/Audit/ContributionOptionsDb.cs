@@ -1,0 +1,6 @@
+namespace SafetyProduct.Legacy.Data.Audit
+{
+    public class ContributionOptionsDb : OptionsDbModel
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace SafetyProduct.Legacy.Data.Audit
+{
+    public enum SpecialQuestionType
+    {
+        None,
+        MotorVehicleCycledQuestion
+    }
+}

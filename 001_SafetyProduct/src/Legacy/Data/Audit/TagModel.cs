@@ -1,0 +1,9 @@
+namespace SafetyProduct.Legacy.Data.Audit
+{
+    public class TagModel
+    {
+        public int Id { get; set; }
+
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace SafetyProduct.Legacy.Data.Enums
+{
+    public enum CategoryStatus
+    {
+        Incomplete,
+        Pass,
+        Fail,
+        FailResolved,
+        NA
+    }
+}

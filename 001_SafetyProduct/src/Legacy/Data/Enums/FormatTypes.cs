@@ -1,0 +1,15 @@
+namespace SafetyProduct.Legacy.Data.Enums
+{
+    public enum FormatTypes
+    {
+        CHOOSING,
+        STRING,
+        SCORE,
+        BOOL,
+        DATE,
+        INTEGER,
+        DECIMAL,
+        TIME,
+        PHONE
+    }
+}

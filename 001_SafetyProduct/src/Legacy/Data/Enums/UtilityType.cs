@@ -1,0 +1,10 @@
+namespace SafetyProduct.Legacy.Data.Enums
+{
+    public enum UtilityType
+    {
+        SelectAllQuestion,
+        SelectAllYesNoQuestion,
+        YesNoTitleQuestion,
+        SubSectionHeader
+    }
+}

@@ -1,0 +1,12 @@
+using SQLite;
+
+namespace SafetyProduct.Models.DbModels.CertificationManagement
+{
+    public class NameApiModelDb
+    {
+        [PrimaryKey]
+        public int Id { get; set; }
+
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace SafetyProduct.Models.DomainModels.CertificationManagement
+{
+    public class CertificationPdfFile
+    {
+    }
+}

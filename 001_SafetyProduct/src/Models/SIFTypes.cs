@@ -1,0 +1,9 @@
+namespace SafetyProduct.Models
+{
+    public enum SIFTypes
+    {
+        ActualSIF = 1,
+        PotentialSIF,
+        No
+    }
+}

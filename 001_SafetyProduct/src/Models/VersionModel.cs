@@ -1,0 +1,6 @@
+namespace SafetyProduct.Models
+{
+    public class VersionModel
+    {
+    }
+}

@@ -1,0 +1,93 @@
+// Stand-in for Xamarin.Essentials: app and device facts of an Android phone, main thread, vibration and connectivity ($SAFETYPRODUCT_OFFLINE=1: no network).
+using System;
+using System.Linq;
+using System.Reflection;
+
+namespace Xamarin.Essentials
+{
+    public static class AppInfo
+    {
+        static Assembly App => AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == "SafetyProduct") ?? Assembly.GetEntryAssembly();
+        public static string Name => App?.GetName().Name;
+        public static string PackageName => "com.safetyproduct.app";
+        public static Version Version => App?.GetName().Version ?? new Version(1, 0, 0, 0);
+        public static string VersionString => Version.ToString(3);
+        public static string BuildString => Math.Max(Version.Revision, 0).ToString();
+        public static void ShowSettingsUI() => Console.WriteLine("[settings] open app settings");
+    }
+
+    public readonly record struct DevicePlatform(string Name)
+    {
+        public static DevicePlatform Android { get; } = new DevicePlatform("Android");
+        public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
+        public static DevicePlatform Unknown { get; } = new DevicePlatform("Unknown");
+        public override string ToString() => Name;
+    }
+
+    public readonly record struct DeviceIdiom(string Name)
+    {
+        public static DeviceIdiom Phone { get; } = new DeviceIdiom("Phone");
+        public static DeviceIdiom Tablet { get; } = new DeviceIdiom("Tablet");
+        public override string ToString() => Name;
+    }
+
+    public enum DeviceType { Unknown, Physical, Virtual }
+
+    public static class DeviceInfo
+    {
+        public static DevicePlatform Platform => DevicePlatform.Android;
+        public static Version Version => new Version(13, 0);
+        public static string VersionString => "13";
+        public static string Model => "Pixel 6";
+        public static string Manufacturer => "Google";
+        public static string Name => "Pixel 6";
+        public static DeviceIdiom Idiom => DeviceIdiom.Phone;
+        public static DeviceType DeviceType => DeviceType.Physical;
+    }
+
+    public enum DisplayOrientation { Unknown, Portrait, Landscape }
+    public enum DisplayRotation { Unknown, Rotation0, Rotation90, Rotation180, Rotation270 }
+
+    public readonly struct DisplayInfo
+    {
+        public DisplayInfo(double width, double height, double density, DisplayOrientation orientation, DisplayRotation rotation)
+        { Width = width; Height = height; Density = density; Orientation = orientation; Rotation = rotation; }
+        public double Width { get; }
+        public double Height { get; }
+        public double Density { get; }
+        public DisplayOrientation Orientation { get; }
+        public DisplayRotation Rotation { get; }
+    }
+
+    public static class DeviceDisplay
+    {
+        public static DisplayInfo MainDisplayInfo => new DisplayInfo(1080, 2400, 2.625, DisplayOrientation.Portrait, DisplayRotation.Rotation0);
+    }
+
+    public static class MainThread
+    {
+        public static bool IsMainThread => true;
+        public static void BeginInvokeOnMainThread(Action action) => action();
+    }
+
+    public static class Vibration
+    {
+        public static void Vibrate(double duration) { }
+        public static void Vibrate(TimeSpan duration) { }
+        public static void Cancel() { }
+    }
+
+    public enum NetworkAccess { Unknown, None, Local, ConstrainedInternet, Internet }
+
+    public class ConnectivityChangedEventArgs : EventArgs
+    {
+        public ConnectivityChangedEventArgs(NetworkAccess access) { NetworkAccess = access; }
+        public NetworkAccess NetworkAccess { get; }
+    }
+
+    public static class Connectivity
+    {
+        public static NetworkAccess NetworkAccess => Environment.GetEnvironmentVariable("SAFETYPRODUCT_OFFLINE") == "1" ? NetworkAccess.None : NetworkAccess.Internet;
+        public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged { add { } remove { } }
+    }
+}
