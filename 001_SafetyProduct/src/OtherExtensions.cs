@@ -3,6 +3,8 @@ using System.IO;
 using SafetyProduct.Resources;
 using System;
 using System.Collections.ObjectModel;
+using System.Threading.Tasks;
+using SafetyProduct.Enums;
 
 namespace SafetyProduct
 {
@@ -14,6 +16,12 @@ namespace SafetyProduct
                 return;
             foreach (var item in items)
                 collection.Add(item);
+        }
+
+        public static void AddRange<T>(this IList<T> list, IEnumerable<T> items)
+        {
+            foreach (var item in items ?? Array.Empty<T>())
+                list.Add(item);
         }
 
         //Extensions for Stream objects
@@ -87,5 +95,16 @@ namespace SafetyProduct
             return result;
         }
 
+        public static YesNoDecisionEnumeration AsYesNoDecision(this string value) =>
+            Enum.TryParse(value?.Trim(), true, out YesNoDecisionEnumeration d) && Enum.IsDefined(d) ? d : YesNoDecisionEnumeration.IDontKnow;
+
+        public static TValue GetValueSafe<TKey, TValue>(this IDictionary<TKey, TValue> dict, TKey key) =>
+            dict != null && key != null && dict.TryGetValue(key, out var value) ? value : default;
+
+        public static int? ToNullableInt(this string value) => int.TryParse(value, out var i) ? i : null;
+
+        public static void WithoutAwait(this Task task) => task?.ContinueWith(t => _ = t.Exception, TaskContinuationOptions.OnlyOnFaulted);
+
+        public static T As<T>(this Xamarin.Forms.Application app) where T : Xamarin.Forms.Application => (T)app;
     }
 }

@@ -17,6 +17,7 @@ namespace SafetyProduct
         Task<TResult> GetPopupTaskForResult<TViewModel, TResult>(NavigationParameters navigationParameters = null, CancellationToken cancellationToken = default(CancellationToken)) where TViewModel : BaseResultPopupPageViewModel<TResult>;
         Task GetPopupTask<TViewModel>(NavigationParameters parameters = null, CancellationToken cancellationToken = default(CancellationToken)) where TViewModel : BasePopupPageViewModel;
         void DismissViewModel(HashableViewModel viewModel);
+        Task DismissPopupAnywayAsync();
     }
 
     public class TplPopupNavigation : ITplPopupNavigation

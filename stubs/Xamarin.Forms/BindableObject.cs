@@ -165,7 +165,7 @@ namespace Xamarin.Forms
             var s = GetSlot(p, true);
             if (manual)
             {
-                if (s.Binding != null && s.Binding.Mode != BindingMode.TwoWay && s.Binding.Mode != BindingMode.OneWayToSource) { s.Binding.Detach(); s.Binding = null; }
+                if (s.Binding != null && s.Binding.Mode == BindingMode.OneWay) { s.Binding.Detach(); s.Binding = null; }
                 if (!s.DynStyled) s.DynKey = null;
             }
             value = Coerce(p, value);
@@ -197,7 +197,8 @@ namespace Xamarin.Forms
         internal void SetStyled(BindableProperty p, object value, bool has)
         {
             var s = GetSlot(p, true);
-            s.Styled = has ? Coerce(p, value) : null; s.HasStyled = has;
+            try { s.Styled = has ? Coerce(p, value) : null; } catch (ArgumentException) { return; }
+            s.HasStyled = has;
             Update(p, s);
         }
 
@@ -206,7 +207,7 @@ namespace Xamarin.Forms
             var s = GetSlot(p, true);
             s.Triggers ??= new List<KeyValuePair<object, object>>();
             s.Triggers.RemoveAll(kv => kv.Key == owner);
-            if (add) s.Triggers.Add(new KeyValuePair<object, object>(owner, Coerce(p, value)));
+            if (add) try { s.Triggers.Add(new KeyValuePair<object, object>(owner, Coerce(p, value))); } catch (ArgumentException) { }
             Update(p, s);
         }
 
@@ -215,13 +216,13 @@ namespace Xamarin.Forms
             object v = s.Triggers != null && s.Triggers.Count > 0 ? s.Triggers[s.Triggers.Count - 1].Value
                 : s.HasLocal ? s.Local : s.HasStyled ? s.Styled : (p.DefaultCreator != null ? s.Value : p.DefaultValue);
             var old = s.Value;
-            if (Equals(old, v) && (v == null || v.GetType().IsValueType || v is string || ReferenceEquals(old, v))) return;
+            if (p == BindingContextProperty ? ReferenceEquals(old, v) : Equals(old, v)) return;
             p.Changing?.Invoke(this, old, v);
             OnPropertyChanging(p.PropertyName);
             s.Value = v;
             OnPropertyChanged(p.PropertyName);
-            p.Changed?.Invoke(this, old, v);
             s.Binding?.TargetChanged(v);
+            p.Changed?.Invoke(this, old, v);
         }
 
         public void ClearValue(BindableProperty property)

@@ -81,7 +81,6 @@ namespace Xamarin.Forms
         public TextAlignment HorizontalTextAlignment { get => (TextAlignment)GetValue(HorizontalTextAlignmentProperty); set => SetValue(HorizontalTextAlignmentProperty, value); }
         public TextAlignment VerticalTextAlignment { get => (TextAlignment)GetValue(VerticalTextAlignmentProperty); set => SetValue(VerticalTextAlignmentProperty, value); }
         public TextAlignment XAlign { get => HorizontalTextAlignment; set => HorizontalTextAlignment = value; }
-        public TextAlignment YAlign { get => VerticalTextAlignment; set => VerticalTextAlignment = value; }
         public LineBreakMode LineBreakMode { get => (LineBreakMode)GetValue(LineBreakModeProperty); set => SetValue(LineBreakModeProperty, value); }
         public int MaxLines { get => (int)GetValue(MaxLinesProperty); set => SetValue(MaxLinesProperty, value); }
         public TextTransform TextTransform { get => (TextTransform)GetValue(TextTransformProperty); set => SetValue(TextTransformProperty, value); }
@@ -213,7 +212,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty BorderColorProperty = P.Create<ImageButton>(nameof(BorderColor), typeof(Color), Color.Default);
         public static readonly BindableProperty BorderWidthProperty = P.Create<ImageButton>(nameof(BorderWidth), typeof(double), -1d);
         public static readonly BindableProperty PaddingProperty = P.Create<ImageButton>(nameof(Padding), typeof(Thickness), default(Thickness));
-        public static readonly BindableProperty IsOpaqueProperty = P.Create<ImageButton>(nameof(IsOpaque), typeof(bool), false);
         public ImageSource Source { get => (ImageSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
         public Aspect Aspect { get => (Aspect)GetValue(AspectProperty); set => SetValue(AspectProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
@@ -222,7 +220,6 @@ namespace Xamarin.Forms
         public Color BorderColor { get => (Color)GetValue(BorderColorProperty); set => SetValue(BorderColorProperty, value); }
         public double BorderWidth { get => (double)GetValue(BorderWidthProperty); set => SetValue(BorderWidthProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
-        public bool IsOpaque { get => (bool)GetValue(IsOpaqueProperty); set => SetValue(IsOpaqueProperty, value); }
         public event EventHandler Clicked;
         protected override bool IsEnabledCore => Command?.CanExecute(CommandParameter) ?? true;
         void OnCanExecuteChanged(object s, EventArgs e) => RefreshIsEnabledProperty();
@@ -500,13 +497,8 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty SourceProperty = P.Create<Image>(nameof(Source), typeof(ImageSource));
         public static readonly BindableProperty AspectProperty = P.Create<Image>(nameof(Aspect), typeof(Aspect), Aspect.AspectFit);
-        public static readonly BindableProperty IsOpaqueProperty = P.Create<Image>(nameof(IsOpaque), typeof(bool), false);
-        public static readonly BindableProperty IsAnimationPlayingProperty = P.Create<Image>(nameof(IsAnimationPlaying), typeof(bool), false);
         public ImageSource Source { get => (ImageSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
         public Aspect Aspect { get => (Aspect)GetValue(AspectProperty); set => SetValue(AspectProperty, value); }
-        public bool IsOpaque { get => (bool)GetValue(IsOpaqueProperty); set => SetValue(IsOpaqueProperty, value); }
-        public bool IsAnimationPlaying { get => (bool)GetValue(IsAnimationPlayingProperty); set => SetValue(IsAnimationPlayingProperty, value); }
-        public bool IsLoading => false;
     }
 
     public class BoxView : View
@@ -521,11 +513,7 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty SourceProperty = P.Create<WebView>(nameof(Source), typeof(WebViewSource), null, BindingMode.OneWay,
             (b, o, n) => ((WebView)b).OnSourceChanged((WebViewSource)n));
-        public static readonly BindableProperty CanGoBackProperty = P.Create<WebView>(nameof(CanGoBack), typeof(bool), false);
-        public static readonly BindableProperty CanGoForwardProperty = P.Create<WebView>(nameof(CanGoForward), typeof(bool), false);
         public WebViewSource Source { get => (WebViewSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
-        public bool CanGoBack => (bool)GetValue(CanGoBackProperty);
-        public bool CanGoForward => (bool)GetValue(CanGoForwardProperty);
         public event EventHandler<WebNavigatingEventArgs> Navigating;
         public event EventHandler<WebNavigatedEventArgs> Navigated;
 
@@ -544,10 +532,5 @@ namespace Xamarin.Forms
             return !args.Cancel;
         }
 
-        public void GoBack() { }
-        public void GoForward() { }
-        public void Reload() { }
-        public void Eval(string script) { }
-        public Task<string> EvaluateJavaScriptAsync(string script) => Task.FromResult<string>(null);
     }
 }

@@ -26,12 +26,6 @@ namespace Xamarin.Forms
         ResourceDictionary Resources { get; set; }
     }
 
-    public class ElementEventArgs : EventArgs
-    {
-        public ElementEventArgs(Element element) { Element = element; }
-        public Element Element { get; }
-    }
-
     public abstract class Element : BindableObject, IElementController, IDynamicResourceHandler
     {
         public static readonly BindableProperty AutomationIdProperty = BindableProperty.Create(nameof(AutomationId), typeof(string), typeof(Element));
@@ -50,8 +44,6 @@ namespace Xamarin.Forms
         public string StyleId { get => _styleId; set { if (_styleId == value) return; _styleId = value; OnPropertyChanged(); } }
         public Guid Id { get; } = Guid.NewGuid();
 
-        public event EventHandler<ElementEventArgs> ChildAdded;
-        public event EventHandler<ElementEventArgs> ChildRemoved;
 
         public IReadOnlyList<Element> LogicalChildren => _children.AsReadOnly();
 
@@ -78,7 +70,7 @@ namespace Xamarin.Forms
                 if (_parent == value) return;
                 OnPropertyChanging();
                 var old = _parent;
-                if (old != null) { old._children.Remove(this); old.OnChildRemoved(this); old.ChildRemoved?.Invoke(old, new ElementEventArgs(this)); }
+                if (old != null) { old._children.Remove(this); old.OnChildRemoved(this); }
                 _parent = value;
                 if (value != null)
                 {
@@ -87,12 +79,11 @@ namespace Xamarin.Forms
                 }
                 AncestryChanged();
                 OnParentSet();
-                if (value != null) { value.OnChildAdded(this); value.ChildAdded?.Invoke(value, new ElementEventArgs(this)); }
+                value?.OnChildAdded(this);
                 OnPropertyChanged();
             }
         }
 
-        public Element RealParent => _parent;
 
         protected virtual void OnParentSet() { }
         protected virtual void OnChildAdded(Element child) { }

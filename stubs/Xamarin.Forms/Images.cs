@@ -29,9 +29,6 @@ namespace Xamarin.Forms
             return FromUri(uri);
         }
 
-        public virtual Task<bool> Cancel() => Task.FromResult(false);
-        protected void OnSourceChanged() => SourceChanged?.Invoke(this, EventArgs.Empty);
-        internal event EventHandler SourceChanged;
     }
 
     public sealed class FileImageSource : ImageSource
@@ -61,19 +58,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty StreamProperty = BindableProperty.Create(nameof(Stream), typeof(Func<CancellationToken, Task<Stream>>), typeof(StreamImageSource), null);
         public Func<CancellationToken, Task<Stream>> Stream { get => (Func<CancellationToken, Task<Stream>>)GetValue(StreamProperty); set => SetValue(StreamProperty, value); }
         public override bool IsEmpty => Stream == null;
-    }
-
-    public class FontImageSource : ImageSource
-    {
-        public static readonly BindableProperty ColorProperty = BindableProperty.Create(nameof(Color), typeof(Color), typeof(FontImageSource), default(Color));
-        public static readonly BindableProperty FontFamilyProperty = BindableProperty.Create(nameof(FontFamily), typeof(string), typeof(FontImageSource), default(string));
-        public static readonly BindableProperty GlyphProperty = BindableProperty.Create(nameof(Glyph), typeof(string), typeof(FontImageSource), default(string));
-        public static readonly BindableProperty SizeProperty = BindableProperty.Create(nameof(Size), typeof(double), typeof(FontImageSource), 30d);
-        public Color Color { get => (Color)GetValue(ColorProperty); set => SetValue(ColorProperty, value); }
-        public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
-        public string Glyph { get => (string)GetValue(GlyphProperty); set => SetValue(GlyphProperty, value); }
-        public double Size { get => (double)GetValue(SizeProperty); set => SetValue(SizeProperty, value); }
-        public override bool IsEmpty => string.IsNullOrEmpty(Glyph);
     }
 
     public abstract class WebViewSource : BindableObject

@@ -35,12 +35,6 @@ namespace Xamarin.Forms
         public IReadOnlyList<object> PreviousSelection { get; }
         public IReadOnlyList<object> CurrentSelection { get; }
     }
-    public class PositionChangedEventArgs : EventArgs
-    {
-        public PositionChangedEventArgs(int previousPosition, int currentPosition) { PreviousPosition = previousPosition; CurrentPosition = currentPosition; }
-        public int PreviousPosition { get; }
-        public int CurrentPosition { get; }
-    }
     public class CurrentItemChangedEventArgs : EventArgs
     {
         public CurrentItemChangedEventArgs(object previousItem, object currentItem) { PreviousItem = previousItem; CurrentItem = currentItem; }
@@ -549,7 +543,6 @@ namespace Xamarin.Forms
         public bool IsSwipeEnabled { get => (bool)GetValue(IsSwipeEnabledProperty); set => SetValue(IsSwipeEnabledProperty, value); }
         public Thickness PeekAreaInsets { get => (Thickness)GetValue(PeekAreaInsetsProperty); set => SetValue(PeekAreaInsetsProperty, value); }
         public LinearItemsLayout ItemsLayout { get => (LinearItemsLayout)GetValue(ItemsLayoutProperty); set => SetValue(ItemsLayoutProperty, value); }
-        public event EventHandler<PositionChangedEventArgs> PositionChanged;
         public event EventHandler<CurrentItemChangedEventArgs> CurrentItemChanged;
 
         List<object> Items => ItemsSource?.Cast<object>().ToList() ?? new List<object>();
@@ -581,7 +574,6 @@ namespace Xamarin.Forms
                 if (IndicatorView != null) IndicatorView.Position = n;
             }
             finally { _sync = false; }
-            if (o != n) PositionChanged?.Invoke(this, new PositionChangedEventArgs(o, n));
         }
 
         void OnCurrentItemChanged(object o, object n)
@@ -649,6 +641,7 @@ namespace Xamarin.Forms
             {
                 var source = GetItemsSource(_layout);
                 if (sourceChanged) _tracker.Track(source, false);
+                else if (source == null) return;
                 _layout.Children.Clear();
                 _showingEmpty = false;
                 if (source == null) return;

@@ -96,14 +96,19 @@ namespace Xamarin.Forms.PlatformConfiguration.iOSSpecific
         public static bool UsingSafeArea(this IPlatformElementConfiguration<iOS, FormsElement> config) => GetUseSafeArea(config.Element);
     }
 
-    public static class Picker
+    public static class PickerSpecifics
     {
-        public static readonly BindableProperty UpdateModeProperty = BindableProperty.Create("UpdateMode", typeof(UpdateMode), typeof(Picker), UpdateMode.Immediately);
+        public static readonly BindableProperty UpdateModeProperty = BindableProperty.Create("UpdateMode", typeof(UpdateMode), typeof(PickerSpecifics), UpdateMode.Immediately);
         public static UpdateMode GetUpdateMode(BindableObject element) => (UpdateMode)element.GetValue(UpdateModeProperty);
         public static void SetUpdateMode(BindableObject element, UpdateMode value) => element.SetValue(UpdateModeProperty, value);
         public static IPlatformElementConfiguration<iOS, VisualElement> SetUpdateMode(this IPlatformElementConfiguration<iOS, VisualElement> config, UpdateMode value)
         { SetUpdateMode(config.Element, value); return config; }
     }
+}
+
+namespace Xamarin.Forms.PlatformConfiguration.AndroidSpecific
+{
+    public enum WindowSoftInputModeAdjust { Pan, Resize, Unspecified }
 }
 
 namespace Xamarin.Forms.Shapes

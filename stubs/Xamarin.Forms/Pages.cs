@@ -86,7 +86,6 @@ namespace Xamarin.Forms
             Stack.Add(page);
             if (Application.Current != null) page.Parent = Application.Current;
             below?.SendDisappearing();
-            Application.Current?.OnModalPushed(page);
             page.SendAppearing();
         }
 
@@ -97,13 +96,12 @@ namespace Xamarin.Forms
             Stack.RemoveAt(Stack.Count - 1);
             page.SendDisappearing();
             if (page.Parent is Application) page.Parent = null;
-            Application.Current?.OnModalPopped(page);
             Top?.SendAppearing();
             return page;
         }
     }
 
-    public class Page : VisualElement, ILayout
+    public class Page : VisualElement
     {
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Page));
         public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create(nameof(IconImageSource), typeof(ImageSource), typeof(Page));
@@ -125,13 +123,11 @@ namespace Xamarin.Forms
 
         public event EventHandler Appearing;
         public event EventHandler Disappearing;
-        public event EventHandler LayoutChanged;
 
         protected virtual void OnAppearing() { }
         protected virtual void OnDisappearing() { }
         protected virtual bool OnBackButtonPressed() => CurrentChild?.SendBackButtonPressed() ?? false;
         public bool SendBackButtonPressed() => OnBackButtonPressed();
-        protected void ForceLayout() => LayoutChanged?.Invoke(this, EventArgs.Empty);
 
         internal virtual Page CurrentChild => null;
         internal IEnumerable<Page> Descend() { for (var p = CurrentChild; p != null; p = p.CurrentChild) yield return p; }
@@ -142,7 +138,6 @@ namespace Xamarin.Forms
             _appeared = true;
             OnAppearing();
             Appearing?.Invoke(this, EventArgs.Empty);
-            Application.Current?.OnPageAppearing(this);
             CurrentChild?.SendAppearing();
         }
 
@@ -153,7 +148,6 @@ namespace Xamarin.Forms
             _appeared = false;
             OnDisappearing();
             Disappearing?.Invoke(this, EventArgs.Empty);
-            Application.Current?.OnPageDisappearing(this);
         }
 
         internal void SwapChild(Page old, Page now)
@@ -177,8 +171,6 @@ namespace Xamarin.Forms
             return Task.FromResult(buttons?.FirstOrDefault() ?? destruction ?? cancel);
         }
     }
-
-    public interface ILayout { event EventHandler LayoutChanged; }
 
     [ContentProperty(nameof(Content))]
     public class ContentPage : Page
@@ -351,12 +343,8 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create(nameof(BarBackgroundColor), typeof(Color), typeof(TabbedPage), Color.Default);
         public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create(nameof(BarTextColor), typeof(Color), typeof(TabbedPage), Color.Default);
-        public static readonly BindableProperty SelectedTabColorProperty = BindableProperty.Create(nameof(SelectedTabColor), typeof(Color), typeof(TabbedPage), Color.Default);
-        public static readonly BindableProperty UnselectedTabColorProperty = BindableProperty.Create(nameof(UnselectedTabColor), typeof(Color), typeof(TabbedPage), Color.Default);
         public Color BarBackgroundColor { get => (Color)GetValue(BarBackgroundColorProperty); set => SetValue(BarBackgroundColorProperty, value); }
         public Color BarTextColor { get => (Color)GetValue(BarTextColorProperty); set => SetValue(BarTextColorProperty, value); }
-        public Color SelectedTabColor { get => (Color)GetValue(SelectedTabColorProperty); set => SetValue(SelectedTabColorProperty, value); }
-        public Color UnselectedTabColor { get => (Color)GetValue(UnselectedTabColorProperty); set => SetValue(UnselectedTabColorProperty, value); }
     }
 
     public class FlyoutPage : Page

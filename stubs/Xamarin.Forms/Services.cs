@@ -8,24 +8,16 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Forms
 {
-    public class AppThemeChangedEventArgs : EventArgs
-    {
-        public AppThemeChangedEventArgs(OSAppTheme appTheme) { RequestedTheme = appTheme; }
-        public OSAppTheme RequestedTheme { get; }
-    }
-
     public class Application : Element, IResourcesProvider
     {
         static Application s_current;
         ResourceDictionary _resources;
         Page _mainPage;
-        OSAppTheme _userTheme;
         internal readonly List<Page> Modals = new List<Page>();
 
         public Application() { s_current = this; }
 
         public static Application Current { get => s_current; set => s_current = value; }
-        public static void SetCurrentApplication(Application value) => Current = value;
 
         public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
         public Task SavePropertiesAsync() => Task.CompletedTask;
@@ -67,23 +59,6 @@ namespace Xamarin.Forms
         }
 
         public IReadOnlyList<Page> ModalStack => Modals.AsReadOnly();
-        public OSAppTheme RequestedTheme => _userTheme != OSAppTheme.Unspecified ? _userTheme : OSAppTheme.Light;
-        public OSAppTheme UserAppTheme
-        {
-            get => _userTheme;
-            set { if (_userTheme == value) return; _userTheme = value; OnPropertyChanged(); RequestedThemeChanged?.Invoke(this, new AppThemeChangedEventArgs(RequestedTheme)); }
-        }
-
-        public event EventHandler<AppThemeChangedEventArgs> RequestedThemeChanged;
-        public event EventHandler<ModalPushedEventArgs> ModalPushed;
-        public event EventHandler<ModalPoppedEventArgs> ModalPopped;
-        public event EventHandler<Page> PageAppearing;
-        public event EventHandler<Page> PageDisappearing;
-
-        internal void OnModalPushed(Page p) => ModalPushed?.Invoke(this, new ModalPushedEventArgs(p));
-        internal void OnModalPopped(Page p) => ModalPopped?.Invoke(this, new ModalPoppedEventArgs(p));
-        internal void OnPageAppearing(Page p) => PageAppearing?.Invoke(this, p);
-        internal void OnPageDisappearing(Page p) => PageDisappearing?.Invoke(this, p);
 
         protected virtual void OnStart() { }
         protected virtual void OnSleep() { }
@@ -91,8 +66,6 @@ namespace Xamarin.Forms
         public void SendStart() => OnStart();
         public void SendSleep() => OnSleep();
         public void SendResume() => OnResume();
-        protected virtual void OnAppLinkRequestReceived(Uri uri) { }
-        public void SendOnAppLinkRequestReceived(Uri uri) => OnAppLinkRequestReceived(uri);
     }
 
     public static class Device
@@ -172,12 +145,6 @@ namespace Xamarin.Forms
         internal Type Handler { get; }
         internal Type Target { get; }
         internal Type[] SupportedVisuals { get; }
-    }
-
-    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
-    public sealed class ExportImageSourceHandlerAttribute : Attribute
-    {
-        public ExportImageSourceHandlerAttribute(Type handler, Type target) { }
     }
 
     public static class DependencyService

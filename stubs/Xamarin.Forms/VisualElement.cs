@@ -150,7 +150,6 @@ namespace Xamarin.Forms
             else Unfocused?.Invoke(this, new FocusEventArgs(this, false));
         }
 
-        protected virtual void InvalidateMeasure() { }
     }
 
     public class View : VisualElement
@@ -199,9 +198,13 @@ namespace Xamarin.Forms
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
         public int NumberOfTapsRequired { get => (int)GetValue(NumberOfTapsRequiredProperty); set => SetValue(NumberOfTapsRequiredProperty, value); }
         public event EventHandler Tapped;
+        readonly Action<View> _tappedCallback;
+        public TapGestureRecognizer() { }
+        [Obsolete] public TapGestureRecognizer(Action<View> tappedCallback) { _tappedCallback = tappedCallback; }
 
         public void SendTapped(View sender)
         {
+            _tappedCallback?.Invoke(sender);
             var cmd = Command;
             if (cmd != null && cmd.CanExecute(CommandParameter)) cmd.Execute(CommandParameter);
             Tapped?.Invoke(sender, new TappedEventArgs(CommandParameter));

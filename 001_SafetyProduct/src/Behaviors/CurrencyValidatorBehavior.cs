@@ -8,8 +8,10 @@ using Xamarin.Essentials;
 
 namespace SafetyProduct.Behaviors
 {
-    public class CurrencyValidatorBehavior : Behavior<InputView>
+    public class CurrencyValidatorBehavior : Behavior<InputView>, IInputValidatorBehavior
     {
+        public void Validate(InputView input) => HandleTextChanged(input, new TextChangedEventArgs(input.Text, input.Text));
+
         #region Fields
 
         private AuditQuestion _questionObj;

@@ -5,8 +5,10 @@ using Xamarin.Forms;
 
 namespace SafetyProduct.Behaviors
 {
-    public class IntegerValidatorBehavior : Behavior<InputView>
+    public class IntegerValidatorBehavior : Behavior<InputView>, IInputValidatorBehavior
     {
+        public void Validate(InputView input) => HandleTextChanged(input, new TextChangedEventArgs(input.Text, input.Text));
+
         public static readonly BindableProperty IsValidProperty = BindableProperty.Create(nameof(IsValid), typeof(bool), typeof(IntegerValidatorBehavior), true, BindingMode.TwoWay);
 
         public bool IsCanBeNegative { get; set; } = true;

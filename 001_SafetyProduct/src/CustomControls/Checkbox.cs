@@ -12,6 +12,7 @@ namespace SafetyProduct.CustomControls
         readonly Label _label = new Label { FontSize = 16, VerticalTextAlignment = TextAlignment.Center, LineBreakMode = LineBreakMode.WordWrap, HorizontalOptions = LayoutOptions.FillAndExpand };
 
         public event EventHandler CheckboxChanged;
+        public Action<bool> OnCheckboxChanged { get; set; }
 
         public Checkbox(string text)
         {
@@ -29,6 +30,7 @@ namespace SafetyProduct.CustomControls
         {
             _box.IsChecked = IsSelected;
             CheckboxChanged?.Invoke(this, EventArgs.Empty);
+            OnCheckboxChanged?.Invoke(IsSelected);
         }
     }
 }

@@ -1,4 +1,3 @@
-using SafetyProduct.Modules.Error_Methods;
 using Xamarin.Forms;
 
 namespace SafetyProduct.CustomControls

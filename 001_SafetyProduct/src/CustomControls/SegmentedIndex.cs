@@ -14,6 +14,7 @@ namespace SafetyProduct.CustomControls
         private float _viewHeight;
         private float _viewWidth;
         private int selectedIndex;
+        private Color selectedTextColor, selectedBackgroundColor, selectedBorderColor, normalTextColor, normalBackgroundColor, normalBorderColor;
 
 
         public event EventHandler ItemSelected;

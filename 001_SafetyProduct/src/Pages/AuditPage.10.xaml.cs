@@ -7,6 +7,8 @@ namespace SafetyProduct.Pages
     {
         private sealed partial class dd
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var viewCell = new ViewCell();

@@ -8,9 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditPage : ContentPage {
-		DataTemplate LoadDataTemplate()
+		DataTemplate CreateCheckboxOtherTemplate()
 		{
 			return new DataTemplate(() =>
 			{

@@ -4,12 +4,11 @@ using Behaviors;
 using CustomControls;
 using Effects;
 using Helpers.UI.Effects;
-using models.Audits;
-using ViewModels.Legacy.ViewModels;
+using Legacy.Data.Audit;
+using Legacy.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-[XamlCompilation(XamlCompilationOptions.Compile)]
 public partial class AuditPage : ContentPage
 {
     private ViewCell CreateIntegerQuestionCell()
@@ -66,15 +65,5 @@ public partial class AuditPage : ContentPage
 
         cell.View = grid;
         return cell;
-    }
-
-    private object GetStaticResource(string key)
-    {
-        if (Resources != null && Resources.TryGetValue(key, out var value))
-        {
-            return value;
-        }
-
-        return Application.Current.Resources[key];
     }
 }

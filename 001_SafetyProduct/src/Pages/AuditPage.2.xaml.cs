@@ -7,7 +7,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Internals;
 using SafetyProduct.Legacy.Data.Audit;
+#if FOREIGN_PROGRAM
 using SafetyProduct.Legacy.DeviceInterfaces;
+#endif
 using Xamarin.CommunityToolkit.Extensions;
 
 namespace SafetyProduct.Pages

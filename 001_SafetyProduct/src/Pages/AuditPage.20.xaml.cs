@@ -8,16 +8,7 @@ namespace SafetyProduct.Pages
 {
     public partial class AuditPage : ContentPage
     {
-        private object FindStaticResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out object value))
-                return value;
-            if (Application.Current?.Resources != null && Application.Current.Resources.TryGetValue(key, out value))
-                return value;
-            return null;
-        }
-
-        private DataTemplate LoadDataTemplate()
+        private DataTemplate CreatePercentQuestionTemplate()
         {
             return new DataTemplate(() => {
                 Grid grid = new Grid()

@@ -68,6 +68,8 @@ namespace SafetyProduct.Pages
             {
                 internal object[] parentValues;
                 internal AuditPage root;
+
+                internal object LoadDataTemplate() => root.CreateAuditItemCell();
             }
         }
     }

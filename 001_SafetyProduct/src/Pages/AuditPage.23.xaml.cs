@@ -1,13 +1,16 @@
+#if FOREIGN_PROGRAM
 using SafetyProduct.Legacy.DependencyServices;
+#endif
 using SafetyProduct.Legacy.ViewModels;
 using SafetyProduct.ViewModels;
+#if FOREIGN_PROGRAM
 using SafetyProductHSE.Extensions;
+#endif
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditPage : ContentPage
     {
         private DataTemplate CreateSubSectionHeaderTemplate()

@@ -1,28 +1,39 @@
+using Rg.Plugins.Popup.Services;
 using SafetyProduct.CustomControls;
+#if FOREIGN_PROGRAM
 using SafetyProduct.Helpers.AddressAPI;
 using SafetyProduct.Legacy.Helpers.UI.Effects;
 using SafetyProduct.Legacy.Models.Domain.GeneralInformation;
+#endif
+using SafetyProduct.Utilities;
 using SignaturePad.Forms;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
 using Xamarin.Forms.PlatformConfiguration;
+#if FOREIGN_PROGRAM
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
+#endif
 using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditPage : ContentPage
     {
-        public AuditPage()
+        private void ClosePopupsAndLoadCountries()
         {
-            InitializeComponent();
-
             ValidatePopViewIsOpen();
 
             FillCountrySelectionPopUp();
         }
+
+        private static void ValidatePopViewIsOpen()
+        {
+            if (PopupNavigation.Instance.PopupStack.Count > 0)
+                PopupNavigation.Instance.PopAllAsync();
+        }
+
+        private static void FillCountrySelectionPopUp() => CountriesHelper.GetInstance();
 
         private object CreateAuditQuestionCell()
         {
@@ -71,14 +82,6 @@ namespace SafetyProduct.Pages
             checkBox.SetBinding(AuditCheckBox.CheckedCommandParameterProperty, answerPath);
             checkBox.SetBinding(AuditCheckBox.UncheckedCommandProperty, "RemoveAnswerCommand");
             return checkBox;
-        }
-
-        private object GetStaticResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var resource))
-                return resource;
-
-            return Xamarin.Forms.Application.Current.Resources[key];
         }
     }
 }

@@ -1,18 +1,14 @@
 using SafetyProduct.CustomControls;
 using SafetyProduct.Models;
+#if FOREIGN_PROGRAM
 using SafetyProduct.Models.Data;
+#endif
 using SafetyProduct.Models.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Pages {
-	[XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class AuditPage : ContentPage {
-		public AuditPage ()
-		{
-			InitializeComponent ();
-		}
-
 		static ViewCell CreateOneToFiveScoreCell ()
 		{
 			var topSeparator = new BoxView {
@@ -117,6 +113,7 @@ namespace SafetyProduct.Pages {
 			return new ViewCell { View = rootGrid };
 		}
 
+#if FOREIGN_PROGRAM
 		public class LocationItem {
 			public int Id { get; set; }
 
@@ -138,5 +135,6 @@ namespace SafetyProduct.Pages {
 
 			public Project Source { get; set; }
 		}
+#endif
 	}
 }

@@ -4,12 +4,12 @@ using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditPage : ContentPage
     {
-        public AuditPage()
+        readonly StackLayout myItemsContainer = new StackLayout(); // holds the select-all row template
+
+        void InitSelectAllTemplate()
         {
-           InitializeComponent();
             BindableLayout.SetItemTemplate(myItemsContainer, new DataTemplate(() =>
             {
 

@@ -1,13 +1,14 @@
 using SafetyProduct.Localization;
 using SafetyProduct.Models.Tasks;
+#if FOREIGN_PROGRAM
 using SafetyProduct.Models.User;
+#endif
 using SafetyProduct.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditPage : ContentPage
     {
         private static DataTemplate CreateReadDetailsTemplate()

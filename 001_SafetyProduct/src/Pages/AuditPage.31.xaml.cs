@@ -1,6 +1,8 @@
 using SafetyProduct.Behaviors;
 using SafetyProduct.CustomControls;
+#if FOREIGN_PROGRAM
 using SafetyProduct.Helpers.UI.Commons;
+#endif
 using SafetyProduct.Legacy.CustomControls;
 using SafetyProduct.Legacy.ViewModels;
 using SafetyProduct.Localization;
@@ -10,23 +12,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditPage : ContentPage
     {
-        public AuditPage()
-        {
-            InitializeComponent();
-        }
-
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-            {
-                return value;
-            }
-            return Application.Current.Resources[key];
-        }
-
         private ViewCell CreateSignatureQuestionCell()
         {
             var content = new StackLayout

@@ -8,6 +8,9 @@ namespace SafetyProduct.Pages
     {
         private sealed partial class dw
         {
+            internal object[] parentValues;
+            internal AuditPage root;
+
             internal object LoadDataTemplate()
             {
                 ViewCell viewCell1 = new ViewCell();
@@ -119,6 +122,14 @@ namespace SafetyProduct.Pages
                 serviceProvider.Add(typeof(IReferenceProvider), valueTargetProvider);
                 return serviceProvider;
             }
+        }
+
+        private sealed class dx
+        {
+            internal object[] parentValues;
+            internal AuditPage root;
+
+            internal object LoadDataTemplate() => root.CreateEmployeeRowCell();
         }
     }
 }

@@ -1,28 +1,25 @@
 using SafetyProduct.Behaviors;
 using SafetyProduct.CustomControls;
+#if FOREIGN_PROGRAM
 using SafetyProduct.Helpers.Constants;
 using SafetyProduct.Helpers.Extensions;
+using SafetyProduct.Models.System.Global;
+using Xamarin.Forms.Xaml.Diagnostics;
+#endif
 using SafetyProduct.Helpers.TemplateSelectors;
 using SafetyProduct.Helpers.UI.Effects;
 using SafetyProduct.Localization;
 using SafetyProduct.Models.RemoteModels.General;
-using SafetyProduct.Models.System.Global;
 using SafetyProduct.ViewModels;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Forms.Xaml.Diagnostics;
 
 namespace SafetyProduct.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditPage: ContentPage
     {              
-        public AuditPage()
-        {
-            InitializeComponent();            
-        }
-            private object LoadDataTemplate()
+            private object CreateEmployeeRowCell()
         {
             Grid grid = new Grid();
             grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(60) });

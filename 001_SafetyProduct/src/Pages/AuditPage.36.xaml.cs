@@ -1,11 +1,32 @@
+using Xamarin.Forms;
+
 namespace SafetyProduct.Pages
 {
     public partial class AuditPage : global::Xamarin.Forms.ContentPage
     {
+        private DataTemplate CreatePersonnelAssignmentTemplate()
+        {
+            return new DataTemplate(() =>
+            {
+                var rows = new StackLayout { Margin = new Thickness(10, 0) };
+                rows.SetBinding(BindableLayout.ItemsSourceProperty, "PersonnelAssignmentCollection");
+                var rowLoader = new AssignmentTemplates.AssignmentRowTemplate { parentValues = new object[] { rows, this } };
+                BindableLayout.SetItemTemplate(rows, new DataTemplate(rowLoader.LoadDataTemplate));
+                var addNewButton = new Button { Margin = new Thickness(16, 20), CornerRadius = 8 };
+                addNewButton.SetBinding(Button.CommandProperty, "AddNewTappedCommand");
+                addNewButton.SetBinding(Button.TextProperty, Translate("AddNew"));
+                var content = new StackLayout { Children = { rows, addNewButton } };
+                content.SetBinding(BindingContextProperty, "PersonnelAssignmentVM");
+                return new ViewCell { View = content };
+            });
+        }
+
         private sealed partial class AssignmentTemplates
         {
             internal sealed partial class AssignmentRowTemplate
             {
+                internal object[] parentValues;
+
                 internal object LoadDataTemplate()
                 {
                     var absolutelayout = new global::Xamarin.Forms.AbsoluteLayout { HeightRequest = 100 };

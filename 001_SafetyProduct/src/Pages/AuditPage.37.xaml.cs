@@ -7,7 +7,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditPage : ContentPage
     {
         private static DataTemplate CreateMultiAssetSelectionTemplate()

@@ -6,7 +6,7 @@ namespace SafetyProduct.Pages
 {
     public partial class AuditPage : ContentPage
     {
-        private DataTemplate LoadDataTemplate()
+        private DataTemplate CreateApproverCommentTemplate()
         {
             TranslateExtension contentText = new TranslateExtension() { Text = "ApproverComment" };
 

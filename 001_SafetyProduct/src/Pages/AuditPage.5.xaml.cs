@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditPage: ContentPage
     {
         private ViewCell CreateQuestionCell()
@@ -77,13 +76,6 @@ namespace SafetyProduct.Pages
             grid.Children.Add(checkboxLayout);
 
             return new ViewCell { View = grid };
-        }
-
-        private object GetStaticResource(string key)
-        {
-            if (Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
         }
     }
 }

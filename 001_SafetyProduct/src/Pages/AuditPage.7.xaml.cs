@@ -2,52 +2,51 @@ using System;
 using Prism.Navigation;
 using Xamarin.Forms;
 using SafetyProduct.Legacy.ViewModels;
+#if FOREIGN_PROGRAM
 using SafetyProduct.Models.LocalModels;
+using SafetyProduct.Services.AppIndexing;
+using SafetyProduct.Models.TaskSnippets;
+using SafetyProduct.Services.Storage;
+using SafetyProduct.Services.Crashes;
+using SafetyProduct.Services.Authentication;
+using SafetyProduct.Models.Auth;
+using SafetyProduct.ProjectShare;
+using SafetyProduct.Services.AppIndexing;
+using SafetyProduct.Services.Authentication;
+using SafetyProduct.Services.Crashes;
+using SafetyProduct.Services.Rights;
+using static SafetyProduct.Services.ApiConstants;
+#endif
 using Prism.Services;
 using SafetyProduct.Helpers;
 using Rg.Plugins.Popup.Services;
 using Rg.Plugins.Popup.Extensions;
-using SafetyProduct.Services.AppIndexing;
 using Acr.UserDialogs;
 using SafetyProduct.CustomControls;
-using SafetyProduct.Models.TaskSnippets;
 using SafetyProduct.Models.Tasks;
 using SafetyProduct.Resources;
-using SafetyProduct.Services.Storage;
 using SafetyProduct.Models.RemoteModels;
-using SafetyProduct.Services.Crashes;
 using Newtonsoft.Json;
-using SafetyProduct.Services.Authentication;
 using System.Runtime.CompilerServices;
 using Newtonsoft.Json.Linq;
 using Plugin.Connectivity.Abstractions;
 using Prism.Navigation;
 using SafetyProduct.Helpers;
 using SafetyProduct.Localization;
-using SafetyProduct.Models.Auth;
 using SafetyProduct.Models.RemoteModels;
 using SafetyProduct.Models.RemoteModels.General;
-using SafetyProduct.ProjectShare;
 using SafetyProduct.Resources;
 using SafetyProduct.Services;
-using SafetyProduct.Services.AppIndexing;
-using SafetyProduct.Services.Authentication;
-using SafetyProduct.Services.Crashes;
-using SafetyProduct.Services.Rights;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static SafetyProduct.Services.ApiConstants;
 
 namespace SafetyProduct.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class AuditPage : ContentPage
     {
-        public AuditPage()
+        private void AdjustSearchContactBar()
         {
-            InitializeComponent();
-
                          if (Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.Android)
         {
             var SearchContactBar =  ( this.pageContent.FindByName<SearchBar>("SearchContactBar"));
@@ -56,6 +55,7 @@ namespace SafetyProduct.Pages
         }
         }
 
+#if FOREIGN_PROGRAM
         private async void PopSyncActionsPopup(object sender, EventArgs e)
         {
             await this.Navigation.PushPopupAsync(new EntitySyncActionsPopup(true, false));
@@ -71,13 +71,7 @@ namespace SafetyProduct.Pages
                     await NavigateAsync(nameof(EditImagePage), (ImagePageContextViewModel.NavigationKey, new ImagePageContextViewModel(item, item.TasksCount)));
            BindableUI.UseSafeMode = false;
         }
-
-        private object FindResource(string key)
-        {
-            if (Resources != null && Resources.TryGetValue(key, out var value))
-                return value;
-            return Application.Current.Resources[key];
-        }
+#endif
 
         private DataTemplate CreateAuditImageTemplate()
         {

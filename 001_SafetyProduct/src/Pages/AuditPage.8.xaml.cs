@@ -9,12 +9,12 @@ using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    
     public partial class AuditPage : ContentPage
     {
         private sealed partial class dc
         {
+            internal object[] parentValues;
+
             internal object LoadDataTemplate()
             {
                 var cell = new ResizableViewCell();

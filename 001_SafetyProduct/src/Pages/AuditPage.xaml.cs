@@ -1,5 +1,6 @@
 using System; 
 using SafetyProduct.Helpers;
+using SafetyProduct.Helpers.TemplateSelectors;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.ViewModels;
 using SafetyProduct.Views.UserSettings;
@@ -23,6 +24,7 @@ namespace SafetyProduct.Pages
 		public AuditPage()
 		{
 			InitializeComponent();
+			InitQuestionTemplates();
 		}
 
 		public AuditPage(AuditViewModel vm)
@@ -30,6 +32,7 @@ namespace SafetyProduct.Pages
 			_isExpandedHeaderView = true;
 			_animationSpeed = 200;
 			InitializeComponent();
+			InitQuestionTemplates();
 			BindingContext = _vm = vm;
 
 			if (_currentUserState == null)
@@ -56,6 +59,44 @@ namespace SafetyProduct.Pages
 				AuditQuestionListView.ForceNativeTableUpdate();
 			});
 		}
+
+		void InitQuestionTemplates()
+		{
+			InitSelectAllTemplate();
+			AdjustSearchContactBar();
+			ClosePopupsAndLoadCountries();
+			var parents = new object[] { this };
+			AuditQuestionListView.GroupHeaderTemplate = CreateGroupHeaderTemplate();
+			AuditQuestionListView.ItemTemplate = new AuditionQuestionTemplateSelector
+			{
+				ChoosingDataTemplate = new DataTemplate(CreateAuditQuestionCell),
+				SelectAllDataTemplate = BindableLayout.GetItemTemplate(myItemsContainer),
+				TextDataTemplate = new DataTemplate(new dc { parentValues = parents }.LoadDataTemplate),
+				CheckDataTemplate = CreateCheckboxOtherTemplate(),
+				DigitsDataTemplate = new DataTemplate(LoadDecimalQuestionCell),
+				SubSectionHeaderDataTemplate = CreateSubSectionHeaderTemplate(),
+				PercentageDigitsDataTemplate = CreatePercentQuestionTemplate(),
+				IntegerDataTemplate = new DataTemplate(CreateIntegerQuestionCell),
+				YesNoDataTemplate = new DataTemplate(CreateQuestionCell),
+				SelectAllYesNoDataTemplate = new DataTemplate(new dr().LoadDataTemplate),
+				WebViewDataTemplate = CreateReadDetailsTemplate(),
+				YesNoWithAdditionalTextDataTemplate = new DataTemplate(CreateQuestionCell),
+				HeaderYesNoWithAdditionalTextDataTemplate = standardButtonsTemplate,
+				PersonnelAssignmentDataTemplate = CreatePersonnelAssignmentTemplate(),
+				SignatureDataTemplate = new DataTemplate(CreateSignatureQuestionCell),
+				MultyEmployeeListDataTemplate = new DataTemplate(new dw { parentValues = parents, root = this }.LoadDataTemplate),
+				PhotoListtDataTemplate = AuditQuestionListView.ItemTemplate,
+				OneToFiveDataTemplate = new DataTemplate(CreateOneToFiveScoreCell),
+				ContractorCompletionStatusDataTemplate = new DataTemplate(new ContractorsCellTemplate { parentValues = parents, root = this }.LoadDataTemplate),
+				DateDataTemplate = new DataTemplate(new AuditQuestionTemplate().LoadDataTemplate),
+				TimeDataTemplate = CreateTimeQuestionTemplate(),
+				PhoneDataTemplate = CreatePhoneQuestionTemplate(),
+				MaskedEntryDataTemplate = new DataTemplate(new dd { parentValues = parents }.LoadDataTemplate),
+				MultiAssetSelectionDataTemplate = CreateMultiAssetSelectionTemplate()
+			};
+		}
+
+		void RecalculateVisibilityFor(int row, bool animated) => ScrollToCategory(row, animated);
 
 		void Unsubscribe()
 		{

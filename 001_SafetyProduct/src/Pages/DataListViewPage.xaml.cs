@@ -15,14 +15,17 @@ namespace SafetyProduct.Pages
                                 ContractorResponse addNewItem = null,
                                 bool isRestrictedDisabled = false,
                                 IEnumerable<ResponseObject> alreadyAddedItemsList = null,
-                                object parameter = null)
+                                object parameter = null,
+                                bool lookForFile = false,
+                                int? defaultAssetTemplateId = null,
+                                int? projectId = null)
         {
             BindingContext = new DataListViewPageModel(Navigation,
                                                        listDataType,
                                                        addNewItem,
                                                        isRestrictedDisabled,
                                                        alreadyAddedItemsList,
-                                                       parameter);
+                                                       parameter ?? projectId);
 
             InitializeComponent();
         }

@@ -19,7 +19,6 @@ using SafetyProduct.Helpers;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Resources;
 using SafetyProduct.Services.Draft;
-using SafetyProduct.Services.OfflineManager;
 using SafetyProduct.Utilities;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
@@ -59,6 +58,9 @@ namespace SafetyProduct.Pages
         Xamarin.Forms.Frame _saveAsDraftButton;
 
         public double QuestionLabelHeight { get; set; } = 100;
+
+        IBackButton BackButton => (Application.Current as App).Container.Resolve<IBackButton>();
+        IDeviceInfoLegacy DeviceInfoLegacy => DependencyService.Get<IDeviceInfoLegacy>();
 
         Dictionary<QuestionID, QuestionView> _cachedQuestionViews = new Dictionary< QuestionID, QuestionView >();
 

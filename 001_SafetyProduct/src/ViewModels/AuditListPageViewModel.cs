@@ -24,7 +24,6 @@ using SafetyProduct.Data.WebServices;
 using SafetyProduct.Data.Remote.Services;
 using SafetyProduct.Data.Remote.Services.Audit;
 using SafetyProduct.Data.Remote.Services.GetAllDataService;
-using SafetyProduct.Popups;
 
 namespace SafetyProduct.ViewModels
 {

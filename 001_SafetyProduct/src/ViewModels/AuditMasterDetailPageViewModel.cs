@@ -1,7 +1,5 @@
 using SafetyProduct.Legacy.Data.Audit;
 using Prism.Navigation;
-using SafetyProduct.ViewModels.Audit.Reports;
-using SafetyProduct.ViewModels.Incidents;
 using SafetyProduct.Enums;
 
 namespace SafetyProduct.ViewModels

@@ -14,7 +14,6 @@ using Rg.Plugins.Popup.Services;
 
 using SafetyProduct.Contracts.Dependencies;
 using SafetyProduct.Contracts.Services;
-using SafetyProduct.Extensions;
 using SafetyProduct.Helpers;
 using SafetyProduct.Legacy.Adapters;
 using SafetyProduct.Legacy.Data;

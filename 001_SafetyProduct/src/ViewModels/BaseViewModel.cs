@@ -52,9 +52,9 @@ namespace SafetyProduct.ViewModels {
             return;
         }
 
-        protected async Task<bool> ShowConfirmAsync (string message, string okButton, string cancelButton, string titleText = "")
+        protected async Task<bool> ShowConfirmAsync (string message, string okButton = null, string cancelButton = null, string titleText = "")
         {
-            bool result = await GetUserDialogService().ConfirmAsync(message, titleText, okButton, cancelButton).ConfigureAwait(true);
+            bool result = await GetUserDialogService().ConfirmAsync(message, titleText, okButton ?? Resources.LocalizationStrings.Yes, cancelButton ?? Resources.LocalizationStrings.No).ConfigureAwait(true);
             return result;
         }
 

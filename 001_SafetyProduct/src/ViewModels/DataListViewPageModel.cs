@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Input;
 using Prism.Mvvm;
 using Rg.Plugins.Popup.Extensions;
-using SafetyProduct.Contracts.Data;
 using SafetyProduct.Data.WebServices.Response_Objects;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Legacy.Data.WebServices.ResponseObjects;

@@ -10,7 +10,6 @@ using Xamarin.CommunityToolkit.ObjectModel;
 using SafetyProduct.Contracts.Dependencies;
 using SafetyProduct.Data.WebServices.Response_Objects;
 using SafetyProduct.Data.WebServices;
-using SafetyProduct.Extensions;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Pages;
 using SafetyProduct.Utilities;

@@ -14,7 +14,6 @@ using SafetyProduct.Resources;
 using SafetyProduct.Data.Remote.Services.GetAllDataService;
 using Prism.Ioc;
 using SafetyProduct.Data.Remote.Services.User;
-using SafetyProduct.Data.Remote.Services.Other;
 using SafetyProduct.Models.UserSettings;
 using IdentityModel.OidcClient;
 using SafetyProduct.Helpers;

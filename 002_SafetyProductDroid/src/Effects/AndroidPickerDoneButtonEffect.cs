@@ -10,6 +10,8 @@ using System.Linq;
 using Android.Text;
 using Android.Text.Style;
 
+[assembly: ExportEffect(typeof(SafetyProduct.Droid.Effects.AndroidPickerDoneButtonEffect), "PickerDoneButtonEffect")]
+
 namespace SafetyProduct.Droid.Effects
 {
     public class AndroidPickerDoneButtonEffect : PlatformEffect

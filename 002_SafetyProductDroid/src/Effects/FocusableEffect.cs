@@ -6,6 +6,9 @@ using Android.Content;
 using Android.OS;
 using Android.Runtime;
 
+[assembly: ResolutionGroupName("SafetyProduct")]
+[assembly: ExportEffect(typeof(SafetyProduct.Droid.Effects.FocusableEffect), "FocusEffect")]
+
 namespace SafetyProduct.Droid.Effects
 {
     public class FocusableEffect : PlatformEffect

@@ -4,6 +4,8 @@ using Xamarin.Forms.Platform.Android;
 using SafetyProduct.Droid.Renderers;
 using Android.Content.Res;
 
+[assembly: ExportRenderer(typeof(Entry), typeof(SafetyProduct.Droid.Renderers.BorderLessEntryControlRenderer))]
+
 namespace SafetyProduct.Droid.Renderers
 {
     public class BorderLessEntryControlRenderer : EntryRenderer

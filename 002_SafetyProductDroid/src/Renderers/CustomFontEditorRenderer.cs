@@ -13,6 +13,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Typeface = Android.Graphics.Typeface;
 
+[assembly: ExportRenderer(typeof(Editor), typeof(SafetyProduct.Droid.Renderers.CustomFontEditorRenderer))]
+
 namespace SafetyProduct.Droid.Renderers
 {
     public class CustomFontEditorRenderer : EditorRenderer

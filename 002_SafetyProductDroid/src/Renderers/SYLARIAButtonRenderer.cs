@@ -7,6 +7,8 @@ using SafetyProduct.Droid.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Xamarin.Forms.Button), typeof(SafetyProduct.Droid.Renderers.SYLARIAButtonRenderer))]
+
 namespace SafetyProduct.Droid.Renderers
 {
     public class SYLARIAButtonRenderer : ButtonRenderer

@@ -9,6 +9,8 @@ using SafetyProduct.Droid.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(Label), typeof(SafetyProduct.Droid.Renderers.SYLARIALabelRenderer))]
+
 namespace SafetyProduct.Droid.Renderers
 {
     public class SYLARIALabelRenderer : LabelRenderer

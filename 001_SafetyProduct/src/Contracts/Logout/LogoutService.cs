@@ -6,8 +6,6 @@ using Prism.Navigation;
 using SafetyProduct.Contracts.Aoth0;
 using SafetyProduct.Data.Offline_Queue;
 using SafetyProduct.Resources;
-using SafetyProduct.Services.Authentication;
-using SafetyProduct.UserSettings;
 using SafetyProduct.ViewModels;
 using Xamarin.Forms;
 
@@ -49,7 +47,7 @@ namespace SafetyProduct.Contracts.Logout
                 {
                     using (_userDialogInstance.Loading(LocalizationStrings.LogoutLoading))
                     {
-                        Data.WebServices.WebServices.ClearCacheAsync();
+                        SafetyProduct.Data.WebServices.WebServices.ClearCacheAsync();
                         ((App)Application.Current).EraseUserData();
                         await Task.Delay(10);
                         await _navigationService.NavigateAsync<LogInPageViewModel>(null, true, true);

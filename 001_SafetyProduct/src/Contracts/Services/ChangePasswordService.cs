@@ -1,6 +1,5 @@
 using SafetyProduct.Data.Remote.Services.ClientLocators;
 using SafetyProduct.Data.WebServices;
-using SafetyProduct.Models.Extensions;
 using SafetyProduct.Models.UserSettings;
 using System;
 using System.Threading.Tasks;

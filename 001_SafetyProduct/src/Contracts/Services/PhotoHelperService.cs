@@ -6,7 +6,6 @@ using Acr.UserDialogs;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Rg.Plugins.Popup.Services;
-using SafetyProduct.Data.Audit.Repositories;
 using SafetyProduct.Data.WebServices;
 using SafetyProduct.Helpers;
 using SafetyProduct.Legacy.Data.Audit;

@@ -5,6 +5,8 @@ using Xamarin.Essentials;
 
 namespace SafetyProduct.Contracts.Services
 {
+    using Constants = SafetyProduct.Resources.Constants;
+
     public class RedirectService : IRedirectService
     {
         public async Task OpenChangePasswordAsync()

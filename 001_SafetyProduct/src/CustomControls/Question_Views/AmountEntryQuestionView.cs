@@ -30,7 +30,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 Children =
                 {
                     new StandardLabel{Text=questionObject.AdditionalQuestions[0]},
-                    _materialDescription = new ExpandableEditor
+                    (_materialDescription = new ExpandableEditor
                     {
                         FontSize = Fonts.DefaultEditorFontSize,
                         FontFamily = Fonts.DefaultEditorFont,
@@ -38,7 +38,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                         BackgroundColor = App.LookupColor("backgroundEditorColor"),
                         HorizontalOptions = LayoutOptions.FillAndExpand,
                         VerticalOptions = LayoutOptions.StartAndExpand
-                    }
+                    })
                 },
                 IsVisible = false,
                 Padding = new Thickness(20, 0)

@@ -2,7 +2,6 @@ using System;
 using Xamarin.Forms;
 using SafetyProduct.Behaviors;
 using SafetyProduct.CustomControls.Question_Views;
-using SafetyProduct.CustomRenderer;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Resources;
 

@@ -5,8 +5,8 @@ using System.Timers;
 using Acr.UserDialogs;
 using MediaManager;
 using MediaManager.Playback;
+using Prism.Ioc;
 using SafetyProduct.Contracts.Dependencies;
-using SafetyProduct.CVP_Framework;
 using SafetyProduct.Data.WebServices;
 using SafetyProduct.Enums;
 using SafetyProduct.Helpers;
@@ -15,8 +15,8 @@ using SafetyProduct.Legacy.Data.Models;
 using SafetyProduct.Resources;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static SafetyProduct.Contracts.Utils.Constants;
 
+using static SafetyProduct.Contracts.Utils.Constants;
 namespace SafetyProduct.CustomControls.Question_Views
 {
     public class DescriptionQuestionView : QuestionView

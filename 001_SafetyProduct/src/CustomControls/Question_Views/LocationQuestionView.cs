@@ -1,8 +1,8 @@
 using System;
 
 using Xamarin.Forms;
+using SafetyProduct.Resources;
 
-using SafetyProduct.Controls;
 
 using System.Collections.Generic;
 
@@ -127,7 +127,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 FontSize = Fonts.DefaultEntryFontSize,
                 TextColor = App.LookupColor("BlueTextColor"),
                 BackgroundColor = App.LookupColor("backgroundEditorColor"),
-                Text = Resources.LocalizationStrings.SelectFacility,
+                Text = SafetyProduct.Resources.LocalizationStrings.SelectFacility,
                 HeightRequest = 45
             };
 
@@ -141,7 +141,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 FontSize = Fonts.DefaultEntryFontSize,
                 TextColor = App.LookupColor("BlueTextColor"),
                 BackgroundColor = App.LookupColor("backgroundEditorColor"),
-                Text = Resources.LocalizationStrings.SelectLocation,
+                Text = SafetyProduct.Resources.LocalizationStrings.SelectLocation,
                 IsEnabled = false,
                 HeightRequest = 45
             };
@@ -158,7 +158,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 BackgroundColor = App.LookupColor("backgroundEditorColor"),
                 TextColor = App.LookupColor("BlueTextColor"),
                 HorizontalTextAlignment = TextAlignment.Center,
-                Placeholder = Resources.LocalizationStrings.EnterLocation,
+                Placeholder = SafetyProduct.Resources.LocalizationStrings.EnterLocation,
                 IsVisible = false,
                 HasBorder = true,
                 MaxLength = 50,
@@ -175,7 +175,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 FontSize = Fonts.DefaultEntryFontSize,
                 BackgroundColor = App.LookupColor("backgroundEditorColor"),
                 TextColor = App.LookupColor("BlueTextColor"),
-                Text = Resources.LocalizationStrings.GetMyGPSLocation,
+                Text = SafetyProduct.Resources.LocalizationStrings.GetMyGPSLocation,
                 HeightRequest = 45
             };
 
@@ -186,7 +186,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 FontSize = Fonts.DefaultEntryFontSize,
                 BackgroundColor = App.LookupColor("backgroundEditorColor"),
                 TextColor = App.LookupColor("BlueTextColor"),
-                Text = Resources.LocalizationStrings.ClearMyGPSLocation,
+                Text = SafetyProduct.Resources.LocalizationStrings.ClearMyGPSLocation,
                 HeightRequest = 45
             };
 
@@ -197,7 +197,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 FontFamily = Fonts.BoldFontName,
                 FontSize = Fonts.SummaryResponseFontSize,
                 TextColor = App.LookupColor("BlueTextColor"),
-                Text = Resources.LocalizationStrings.GPSLocation,
+                Text = SafetyProduct.Resources.LocalizationStrings.GPSLocation,
                 HeightRequest = 35,
                 IsVisible = true
             };
@@ -207,7 +207,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 FontFamily = Fonts.BoldFontName,
                 FontSize = Fonts.SummaryResponseFontSize,
                 TextColor = App.LookupColor("BlueTextColor"),
-                Text = Resources.LocalizationStrings.LocationDetails,
+                Text = SafetyProduct.Resources.LocalizationStrings.LocationDetails,
                 LineBreakMode = LineBreakMode.WordWrap,
                 IsVisible = true
             };
@@ -216,7 +216,7 @@ namespace SafetyProduct.CustomControls.Question_Views
             {
                 FontFamily = Fonts.DefaultEntryFont,
                 FontSize = Fonts.DefaultEntryFontSize,
-                TextColor = Resources.Colors.Green,
+                TextColor = SafetyProduct.Resources.Colors.Green,
                 Text = string.Empty,
                 HeightRequest = 100,
                 IsVisible = true,
@@ -239,7 +239,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 TextColor = App.LookupColor("BlueTextColor"),
                 TextXAlignment = TextAlignment.Center,
                 MaxLength = 50,
-                Placeholder = Resources.LocalizationStrings.LocationDetailOptional,
+                Placeholder = SafetyProduct.Resources.LocalizationStrings.LocationDetailOptional,
                 HeightRequest = 45
             };
 
@@ -274,8 +274,8 @@ namespace SafetyProduct.CustomControls.Question_Views
 
             string facility = _selectedFacility?.FacilityName, location = _selectedLocation?.Name;
 
-            if (location?.ToLowerInvariant() == Resources.LocalizationStrings.Other.ToLowerInvariant() || 
-                location?.ToLowerInvariant() == Resources.LocalizationStrings.OtherInEnglish.ToLowerInvariant() ||
+            if (location?.ToLowerInvariant() == SafetyProduct.Resources.LocalizationStrings.Other.ToLowerInvariant() || 
+                location?.ToLowerInvariant() == SafetyProduct.Resources.LocalizationStrings.OtherInEnglish.ToLowerInvariant() ||
                 (_selectedLocation?.IsOther ?? false))
             {
                 location = _locationEntry.Text;
@@ -325,8 +325,8 @@ namespace SafetyProduct.CustomControls.Question_Views
                     ReportData.SharedInstance.CurrentStatementData.Answers.TryGetValue(DisplayedQuestion.AnswerKeys[1], out var savedEntryResponse);
                     _locationButton.Text = _selectedLocation.Name;
                     _locationEntry.Text = savedEntryResponse;
-                    _locationEntry.IsVisible = _selectedLocation.Name.ToLowerInvariant() == Resources.LocalizationStrings.Other.ToLowerInvariant() ||
-                                               _selectedLocation.Name.ToLowerInvariant() == Resources.LocalizationStrings.OtherInEnglish.ToLowerInvariant() ||
+                    _locationEntry.IsVisible = _selectedLocation.Name.ToLowerInvariant() == SafetyProduct.Resources.LocalizationStrings.Other.ToLowerInvariant() ||
+                                               _selectedLocation.Name.ToLowerInvariant() == SafetyProduct.Resources.LocalizationStrings.OtherInEnglish.ToLowerInvariant() ||
                                                _selectedLocation.IsOther;
                     ReportData.SharedInstance.FacilitiesLocationId = _selectedLocation.FacilitiesLocationId;
                 }
@@ -376,12 +376,12 @@ namespace SafetyProduct.CustomControls.Question_Views
             var enteredLocation = sender as CustomBorderEntry;
             if (string.IsNullOrWhiteSpace(enteredLocation.Text))
             {
-                enteredLocation.BorderColor = Resources.Colors.Red;
+                enteredLocation.BorderColor = SafetyProduct.Resources.Colors.Red;
                 _isValidOther = false;
             }
             else
             {
-                enteredLocation.BorderColor = Resources.Colors.GrayBackground;
+                enteredLocation.BorderColor = SafetyProduct.Resources.Colors.GrayBackground;
                 _isValidOther = true;
             }
 
@@ -398,14 +398,14 @@ namespace SafetyProduct.CustomControls.Question_Views
                 if (!await PermissionsHelper.IsLocationsPermissionsGrantedAsync())
                 { 
                     await Task.Delay(800);
-                    LocationMessageTextColor = Resources.Colors.Red;
+                    LocationMessageTextColor = SafetyProduct.Resources.Colors.Red;
                     _isValidOther = false;
-                    LocationMessage = Resources.LocalizationStrings.LocationFailureMessage;
+                    LocationMessage = SafetyProduct.Resources.LocalizationStrings.LocationFailureMessage;
                     _locationMessageLabel.IsEnabled = true;
                     return;
                 }
 
-                using (var GTDialog = GetUserDialogInstance.Loading(Resources.LocalizationStrings.GettingLocation, null, null, true))
+                using (var GTDialog = GetUserDialogInstance.Loading(SafetyProduct.Resources.LocalizationStrings.GettingLocation, null, null, true))
                 {
                     _myLocation = await Xamarin.Essentials.Geolocation.GetLocationAsync(new Xamarin.Essentials.GeolocationRequest()
                     { 
@@ -414,12 +414,12 @@ namespace SafetyProduct.CustomControls.Question_Views
                     });
                 }
 
-                LocationMessageTextColor = Resources.Colors.Green;
+                LocationMessageTextColor = SafetyProduct.Resources.Colors.Green;
 
                 _locationMessageLabel.IsEnabled = false;
                 var msg = new StringBuilder();
 
-                msg.AppendLine(Resources.LocalizationStrings.LocationSuccessMessageFormat);
+                msg.AppendLine(SafetyProduct.Resources.LocalizationStrings.LocationSuccessMessageFormat);
                 msg.AppendLine(GetMyLocationFormatted() ?? LocationMessage);
 
                 LocationMessage = msg.ToString();
@@ -427,9 +427,9 @@ namespace SafetyProduct.CustomControls.Question_Views
             }
             catch (Exception)
             {
-                LocationMessageTextColor = Resources.Colors.Red;
+                LocationMessageTextColor = SafetyProduct.Resources.Colors.Red;
                 _isValidOther = false;
-                LocationMessage = Resources.LocalizationStrings.LocationFailureMessage;
+                LocationMessage = SafetyProduct.Resources.LocalizationStrings.LocationFailureMessage;
                 _locationMessageLabel.IsEnabled = true;
             }
             finally
@@ -550,8 +550,8 @@ namespace SafetyProduct.CustomControls.Question_Views
                 ReportData.SharedInstance.SetQuestionAnswer(StatementProperties.CompanyTag.ObservationTags, null);
             }
 
-            _locationEntry.IsVisible = _selectedLocation?.Name.ToLowerInvariant() == Resources.LocalizationStrings.Other.ToLowerInvariant() ||
-                                       _selectedLocation?.Name.ToLowerInvariant() == Resources.LocalizationStrings.OtherInEnglish.ToLowerInvariant() ||
+            _locationEntry.IsVisible = _selectedLocation?.Name.ToLowerInvariant() == SafetyProduct.Resources.LocalizationStrings.Other.ToLowerInvariant() ||
+                                       _selectedLocation?.Name.ToLowerInvariant() == SafetyProduct.Resources.LocalizationStrings.OtherInEnglish.ToLowerInvariant() ||
                                        _selectedLocation?.IsOther == true;
             _locationEntry.Text = string.Empty;
             SetSelectedLocation();

@@ -3,16 +3,13 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Prism.Ioc;
 using SafetyProduct.Contracts.Dependencies;
-using SafetyProduct.CustomControls.AutoComplete;
 using SafetyProduct.CustomControls.CountrySelectionControl;
 using SafetyProduct.Enums;
-using SafetyProduct.Legacy.Controllers;
 using SafetyProduct.Legacy.CustomControls.QuestionViews;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Legacy.ViewModels;
 using SafetyProduct.Pages;
 using SafetyProduct.Resources;
-using SafetyProduct.Resources.LocalizeResources;
 using SafetyProduct.Views.UserSettings;
 using Xamarin.Forms;
 

@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using SafetyProduct.Contracts.Services;
-using SafetyProduct.API.Enums;
 using SafetyProduct.Cells;
 using SafetyProduct.Data.WebServices;
 using SafetyProduct.Enums;

@@ -82,15 +82,15 @@ namespace SafetyProduct.CustomControls.Question_Views
             {
                 Children =
                 {
-                    _tracingIdLabel = new StandardLabel(),
-                    _facilityLabel = new StandardLabel(),
-                    _manufacturerLabel = new StandardLabel(),
-                    _modelIdLabel = new StandardLabel(),
-                    _descriptionLabel = new StandardLabel(),
-                    _licensePlateLabel = new StandardLabel(),
-                    _licenseStateLabel = new StandardLabel(),
-                    _licenseExpirationLabel = new StandardLabel(),
-                    _vinLabel = new StandardLabel()
+                    (_tracingIdLabel = new StandardLabel()),
+                    (_facilityLabel = new StandardLabel()),
+                    (_manufacturerLabel = new StandardLabel()),
+                    (_modelIdLabel = new StandardLabel()),
+                    (_descriptionLabel = new StandardLabel()),
+                    (_licensePlateLabel = new StandardLabel()),
+                    (_licenseStateLabel = new StandardLabel()),
+                    (_licenseExpirationLabel = new StandardLabel()),
+                    (_vinLabel = new StandardLabel())
                 },
                 IsVisible = false
             };
@@ -102,7 +102,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                      _vehicleButton,
                      _vehicleInfoStack
                 },
-                Padding = new Thickness(horizontal: 16, vertical: 0),
+                Padding = new Thickness(horizontalSize: 16, verticalSize: 0),
                 Spacing = 10,
                 IsVisible = false
             };

@@ -1,7 +1,6 @@
 using Prism.Ioc;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Services;
-using SafetyProduct.Controls;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Models.RemoteModels.General;
 using SafetyProduct.Resources;
@@ -94,7 +93,7 @@ namespace SafetyProduct.CustomControls.Question_Views
             _categoryButton = new Button
             {
                 CornerRadius = 8,
-                TextColor = LocalizationStrings.BlueFontColor,
+                TextColor = Color.FromHex(LocalizationStrings.BlueFontColor),
                 BackgroundColor = Colors.ButtonBackgroundColor,
                 FontSize = Fonts.DefaultEntryFontSize,
                 Text = LocalizationStrings.SelectCategory
@@ -103,7 +102,7 @@ namespace SafetyProduct.CustomControls.Question_Views
             _vehicleButton = new Button
             {
                 CornerRadius = 8,
-                TextColor = LocalizationStrings.BlueFontColor,
+                TextColor = Color.FromHex(LocalizationStrings.BlueFontColor),
                 BackgroundColor = Colors.ButtonBackgroundColor,
                 FontSize = Fonts.DefaultEntryFontSize,
                 Text = LocalizationStrings.SelectVehicle,
@@ -149,7 +148,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 FontFamily = Fonts.DefaultEntryFont,
                 HeightRequest = 45,
                 FontSize = Fonts.DefaultEntryFontSize,
-                TextColor = LocalizationStrings.SystemTextColor,
+                TextColor = Color.FromHex(LocalizationStrings.SystemTextColor),
                 BackgroundColor = Colors.ValidationPickerColor,
                 ItemsSource = _yearsList,
                 Style = (Xamarin.Forms.Style)Application.Current.Resources["DoneTextStyle"],

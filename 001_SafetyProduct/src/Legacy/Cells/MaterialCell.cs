@@ -34,7 +34,7 @@ namespace SafetyProduct.Legacy.Cells
                 Spacing = 10
             };
 
-            var EmplFLabel = new CustomControls.MultyLineButton()
+            var EmplFLabel = new SafetyProduct.CustomControls.MultyLineButton()
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Padding = new Thickness(4),

@@ -33,7 +33,7 @@ namespace SafetyProduct.Legacy.Cells
                 Spacing = 10
             };
 
-            var nameButton = new CustomControls.MultyLineButton()
+            var nameButton = new SafetyProduct.CustomControls.MultyLineButton()
             {
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Padding = new Thickness(4),

@@ -43,6 +43,7 @@ namespace SafetyProduct.Legacy.Data
         string _firstFileUrl;
         string _secondFileUrl;
         EmployeeResponse _selectedSelectedEmployee;
+        Color _employeeColor = Color.Red, _firstButtonTextColor = Color.Red, _secondButtonTextColor = Color.Gray;
 
         ICommand _deleteCommand;
         public ICommand DeleteCommand

@@ -1,6 +1,5 @@
 using Prism.Common;
 
-using SafetyProduct.Extensions;
 
 using Xamarin.Forms;
 

@@ -1,5 +1,7 @@
 using System;
 using System.Threading.Tasks;
+using Prism.Mvvm;
+using SafetyProduct.Localization;
 using SafetyProduct.Data.WebServices.Response_Objects;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
@@ -9,6 +11,44 @@ namespace SafetyProduct.Legacy.Pages
 {
     public partial class MaterialAmountPopupPage : ContentPage
     {
+        private Entry materialNameEntry, firstEntry, secondEntry, firdEntry, releasedEntry;
+
+        private void InitializeComponent()
+        {
+            SetValue(ViewModelLocator.AutowireViewModelProperty, (bool?)true);
+            Entry NewEntry(string path, string placeholderKey, EventHandler<TextChangedEventArgs> changed)
+            {
+                var entry = new Entry { Keyboard = path == "MaterialName" ? Keyboard.Text : Keyboard.Numeric };
+                entry.SetBinding(Entry.TextProperty, path, BindingMode.TwoWay);
+                entry.SetBinding(Entry.PlaceholderProperty, Translate(placeholderKey));
+                entry.TextChanged += changed;
+                entry.TextChanged += InternalValueChanged;
+                return entry;
+            }
+            Button NewButton(string command, string textKey)
+            {
+                var button = new Button();
+                button.SetBinding(Button.CommandProperty, command);
+                button.SetBinding(Button.TextProperty, Translate(textKey));
+                return button;
+            }
+            materialNameEntry = NewEntry("MaterialName", "EnterWhatWasReleased", materialNameEntry_TextChanged);
+            firstEntry = NewEntry("HazMatLength", "Length", firstEntry_TextChanged);
+            secondEntry = NewEntry("HazMatWidth", "Width", secondEntry_TextChanged);
+            firdEntry = NewEntry("HazMatDepth", "Depth", thirdEntry_TextChanged);
+            releasedEntry = NewEntry("HazMatAmountReleased", "AmountReleased", MatAmountReleased_TextChanged);
+            Content = new ScrollView
+            {
+                Content = new StackLayout
+                {
+                    Padding = new Thickness(16),
+                    Children = { materialNameEntry, firstEntry, secondEntry, firdEntry, releasedEntry, NewButton("SaveCommand", "Save"), NewButton("CancelCommand", "Cancel") }
+                }
+            };
+        }
+
+        private static BindingBase Translate(string key) => ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = key }).ProvideValue(null);
+
         private async void InternalValueChanged(object sender = null, EventArgs e = null)
         {
             await Task.Delay(100);

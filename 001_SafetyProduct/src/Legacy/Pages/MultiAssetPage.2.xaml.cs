@@ -8,6 +8,16 @@ namespace SafetyProduct.Legacy.Pages
 {
 	public partial class MultiAssetPage : Xamarin.Forms.ContentPage
 	{
+		private StackLayout MultiAssetSelectionParentView;
+
+		private sealed class AssetItemTemplateLoader
+		{
+			internal object[] parentValues;
+			internal MultiAssetPage root;
+
+			internal object LoadDataTemplate() => root.CreateAssetItemTemplate().CreateContent();
+		}
+
 		private void InitializeComponent()
 		{
 			var parentView = new StackLayout();

@@ -1,12 +1,14 @@
 using SafetyProduct.Audits.Extensions;
+#if FOREIGN_PROGRAM
 using SafetyProduct.Audits.Resources;
 using SafetyProduct.Common.Constants;
-using SafetyProduct.CustomControls;
 using SafetyProduct.Extensions;
+using SafetyProduct.Legacy.Resources;
+#endif
+using SafetyProduct.CustomControls;
 using SafetyProduct.Helpers;
 using SafetyProduct.Legacy.CustomControls;
 using SafetyProduct.Legacy.Extensions;
-using SafetyProduct.Legacy.Resources;
 using SafetyProduct.Legacy.ViewModels;
 using SafetyProduct.Localization;
 using SafetyProduct.Resources;
@@ -20,9 +22,9 @@ namespace SafetyProduct.Legacy.Pages
 {
 	public partial class MultiAssetPage : ContentPage
 	{
-		public MultiAssetPage()
+		private DataTemplate CreateAssetItemTemplate()
 		{
-			LoadDataTemplate = new DataTemplate(() =>
+			return new DataTemplate(() =>
 			{
 				Grid templateGrid = new Grid
 				{
@@ -161,12 +163,6 @@ namespace SafetyProduct.Legacy.Pages
 				};
 				return frame;
 			});
-			InitializeComponent();
-		}
-
-		private static BindingBase Translate(string key)
-		{
-			return ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = key }).ProvideValue(null);
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using SafetyProduct.CustomControls;
 using SafetyProduct.CustomControls.Question_Views;
 using SafetyProduct.Legacy.Data.Audit;
-using SafetyProduct.Legacy.Services;
 using SafetyProduct.Models;
 using System;
 using System.Collections.Generic;

@@ -38,7 +38,7 @@ namespace SafetyProduct.Legacy.ViewModels
         public async Task DeleteItemAsync(MultyEmployeeListViewModel item)
         {
             if (item != null && EmployeeCollection.Contains(item)
-                && await ShowConfirmAsync(LocalizationStrings.DeleteRecordQuestion, LocalizationStrings.Yes, LocalizationStrings.No))
+                && await ShowConfirmAsync(LocalizationStrings.DeleteQuestion, LocalizationStrings.Yes, LocalizationStrings.No))
             {
                 EmployeeCollection.Remove(item);
             }

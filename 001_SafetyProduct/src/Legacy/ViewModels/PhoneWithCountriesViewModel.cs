@@ -7,7 +7,6 @@ using SafetyProduct.CustomControls.CountrySelectionControl;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Utilities;
 using SafetyProduct.ViewModels;
-using SafetyProduct.Views.InspectorAdmin;
 using SafetyProduct.Views.PopupPages;
 using Xamarin.Essentials;
 using Xamarin.Forms;

@@ -7,7 +7,6 @@ using Rg.Plugins.Popup.Services;
 using SafetyProduct.CustomControls.CountrySelectionControl;
 using SafetyProduct.Data.Remote.Services.Audit;
 using SafetyProduct.Data.WebServices.Response_Objects;
-using SafetyProduct.Legacy.Data.API;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Pages;
 using SafetyProduct.Resources;

@@ -9,7 +9,6 @@ namespace SafetyProduct.ViewModels.CertificationManagement
     using Contracts.Data;
     using Contracts.Services;
     using Data.WebServices.Response_Objects;
-    using Models.DomainModels.Lookup;
     using Prism.Navigation;
     using Xamarin.Forms;
 

@@ -15,7 +15,7 @@ using SafetyProduct.Models.RemoteModels.General;
 using SafetyProduct.Resources;
 using SafetyProduct.Views.PopupPages;
 using Xamarin.Forms.Extended;
-using static OtherExtensions;
+using static SafetyProduct.OtherExtensions;
 using MvvmHelpers.Commands;
 
 namespace SafetyProduct.ViewModels.Draft

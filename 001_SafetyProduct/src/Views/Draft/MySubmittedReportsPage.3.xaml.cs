@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Views.Draft
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MySubmittedReportsPage : ContentPage
     {
-        public MySubmittedReportsPage()
-        {
-            
-        }
-
         private DataTemplate CreateReportTemplate()
         {
             return new DataTemplate(() =>

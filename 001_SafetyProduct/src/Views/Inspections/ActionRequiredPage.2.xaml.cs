@@ -9,7 +9,6 @@ using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Views.Inspections
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ActionRequiredPage : ContentPage
     {
         private ExpandableEditor explanationEditor;

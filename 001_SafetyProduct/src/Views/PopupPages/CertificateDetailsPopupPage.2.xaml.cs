@@ -10,9 +10,14 @@ using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Views.PopupPages
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CertificateDetailsPopupPage : PopupPage
 	{
+		PopupPage Page;
+		Label atributeValueLabel;
+		RepeaterView ImageList;
+
+		public System.Func<CertificateDetailsPopupPage, Task> OnClose;
+
 		void InitializeComponent()
 		{
 			BindingBase Translate(string text, string stringFormat = null)

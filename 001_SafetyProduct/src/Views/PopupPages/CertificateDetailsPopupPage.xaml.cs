@@ -1,6 +1,8 @@
 using Rg.Plugins.Popup.Pages;
 using Rg.Plugins.Popup.Services;
+#if FOREIGN_PROGRAM
 using SafetyProduct.Models.InspData;
+#endif
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,13 +1,38 @@
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Prism.Mvvm;
 using Rg.Plugins.Popup.Pages;
+using Rg.Plugins.Popup.Services;
 using SafetyProduct.Localization;
 
 namespace SafetyProduct.Views.PopupPages
 {
     public partial class SummaryReviewPopupPage : PopupPage
     {
+        private void InitializeComponent()
+        {
+            SetValue(ViewModelLocator.AutowireViewModelProperty, (bool?)true);
+            var details = new StackLayout();
+            foreach (var path in new[] { "SummaryModel.ObservationType", "SummaryModel.FacilityName", "SummaryModel.LocationDetails", "SummaryModel.IncidentActivityDescription" })
+            {
+                var label = new Label { FontSize = 14d, LineBreakMode = LineBreakMode.WordWrap };
+                label.SetBinding(Label.TextProperty, path);
+                label.SetDynamicResource(Label.TextColorProperty, "BlueTextColor");
+                details.Children.Add(label);
+            }
+            var actions = new StackLayout { Spacing = 10d };
+            actions.SetBinding(BindableLayout.ItemsSourceProperty, "SummaryModel.PreventativeActions");
+            BindableLayout.SetItemTemplate(actions, new DataTemplate(new afe().LoadDataTemplate));
+            details.Children.Add(actions);
+            var closeButton = new Button();
+            closeButton.SetBinding(Button.TextProperty, ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = "Close" }).ProvideValue(null));
+            closeButton.Clicked += async (sender, e) => await PopupNavigation.Instance.PopAsync();
+            var frame = new Frame { Margin = new Thickness(20d), Padding = new Thickness(10d), Content = new StackLayout { Children = { new ScrollView { Content = details }, closeButton } } };
+            frame.SetDynamicResource(VisualElement.BackgroundColorProperty, "backgroundPopupColor");
+            Content = frame;
+        }
+
         private sealed partial class afe
         {
             internal object LoadDataTemplate()

@@ -1,4 +1,3 @@
-using SafetyProduct.Interfaces;
 using SafetyProduct.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

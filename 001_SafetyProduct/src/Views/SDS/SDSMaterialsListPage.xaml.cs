@@ -3,7 +3,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using SafetyProduct.ViewModels.SDS;
+#if FOREIGN_PROGRAM
 using SafetyProduct.Common;
+#endif
 using SafetyProduct.Models;
 
 namespace SafetyProduct.Views.SDS

@@ -21,6 +21,10 @@ namespace SafetyProduct.Views.Tasks {
             return VisibleWhen(button, visibilityPath);
         }
         
+        void InitializeComponent() {
+            Content = new ScrollView { Content = BuildTaskDetails() };
+        }
+        
         View BuildTaskDetails() {
             var scoreBlock = VisibleWhen(new StackLayout(), "IsScoreTask");
             scoreBlock.Children.Add(BoundLabel("Model.RiskScore"));
@@ -46,6 +50,7 @@ namespace SafetyProduct.Views.Tasks {
             
             var photos = new CarouselView();
             photos.SetBinding(ItemsView.ItemsSourceProperty, "PhotosList");
+            photos.ItemTemplate = CreatePhotoItemTemplate();
             var photoIndicator = new IndicatorView();
             photoIndicator.SetBinding(IndicatorView.ItemsSourceProperty, "PhotosList");
             photos.IndicatorView = photoIndicator;
@@ -55,6 +60,7 @@ namespace SafetyProduct.Views.Tasks {
             
             var taskLogs = new CollectionView();
             taskLogs.SetBinding(ItemsView.ItemsSourceProperty, "TaskLogsCollection");
+            taskLogs.ItemTemplate = new DataTemplate(new TaskLogItemTemplate { parentValues = new object[] { taskLogs, this }, root = this }.LoadDataTemplate);
             
             var layout = new StackLayout();
             layout.Children.Add(scoreBlock);

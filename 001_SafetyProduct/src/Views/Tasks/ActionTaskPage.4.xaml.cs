@@ -6,14 +6,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Views.Tasks
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ActionTaskPage : ContentPage
     {
-        public ActionTaskPage()
-        {
-            InitializeComponent();
-        }
-
         private static DataTemplate CreatePhotoItemTemplate()
         {
             return new DataTemplate(() =>

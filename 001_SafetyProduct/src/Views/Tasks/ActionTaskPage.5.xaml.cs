@@ -11,8 +11,19 @@ namespace SafetyProduct.Views.Tasks
 {
     public partial class ActionTaskPage
     {
+        private sealed class FileItemTemplate
+        {
+            internal object[] parentValues;
+            internal ActionTaskPage root;
+
+            internal object LoadDataTemplate() => CreatePhotoItemTemplate().CreateContent();
+        }
+
         private sealed partial class TaskLogItemTemplate
         {
+            internal object[] parentValues;
+            internal ActionTaskPage root;
+
             internal object LoadDataTemplate()
             {
                 var frame = new Frame { BorderColor = Color.LightGray, HasShadow = false };

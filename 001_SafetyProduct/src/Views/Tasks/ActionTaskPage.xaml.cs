@@ -1,6 +1,5 @@
 namespace SafetyProduct.Views.Tasks
 {
-    [Xamarin.Forms.Xaml.XamlFilePath("Views/Tasks/ActionTaskPage.xaml")]
     [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class ActionTaskPage : global::Xamarin.Forms.ContentPage
     {

@@ -9,9 +9,10 @@ namespace SafetyProduct.Views.UserSettings
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class UserSettingsPage : ContentPage
     {
+        private MultyLineButton CloseButton;
+
         private void InitializeComponent()
         {
             CloseButton = new MultyLineButton();

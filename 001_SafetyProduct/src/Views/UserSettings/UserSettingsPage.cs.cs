@@ -9,7 +9,7 @@ namespace SafetyProduct.Views.UserSettings
 {
     public partial class UserSettingsPage : ContentPage
     {
-        object LoadDataTemplate ()
+        object LoadGroupHeaderTemplate ()
         {
             var cell = new ViewCell
             {
@@ -178,9 +178,48 @@ namespace SafetyProduct.Views.UserSettings
             return cell;
         }
 
-        static BindingBase Translate (string text)
+        object LoadHeaderTemplate ()
         {
-            return ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = text }).ProvideValue(null);
+            var grid = new Grid { HeightRequest = 50, ColumnDefinitions = (ColumnDefinitionCollection)new ColumnDefinitionCollectionTypeConverter().ConvertFromInvariantString("0.05*,0.9*,93,0.05*") };
+            foreach (var (column, key) in new[] { (1, "FacilityBU"), (2, "Status") })
+            {
+                var label = new Label { FontSize = 13, FontFamily = Fonts.BoldFontName, TextDecorations = TextDecorations.Underline, MaxLines = 2, LineBreakMode = LineBreakMode.WordWrap, HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.Center };
+                Grid.SetColumn(label, column);
+                label.SetBinding(Label.TextProperty, Translate(key));
+                label.SetDynamicResource(Label.TextColorProperty, "BlueTextColor");
+                grid.Children.Add(label);
+            }
+            return new ViewCell { View = grid };
+        }
+
+        object LoadBodyTemplate ()
+        {
+            var grid = new Grid { HeightRequest = 55, ColumnDefinitions = (ColumnDefinitionCollection)new ColumnDefinitionCollectionTypeConverter().ConvertFromInvariantString("0.05*,0.9*,70,93,0.05*") };
+            var nameLabel = new Label { FontSize = 12, LineBreakMode = LineBreakMode.WordWrap, MaxLines = 2, HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.Center };
+            Grid.SetColumn(nameLabel, 1);
+            nameLabel.SetBinding(Label.TextProperty, "Name");
+            nameLabel.SetDynamicResource(Label.TextColorProperty, "BlueTextColor");
+            grid.Children.Add(nameLabel);
+
+            var stateLabel = new Label { FontSize = 9, MaxLines = 2, TextTransform = TextTransform.Uppercase, HorizontalOptions = LayoutOptions.End, VerticalOptions = LayoutOptions.Center };
+            Grid.SetColumn(stateLabel, 2);
+            stateLabel.SetBinding(Label.TextProperty, Translate("Off"));
+            stateLabel.SetBinding(VisualElement.IsVisibleProperty, "IsOnOffTextVisible");
+            stateLabel.SetDynamicResource(Label.TextColorProperty, "BlueTextColor");
+            var stateTrigger = new DataTrigger(typeof(Label)) { Binding = new Binding("Status"), Value = "True" };
+            stateTrigger.Setters.Add(new Setter { Property = Label.TextProperty, Value = Translate("On") });
+            stateLabel.Triggers.Add(stateTrigger);
+            grid.Children.Add(stateLabel);
+
+            var statusButton = new ImageButton { BackgroundColor = Color.Transparent, HeightRequest = 46, WidthRequest = 58, Aspect = Aspect.AspectFill, HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.Center };
+            Grid.SetColumn(statusButton, 3);
+            statusButton.SetBinding(ImageButton.CommandProperty, "TapOnStatusCommand");
+            var statusSource = new MultiBinding { Converter = new MultiBindingToSourceConverter() };
+            statusSource.Bindings.Add(new Binding("StatusEnabled"));
+            statusSource.Bindings.Add(new Binding("Status", BindingMode.TwoWay));
+            statusButton.SetBinding(ImageButton.SourceProperty, statusSource);
+            grid.Children.Add(statusButton);
+            return new ViewCell { View = grid };
         }
 
         T GetResource<T> (string key)

@@ -20,7 +20,7 @@ namespace SafetyProduct.Data.Repositories.ConnectionLocators
 
         private MainRepositoryConnectionLocator()
         {
-            _connection = new SQLiteAsyncConnection(_databasePath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, true, null);
+            _connection = new SQLiteAsyncConnection(new SQLiteConnectionString(_databasePath, SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create, true, null));
 
             InitializationTask = Task.Run(async () =>
             {

@@ -111,7 +111,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
 				TextColor = App.LookupColor("BlueTextColor"),
 				FontSize = 16.0
 			};
-			_employeeSelectionButton.Command = new Command(async delegate
+			_employeeSelectionButton.Command = new Command(async delegate ()
 			{
 				await ShowEmployeePickerAsync();
 			});
@@ -206,7 +206,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
 				if (employeeAnswer == "False" && contractorAnswer == "True")
 				{
 					_radioSelection.SelectedIndex = 1;
-					ToggleContractorDropdownSection(shouldShow: true, shouldAnimate: true);
+					ToggleContractorDropdownSection(true);
 					CheckIfNextButtonShouldBeEnabled();
 				}
 				else if (employeeAnswer == "True" && contractorAnswer == "False")
@@ -219,7 +219,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
 				}
 				else
 				{
-					NavPage.SetNextButtonEnabled(isEnabled: false);
+					NavPage.SetNextButtonEnabled(setEnabled: false);
 				}
 				WorkTypeRm workTypeRm = null;
 				if (contractorAnswer == "True")
@@ -253,7 +253,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
 			if (_selectedEmployee != null)
 			{
 				_employeeSelectionButton.Text = _selectedEmployee.FullCombinedName;
-				ToggleContractorDropdownSection(shouldShow: false, shouldAnimate: true);
+				ToggleContractorDropdownSection(false);
 			}
 			OnOtherEmployeeSelected();
 		}
@@ -286,7 +286,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
 		private void OnOtherEmployeeSelected()
 		{
 			ReportData.SharedInstance.SetQuestionAnswer(DisplayedQuestion.AnswerKeys[0], "False");
-			ToggleContractorDropdownSection(shouldShow: false, shouldAnimate: true);
+			ToggleContractorDropdownSection(false);
 			_employeeSelectionButton.IsVisible = true;
 			WorkItemsButton.IsVisible = false;
 			ClearEnteredContractorsValues();
@@ -296,7 +296,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
 		private void OnContractorSelected()
 		{
 			ReportData.SharedInstance.SetQuestionAnswer(DisplayedQuestion.AnswerKeys[0], "False");
-			ToggleContractorDropdownSection(shouldShow: true, shouldAnimate: true);
+			ToggleContractorDropdownSection(true);
 			_employeeSelectionButton.IsVisible = false;
 			CheckIfNextButtonShouldBeEnabled();
 		}
@@ -314,10 +314,10 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
 		protected override async void CheckIfNextButtonShouldBeEnabled()
 		{
 			await Task.Delay(100);
-			NavPage?.SetNextButtonEnabled(isEnabled: false);
+			NavPage?.SetNextButtonEnabled(setEnabled: false);
 			if (_radioSelection.SelectedIndex == 0)
 			{
-				NavPage?.SetNextButtonEnabled(isEnabled: _selectedEmployee != null);
+				NavPage?.SetNextButtonEnabled(setEnabled: _selectedEmployee != null);
 			}
 			else if (_radioSelection.SelectedIndex == 1)
 			{
@@ -333,11 +333,11 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
 			}
 			else if (_radioSelection.SelectedIndex != -1)
 			{
-				NavPage?.SetNextButtonEnabled(isEnabled: true);
+				NavPage?.SetNextButtonEnabled(setEnabled: true);
 			}
 			else
 			{
-				NavPage?.SetNextButtonEnabled(isEnabled: false);
+				NavPage?.SetNextButtonEnabled(setEnabled: false);
 			}
 		}
 	}

@@ -8,7 +8,6 @@ using SafetyProduct.Custom_Rendered;
 using SafetyProduct.Enums;
 using SafetyProduct.Helpers;
 using SafetyProduct.Legacy.Data.Audit;
-using SafetyProduct.Legacy.Data.Audit.Questions;
 using SafetyProduct.Resources;
 using SafetyProduct.Utilities;
 using Xamarin.Forms;

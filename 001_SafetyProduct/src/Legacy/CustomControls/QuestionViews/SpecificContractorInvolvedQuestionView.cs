@@ -3,7 +3,6 @@ using Rg.Plugins.Popup.Services;
 using SafetyProduct.CustomControls;
 using SafetyProduct.CustomControls.Question_Views;
 using SafetyProduct.Data.WebServices.Response_Objects;
-using SafetyProduct.Extensions;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Resources;
 using SafetyProduct.Utilities;

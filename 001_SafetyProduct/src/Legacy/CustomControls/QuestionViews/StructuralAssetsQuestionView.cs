@@ -2,7 +2,6 @@ using Prism.Ioc;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Services;
 using SafetyProduct.CustomControls.Question_Views;
-using SafetyProduct.Extensions;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Models.RemoteModels.General;
 using SafetyProduct.Resources;

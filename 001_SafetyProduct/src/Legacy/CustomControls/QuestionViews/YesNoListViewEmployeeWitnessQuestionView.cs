@@ -17,7 +17,6 @@ using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Legacy.ViewModels;
 using SafetyProduct.Pages;
 using SafetyProduct.Resources;
-using SafetyProduct.Src.Utilities;
 using SafetyProduct.Utilities;
 using SafetyProduct.Views.PopupPages;
 using Xamarin.Forms;

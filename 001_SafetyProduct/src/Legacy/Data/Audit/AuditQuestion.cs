@@ -157,7 +157,7 @@ namespace SafetyProduct.Legacy.Data.Audit
 
         public List<AuditFormInstanceEmployeeListsModel> EmployeeLists { get; set; }
 
-        public object[] AssignedTasks { get; set; }
+        public string[] AssignedTasks { get; set; }
 
         public List<AuditFormInstanceImageTasksModel> ImageTasks { get; set; }
 

@@ -4,7 +4,6 @@ using SafetyProduct.Data.WebServices.Response_Objects;
 using SafetyProduct.Enums;
 using SafetyProduct.Legacy.Data.Model;
 using SafetyProduct.Legacy.Data.WebServices.ResponseObjects;
-using SafetyProduct.Legacy.WebServices;
 using SafetyProduct.Models.DomainModels.Observations;
 using SafetyProduct.Models.RemoteModels.General;
 using SafetyProduct.Resources;
@@ -15,7 +14,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Xamarin.Forms;
-using static SafetyProduct.Projects_Configuration.ProjectConfiguration;
 
 namespace SafetyProduct.Legacy.Data.Audit
 {
@@ -114,7 +112,7 @@ namespace SafetyProduct.Legacy.Data.Audit
         public List<AssetModelRmt> AssetsList { get; set; }
         public List<AssetCategoryModelRmt> AssetCategoriesList { get; set; }
         public List<UnitsResponse> UnitsList { get; set; }
-        public List<Models.DomainModels.Audit.AnswerTypeModel> AnswerTypesList { get; set; }
+        public List<SafetyProduct.Models.DomainModels.Audit.AnswerTypeModel> AnswerTypesList { get; set; }
         public bool ShouldAddNewMotorVehicle { get; set; }
         public bool IsUserIDsEnabled { get; set; }
         public bool IsContractorReportingEnabled { get; set; }
@@ -440,6 +438,8 @@ namespace SafetyProduct.Legacy.Data.Audit
             return previousQuestionExists;
         }
 
+        public void SetQuestionAnswer(string questionKey, string newAnswer, SpecialQuestionType specialType, bool nonStandardUpload = false) => SetQuestionAnswer(questionKey, newAnswer, nonStandardUpload, specialType);
+
         public void SetQuestionAnswer(string questionKey, string newAnswer, bool nonStandardUpload = false, SpecialQuestionType specialQuestionType = SpecialQuestionType.None)
         {
             if (specialQuestionType == SpecialQuestionType.MotorVehicleCycledQuestion)
@@ -470,7 +470,7 @@ namespace SafetyProduct.Legacy.Data.Audit
             }
         }
 
-        public void PrepareForNewIncidentReport(Models.ReportDraftViewModel report = null)
+        public void PrepareForNewIncidentReport(SafetyProduct.Models.ReportDraftViewModel report = null)
         {
             ReportDraftId = report == null ? 0 : report.ID;
             SelectedFacilityId = 0;
@@ -489,7 +489,7 @@ namespace SafetyProduct.Legacy.Data.Audit
             SkipQuestionsForIncident();
         }
 
-        public void PrepareForNewCloseCallReport(Models.ReportDraftViewModel report = null)
+        public void PrepareForNewCloseCallReport(SafetyProduct.Models.ReportDraftViewModel report = null)
         {
             ReportDraftId = report == null ? 0 : report.ID;
             SelectedFacilityId = 0;
@@ -517,7 +517,7 @@ namespace SafetyProduct.Legacy.Data.Audit
             SharedInstance.CurrentStatementData.AllImageData = new List<PhotoData>();
         }
 
-        public void PrepareForNewMakeUsBetterReport(Models.ReportDraftViewModel report = null)
+        public void PrepareForNewMakeUsBetterReport(SafetyProduct.Models.ReportDraftViewModel report = null)
         {
             ReportDraftId = report == null ? 0 : report.ID;
             SelectedFacilityId = 0;

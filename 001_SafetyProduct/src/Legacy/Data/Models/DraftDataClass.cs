@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Newtonsoft.Json;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Legacy.ViewModels;
-using SafetyProduct.Models.Base.Interfaces;
 using SafetyProduct.Models.Draft;
 using Xamarin.Forms.Internals;
 

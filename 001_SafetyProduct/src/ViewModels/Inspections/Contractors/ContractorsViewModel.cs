@@ -6,7 +6,6 @@ using Prism.Ioc;
 using Prism.Navigation;
 using Rg.Plugins.Popup.Services;
 using SafetyProduct.Data;
-using SafetyProduct.Interfaces;
 using SafetyProduct.ViewModels.PopupViewModels;
 using Xamarin.Forms;
 

@@ -191,6 +191,12 @@ namespace SafetyProduct.ViewModels.Inspections.Score
         #endregion
 
         #region Public methods
+        public void ReLoad()
+        {
+            ScoreExplanation = _scoreViewModel.ScoreItemFullModel.Problem;
+            SetAllData();
+        }
+
         private void SetAllData()
         {
             Problem = _scoreViewModel.ScoreItemFullModel.Problem;

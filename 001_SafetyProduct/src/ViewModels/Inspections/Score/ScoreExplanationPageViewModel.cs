@@ -9,6 +9,7 @@ using System.Windows.Input;
 using System.Threading.Tasks;
 using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.Forms;
+using Prism.Ioc;
 using MvvmHelpers;
 using SafetyProduct.Utilities;
 using SafetyProduct.Data.Repositories;

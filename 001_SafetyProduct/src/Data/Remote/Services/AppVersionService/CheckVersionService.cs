@@ -7,7 +7,6 @@ using SafetyProduct.Data.Remote.Services.ClientLocators;
 using SafetyProduct.Data.WebServices;
 using SafetyProduct.Models;
 using SafetyProduct.Resources;
-using SafetyProduct.Utils;
 
 namespace SafetyProduct.Data.Remote.Services.AppVersionService
 {

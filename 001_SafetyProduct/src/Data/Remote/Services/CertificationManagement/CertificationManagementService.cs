@@ -5,7 +5,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using SafetyProduct.Contracts.Services;
-using SafetyProduct.Data.Licensing;
 using SafetyProduct.Data.Remote.Services.ClientLocators;
 using SafetyProduct.Data.WebServices;
 using SafetyProduct.Models.Credentials;
@@ -114,7 +113,7 @@ namespace SafetyProduct.Data.Remote.Services.CertificationManagement
             };
 
             var content = new StringContent(JsonConvert.SerializeObject(request));
-            var resp = await PostAsync<StorageResponseRmt>(HttpMethods.SaveEmployeePhoto, contentObject: content);
+            var resp = await PostAsync<StorageResponseRmt>(HttpMethods.SaveEmployeePhoto, content: content);
             return MapResponseDataToDomain(resp, resp.Data?.Url);
         }
 
@@ -228,7 +227,7 @@ namespace SafetyProduct.Data.Remote.Services.CertificationManagement
             try
             {
                 resp = await PostAsync<AggregatedCertificationData>("getAggregatedCredentialData",
-                    contentObject: new JsonContent(filter));
+                    content: new JsonContent(filter));
 
                 return resp;
             }
@@ -248,7 +247,7 @@ namespace SafetyProduct.Data.Remote.Services.CertificationManagement
             try
             {
                 var certifyEmployees = await PostAsync<BaseCertifyEmployeeModelResponse>("getCertifyEmployees",
-                    contentObject: new JsonContent(filterSettings));
+                    content: new JsonContent(filterSettings));
 
                 return certifyEmployees?.Data?.Values;
             }

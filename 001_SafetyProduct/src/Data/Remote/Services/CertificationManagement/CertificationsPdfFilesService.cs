@@ -6,8 +6,6 @@ using SafetyProduct.Models.Certifications;
 using SafetyProduct.Models.DbModels.CertificationManagement;
 using SafetyProduct.Models.DomainModels.CertificationManagement;
 using SafetyProduct.Models.RemoteModels.CertificationManagement;
-using SafetyProduct.Services.Contracts;
-using SafetyProduct.Services.Contracts.Helpers;
 using SafetyProduct.Utilities;
 using System;
 using System.Collections.Generic;

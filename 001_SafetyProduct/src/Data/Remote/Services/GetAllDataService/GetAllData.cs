@@ -12,7 +12,6 @@ using SafetyProduct.Data.Mappers;
 using SafetyProduct.Data.Remote.Services.Audit;
 using SafetyProduct.Data.Remote.Services.User;
 using SafetyProduct.Data.WebServices;
-using SafetyProduct.Data.WebServices.Remote.Services.CompanyConfigMngmService;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Models.DomainModels.CertificationManagement;
 using SafetyProduct.Models.UserSettings;

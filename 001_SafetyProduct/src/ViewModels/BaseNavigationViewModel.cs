@@ -1,0 +1,8 @@
+using Prism.Mvvm;
+
+namespace SafetyProduct.ViewModels
+{
+    public abstract class BaseNavigationViewModel<TPage> : BindableBase
+    {
+    }
+}

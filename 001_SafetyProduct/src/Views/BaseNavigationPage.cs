@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace SafetyProduct.Views
+{
+    public class BaseNavigationPage : NavigationPage
+    {
+    }
+}
