@@ -1,4 +1,3 @@
-using SafetyProduct.Views.AnswerTypes.SignatureAnswer;
 using System;
 using Xamarin.Forms;
 using SafetyProduct.Legacy.Data.Audit;

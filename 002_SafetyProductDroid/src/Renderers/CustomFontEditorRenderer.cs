@@ -8,7 +8,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 using SafetyProduct.Droid.Renderers;
-using SafetyProduct.Views.CustomControls;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Typeface = Android.Graphics.Typeface;

@@ -1,0 +1,14 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace SafetyProduct.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class AuditTabPage : TabbedPage
+    {
+        public AuditTabPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
