@@ -65,6 +65,7 @@ namespace SafetyProduct
             containerRegistry.RegisterSingleton<Contracts.LocalisationServices.ILocalizationService, Contracts.LocalisationServices.LocalizationService>();
             containerRegistry.RegisterSingleton<FendenexClientLocator>();
             containerRegistry.RegisterInstance<IDbConnectionLocator>(MainRepositoryConnectionLocator.Instance);
+            containerRegistry.RegisterInstance(MainRepositoryConnectionLocator.Instance);
             containerRegistry.RegisterInstance<IPopupNavigation>(PopupNavigation.Instance);
             containerRegistry.RegisterInstance<IUserDialogs>(UserDialogs.Instance);
             containerRegistry.Register<ICompanyDataProviderService, Data.Remote.Services.General.CompanyDataDataProviderService>();

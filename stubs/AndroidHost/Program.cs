@@ -9,6 +9,7 @@ using System.Text;
 using Android.App;
 using Prism.Common;
 using Xamarin.Forms;
+using Application = Xamarin.Forms.Application;
 
 namespace SafetyProduct.AndroidHost
 {
