@@ -35,7 +35,7 @@ namespace SafetyProduct.AndroidHost
 
         public static string Describe(Page page)
         {
-            var text = new StringBuilder($"[page] {page?.GetType().FullName} \"{page?.Title}\"\n");
+            var text = new StringBuilder($"[page] {page?.GetType().FullName} \"{page?.Title}\" ({page?.BindingContext?.GetType().FullName})\n");
             foreach (var element in Descendants(page))
             {
                 var line = element switch
