@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SQLite;
+using SQLiteNetExtensions.Extensions;
 using SafetyProduct.Data.Local.Repositories;
 using SafetyProduct.Data.Repositories.ConnectionLocators;
 
@@ -65,7 +66,7 @@ namespace SafetyProduct.Contracts.Repositories
                 await Connection.RunInTransactionAsync(db =>
                 {
                     db.DeleteAll<T>();
-                    db.InsertAll(list);
+                    db.InsertAllWithChildren(list);
                 });
                 return new DbResponseData<List<T>>(list, EDbResponseStatus.Ok);
             }
