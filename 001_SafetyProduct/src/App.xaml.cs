@@ -75,6 +75,10 @@ namespace SafetyProduct
             {
                 containerRegistry.RegisterTypeForViewModelNavigation(page, viewModel);
             }
+
+            // pages created with `new` that autowire a view model outside Prism's naming convention
+            Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.VerifyPhonePopupPage, ViewModels.PopupViewModels.VerifyPhonePopupPageViewModel>();
+            Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.ChooseCountryPopupPage, ViewModels.PopupViewModels.ChooseCountryPopupPageViewModel>();
         }
 
         static readonly (Type Page, Type ViewModel)[] Pages =

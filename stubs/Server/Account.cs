@@ -74,6 +74,12 @@ namespace SafetyProduct.Server
                 o["LanguageId"] = u.LanguageId;
                 o["Languages"] = new JsonArray(s.Languages.Select(l => (JsonNode)new JsonObject { ["Id"] = l.Id, ["Name"] = l.Name }).ToArray());
                 o["PhoneNumber"] ??= s.Employee(u.EmployeeId)?.PhoneNumber;
+                var bu = s.BusinessUnitOf(u);
+                o["Alerts"] ??= new JsonArray(s.Alerts.Select(a => (JsonNode)new JsonObject
+                {
+                    ["Id"] = a.Id, ["AlertName"] = a.Name, ["IsEmail"] = true, ["IsText"] = false, ["SMSAlertEnabled"] = a.SmsEnabled,
+                    ["Settings"] = new JsonArray(s.Facilities.Where(f => f.BusinessUnitId == bu).Select(f => (JsonNode)new JsonObject { ["FacilityId"] = f.Id, ["Name"] = f.Name, ["Status"] = true }).ToArray())
+                }).ToArray());
                 return Results.Json(o);
             });
 
@@ -88,6 +94,9 @@ namespace SafetyProduct.Server
                 }
                 foreach (var kv in b.ToList().Where(kv => kv.Key is not ("LanguageId" or "Languages")))
                     u.Settings[kv.Key] = kv.Value?.DeepClone();
+                var verified = u.VerifiedPhone != null && "+" + new string((u.Settings.Str("PhoneNumber") ?? "").Where(char.IsDigit).ToArray()) == u.VerifiedPhone;
+                u.Settings["IsPhoneVerified"] = verified;
+                u.Settings["IsEnableTextMessage"] = verified && u.Settings.Bool("IsEnableTextMessage") == true;
                 return Results.Json(true);
             });
 
@@ -116,7 +125,7 @@ namespace SafetyProduct.Server
                 if (phone == null || !u.PhoneCodes.TryGetValue(phone, out var code)) return Err(400, "Invalid code", "No code was sent to this number.", 16);
                 if (b.Str("code")?.Trim() != code) return Err(400, "Invalid code", "The code is not correct.", 17);
                 u.PhoneCodes.Remove(phone);
-                u.Settings["PhoneNumber"] = phone; u.Settings["IsPhoneVerified"] = true; u.Settings["IsoCountryCode"] = b.Str("isoCountryCode");
+                u.VerifiedPhone = phone; u.Settings["PhoneNumber"] = phone; u.Settings["IsPhoneVerified"] = true; u.Settings["IsoCountryCode"] = b.Str("isoCountryCode");
                 return Results.Json(true);
             });
         }

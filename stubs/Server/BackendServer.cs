@@ -47,8 +47,8 @@ namespace SafetyProduct.Server
                 {
                     var header = ctx.Request.Headers.Authorization.ToString().Trim();
                     var token = header.StartsWith("Bearer ", StringComparison.OrdinalIgnoreCase) ? header.Substring(7).Trim() : null;
-                    var user = state.UserByName(UserOfToken(token, state.TokenSecret));
-                    if (user == null) { await Err(401, "Unauthorized", "Missing or invalid token.", 15).ExecuteAsync(ctx); return; }
+                    var name = UserOfToken(token, state.TokenSecret); var user = state.UserByName(name);
+                    if (user == null) { await (name == null ? Err(401, "Unauthorized", "Missing or invalid token.", 15) : Err(403, "No account", "No account for this user.", 15)).ExecuteAsync(ctx); return; }
                     ctx.Items["user"] = user;
                 }
                 await gate.WaitAsync();

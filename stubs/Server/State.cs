@@ -18,7 +18,7 @@ namespace SafetyProduct.Server
 
     public class User
     {
-        public string UserName, Password, Role, LastDevice, MobileVersion;
+        public string UserName, Password, Role, LastDevice, MobileVersion, VerifiedPhone;
         public int EmployeeId, ConnectionTypeId = 1, LanguageId = 1;
         public bool IsActive = true, IsRestricted, IsRequirePasswordChange;
         public List<string> Modules = new();
@@ -48,6 +48,7 @@ namespace SafetyProduct.Server
     }
 
     public class Contractor { public int Id, WorkTypeId; public string Name; }
+    public class AlertType { public int Id; public string Name; public bool SmsEnabled; }
     public class Tag { public int Id; public string Name; public List<int> BusinessUnits = new(); }
     public class AssetCategory { public int Id, AssetCategoryTypeId; public string Name; }
 
@@ -135,7 +136,7 @@ namespace SafetyProduct.Server
         public List<Asset> Assets = new(); public List<AnswerType> AnswerTypes = new(); public List<CheckOption> InvolvedOptions = new(), ContributionOptions = new();
         public List<Form> Forms = new(); public List<TaskItem> Tasks = new(); public List<Material> Materials = new();
         public List<Document> Documents = new(); public List<Assignment> EmployeeCredentials = new(); public List<Project> Projects = new();
-        public JsonArray SupportedVersions = new();
+        public JsonArray SupportedVersions = new(); public List<AlertType> Alerts = new();
         public List<AuditInstance> Instances = new(); public List<int> DeletedInstanceIds = new();
         public List<Report> Reports = new(); public List<StoredFile> Files = new(); public List<Draft> Drafts = new(); public List<SdsRequest> SdsRequests = new();
         int _nextId = 1000;
