@@ -15,16 +15,12 @@ namespace Android.App
 
     public class Activity : Context
     {
-        public Intent Intent { get; set; } = new Intent("android.intent.action.MAIN");
         public Android.Views.Window Window { get; } = new Android.Views.Window();
-        public bool IsFinishing { get; private set; }
 
         public void PerformCreate(Bundle savedInstanceState) => OnCreate(savedInstanceState);
         protected virtual void OnCreate(Bundle savedInstanceState) => Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity = this;
         public void RunOnUiThread(Action action) => action();
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Android.Content.PM.Permission[] grantResults) { }
-        public virtual void OnBackPressed() => Finish();
-        public virtual void Finish() => IsFinishing = true;
+        public virtual void OnBackPressed() { }
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -32,11 +28,6 @@ namespace Android.App
     {
         public bool MainLauncher { get; set; }
         public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
-        public Android.Content.PM.ConfigChanges ConfigurationChanges { get; set; }
-        public Android.Content.PM.ScreenOrientation ScreenOrientation { get; set; }
-        public Android.Content.PM.LaunchMode LaunchMode { get; set; }
     }
 
     public class Dialog : Java.Lang.Object
@@ -82,18 +73,6 @@ namespace Android.OS
 
     public interface IBinder { }
 
-    public enum BuildVersionCodes { Lollipop = 21, M = 23, N = 24, O = 26, P = 28, Q = 29, R = 30, S = 31, Tiramisu = 33 }
-
-    public static class Build
-    {
-        public static string Manufacturer => "SafetyProduct";
-        public static string Model => "Stand-in";
-        public static class VERSION
-        {
-            public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
-        }
-    }
-
     public static class Environment
     {
         public static Java.IO.File ExternalStorageDirectory => Context.Folder("sdcard");
@@ -111,9 +90,6 @@ namespace Android.Runtime
     {
         public static void UpdateIdValues() { }
     }
-
-    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue)]
-    public sealed class GeneratedEnumAttribute : Attribute { }
 }
 
 namespace Android.Util

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.Content (Context, Intent, PM enums) and Android.Content.Res (Resources with raw resources, Configuration).
+// Stand-in for Mono.Android: Android.Content (Context) and Android.Content.Res (Resources with raw resources, Configuration).
 // A context's folders are real folders under $SAFETYPRODUCT_DATA (default <temp>/safetyproduct), the root Xamarin.Essentials uses too.
 using System;
 using System.IO;
@@ -23,16 +23,6 @@ namespace Android.Content
         public Java.IO.File DataDir => Folder();
         public Java.IO.File GetExternalFilesDir(string type) => Folder("sdcard", "Android", "data", "files", type ?? "");
         public Context CreateConfigurationContext(Configuration overrideConfiguration) => new Context(new Configuration(overrideConfiguration));
-        public virtual void StartActivity(Intent intent) => Console.WriteLine("StartActivity: " + (intent.Action ?? intent.Component?.Name));
-    }
-
-    public class Intent : Java.Lang.Object
-    {
-        public Intent() { }
-        public Intent(string action) { Action = action; }
-        public Intent(Context packageContext, Type type) { Component = type; }
-        public string Action { get; set; }
-        public Type Component { get; set; }
     }
 
     public class DialogClickEventArgs : EventArgs
@@ -40,18 +30,6 @@ namespace Android.Content
         public DialogClickEventArgs(int which) { Which = which; }
         public int Which { get; }
     }
-}
-
-namespace Android.Content.PM
-{
-    public enum Permission { Denied = -1, Granted = 0 }
-
-    [Flags]
-    public enum ConfigChanges { Mcc = 1, Mnc = 2, Locale = 4, Touchscreen = 8, Keyboard = 16, KeyboardHidden = 32, Navigation = 64, Orientation = 128, ScreenLayout = 256, UiMode = 512, ScreenSize = 1024, SmallestScreenSize = 2048, Density = 4096, LayoutDirection = 8192 }
-
-    public enum ScreenOrientation { Unspecified = -1, Landscape = 0, Portrait = 1, User = 2, Behind = 3, Sensor = 4, Nosensor = 5, SensorLandscape = 6, SensorPortrait = 7, FullSensor = 10, Locked = 14 }
-
-    public enum LaunchMode { Multiple = 0, SingleTop = 1, SingleTask = 2, SingleInstance = 3 }
 }
 
 namespace Android.Content.Res

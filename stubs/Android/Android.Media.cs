@@ -59,10 +59,8 @@ namespace Android.Media
         public const int DefaultDuration = 1000;
         string _path;
         bool _prepared, _released;
-        long _started = -1;
 
         public int Duration { get; private set; }
-        public bool IsPlaying => _started >= 0 && Environment.TickCount64 - _started < Duration;
 
         public void SetDataSource(string path)
         {
@@ -83,11 +81,10 @@ namespace Android.Media
         public void Start()
         {
             if (!_prepared) throw new Java.Lang.IllegalStateException("not prepared");
-            if (_started < 0) _started = Environment.TickCount64;
         }
 
-        public void Stop() => _started = -1;
-        public void Reset() { _path = null; _prepared = false; _started = -1; Duration = 0; }
+        public void Stop() { }
+        public void Reset() { _path = null; _prepared = false; Duration = 0; }
         public void Release() { Reset(); _released = true; }
     }
 

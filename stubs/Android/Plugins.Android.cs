@@ -62,6 +62,5 @@ namespace Xamarin.Essentials
     {
         public static Activity CurrentActivity => Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity;
         public static void Init(Activity activity, Bundle bundle) => Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity ??= activity;
-        public static void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Android.Content.PM.Permission[] grantResults) { }
     }
 }

@@ -1,10 +1,9 @@
-// Stand-in for Prism.Core (Prism.Mvvm, Prism.Commands, Prism.Events) and Prism.Forms' ViewModelLocator, IPageLifecycleAware, IPageDialogService.
+// Stand-in for Prism.Core (Prism.Mvvm, Prism.Events; Prism.Commands only as an imported namespace) and Prism.Forms' ViewModelLocator, IPageLifecycleAware, IPageDialogService.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using System.Windows.Input;
 using Xamarin.Forms;
 
 namespace Prism.Mvvm
@@ -62,37 +61,7 @@ namespace Prism.Mvvm
 
 namespace Prism.Commands
 {
-    public abstract class DelegateCommandBase : ICommand
-    {
-        public event EventHandler CanExecuteChanged;
-        public void RaiseCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
-        protected abstract bool CanExecute(object parameter);
-        protected abstract void Execute(object parameter);
-        bool ICommand.CanExecute(object parameter) => CanExecute(parameter);
-        void ICommand.Execute(object parameter) => Execute(parameter);
-    }
-
-    public class DelegateCommand : DelegateCommandBase
-    {
-        readonly Action _execute;
-        readonly Func<bool> _canExecute;
-        public DelegateCommand(Action executeMethod, Func<bool> canExecuteMethod = null) { _execute = executeMethod; _canExecute = canExecuteMethod; }
-        public void Execute() => _execute();
-        public bool CanExecute() => _canExecute?.Invoke() ?? true;
-        protected override bool CanExecute(object parameter) => CanExecute();
-        protected override void Execute(object parameter) => Execute();
-    }
-
-    public class DelegateCommand<T> : DelegateCommandBase
-    {
-        readonly Action<T> _execute;
-        readonly Func<T, bool> _canExecute;
-        public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecuteMethod = null) { _execute = executeMethod; _canExecute = canExecuteMethod; }
-        public void Execute(T parameter) => _execute(parameter);
-        public bool CanExecute(T parameter) => _canExecute?.Invoke(parameter) ?? true;
-        protected override bool CanExecute(object parameter) => CanExecute(parameter is T t ? t : default);
-        protected override void Execute(object parameter) => Execute(parameter is T t ? t : default);
-    }
+    static class NamespaceAnchor { }
 }
 
 namespace Prism.Events
@@ -124,13 +93,6 @@ namespace Prism.Events
 
         public void Subscribe(Action<TPayload> action) { lock (_subscribers) _subscribers.Add(action); }
         public void Unsubscribe(Action<TPayload> subscriber) { lock (_subscribers) _subscribers.Remove(subscriber); }
-
-        public void Publish(TPayload payload)
-        {
-            Action<TPayload>[] subscribers;
-            lock (_subscribers) subscribers = _subscribers.ToArray();
-            foreach (var s in subscribers) s(payload);
-        }
     }
 }
 

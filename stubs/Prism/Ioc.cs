@@ -44,7 +44,6 @@ namespace Prism.Ioc
         public static void RegisterSingleton<T>(this IContainerRegistry registry) => registry.RegisterSingleton(typeof(T), typeof(T));
         public static void Register<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom => registry.Register(typeof(TFrom), typeof(TTo));
         public static void Register<T>(this IContainerRegistry registry) => registry.Register(typeof(T), typeof(T));
-        public static bool IsRegistered<T>(this IContainerRegistry registry) => registry.IsRegistered(typeof(T));
 
         public static void RegisterForNavigation(this IContainerRegistry registry, Type viewType, string name) => registry.Register(typeof(object), viewType, name);
         public static void RegisterForNavigation<TView>(this IContainerRegistry registry, string name = null) where TView : Page

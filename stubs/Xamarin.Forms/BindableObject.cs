@@ -18,7 +18,6 @@ namespace Xamarin.Forms
         public delegate object CoerceValueDelegate(BindableObject bindable, object value);
         public delegate object CreateDefaultValueDelegate(BindableObject bindable);
 
-        public static readonly object UnsetValue = new object();
         public string PropertyName { get; }
         public Type ReturnType { get; }
         public Type DeclaringType { get; }
@@ -59,11 +58,6 @@ namespace Xamarin.Forms
             p.IsReadOnly = true;
             return new BindablePropertyKey(p);
         }
-
-        public static BindablePropertyKey CreateAttachedReadOnly(string propertyName, Type returnType, Type declaringType, object defaultValue = null, BindingMode defaultBindingMode = BindingMode.OneWayToSource,
-            ValidateValueDelegate validateValue = null, BindingPropertyChangedDelegate propertyChanged = null, BindingPropertyChangingDelegate propertyChanging = null,
-            CoerceValueDelegate coerceValue = null, CreateDefaultValueDelegate defaultValueCreator = null)
-            => CreateReadOnly(propertyName, returnType, declaringType, defaultValue, defaultBindingMode, validateValue, propertyChanged, propertyChanging, coerceValue, defaultValueCreator);
 
         public override string ToString() => DeclaringType?.Name + "." + PropertyName;
 
@@ -127,7 +121,6 @@ namespace Xamarin.Forms
         readonly Dictionary<BindableProperty, Slot> _slots = new Dictionary<BindableProperty, Slot>();
 
         public event PropertyChangedEventHandler PropertyChanged;
-        public event PropertyChangingEventHandler PropertyChanging;
         public event EventHandler BindingContextChanged;
 
         public object BindingContext { get => GetValue(BindingContextProperty); set => SetValue(BindingContextProperty, value); }
@@ -176,7 +169,6 @@ namespace Xamarin.Forms
 
         object Coerce(BindableProperty p, object value)
         {
-            if (value == BindableProperty.UnsetValue) value = p.DefaultValue;
             if (!BindableProperty.TryConvert(ref value, p.ReturnType))
                 throw new ArgumentException($"Value of type {value?.GetType().Name ?? "null"} is not valid for {p}");
             if (p.Validate != null && !p.Validate(this, value)) throw new ArgumentException($"Value is an invalid value for {p.PropertyName}", nameof(value));
@@ -218,28 +210,10 @@ namespace Xamarin.Forms
             var old = s.Value;
             if (p == BindingContextProperty ? ReferenceEquals(old, v) : Equals(old, v)) return;
             p.Changing?.Invoke(this, old, v);
-            OnPropertyChanging(p.PropertyName);
             s.Value = v;
             OnPropertyChanged(p.PropertyName);
             s.Binding?.TargetChanged(v);
             p.Changed?.Invoke(this, old, v);
-        }
-
-        public void ClearValue(BindableProperty property)
-        {
-            if (property.IsReadOnly) throw new InvalidOperationException($"{property.PropertyName} is read-only");
-            ClearValueCore(property);
-        }
-
-        public void ClearValue(BindablePropertyKey propertyKey) => ClearValueCore(propertyKey.BindableProperty);
-
-        void ClearValueCore(BindableProperty p)
-        {
-            var s = GetSlot(p, false);
-            if (s == null) return;
-            s.HasLocal = false; s.Local = null;
-            if (p == BindingContextProperty && this is Element e && e.Parent != null) { SetInheritedBindingContext(this, e.Parent.BindingContext); return; }
-            Update(p, s);
         }
 
         public bool IsSet(BindableProperty targetProperty)
@@ -267,8 +241,6 @@ namespace Xamarin.Forms
         }
 
         internal BindingBase GetBinding(BindableProperty p) => GetSlot(p, false)?.Binding?.Binding;
-
-        public void ApplyBindings() => ApplyBindingsCore(false);
 
         internal void ApplyBindingsCore(bool relativeOnly)
         {
@@ -299,8 +271,6 @@ namespace Xamarin.Forms
         protected virtual void OnBindingContextChanged() => BindingContextChanged?.Invoke(this, EventArgs.Empty);
 
         protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null) => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-
-        protected virtual void OnPropertyChanging([CallerMemberName] string propertyName = null) => PropertyChanging?.Invoke(this, new PropertyChangingEventArgs(propertyName));
 
         protected void UnapplyBindings()
         {

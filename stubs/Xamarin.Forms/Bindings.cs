@@ -1,8 +1,6 @@
 // Stand-in for Xamarin.Forms: bindings (Binding, MultiBinding, RelativeBindingSource, converters) and their evaluation.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
@@ -124,7 +122,6 @@ namespace Xamarin.Forms
         Element _watched;
         object _source;
         bool _resolved, _detached;
-        public object LastValue;
 
         public PathExpression(Binding b, BindableObject target, BindableProperty p, Action<object> sink) : base(b, target, p, sink) { _b = b; _parts = Parse(b.Path); }
 
@@ -214,7 +211,6 @@ namespace Xamarin.Forms
         {
             object value = null;
             _resolved = ok && Walk(Mode != BindingMode.OneTime, out value);
-            LastValue = value;
             if (!_resolved) { Push(_b.FallbackValue ?? Property?.DefaultValue); return; }
             if (_b.Converter != null) value = _b.Converter.Convert(value, TargetType, _b.ConverterParameter, CultureInfo.CurrentUICulture);
             Push(_b.Finish(value));

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
-using System.Threading.Tasks;
 using System.Windows.Input;
 
 namespace Xamarin.Forms
@@ -18,34 +17,11 @@ namespace Xamarin.Forms
         public string NewTextValue { get; }
     }
     public class ToggledEventArgs : EventArgs { public ToggledEventArgs(bool value) { Value = value; } public bool Value { get; } }
-    public class ValueChangedEventArgs : EventArgs
+    public class DateChangedEventArgs : EventArgs { }
+    public class WebNavigatingEventArgs : EventArgs
     {
-        public ValueChangedEventArgs(double oldValue, double newValue) { OldValue = oldValue; NewValue = newValue; }
-        public double OldValue { get; }
-        public double NewValue { get; }
-    }
-    public class DateChangedEventArgs : EventArgs
-    {
-        public DateChangedEventArgs(DateTime oldDate, DateTime newDate) { OldDate = oldDate; NewDate = newDate; }
-        public DateTime OldDate { get; }
-        public DateTime NewDate { get; }
-    }
-    public class WebNavigationEventArgs : EventArgs
-    {
-        protected WebNavigationEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url) { NavigationEvent = navigationEvent; Source = source; Url = url; }
-        public WebNavigationEvent NavigationEvent { get; }
-        public WebViewSource Source { get; }
+        public WebNavigatingEventArgs(string url) { Url = url; }
         public string Url { get; }
-    }
-    public class WebNavigatingEventArgs : WebNavigationEventArgs
-    {
-        public WebNavigatingEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url) : base(navigationEvent, source, url) { }
-        public bool Cancel { get; set; }
-    }
-    public class WebNavigatedEventArgs : WebNavigationEventArgs
-    {
-        public WebNavigatedEventArgs(WebNavigationEvent navigationEvent, WebViewSource source, string url, WebNavigationResult result) : base(navigationEvent, source, url) { Result = result; }
-        public WebNavigationResult Result { get; }
     }
 
     internal static class P
@@ -80,7 +56,6 @@ namespace Xamarin.Forms
         public FontAttributes FontAttributes { get => (FontAttributes)GetValue(FontAttributesProperty); set => SetValue(FontAttributesProperty, value); }
         public TextAlignment HorizontalTextAlignment { get => (TextAlignment)GetValue(HorizontalTextAlignmentProperty); set => SetValue(HorizontalTextAlignmentProperty, value); }
         public TextAlignment VerticalTextAlignment { get => (TextAlignment)GetValue(VerticalTextAlignmentProperty); set => SetValue(VerticalTextAlignmentProperty, value); }
-        public TextAlignment XAlign { get => HorizontalTextAlignment; set => HorizontalTextAlignment = value; }
         public LineBreakMode LineBreakMode { get => (LineBreakMode)GetValue(LineBreakModeProperty); set => SetValue(LineBreakModeProperty, value); }
         public int MaxLines { get => (int)GetValue(MaxLinesProperty); set => SetValue(MaxLinesProperty, value); }
         public TextTransform TextTransform { get => (TextTransform)GetValue(TextTransformProperty); set => SetValue(TextTransformProperty, value); }
@@ -119,7 +94,6 @@ namespace Xamarin.Forms
         public Style Style { get => (Style)GetValue(StyleProperty); set => SetValue(StyleProperty, value); }
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
-        public Color ForegroundColor { get => TextColor; set => TextColor = value; }
         public Color BackgroundColor { get => (Color)GetValue(BackgroundColorProperty); set => SetValue(BackgroundColorProperty, value); }
         public double FontSize { get => (double)GetValue(FontSizeProperty); set => SetValue(FontSizeProperty, value); }
         public string FontFamily { get => (string)GetValue(FontFamilyProperty); set => SetValue(FontFamilyProperty, value); }
@@ -240,7 +214,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty IsSpellCheckEnabledProperty = P.Create<InputView>(nameof(IsSpellCheckEnabled), typeof(bool), true);
         public static readonly BindableProperty IsTextPredictionEnabledProperty = P.Create<InputView>(nameof(IsTextPredictionEnabled), typeof(bool), true);
         public static readonly BindableProperty MaxLengthProperty = P.Create<InputView>(nameof(MaxLength), typeof(int), int.MaxValue);
-        public static readonly BindableProperty IsReadOnlyProperty = P.Create<InputView>(nameof(IsReadOnly), typeof(bool), false);
         public static readonly BindableProperty PlaceholderProperty = P.Create<InputView>(nameof(Placeholder), typeof(string));
         public static readonly BindableProperty PlaceholderColorProperty = P.Create<InputView>(nameof(PlaceholderColor), typeof(Color), Color.Default);
         public static readonly BindableProperty TextColorProperty = P.Create<InputView>(nameof(TextColor), typeof(Color), Color.Default);
@@ -255,7 +228,6 @@ namespace Xamarin.Forms
         public bool IsSpellCheckEnabled { get => (bool)GetValue(IsSpellCheckEnabledProperty); set => SetValue(IsSpellCheckEnabledProperty, value); }
         public bool IsTextPredictionEnabled { get => (bool)GetValue(IsTextPredictionEnabledProperty); set => SetValue(IsTextPredictionEnabledProperty, value); }
         public int MaxLength { get => (int)GetValue(MaxLengthProperty); set => SetValue(MaxLengthProperty, value); }
-        public bool IsReadOnly { get => (bool)GetValue(IsReadOnlyProperty); set => SetValue(IsReadOnlyProperty, value); }
         public string Placeholder { get => (string)GetValue(PlaceholderProperty); set => SetValue(PlaceholderProperty, value); }
         public Color PlaceholderColor { get => (Color)GetValue(PlaceholderColorProperty); set => SetValue(PlaceholderColorProperty, value); }
         public Color TextColor { get => (Color)GetValue(TextColorProperty); set => SetValue(TextColorProperty, value); }
@@ -271,27 +243,16 @@ namespace Xamarin.Forms
     public class Entry : InputView
     {
         public static readonly BindableProperty ReturnTypeProperty = P.Create<Entry>(nameof(ReturnType), typeof(ReturnType), ReturnType.Default);
-        public static readonly BindableProperty ReturnCommandProperty = P.Create<Entry>(nameof(ReturnCommand), typeof(ICommand));
-        public static readonly BindableProperty ReturnCommandParameterProperty = P.Create<Entry>(nameof(ReturnCommandParameter), typeof(object));
         public static readonly BindableProperty IsPasswordProperty = P.Create<Entry>(nameof(IsPassword), typeof(bool), false);
         public static readonly BindableProperty CursorPositionProperty = P.Create<Entry>(nameof(CursorPosition), typeof(int), 0);
         public static readonly BindableProperty SelectionLengthProperty = P.Create<Entry>(nameof(SelectionLength), typeof(int), 0);
-        public static readonly BindableProperty ClearButtonVisibilityProperty = P.Create<Entry>(nameof(ClearButtonVisibility), typeof(ClearButtonVisibility), ClearButtonVisibility.Never);
         public ReturnType ReturnType { get => (ReturnType)GetValue(ReturnTypeProperty); set => SetValue(ReturnTypeProperty, value); }
-        public ICommand ReturnCommand { get => (ICommand)GetValue(ReturnCommandProperty); set => SetValue(ReturnCommandProperty, value); }
-        public object ReturnCommandParameter { get => GetValue(ReturnCommandParameterProperty); set => SetValue(ReturnCommandParameterProperty, value); }
         public bool IsPassword { get => (bool)GetValue(IsPasswordProperty); set => SetValue(IsPasswordProperty, value); }
         public int CursorPosition { get => (int)GetValue(CursorPositionProperty); set => SetValue(CursorPositionProperty, value); }
         public int SelectionLength { get => (int)GetValue(SelectionLengthProperty); set => SetValue(SelectionLengthProperty, value); }
-        public ClearButtonVisibility ClearButtonVisibility { get => (ClearButtonVisibility)GetValue(ClearButtonVisibilityProperty); set => SetValue(ClearButtonVisibilityProperty, value); }
         public event EventHandler Completed;
 
-        public void SendCompleted()
-        {
-            if (!IsEnabled) return;
-            Completed?.Invoke(this, EventArgs.Empty);
-            if (ReturnCommand?.CanExecute(ReturnCommandParameter) == true) ReturnCommand.Execute(ReturnCommandParameter);
-        }
+        public void SendCompleted() { if (IsEnabled) Completed?.Invoke(this, EventArgs.Empty); }
     }
 
     public class Editor : InputView
@@ -305,18 +266,16 @@ namespace Xamarin.Forms
     public class SearchBar : InputView
     {
         public static readonly BindableProperty SearchCommandProperty = P.Create<SearchBar>(nameof(SearchCommand), typeof(ICommand));
-        public static readonly BindableProperty SearchCommandParameterProperty = P.Create<SearchBar>(nameof(SearchCommandParameter), typeof(object));
         public static readonly BindableProperty CancelButtonColorProperty = P.Create<SearchBar>(nameof(CancelButtonColor), typeof(Color), Color.Default);
         public ICommand SearchCommand { get => (ICommand)GetValue(SearchCommandProperty); set => SetValue(SearchCommandProperty, value); }
-        public object SearchCommandParameter { get => GetValue(SearchCommandParameterProperty); set => SetValue(SearchCommandParameterProperty, value); }
         public Color CancelButtonColor { get => (Color)GetValue(CancelButtonColorProperty); set => SetValue(CancelButtonColorProperty, value); }
         public event EventHandler SearchButtonPressed;
 
         public void OnSearchButtonPressed()
         {
             var cmd = SearchCommand;
-            if (cmd != null && !cmd.CanExecute(SearchCommandParameter)) return;
-            cmd?.Execute(SearchCommandParameter);
+            if (cmd != null && !cmd.CanExecute(null)) return;
+            cmd?.Execute(null);
             SearchButtonPressed?.Invoke(this, EventArgs.Empty);
         }
     }
@@ -424,7 +383,7 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty FormatProperty = P.Create<DatePicker>(nameof(Format), typeof(string), "d");
         public static readonly BindableProperty DateProperty = BindableProperty.Create(nameof(Date), typeof(DateTime), typeof(DatePicker), default(DateTime), BindingMode.TwoWay,
-            coerceValue: (b, v) => ((DatePicker)b).Clamp(((DateTime)v).Date), propertyChanged: (b, o, n) => ((DatePicker)b).DateSelected?.Invoke(b, new DateChangedEventArgs((DateTime)o, (DateTime)n)),
+            coerceValue: (b, v) => ((DatePicker)b).Clamp(((DateTime)v).Date), propertyChanged: (b, o, n) => ((DatePicker)b).DateSelected?.Invoke(b, new DateChangedEventArgs()),
             defaultValueCreator: b => DateTime.Today);
         public static readonly BindableProperty MinimumDateProperty = P.Create<DatePicker>(nameof(MinimumDate), typeof(DateTime), new DateTime(1900, 1, 1));
         public static readonly BindableProperty MaximumDateProperty = P.Create<DatePicker>(nameof(MaximumDate), typeof(DateTime), new DateTime(2100, 12, 31));
@@ -477,20 +436,16 @@ namespace Xamarin.Forms
         public static readonly BindableProperty MinimumProperty = P.Create<Slider>(nameof(Minimum), typeof(double), 0d);
         public static readonly BindableProperty MaximumProperty = P.Create<Slider>(nameof(Maximum), typeof(double), 1d);
         public static readonly BindableProperty ValueProperty = BindableProperty.Create(nameof(Value), typeof(double), typeof(Slider), 0d, BindingMode.TwoWay,
-            coerceValue: (b, v) => Math.Min(((Slider)b).Maximum, Math.Max(((Slider)b).Minimum, (double)v)),
-            propertyChanged: (b, o, n) => ((Slider)b).ValueChanged?.Invoke(b, new ValueChangedEventArgs((double)o, (double)n)));
+            coerceValue: (b, v) => Math.Min(((Slider)b).Maximum, Math.Max(((Slider)b).Minimum, (double)v)));
         public static readonly BindableProperty MinimumTrackColorProperty = P.Create<Slider>(nameof(MinimumTrackColor), typeof(Color), Color.Default);
         public static readonly BindableProperty MaximumTrackColorProperty = P.Create<Slider>(nameof(MaximumTrackColor), typeof(Color), Color.Default);
         public static readonly BindableProperty ThumbColorProperty = P.Create<Slider>(nameof(ThumbColor), typeof(Color), Color.Default);
-        public Slider() { }
-        public Slider(double min, double max, double val) { Maximum = max; Minimum = min; Value = val; }
         public double Minimum { get => (double)GetValue(MinimumProperty); set => SetValue(MinimumProperty, value); }
         public double Maximum { get => (double)GetValue(MaximumProperty); set => SetValue(MaximumProperty, value); }
         public double Value { get => (double)GetValue(ValueProperty); set => SetValue(ValueProperty, value); }
         public Color MinimumTrackColor { get => (Color)GetValue(MinimumTrackColorProperty); set => SetValue(MinimumTrackColorProperty, value); }
         public Color MaximumTrackColor { get => (Color)GetValue(MaximumTrackColorProperty); set => SetValue(MaximumTrackColorProperty, value); }
         public Color ThumbColor { get => (Color)GetValue(ThumbColorProperty); set => SetValue(ThumbColorProperty, value); }
-        public event EventHandler<ValueChangedEventArgs> ValueChanged;
     }
 
     public class Image : View
@@ -515,21 +470,16 @@ namespace Xamarin.Forms
             (b, o, n) => ((WebView)b).OnSourceChanged((WebViewSource)n));
         public WebViewSource Source { get => (WebViewSource)GetValue(SourceProperty); set => SetValue(SourceProperty, value); }
         public event EventHandler<WebNavigatingEventArgs> Navigating;
-        public event EventHandler<WebNavigatedEventArgs> Navigated;
 
         void OnSourceChanged(WebViewSource source)
         {
-            if (source == null) return;
-            string url = (source as UrlWebViewSource)?.Url ?? (source as HtmlWebViewSource)?.BaseUrl;
-            SendNavigating(url);
+            if (source != null) SendNavigating((source as UrlWebViewSource)?.Url);
         }
 
         public bool SendNavigating(string url)
         {
-            var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, Source, url);
-            Navigating?.Invoke(this, args);
-            if (!args.Cancel) Navigated?.Invoke(this, new WebNavigatedEventArgs(WebNavigationEvent.NewPage, Source, url, WebNavigationResult.Success));
-            return !args.Cancel;
+            Navigating?.Invoke(this, new WebNavigatingEventArgs(url));
+            return true;
         }
 
     }

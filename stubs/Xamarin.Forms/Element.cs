@@ -42,8 +42,6 @@ namespace Xamarin.Forms
         public string AutomationId { get => (string)GetValue(AutomationIdProperty); set => SetValue(AutomationIdProperty, value); }
         public string ClassId { get => (string)GetValue(ClassIdProperty); set => SetValue(ClassIdProperty, value); }
         public string StyleId { get => _styleId; set { if (_styleId == value) return; _styleId = value; OnPropertyChanged(); } }
-        public Guid Id { get; } = Guid.NewGuid();
-
 
         public IReadOnlyList<Element> LogicalChildren => _children.AsReadOnly();
 
@@ -68,9 +66,7 @@ namespace Xamarin.Forms
             set
             {
                 if (_parent == value) return;
-                OnPropertyChanging();
-                var old = _parent;
-                if (old != null) { old._children.Remove(this); old.OnChildRemoved(this); }
+                _parent?._children.Remove(this);
                 _parent = value;
                 if (value != null)
                 {
@@ -78,16 +74,9 @@ namespace Xamarin.Forms
                     value.InheritContextTo(this);
                 }
                 AncestryChanged();
-                OnParentSet();
-                value?.OnChildAdded(this);
                 OnPropertyChanged();
             }
         }
-
-
-        protected virtual void OnParentSet() { }
-        protected virtual void OnChildAdded(Element child) { }
-        protected virtual void OnChildRemoved(Element child) { }
 
         internal virtual IEnumerable<BindableObject> ContextChildren => Enumerable.Empty<BindableObject>();
 
@@ -148,12 +137,6 @@ namespace Xamarin.Forms
             ResolveDynamicResources(null, property);
         }
 
-        public void RemoveDynamicResource(BindableProperty property)
-        {
-            var s = GetSlot(property, false);
-            if (s != null) s.DynKey = null;
-        }
-
         void ResolveDynamicResources(string key, BindableProperty only = null)
         {
             if (!_dynRegistered) return;
@@ -206,9 +189,7 @@ namespace Xamarin.Forms
         void ApplyImplicitStyle()
         {
             if (ExplicitStyle != null) return;
-            Style found = null;
-            for (var t = GetType(); t != null && t != typeof(Element) && found == null; t = t.BaseType)
-                if (TryFindResource(t.FullName, out var v) && v is Style st && (t == GetType() || st.ApplyToDerivedTypes)) found = st;
+            var found = TryFindResource(GetType().FullName, out var v) ? v as Style : null;
             if (found == _implicitStyle) return;
             _implicitStyle = found;
             SetAppliedStyle(found);
@@ -226,18 +207,12 @@ namespace Xamarin.Forms
         public Style() { }
         public Style(Type targetType) { TargetType = targetType; }
         public Type TargetType { get; set; }
-        public Style BasedOn { get; set; }
-        public string BaseResourceKey { get; set; }
-        public bool ApplyToDerivedTypes { get; set; }
-        public bool CanCascade { get; set; }
-        public string Class { get; set; }
         public IList<Setter> Setters { get; } = new List<Setter>();
         public IList<Behavior> Behaviors { get; } = new List<Behavior>();
         public IList<TriggerBase> Triggers { get; } = new List<TriggerBase>();
 
         internal void Apply(BindableObject target)
         {
-            BasedOn?.Apply(target);
             foreach (var s in Setters) s.Apply(target, true);
             if (target is VisualElement ve)
             {
@@ -254,7 +229,6 @@ namespace Xamarin.Forms
                 foreach (var t in Triggers) ve.Triggers.Remove(t);
             }
             foreach (var s in Setters) s.Unapply(target, true);
-            BasedOn?.Unapply(target);
         }
     }
 
@@ -263,12 +237,10 @@ namespace Xamarin.Forms
     {
         public BindableProperty Property { get; set; }
         public object Value { get; set; }
-        public string TargetName { get; set; }
 
         internal void Apply(BindableObject target, bool fromStyle, object owner = null)
         {
             if (Property == null) return;
-            if (TargetName != null && target is Element e) target = e.FindByName(TargetName) as BindableObject ?? target;
             var v = Value;
             if (v is DynamicResource dr)
             {
@@ -282,7 +254,6 @@ namespace Xamarin.Forms
         internal void Unapply(BindableObject target, bool fromStyle, object owner = null)
         {
             if (Property == null) return;
-            if (TargetName != null && target is Element e) target = e.FindByName(TargetName) as BindableObject ?? target;
             if (Value is BindingBase) { target.RemoveBinding(Property); return; }
             if (owner != null) { target.SetTriggered(Property, owner, null, false); return; }
             var s = target.GetSlot(Property, false);
@@ -298,7 +269,6 @@ namespace Xamarin.Forms.Internals
     {
         object FindByName(string name);
         void RegisterName(string name, object scopedElement);
-        void UnregisterName(string name);
     }
 
     public class NameScope : INameScope
@@ -311,7 +281,6 @@ namespace Xamarin.Forms.Internals
             if (_names.ContainsKey(name)) throw new ArgumentException($"An element with the name \"{name}\" already exists in this NameScope");
             _names[name] = scopedElement;
         }
-        public void UnregisterName(string name) => _names.Remove(name);
         public static INameScope GetNameScope(BindableObject bindable) => (INameScope)bindable.GetValue(NameScopeProperty);
         public static void SetNameScope(BindableObject bindable, INameScope value)
         {
@@ -340,13 +309,6 @@ namespace Xamarin.Forms.Internals
         public static void ForEach<T>(this IEnumerable<T> enumeration, Action<T> action)
         {
             foreach (T item in enumeration) action(item);
-        }
-
-        public static int IndexOf<T>(this IEnumerable<T> enumerable, T item)
-        {
-            int i = 0;
-            foreach (T element in enumerable) { if (Equals(element, item)) return i; i++; }
-            return -1;
         }
 
         public static int IndexOf<T>(this IEnumerable<T> enumerable, Func<T, bool> predicate)

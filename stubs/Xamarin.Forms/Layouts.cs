@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Linq;
 using System.Threading.Tasks;
 
@@ -19,11 +18,6 @@ namespace Xamarin.Forms
         protected override void ClearItems() { var items = this.ToList(); base.ClearItems(); foreach (var i in items) if (i.Parent == _owner) i.Parent = null; }
     }
 
-    public interface IViewContainer<T> where T : VisualElement
-    {
-        IList<T> Children { get; }
-    }
-
     public abstract class Layout : View
     {
         public static readonly BindableProperty IsClippedToBoundsProperty = BindableProperty.Create(nameof(IsClippedToBounds), typeof(bool), typeof(Layout), false);
@@ -33,21 +27,11 @@ namespace Xamarin.Forms
     }
 
     [ContentProperty(nameof(Children))]
-    public abstract class Layout<T> : Layout, IViewContainer<T> where T : View
+    public abstract class Layout<T> : Layout where T : View
     {
         readonly ElementCollection<T> _children;
-        protected Layout()
-        {
-            _children = new ElementCollection<T>(this);
-            _children.CollectionChanged += (s, e) =>
-            {
-                foreach (T v in e.OldItems ?? new T[0]) OnRemoved(v);
-                foreach (T v in e.NewItems ?? new T[0]) OnAdded(v);
-            };
-        }
+        protected Layout() { _children = new ElementCollection<T>(this); }
         public IList<T> Children => _children;
-        protected virtual void OnAdded(T view) { }
-        protected virtual void OnRemoved(T view) { }
     }
 
     [ContentProperty(nameof(Content))]
@@ -69,40 +53,18 @@ namespace Xamarin.Forms
         public float CornerRadius { get => (float)GetValue(CornerRadiusProperty); set => SetValue(CornerRadiusProperty, value); }
     }
 
-    public class ScrolledEventArgs : EventArgs
-    {
-        public ScrolledEventArgs(double x, double y) { ScrollX = x; ScrollY = y; }
-        public double ScrollX { get; }
-        public double ScrollY { get; }
-    }
-
     [ContentProperty(nameof(Content))]
     public class ScrollView : Layout
     {
         public static readonly BindableProperty ContentProperty = BindableProperty.Create(nameof(Content), typeof(View), typeof(ScrollView), null,
             propertyChanged: (b, o, n) => ((ScrollView)b).ChildInternal((Element)o, (Element)n));
         public static readonly BindableProperty OrientationProperty = BindableProperty.Create(nameof(Orientation), typeof(ScrollOrientation), typeof(ScrollView), ScrollOrientation.Vertical);
-        public static readonly BindableProperty ScrollXProperty = BindableProperty.Create(nameof(ScrollX), typeof(double), typeof(ScrollView), 0d);
-        public static readonly BindableProperty ScrollYProperty = BindableProperty.Create(nameof(ScrollY), typeof(double), typeof(ScrollView), 0d);
-        public static readonly BindableProperty HorizontalScrollBarVisibilityProperty = BindableProperty.Create(nameof(HorizontalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ScrollView), ScrollBarVisibility.Default);
         public static readonly BindableProperty VerticalScrollBarVisibilityProperty = BindableProperty.Create(nameof(VerticalScrollBarVisibility), typeof(ScrollBarVisibility), typeof(ScrollView), ScrollBarVisibility.Default);
         public View Content { get => (View)GetValue(ContentProperty); set => SetValue(ContentProperty, value); }
         public ScrollOrientation Orientation { get => (ScrollOrientation)GetValue(OrientationProperty); set => SetValue(OrientationProperty, value); }
-        public double ScrollX => (double)GetValue(ScrollXProperty);
-        public double ScrollY => (double)GetValue(ScrollYProperty);
-        public ScrollBarVisibility HorizontalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(HorizontalScrollBarVisibilityProperty); set => SetValue(HorizontalScrollBarVisibilityProperty, value); }
         public ScrollBarVisibility VerticalScrollBarVisibility { get => (ScrollBarVisibility)GetValue(VerticalScrollBarVisibilityProperty); set => SetValue(VerticalScrollBarVisibilityProperty, value); }
-        public event EventHandler<ScrolledEventArgs> Scrolled;
 
-        public Task ScrollToAsync(double x, double y, bool animated)
-        {
-            SetInternal(ScrollXProperty, x); SetInternal(ScrollYProperty, y);
-            Scrolled?.Invoke(this, new ScrolledEventArgs(x, y));
-            return Task.CompletedTask;
-        }
-
-        public Task ScrollToAsync(Element element, ScrollToPosition position, bool animated)
-            => ScrollToAsync(0, element is VisualElement v ? v.Y : 0, animated);
+        public Task ScrollToAsync(double x, double y, bool animated) => Task.CompletedTask;
     }
 
     public class StackLayout : Layout<View>
@@ -182,10 +144,6 @@ namespace Xamarin.Forms
         {
             void Add(View view, int left, int top);
             void Add(View view, int left, int right, int top, int bottom);
-            void AddHorizontal(IEnumerable<View> views);
-            void AddHorizontal(View view);
-            void AddVertical(IEnumerable<View> views);
-            void AddVertical(View view);
         }
 
         sealed class GridList : IGridList<View>
@@ -203,10 +161,6 @@ namespace Xamarin.Forms
                 SetRow(view, top); SetColumn(view, left); SetRowSpan(view, Math.Max(1, bottom - top)); SetColumnSpan(view, Math.Max(1, right - left));
                 Add(view);
             }
-            public void AddHorizontal(IEnumerable<View> views) { foreach (var v in views.ToList()) AddHorizontal(v); }
-            public void AddHorizontal(View view) { int c = L.Count == 0 ? 0 : L.Max(v => GetColumn(v) + GetColumnSpan(v)); Add(view, c, 0); }
-            public void AddVertical(IEnumerable<View> views) { foreach (var v in views.ToList()) AddVertical(v); }
-            public void AddVertical(View view) { int r = L.Count == 0 ? 0 : L.Max(v => GetRow(v) + GetRowSpan(v)); Add(view, 0, r); }
             public View this[int index] { get => L[index]; set => L[index] = value; }
             public int Count => L.Count;
             public bool IsReadOnly => false;
@@ -224,23 +178,21 @@ namespace Xamarin.Forms
     }
 
     [Flags]
-    public enum AbsoluteLayoutFlags { None = 0, XProportional = 1, YProportional = 2, WidthProportional = 4, HeightProportional = 8, PositionProportional = 3, SizeProportional = 12, All = -1 }
+    public enum AbsoluteLayoutFlags { None = 0, XProportional = 1, WidthProportional = 4, HeightProportional = 8, PositionProportional = 3, SizeProportional = 12, All = -1 }
 
     public class AbsoluteLayout : Layout<View>
     {
         public static readonly BindableProperty LayoutFlagsProperty = BindableProperty.CreateAttached("LayoutFlags", typeof(AbsoluteLayoutFlags), typeof(AbsoluteLayout), AbsoluteLayoutFlags.None);
         public static readonly BindableProperty LayoutBoundsProperty = BindableProperty.CreateAttached("LayoutBounds", typeof(Rectangle), typeof(AbsoluteLayout), new Rectangle(0, 0, AutoSize, AutoSize));
         public static double AutoSize => -1;
-        public static AbsoluteLayoutFlags GetLayoutFlags(BindableObject bindable) => (AbsoluteLayoutFlags)bindable.GetValue(LayoutFlagsProperty);
-        public static Rectangle GetLayoutBounds(BindableObject bindable) => (Rectangle)bindable.GetValue(LayoutBoundsProperty);
         public static void SetLayoutFlags(BindableObject bindable, AbsoluteLayoutFlags flags) => bindable.SetValue(LayoutFlagsProperty, flags);
         public static void SetLayoutBounds(BindableObject bindable, Rectangle bounds) => bindable.SetValue(LayoutBoundsProperty, bounds);
     }
 
-    public enum FlexDirection { Column, ColumnReverse, Row, RowReverse }
-    public enum FlexJustify { Start = 3, Center = 2, End = 4, SpaceBetween = 5, SpaceAround = 6, SpaceEvenly = 7 }
+    public enum FlexDirection { Column, Row }
+    public enum FlexJustify { Start = 3, Center = 2, End = 4 }
     public enum FlexAlignItems { Stretch = 1, Center = 2, Start = 3, End = 4 }
-    public enum FlexWrap { NoWrap = 0, Wrap = 1, Reverse = 2 }
+    public enum FlexWrap { NoWrap = 0, Wrap = 1 }
 
     public class FlexLayout : Layout<View>
     {

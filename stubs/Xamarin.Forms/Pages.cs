@@ -2,7 +2,6 @@
 // INavigation with real push and modal stacks, and toolbar items.
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
@@ -15,7 +14,6 @@ namespace Xamarin.Forms
     {
         IReadOnlyList<Page> ModalStack { get; }
         IReadOnlyList<Page> NavigationStack { get; }
-        void InsertPageBefore(Page page, Page before);
         Task<Page> PopAsync();
         Task<Page> PopAsync(bool animated);
         Task<Page> PopModalAsync();
@@ -26,22 +24,7 @@ namespace Xamarin.Forms
         Task PushAsync(Page page, bool animated);
         Task PushModalAsync(Page page);
         Task PushModalAsync(Page page, bool animated);
-        void RemovePage(Page page);
     }
-
-    public class NavigationEventArgs : EventArgs
-    {
-        public NavigationEventArgs(Page page) { Page = page; }
-        public Page Page { get; }
-    }
-
-    public class ModalEventArgs : EventArgs
-    {
-        public ModalEventArgs(Page modal) { Modal = modal; }
-        public Page Modal { get; }
-    }
-    public class ModalPushedEventArgs : ModalEventArgs { public ModalPushedEventArgs(Page modal) : base(modal) { } }
-    public class ModalPoppedEventArgs : ModalEventArgs { public ModalPoppedEventArgs(Page modal) : base(modal) { } }
 
     internal sealed class NavigationProxy : INavigation
     {
@@ -59,7 +42,6 @@ namespace Xamarin.Forms
 
         public IReadOnlyList<Page> ModalStack => ModalHost.Stack;
         public IReadOnlyList<Page> NavigationStack => (IReadOnlyList<Page>)Nav()?.Stack.AsReadOnly() ?? new List<Page>().AsReadOnly();
-        public void InsertPageBefore(Page page, Page before) => Required().InsertPageBefore(page, before);
         public Task<Page> PopAsync() => PopAsync(true);
         public Task<Page> PopAsync(bool animated) => Required().PopAsync(animated);
         public Task<Page> PopModalAsync() => PopModalAsync(true);
@@ -70,7 +52,6 @@ namespace Xamarin.Forms
         public Task PushAsync(Page page, bool animated) => Required().PushAsync(page, animated);
         public Task PushModalAsync(Page page) => PushModalAsync(page, true);
         public Task PushModalAsync(Page page, bool animated) { ModalHost.Push(page); return Task.CompletedTask; }
-        public void RemovePage(Page page) => Required().RemovePage(page);
     }
 
     internal static class ModalHost
@@ -105,8 +86,6 @@ namespace Xamarin.Forms
     {
         public static readonly BindableProperty TitleProperty = BindableProperty.Create(nameof(Title), typeof(string), typeof(Page));
         public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create(nameof(IconImageSource), typeof(ImageSource), typeof(Page));
-        public static readonly BindableProperty BackgroundImageSourceProperty = BindableProperty.Create(nameof(BackgroundImageSource), typeof(ImageSource), typeof(Page));
-        public static readonly BindableProperty IsBusyProperty = BindableProperty.Create(nameof(IsBusy), typeof(bool), typeof(Page), false);
         public static readonly BindableProperty PaddingProperty = BindableProperty.Create(nameof(Padding), typeof(Thickness), typeof(Page), default(Thickness));
         readonly ElementCollection<ToolbarItem> _toolbar;
         bool _appeared;
@@ -115,8 +94,6 @@ namespace Xamarin.Forms
 
         public string Title { get => (string)GetValue(TitleProperty); set => SetValue(TitleProperty, value); }
         public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
-        public ImageSource BackgroundImageSource { get => (ImageSource)GetValue(BackgroundImageSourceProperty); set => SetValue(BackgroundImageSourceProperty, value); }
-        public bool IsBusy { get => (bool)GetValue(IsBusyProperty); set => SetValue(IsBusyProperty, value); }
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         public IList<ToolbarItem> ToolbarItems => _toolbar;
         public bool HasAppeared => _appeared;
@@ -164,12 +141,6 @@ namespace Xamarin.Forms
             Console.WriteLine($"[Alert] {title}: {message} [{accept}] [{cancel}]");
             return Task.FromResult(accept != null);
         }
-
-        public Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons)
-        {
-            Console.WriteLine($"[ActionSheet] {title}: {string.Join(" | ", buttons ?? new string[0])} [{destruction}] [{cancel}]");
-            return Task.FromResult(buttons?.FirstOrDefault() ?? destruction ?? cancel);
-        }
     }
 
     [ContentProperty(nameof(Content))]
@@ -185,8 +156,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty HasNavigationBarProperty = BindableProperty.CreateAttached("HasNavigationBar", typeof(bool), typeof(NavigationPage), true);
         public static readonly BindableProperty HasBackButtonProperty = BindableProperty.CreateAttached("HasBackButton", typeof(bool), typeof(NavigationPage), true);
         public static readonly BindableProperty BackButtonTitleProperty = BindableProperty.CreateAttached("BackButtonTitle", typeof(string), typeof(Page), null);
-        public static readonly BindableProperty TitleViewProperty = BindableProperty.CreateAttached("TitleView", typeof(View), typeof(NavigationPage), null);
-        public static readonly BindableProperty TitleIconImageSourceProperty = BindableProperty.CreateAttached("TitleIconImageSource", typeof(ImageSource), typeof(NavigationPage), null);
         public static readonly BindableProperty BarBackgroundColorProperty = BindableProperty.Create(nameof(BarBackgroundColor), typeof(Color), typeof(NavigationPage), Color.Default);
         public static readonly BindableProperty BarTextColorProperty = BindableProperty.Create(nameof(BarTextColor), typeof(Color), typeof(NavigationPage), Color.Default);
         static readonly BindablePropertyKey CurrentPagePropertyKey = BindableProperty.CreateReadOnly(nameof(CurrentPage), typeof(Page), typeof(NavigationPage), null);
@@ -203,12 +172,7 @@ namespace Xamarin.Forms
         public Color BarTextColor { get => (Color)GetValue(BarTextColorProperty); set => SetValue(BarTextColorProperty, value); }
         public Page CurrentPage => (Page)GetValue(CurrentPageProperty);
         public Page RootPage => (Page)GetValue(RootPageProperty);
-        public int StackDepth => Stack.Count;
         internal override Page CurrentChild => CurrentPage;
-
-        public event EventHandler<NavigationEventArgs> Pushed;
-        public event EventHandler<NavigationEventArgs> Popped;
-        public event EventHandler<NavigationEventArgs> PoppedToRoot;
 
         public static bool GetHasNavigationBar(BindableObject page) => (bool)page.GetValue(HasNavigationBarProperty);
         public static void SetHasNavigationBar(BindableObject page, bool value) => page.SetValue(HasNavigationBarProperty, value);
@@ -216,10 +180,6 @@ namespace Xamarin.Forms
         public static void SetHasBackButton(Page page, bool value) => page.SetValue(HasBackButtonProperty, value);
         public static string GetBackButtonTitle(BindableObject page) => (string)page.GetValue(BackButtonTitleProperty);
         public static void SetBackButtonTitle(BindableObject page, string value) => page.SetValue(BackButtonTitleProperty, value);
-        public static View GetTitleView(BindableObject bindable) => (View)bindable.GetValue(TitleViewProperty);
-        public static void SetTitleView(BindableObject bindable, View value) => bindable.SetValue(TitleViewProperty, value);
-        public static ImageSource GetTitleIconImageSource(BindableObject bindable) => (ImageSource)bindable.GetValue(TitleIconImageSourceProperty);
-        public static void SetTitleIconImageSource(BindableObject bindable, ImageSource value) => bindable.SetValue(TitleIconImageSourceProperty, value);
 
         void UpdateCurrent()
         {
@@ -242,7 +202,6 @@ namespace Xamarin.Forms
         public Task PushAsync(Page page, bool animated)
         {
             Push(page);
-            Pushed?.Invoke(this, new NavigationEventArgs(page));
             return Task.CompletedTask;
         }
 
@@ -255,7 +214,6 @@ namespace Xamarin.Forms
             UpdateCurrent();
             SwapChild(page, CurrentPage);
             page.Parent = null;
-            Popped?.Invoke(this, new NavigationEventArgs(page));
             return Task.FromResult(page);
         }
 
@@ -269,25 +227,7 @@ namespace Xamarin.Forms
             UpdateCurrent();
             SwapChild(top, CurrentPage);
             foreach (var p in removed) p.Parent = null;
-            PoppedToRoot?.Invoke(this, new NavigationEventArgs(RootPage));
             await Task.CompletedTask;
-        }
-
-        internal void InsertPageBefore(Page page, Page before)
-        {
-            int i = Stack.IndexOf(before);
-            if (i < 0) throw new ArgumentException("before must be a child of the NavigationPage", nameof(before));
-            Stack.Insert(i, page);
-            page.Parent = this;
-            UpdateCurrent();
-        }
-
-        internal void RemovePage(Page page)
-        {
-            if (page == CurrentPage) { _ = PopAsync(false); return; }
-            if (!Stack.Remove(page)) throw new ArgumentException("Page to remove must be contained on this Navigation Page");
-            page.Parent = null;
-            UpdateCurrent();
         }
 
         protected override bool OnBackButtonPressed()
@@ -301,9 +241,6 @@ namespace Xamarin.Forms
     [ContentProperty(nameof(Children))]
     public abstract class MultiPage<T> : Page where T : Page
     {
-        public static readonly BindableProperty ItemsSourceProperty = BindableProperty.Create(nameof(ItemsSource), typeof(System.Collections.IEnumerable), typeof(MultiPage<>), null);
-        public static readonly BindableProperty ItemTemplateProperty = BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(MultiPage<>), null);
-        public static readonly BindableProperty SelectedItemProperty = BindableProperty.Create(nameof(SelectedItem), typeof(object), typeof(MultiPage<>), null, BindingMode.TwoWay);
         readonly ElementCollection<T> _children;
         T _current;
 
@@ -314,11 +251,7 @@ namespace Xamarin.Forms
         }
 
         public IList<T> Children => _children;
-        public System.Collections.IEnumerable ItemsSource { get => (System.Collections.IEnumerable)GetValue(ItemsSourceProperty); set => SetValue(ItemsSourceProperty, value); }
-        public DataTemplate ItemTemplate { get => (DataTemplate)GetValue(ItemTemplateProperty); set => SetValue(ItemTemplateProperty, value); }
-        public object SelectedItem { get => GetValue(SelectedItemProperty); set => SetValue(SelectedItemProperty, value); }
         internal override Page CurrentChild => CurrentPage;
-        public event EventHandler CurrentPageChanged;
 
         public T CurrentPage
         {
@@ -327,16 +260,12 @@ namespace Xamarin.Forms
             {
                 if (_current == value) return;
                 var old = _current;
-                OnPropertyChanging();
                 _current = value;
                 SwapChild(old, value);
                 OnPropertyChanged();
-                OnCurrentPageChanged();
-                CurrentPageChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
-        protected virtual void OnCurrentPageChanged() { }
     }
 
     public class TabbedPage : MultiPage<Page>
@@ -349,25 +278,20 @@ namespace Xamarin.Forms
 
     public class FlyoutPage : Page
     {
-        public static readonly BindableProperty IsGestureEnabledProperty = BindableProperty.Create(nameof(IsGestureEnabled), typeof(bool), typeof(FlyoutPage), true);
-        public static readonly BindableProperty IsPresentedProperty = BindableProperty.Create(nameof(IsPresented), typeof(bool), typeof(FlyoutPage), false,
-            propertyChanged: (b, o, n) => ((FlyoutPage)b).IsPresentedChanged?.Invoke(b, EventArgs.Empty));
+        public static readonly BindableProperty IsPresentedProperty = BindableProperty.Create(nameof(IsPresented), typeof(bool), typeof(FlyoutPage), false);
         public static readonly BindableProperty FlyoutLayoutBehaviorProperty = BindableProperty.Create(nameof(FlyoutLayoutBehavior), typeof(FlyoutLayoutBehavior), typeof(FlyoutPage), FlyoutLayoutBehavior.Default);
         Page _flyout, _detail;
 
         public Page Flyout { get => _flyout; set => SetPage(ref _flyout, value, false); }
         public Page Detail { get => _detail; set => SetPage(ref _detail, value, true); }
-        public bool IsGestureEnabled { get => (bool)GetValue(IsGestureEnabledProperty); set => SetValue(IsGestureEnabledProperty, value); }
         public bool IsPresented { get => (bool)GetValue(IsPresentedProperty); set => SetValue(IsPresentedProperty, value); }
         public FlyoutLayoutBehavior FlyoutLayoutBehavior { get => (FlyoutLayoutBehavior)GetValue(FlyoutLayoutBehaviorProperty); set => SetValue(FlyoutLayoutBehaviorProperty, value); }
-        public event EventHandler IsPresentedChanged;
         internal override Page CurrentChild => _detail;
 
         void SetPage(ref Page field, Page value, bool detail, [System.Runtime.CompilerServices.CallerMemberName] string name = null)
         {
             if (field == value) return;
             if (value == null) throw new ArgumentNullException(nameof(value));
-            OnPropertyChanging(name);
             var old = field;
             if (old != null && old.Parent == this) old.Parent = null;
             field = value;
@@ -375,8 +299,6 @@ namespace Xamarin.Forms
             if (detail) SwapChild(old, value);
             OnPropertyChanged(name);
         }
-
-        public virtual bool ShouldShowToolbarButton() => true;
 
         protected override bool OnBackButtonPressed()
         {
@@ -393,13 +315,11 @@ namespace Xamarin.Forms
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(MenuItem), null,
             propertyChanged: (b, o, n) => ((MenuItem)b).OnPropertyChanged(nameof(IsEnabled)));
         public static readonly BindableProperty IconImageSourceProperty = BindableProperty.Create(nameof(IconImageSource), typeof(ImageSource), typeof(MenuItem));
-        public static readonly BindableProperty IsDestructiveProperty = BindableProperty.Create(nameof(IsDestructive), typeof(bool), typeof(MenuItem), false);
         public static readonly BindableProperty IsEnabledProperty = BindableProperty.Create(nameof(IsEnabled), typeof(bool), typeof(MenuItem), true);
         public string Text { get => (string)GetValue(TextProperty); set => SetValue(TextProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
         public ImageSource IconImageSource { get => (ImageSource)GetValue(IconImageSourceProperty); set => SetValue(IconImageSourceProperty, value); }
-        public bool IsDestructive { get => (bool)GetValue(IsDestructiveProperty); set => SetValue(IsDestructiveProperty, value); }
         public bool IsEnabled { get => (bool)GetValue(IsEnabledProperty) && (Command?.CanExecute(CommandParameter) ?? true); set => SetValue(IsEnabledProperty, value); }
         public event EventHandler Clicked;
 

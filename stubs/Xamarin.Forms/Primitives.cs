@@ -18,8 +18,6 @@ namespace Xamarin.Forms
         public bool IsDefault => !_set;
         public static Color Default => default;
 
-        public Color MultiplyAlpha(double alpha) => new Color(R, G, B, A * alpha);
-
         public static Color FromRgb(double r, double g, double b) => new Color(r, g, b, 1);
         public static Color FromRgb(int r, int g, int b) => FromRgba(r, g, b, 255);
         public static Color FromRgba(double r, double g, double b, double a) => new Color(r, g, b, a);
@@ -36,8 +34,6 @@ namespace Xamarin.Forms
             return FromUint(v);
         }
 
-        public string ToHex() => $"#{(int)Math.Round(A * 255):X2}{(int)Math.Round(R * 255):X2}{(int)Math.Round(G * 255):X2}{(int)Math.Round(B * 255):X2}";
-
         public bool Equals(Color o) => _set == o._set && R == o.R && G == o.G && B == o.B && A == o.A;
         public override bool Equals(object obj) => obj is Color c && Equals(c);
         public override int GetHashCode() => HashCode.Combine(R, G, B, A, _set);
@@ -50,34 +46,12 @@ namespace Xamarin.Forms
         public static readonly Color Black = FromRgb(0, 0, 0);
         public static readonly Color Gray = FromRgb(128, 128, 128);
         public static readonly Color LightGray = FromRgb(211, 211, 211);
-        public static readonly Color DarkGray = FromRgb(169, 169, 169);
         public static readonly Color DarkSlateGray = FromRgb(47, 79, 79);
-        public static readonly Color Silver = FromRgb(192, 192, 192);
         public static readonly Color Red = FromRgb(255, 0, 0);
-        public static readonly Color DarkRed = FromRgb(139, 0, 0);
         public static readonly Color Green = FromRgb(0, 128, 0);
-        public static readonly Color LightGreen = FromRgb(144, 238, 144);
-        public static readonly Color Lime = FromRgb(0, 255, 0);
-        public static readonly Color Blue = FromRgb(0, 0, 255);
         public static readonly Color LightBlue = FromRgb(173, 216, 230);
         public static readonly Color DarkBlue = FromRgb(0, 0, 139);
-        public static readonly Color Navy = FromRgb(0, 0, 128);
-        public static readonly Color Yellow = FromRgb(255, 255, 0);
         public static readonly Color Orange = FromRgb(255, 165, 0);
-        public static readonly Color Purple = FromRgb(128, 0, 128);
-        public static readonly Color Pink = FromRgb(255, 192, 203);
-        public static readonly Color Brown = FromRgb(165, 42, 42);
-        public static readonly Color Teal = FromRgb(0, 128, 128);
-        public static readonly Color Aqua = FromRgb(0, 255, 255);
-        public static readonly Color Cyan = FromRgb(0, 255, 255);
-        public static readonly Color Magenta = FromRgb(255, 0, 255);
-        public static readonly Color WhiteSmoke = FromRgb(245, 245, 245);
-        public static readonly Color Gainsboro = FromRgb(220, 220, 220);
-        public static readonly Color AliceBlue = FromRgb(240, 248, 255);
-        public static readonly Color SteelBlue = FromRgb(70, 130, 180);
-        public static readonly Color DodgerBlue = FromRgb(30, 144, 255);
-        public static readonly Color Olive = FromRgb(128, 128, 0);
-        public static readonly Color Maroon = FromRgb(128, 0, 0);
     }
 
     public struct Thickness : IEquatable<Thickness>
@@ -89,9 +63,6 @@ namespace Xamarin.Forms
         public double Top { get; set; }
         public double Right { get; set; }
         public double Bottom { get; set; }
-        public double HorizontalThickness => Left + Right;
-        public double VerticalThickness => Top + Bottom;
-        public bool IsEmpty => Left == 0 && Top == 0 && Right == 0 && Bottom == 0;
         public static implicit operator Thickness(double uniformSize) => new Thickness(uniformSize);
         public static implicit operator Thickness(Size size) => new Thickness(size.Width, size.Height);
         public bool Equals(Thickness o) => Left == o.Left && Top == o.Top && Right == o.Right && Bottom == o.Bottom;
@@ -116,9 +87,6 @@ namespace Xamarin.Forms
         }
         public double Value { get; }
         public GridUnitType GridUnitType { get; }
-        public bool IsAbsolute => GridUnitType == GridUnitType.Absolute;
-        public bool IsAuto => GridUnitType == GridUnitType.Auto;
-        public bool IsStar => GridUnitType == GridUnitType.Star;
         public static implicit operator GridLength(double absoluteValue) => new GridLength(absoluteValue);
         public bool Equals(GridLength o) => Value == o.Value && GridUnitType == o.GridUnitType;
         public override bool Equals(object obj) => obj is GridLength g && Equals(g);
@@ -152,13 +120,9 @@ namespace Xamarin.Forms
 
     public struct Point : IEquatable<Point>
     {
-        public static Point Zero = new Point();
         public Point(double x, double y) { X = x; Y = y; }
         public double X { get; set; }
         public double Y { get; set; }
-        public bool IsEmpty => X == 0 && Y == 0;
-        public double Distance(Point other) => Math.Sqrt(Math.Pow(X - other.X, 2) + Math.Pow(Y - other.Y, 2));
-        public Point Offset(double dx, double dy) => new Point(X + dx, Y + dy);
         public bool Equals(Point o) => X == o.X && Y == o.Y;
         public override bool Equals(object obj) => obj is Point p && Equals(p);
         public override int GetHashCode() => HashCode.Combine(X, Y);
@@ -169,11 +133,9 @@ namespace Xamarin.Forms
 
     public struct Size : IEquatable<Size>
     {
-        public static readonly Size Zero;
         public Size(double width, double height) { Width = width; Height = height; }
         public double Width { get; set; }
         public double Height { get; set; }
-        public bool IsZero => Width == 0 && Height == 0;
         public bool Equals(Size o) => Width == o.Width && Height == o.Height;
         public override bool Equals(object obj) => obj is Size s && Equals(s);
         public override int GetHashCode() => HashCode.Combine(Width, Height);
@@ -184,7 +146,6 @@ namespace Xamarin.Forms
 
     public struct Rectangle : IEquatable<Rectangle>
     {
-        public static Rectangle Zero = new Rectangle();
         public Rectangle(double x, double y, double width, double height) { X = x; Y = y; Width = width; Height = height; }
         public Rectangle(Point loc, Size sz) : this(loc.X, loc.Y, sz.Width, sz.Height) { }
         public double X { get; set; }
@@ -195,12 +156,8 @@ namespace Xamarin.Forms
         public double Left => X;
         public double Bottom => Y + Height;
         public double Right => X + Width;
-        public Point Location => new Point(X, Y);
         public Size Size => new Size(Width, Height);
         public Point Center => new Point(X + Width / 2, Y + Height / 2);
-        public bool IsEmpty => Width <= 0 || Height <= 0;
-        public bool Contains(Point pt) => pt.X >= X && pt.X < Right && pt.Y >= Y && pt.Y < Bottom;
-        public bool IntersectsWith(Rectangle r) => r.X < Right && X < r.Right && r.Y < Bottom && Y < r.Bottom;
         public bool Equals(Rectangle o) => X == o.X && Y == o.Y && Width == o.Width && Height == o.Height;
         public override bool Equals(object obj) => obj is Rectangle r && Equals(r);
         public override int GetHashCode() => HashCode.Combine(X, Y, Width, Height);
@@ -225,49 +182,39 @@ namespace Xamarin.Forms
         public static bool operator !=(CornerRadius a, CornerRadius b) => !a.Equals(b);
     }
 
-    [Flags] public enum FontAttributes { None = 0, Bold = 1, Italic = 2 }
+    [Flags] public enum FontAttributes { None = 0, Bold = 1 }
     public enum NamedSize { Default, Micro, Small, Medium, Large, Body, Header, Title, Subtitle, Caption }
     public enum TextAlignment { Start, Center, End }
-    public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, HeadTruncation, TailTruncation, MiddleTruncation }
-    public enum TextTransform { None, Default, Lowercase, Uppercase }
+    public enum LineBreakMode { NoWrap, WordWrap, CharacterWrap, TailTruncation, MiddleTruncation }
+    public enum TextTransform { None, Default, Uppercase }
     public enum TextType { Text, Html }
-    [Flags] public enum TextDecorations { None = 0, Underline = 1, Strikethrough = 2 }
+    [Flags] public enum TextDecorations { None = 0, Underline = 1 }
     public enum Aspect { AspectFit, AspectFill, Fill }
     public enum StackOrientation { Vertical, Horizontal }
-    public enum ScrollOrientation { Vertical, Horizontal, Both, Neither }
+    public enum ScrollOrientation { Vertical, Horizontal, Both }
     public enum ScrollBarVisibility { Default, Always, Never }
     public enum ScrollToPosition { MakeVisible, Start, Center, End }
     public enum SeparatorVisibility { Default, None }
     public enum ListViewSelectionMode { None, Single }
-    public enum ListViewCachingStrategy { RetainElement = 0, RecycleElement = 1, RecycleElementAndDataTemplate = 3 }
-    public enum SelectionMode { None, Single, Multiple }
+    public enum ListViewCachingStrategy { RetainElement = 0, RecycleElement = 1 }
+    public enum SelectionMode { None, Single }
     public enum ItemsLayoutOrientation { Vertical, Horizontal }
     public enum ItemSizingStrategy { MeasureAllItems, MeasureFirstItem }
     public enum EditorAutoSizeOption { Disabled, TextChanges }
     public enum ReturnType { Default, Done, Go, Next, Search, Send }
-    public enum ClearButtonVisibility { Never, WhileEditing }
-    public enum FlowDirection { MatchParent, LeftToRight, RightToLeft }
     public enum ToolbarItemOrder { Default, Primary, Secondary }
-    public enum TargetIdiom { Unsupported, Phone, Tablet, Desktop, TV, Watch }
-    public enum FlyoutLayoutBehavior { Default, SplitOnLandscape, Split, Popover, SplitOnPortrait }
-    public enum KeyboardFlags { None = 0, CapitalizeSentence = 1, Spellcheck = 2, Suggestions = 4, CapitalizeWord = 8, CapitalizeCharacter = 16, CapitalizeNone = 32, All = -1 }
-    public enum OSAppTheme { Unspecified, Light, Dark }
-    public enum WebNavigationEvent { Back = 1, Forward, NewPage, Refresh }
-    public enum WebNavigationResult { Success = 1, Cancel, Timeout, Failure }
+    public enum TargetIdiom { Phone, Tablet }
+    public enum FlyoutLayoutBehavior { Default, SplitOnLandscape, Split }
 
     public class Keyboard
     {
         readonly string _name;
         Keyboard(string name) { _name = name; }
         public static Keyboard Default { get; } = new Keyboard("Default");
-        public static Keyboard Plain { get; } = new Keyboard("Plain");
-        public static Keyboard Chat { get; } = new Keyboard("Chat");
         public static Keyboard Email { get; } = new Keyboard("Email");
         public static Keyboard Numeric { get; } = new Keyboard("Numeric");
         public static Keyboard Telephone { get; } = new Keyboard("Telephone");
         public static Keyboard Text { get; } = new Keyboard("Text");
-        public static Keyboard Url { get; } = new Keyboard("Url");
-        public static Keyboard Create(KeyboardFlags flags) => new Keyboard("Custom:" + flags);
         public override string ToString() => _name;
     }
 
@@ -280,10 +227,6 @@ namespace Xamarin.Forms
         public static readonly Easing Linear = new Easing(x => x);
         public static readonly Easing SinOut = new Easing(x => Math.Sin(x * Math.PI * 0.5));
         public static readonly Easing SinIn = new Easing(x => 1.0 - Math.Cos(x * Math.PI * 0.5));
-        public static readonly Easing SinInOut = new Easing(x => -Math.Cos(Math.PI * x) / 2.0 + 0.5);
-        public static readonly Easing CubicIn = new Easing(x => x * x * x);
-        public static readonly Easing CubicOut = new Easing(x => Math.Pow(x - 1.0, 3.0) + 1.0);
-        public static readonly Easing CubicInOut = new Easing(x => x < 0.5f ? Math.Pow(x * 2.0, 3.0) / 2.0 : (Math.Pow((x - 1) * 2.0, 3.0) + 2.0) / 2.0);
         public static readonly Easing BounceOut = new Easing(p =>
         {
             if (p < 1 / 2.75f) return 7.5625f * p * p;
@@ -292,7 +235,5 @@ namespace Xamarin.Forms
             p -= 2.625f / 2.75f; return 7.5625f * p * p + .984375f;
         });
         public static readonly Easing BounceIn = new Easing(p => 1.0f - BounceOut.Ease(1 - p));
-        public static readonly Easing SpringIn = new Easing(x => x * x * ((1.70158f + 1) * x - 1.70158f));
-        public static readonly Easing SpringOut = new Easing(x => (x - 1) * (x - 1) * ((1.70158f + 1) * (x - 1) + 1.70158f) + 1);
     }
 }

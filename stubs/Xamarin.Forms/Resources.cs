@@ -25,8 +25,6 @@ namespace Xamarin.Forms
 
         internal ResourceDictionary Owner;
         public ICollection<ResourceDictionary> MergedDictionaries => _merged;
-        public Type MergedWith { get; set; }
-        public Uri Source { get; set; }
 
         IEnumerable<string> AllKeys() => _inner.Keys.Concat(_merged.SelectMany(m => m.AllKeys())).ToList();
 
@@ -58,7 +56,7 @@ namespace Xamarin.Forms
             Changed(key);
         }
 
-        public void Add(Style style) => Add(style.Class ?? style.TargetType.FullName, style);
+        public void Add(Style style) => Add(style.TargetType.FullName, style);
         public void Add(ResourceDictionary mergedResourceDictionary) => _merged.Add(mergedResourceDictionary);
 
         public bool ContainsKey(string key) => TryGetValue(key, out _);
@@ -88,9 +86,7 @@ namespace Xamarin.Forms
         public object CreateContent()
         {
             if (_load == null) throw new InvalidOperationException("Template has no content.");
-            var o = _load();
-            if (this is DataTemplate dt && o is BindableObject bo) dt.ApplyTo(bo);
-            return o;
+            return _load();
         }
     }
 
@@ -99,16 +95,6 @@ namespace Xamarin.Forms
         public DataTemplate() { }
         public DataTemplate(Type type) : base(type) { }
         public DataTemplate(Func<object> loadTemplate) : base(loadTemplate) { }
-        public IDictionary<BindableProperty, BindingBase> Bindings { get; } = new Dictionary<BindableProperty, BindingBase>();
-        public IDictionary<BindableProperty, object> Values { get; } = new Dictionary<BindableProperty, object>();
-        public void SetBinding(BindableProperty property, BindingBase binding) { Values.Remove(property); Bindings[property] = binding; }
-        public void SetValue(BindableProperty property, object value) { Bindings.Remove(property); Values[property] = value; }
-
-        internal void ApplyTo(BindableObject bo)
-        {
-            foreach (var kv in Values) bo.SetValue(kv.Key, kv.Value);
-            foreach (var kv in Bindings) bo.SetBinding(kv.Key, kv.Value);
-        }
     }
 
     public abstract class DataTemplateSelector : DataTemplate
@@ -122,16 +108,10 @@ namespace Xamarin.Forms
         protected abstract DataTemplate OnSelectTemplate(object item, BindableObject container);
     }
 
-    public static class DataTemplateExtensions
+    internal static class DataTemplateExtensions
     {
-        public static DataTemplate SelectDataTemplate(this DataTemplate self, object item, BindableObject container)
-            => self is DataTemplateSelector sel ? sel.SelectTemplate(item, container) : self;
-
         internal static object CreateFor(this DataTemplate self, object item, BindableObject container)
-        {
-            var t = self?.SelectDataTemplate(item, container);
-            return t?.CreateContent();
-        }
+            => (self is DataTemplateSelector sel ? sel.SelectTemplate(item, container) : self)?.CreateContent();
     }
 
     public class Command : ICommand

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Forms: Application, Device, DependencyService, MessagingCenter, OnPlatform/OnIdiom and the export attributes.
+// Stand-in for Xamarin.Forms: Application, Device, DependencyService, MessagingCenter, OnPlatform and the export attributes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,7 +29,6 @@ namespace Xamarin.Forms
             set
             {
                 if (_resources == value) return;
-                OnPropertyChanging();
                 var old = _resources;
                 _resources = value;
                 foreach (var k in (old?.Keys ?? Enumerable.Empty<string>()).Concat(value?.Keys ?? Enumerable.Empty<string>()).ToList()) ResourceChanged(k);
@@ -45,7 +44,6 @@ namespace Xamarin.Forms
             {
                 if (value == null) throw new ArgumentNullException(nameof(value));
                 if (_mainPage == value) return;
-                OnPropertyChanging();
                 for (int i = Modals.Count - 1; i >= 0; i--) { Modals[i].SendDisappearing(); if (Modals[i].Parent == this) Modals[i].Parent = null; }
                 Modals.Clear();
                 var old = _mainPage;
@@ -72,23 +70,12 @@ namespace Xamarin.Forms
     {
         public const string iOS = "iOS";
         public const string Android = "Android";
-        public const string UWP = "UWP";
         public const string macOS = "macOS";
-        public const string GTK = "GTK";
-        public const string Tizen = "Tizen";
-        public const string WPF = "WPF";
 
         public static string RuntimePlatform => Android;
         public static TargetIdiom Idiom { get; set; } = TargetIdiom.Phone;
-        public static FlowDirection FlowDirection { get; set; } = FlowDirection.LeftToRight;
-        public static bool IsInvokeRequired => false;
 
         public static void BeginInvokeOnMainThread(Action action) => action();
-
-        public static Task InvokeOnMainThreadAsync(Action action) { action(); return Task.CompletedTask; }
-        public static Task<T> InvokeOnMainThreadAsync<T>(Func<T> func) => Task.FromResult(func());
-        public static Task InvokeOnMainThreadAsync(Func<Task> funcTask) => funcTask();
-        public static Task<T> InvokeOnMainThreadAsync<T>(Func<Task<T>> funcTask) => funcTask();
 
         public static void StartTimer(TimeSpan interval, Func<bool> callback)
         {
@@ -124,8 +111,6 @@ namespace Xamarin.Forms
                 default: return 14;
             }
         }
-
-        public static void OpenUri(Uri uri) => Console.WriteLine("[OpenUri] " + uri);
     }
 
     public enum DependencyFetchTarget { GlobalInstance, NewInstance }
@@ -192,11 +177,6 @@ namespace Xamarin.Forms
         public static void Register<T, TImpl>() where T : class where TImpl : class, T
         {
             lock (s_lock) { s_map[typeof(T)] = typeof(TImpl); s_global.Remove(typeof(T)); }
-        }
-
-        public static void RegisterSingleton<T>(T instance) where T : class
-        {
-            lock (s_lock) { s_map[typeof(T)] = instance.GetType(); s_global[typeof(T)] = instance; }
         }
     }
 
@@ -274,70 +254,10 @@ namespace Xamarin.Forms
         void IMessagingCenter.Unsubscribe<TSender>(object subscriber, string message) => Remove(message, typeof(TSender), null, subscriber);
     }
 
-    [ContentProperty(nameof(Value))]
-    public class On
-    {
-        public IList<string> Platform { get; set; } = new List<string>();
-        public object Value { get; set; }
-    }
-
-    [ContentProperty(nameof(Platforms))]
     public class OnPlatform<T>
     {
-        T _android, _default;
-        bool _hasAndroid, _hasDefault;
-        public IList<On> Platforms { get; } = new List<On>();
-        public T Default { get => _default; set { _default = value; _hasDefault = true; } }
-        public T Android { get => _android; set { _android = value; _hasAndroid = true; } }
+        public T Android { get; set; }
         public T iOS { get; set; }
-        public T WinPhone { get; set; }
-
-        public static implicit operator T(OnPlatform<T> onPlatform)
-        {
-            foreach (var on in onPlatform.Platforms)
-                if (on.Platform != null && on.Platform.Any(p => string.Equals(p?.Trim(), Device.RuntimePlatform, StringComparison.OrdinalIgnoreCase)))
-                    return ValueConversion.To<T>(on.Value);
-            if (onPlatform._hasAndroid) return onPlatform._android;
-            return onPlatform._hasDefault ? onPlatform._default : default;
-        }
-    }
-
-    public class OnIdiom<T>
-    {
-        public T Phone { get; set; }
-        public T Tablet { get; set; }
-        public T Desktop { get; set; }
-        public T TV { get; set; }
-        public T Watch { get; set; }
-        public T Default { get; set; }
-
-        public static implicit operator T(OnIdiom<T> onIdiom)
-        {
-            switch (Device.Idiom)
-            {
-                case TargetIdiom.Phone: return onIdiom.Phone;
-                case TargetIdiom.Tablet: return onIdiom.Tablet;
-                case TargetIdiom.Desktop: return onIdiom.Desktop;
-                case TargetIdiom.TV: return onIdiom.TV;
-                case TargetIdiom.Watch: return onIdiom.Watch;
-                default: return onIdiom.Default;
-            }
-        }
-    }
-
-    internal static class ValueConversion
-    {
-        internal static T To<T>(object value)
-        {
-            if (value is T t) return t;
-            if (value is string s && typeof(T) != typeof(string))
-            {
-                var conv = typeof(ValueConversion).Assembly.GetTypes().FirstOrDefault(x => !x.IsAbstract
-                    && (x.Name == typeof(T).Name + "TypeConverter" || x.Name == typeof(T).Name + "Converter") && x.GetMethod("ConvertFromInvariantString") != null);
-                if (conv != null) return (T)conv.GetMethod("ConvertFromInvariantString").Invoke(Activator.CreateInstance(conv), new object[] { s });
-            }
-            object o = value;
-            return BindableProperty.TryConvert(ref o, typeof(T)) ? (T)o : default;
-        }
+        public static implicit operator T(OnPlatform<T> onPlatform) => onPlatform.Android;
     }
 }

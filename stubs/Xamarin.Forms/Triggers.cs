@@ -1,8 +1,7 @@
-// Stand-in for Xamarin.Forms: behaviors, triggers (Trigger, DataTrigger, MultiTrigger), trigger actions and effects.
+// Stand-in for Xamarin.Forms: behaviors, triggers (DataTrigger, MultiTrigger), trigger actions and effects.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 
@@ -48,18 +47,8 @@ namespace Xamarin.Forms
         protected virtual void OnDetachingFrom(T bindable) { }
     }
 
-    public abstract class TriggerAction
+    public abstract class TriggerAction<T> where T : BindableObject
     {
-        protected internal TriggerAction(Type associatedType) { AssociatedType = associatedType; }
-        protected Type AssociatedType { get; }
-        protected abstract void Invoke(object sender);
-        internal void DoInvoke(object sender) => Invoke(sender);
-    }
-
-    public abstract class TriggerAction<T> : TriggerAction where T : BindableObject
-    {
-        protected TriggerAction() : base(typeof(T)) { }
-        protected override void Invoke(object sender) => Invoke((T)sender);
         protected abstract void Invoke(T sender);
     }
 
@@ -95,38 +84,16 @@ namespace Xamarin.Forms
         internal override void Detach(BindableObject target) { _watchers.Remove(target); target.RemoveBinding(_hidden); }
     }
 
-    public sealed class PropertyCondition : Condition
-    {
-        readonly Dictionary<BindableObject, PropertyChangedEventHandler> _watchers = new Dictionary<BindableObject, PropertyChangedEventHandler>();
-        public BindableProperty Property { get; set; }
-        public object Value { get; set; }
-        internal override bool Evaluate(BindableObject target) => Property != null && Matches(target.GetValue(Property), Value);
-        internal override void Attach(BindableObject target, Action changed)
-        {
-            PropertyChangedEventHandler h = (s, e) => { if (e.PropertyName == Property?.PropertyName) changed(); };
-            _watchers[target] = h;
-            target.PropertyChanged += h;
-        }
-        internal override void Detach(BindableObject target)
-        {
-            if (_watchers.TryGetValue(target, out var h)) { target.PropertyChanged -= h; _watchers.Remove(target); }
-        }
-    }
-
     public abstract class TriggerBase : BindableObject, IAttachedObject
     {
         readonly HashSet<BindableObject> _active = new HashSet<BindableObject>();
         internal TriggerBase(Type targetType) { TargetType = targetType; }
         public Type TargetType { get; set; }
-        public bool IsSealed { get; private set; }
         public IList<Setter> Setters { get; } = new List<Setter>();
-        public IList<TriggerAction> EnterActions { get; } = new List<TriggerAction>();
-        public IList<TriggerAction> ExitActions { get; } = new List<TriggerAction>();
         internal virtual IEnumerable<Condition> AllConditions => Enumerable.Empty<Condition>();
 
         void IAttachedObject.AttachTo(BindableObject bindable)
         {
-            IsSealed = true;
             foreach (var c in AllConditions) c.Attach(bindable, () => Reevaluate(bindable));
             Reevaluate(bindable);
         }
@@ -146,26 +113,13 @@ namespace Xamarin.Forms
             {
                 _active.Add(target);
                 foreach (var s in Setters) s.Apply(target, false, this);
-                foreach (var a in EnterActions) a.DoInvoke(target);
             }
             else
             {
                 _active.Remove(target);
                 foreach (var s in Setters) s.Unapply(target, false, this);
-                foreach (var a in ExitActions) a.DoInvoke(target);
             }
         }
-    }
-
-    [ContentProperty(nameof(Setters))]
-    public sealed class Trigger : TriggerBase
-    {
-        readonly PropertyCondition _cond = new PropertyCondition();
-        public Trigger() : base(null) { }
-        public Trigger(Type targetType) : base(targetType) { }
-        public BindableProperty Property { get => _cond.Property; set => _cond.Property = value; }
-        public object Value { get => _cond.Value; set => _cond.Value = value; }
-        internal override IEnumerable<Condition> AllConditions => new[] { _cond };
     }
 
     [ContentProperty(nameof(Setters))]
@@ -210,13 +164,12 @@ namespace Xamarin.Forms
     {
         internal Effect() { }
         public Element Element { get; internal set; }
-        public bool IsAttached { get; private set; }
         public string ResolveId { get; internal set; }
         protected abstract void OnAttached();
         protected abstract void OnDetached();
 
-        internal virtual void Attach(Element element) { Element = element; IsAttached = true; }
-        internal virtual void Detach() { IsAttached = false; Element = null; }
+        internal virtual void Attach(Element element) { Element = element; }
+        internal virtual void Detach() { Element = null; }
 
         public static Effect Resolve(string name)
         {
@@ -245,9 +198,7 @@ namespace Xamarin.Forms
 
     public abstract class PlatformEffect<TContainer, TControl> : Effect where TContainer : class where TControl : class
     {
-        public TContainer Container { get; set; }
         public TControl Control { get; set; }
-        protected virtual void OnElementPropertyChanged(PropertyChangedEventArgs args) { }
     }
 
     [AttributeUsage(AttributeTargets.Assembly)]

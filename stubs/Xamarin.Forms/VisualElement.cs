@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Collections.Specialized;
 using System.Linq;
 using System.Windows.Input;
 
@@ -10,9 +9,8 @@ namespace Xamarin.Forms
 {
     public class FocusEventArgs : EventArgs
     {
-        public FocusEventArgs(VisualElement visualElement, bool isFocused) { VisualElement = visualElement; IsFocused = isFocused; }
+        public FocusEventArgs(VisualElement visualElement) { VisualElement = visualElement; }
         public VisualElement VisualElement { get; }
-        public bool IsFocused { get; }
     }
 
     public interface IVisual { }
@@ -31,8 +29,6 @@ namespace Xamarin.Forms
         public static readonly BindableProperty NavigationProperty = BindableProperty.Create(nameof(Navigation), typeof(INavigation), typeof(NavigableElement),
             defaultValueCreator: b => new NavigationProxy((NavigableElement)b));
         public Style Style { get => (Style)GetValue(StyleProperty); set => SetValue(StyleProperty, value); }
-        public IList<string> StyleClass { get; set; } = new List<string>();
-        public IList<string> @class { get => StyleClass; set => StyleClass = value; }
         public INavigation Navigation { get => (INavigation)GetValue(NavigationProperty); internal set => SetInternal(NavigationProperty, value); }
         internal override Style ExplicitStyle => Style;
     }
@@ -49,17 +45,14 @@ namespace Xamarin.Forms
         public static readonly BindableProperty MinimumHeightRequestProperty = BindableProperty.Create(nameof(MinimumHeightRequest), typeof(double), typeof(VisualElement), -1d);
         public static readonly BindableProperty BackgroundColorProperty = BindableProperty.Create(nameof(BackgroundColor), typeof(Color), typeof(VisualElement), Color.Default);
         public static readonly BindableProperty InputTransparentProperty = BindableProperty.Create(nameof(InputTransparent), typeof(bool), typeof(VisualElement), false);
-        public static readonly BindablePropertyKey IsFocusedPropertyKey = BindableProperty.CreateReadOnly(nameof(IsFocused), typeof(bool), typeof(VisualElement), false,
+        public static readonly BindablePropertyKey IsFocusedPropertyKey = BindableProperty.CreateReadOnly("IsFocused", typeof(bool), typeof(VisualElement), false,
             propertyChanged: (b, o, n) => ((VisualElement)b).OnFocusChanged((bool)n));
-        public static readonly BindableProperty IsFocusedProperty = IsFocusedPropertyKey.BindableProperty;
         public static readonly BindableProperty ScaleProperty = BindableProperty.Create(nameof(Scale), typeof(double), typeof(VisualElement), 1d);
-        public static readonly BindableProperty ScaleXProperty = BindableProperty.Create(nameof(ScaleX), typeof(double), typeof(VisualElement), 1d);
         public static readonly BindableProperty ScaleYProperty = BindableProperty.Create(nameof(ScaleY), typeof(double), typeof(VisualElement), 1d);
         public static readonly BindableProperty RotationProperty = BindableProperty.Create(nameof(Rotation), typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty TranslationXProperty = BindableProperty.Create(nameof(TranslationX), typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty TranslationYProperty = BindableProperty.Create(nameof(TranslationY), typeof(double), typeof(VisualElement), 0d);
         public static readonly BindableProperty VisualProperty = BindableProperty.Create(nameof(Visual), typeof(IVisual), typeof(VisualElement), VisualMarker.MatchParent);
-        public static readonly BindableProperty FlowDirectionProperty = BindableProperty.Create(nameof(FlowDirection), typeof(FlowDirection), typeof(VisualElement), FlowDirection.MatchParent);
         static readonly BindablePropertyKey XPropertyKey = BindableProperty.CreateReadOnly(nameof(X), typeof(double), typeof(VisualElement), 0d);
         static readonly BindablePropertyKey YPropertyKey = BindableProperty.CreateReadOnly(nameof(Y), typeof(double), typeof(VisualElement), 0d);
         static readonly BindablePropertyKey WidthPropertyKey = BindableProperty.CreateReadOnly(nameof(Width), typeof(double), typeof(VisualElement), -1d);
@@ -82,15 +75,12 @@ namespace Xamarin.Forms
         public double MinimumHeightRequest { get => (double)GetValue(MinimumHeightRequestProperty); set => SetValue(MinimumHeightRequestProperty, value); }
         public Color BackgroundColor { get => (Color)GetValue(BackgroundColorProperty); set => SetValue(BackgroundColorProperty, value); }
         public bool InputTransparent { get => (bool)GetValue(InputTransparentProperty); set => SetValue(InputTransparentProperty, value); }
-        public bool IsFocused => (bool)GetValue(IsFocusedProperty);
         public double Scale { get => (double)GetValue(ScaleProperty); set => SetValue(ScaleProperty, value); }
-        public double ScaleX { get => (double)GetValue(ScaleXProperty); set => SetValue(ScaleXProperty, value); }
         public double ScaleY { get => (double)GetValue(ScaleYProperty); set => SetValue(ScaleYProperty, value); }
         public double Rotation { get => (double)GetValue(RotationProperty); set => SetValue(RotationProperty, value); }
         public double TranslationX { get => (double)GetValue(TranslationXProperty); set => SetValue(TranslationXProperty, value); }
         public double TranslationY { get => (double)GetValue(TranslationYProperty); set => SetValue(TranslationYProperty, value); }
         public IVisual Visual { get => (IVisual)GetValue(VisualProperty); set => SetValue(VisualProperty, value); }
-        public FlowDirection FlowDirection { get => (FlowDirection)GetValue(FlowDirectionProperty); set => SetValue(FlowDirectionProperty, value); }
         public double X => (double)GetValue(XProperty);
         public double Y => (double)GetValue(YProperty);
         public double Width => (double)GetValue(WidthProperty);
@@ -99,7 +89,6 @@ namespace Xamarin.Forms
 
         public event EventHandler<FocusEventArgs> Focused;
         public event EventHandler<FocusEventArgs> Unfocused;
-        public event EventHandler SizeChanged;
 
         public IList<Behavior> Behaviors => _behaviors ??= new AttachedCollection<Behavior>(this);
         public IList<TriggerBase> Triggers => _triggers ??= new TriggerCollection(this);
@@ -111,7 +100,6 @@ namespace Xamarin.Forms
             set
             {
                 if (_resources == value) return;
-                OnPropertyChanging();
                 var old = _resources;
                 _resources = value;
                 foreach (var k in (old?.Keys ?? Enumerable.Empty<string>()).Concat(value?.Keys ?? Enumerable.Empty<string>()).ToList()) ResourceChanged(k);
@@ -127,13 +115,9 @@ namespace Xamarin.Forms
 
         public void Layout(Rectangle bounds)
         {
-            bool sized = bounds.Width != Width || bounds.Height != Height;
             SetValue(XPropertyKey, bounds.X); SetValue(YPropertyKey, bounds.Y);
             SetValue(WidthPropertyKey, bounds.Width); SetValue(HeightPropertyKey, bounds.Height);
-            if (sized) { OnSizeAllocated(bounds.Width, bounds.Height); SizeChanged?.Invoke(this, EventArgs.Empty); }
         }
-
-        protected virtual void OnSizeAllocated(double width, double height) { }
 
         public bool Focus()
         {
@@ -142,12 +126,10 @@ namespace Xamarin.Forms
             return true;
         }
 
-        public void Unfocus() => SetValue(IsFocusedPropertyKey, false);
-
         void OnFocusChanged(bool focused)
         {
-            if (focused) Focused?.Invoke(this, new FocusEventArgs(this, true));
-            else Unfocused?.Invoke(this, new FocusEventArgs(this, false));
+            if (focused) Focused?.Invoke(this, new FocusEventArgs(this));
+            else Unfocused?.Invoke(this, new FocusEventArgs(this));
         }
 
     }
@@ -207,13 +189,7 @@ namespace Xamarin.Forms
             _tappedCallback?.Invoke(sender);
             var cmd = Command;
             if (cmd != null && cmd.CanExecute(CommandParameter)) cmd.Execute(CommandParameter);
-            Tapped?.Invoke(sender, new TappedEventArgs(CommandParameter));
+            Tapped?.Invoke(sender, EventArgs.Empty);
         }
-    }
-
-    public class TappedEventArgs : EventArgs
-    {
-        public TappedEventArgs(object parameter) { Parameter = parameter; }
-        public object Parameter { get; }
     }
 }

@@ -20,11 +20,7 @@ namespace MediaManager.Media
         TimeSpan Duration { get; }
     }
 
-    public class MediaItemEventArgs : EventArgs
-    {
-        public MediaItemEventArgs(IMediaItem mediaItem) { MediaItem = mediaItem; }
-        public IMediaItem MediaItem { get; }
-    }
+    public class MediaItemEventArgs : EventArgs { }
 }
 
 namespace MediaManager.Playback
@@ -137,7 +133,7 @@ namespace MediaManager
                 if (run != _run || State != MediaPlayerState.Playing) return;
                 SeekTo(Duration);
                 SetState(MediaPlayerState.Stopped);
-                MediaItemFinished?.Invoke(this, new MediaItemEventArgs(_item));
+                MediaItemFinished?.Invoke(this, new MediaItemEventArgs());
             }
 
             void SetState(MediaPlayerState state)

@@ -33,9 +33,8 @@ namespace Plugin.Media.Abstractions
 
     public sealed class MediaFile : IDisposable
     {
-        public MediaFile(string path, string albumPath = null) { Path = path; AlbumPath = albumPath; }
+        public MediaFile(string path) { Path = path; }
         public string Path { get; }
-        public string AlbumPath { get; set; }
         public Stream GetStream() => File.OpenRead(Path);
         public void Dispose() { }
     }
@@ -70,7 +69,7 @@ namespace Plugin.Media
                 if (source == null) return Task.FromResult<MediaFile>(null);
                 var name = string.IsNullOrEmpty(options?.Name) ? $"IMG_{DateTime.Now:yyyyMMdd_HHmmss}{Path.GetExtension(source)}" : options.Name;
                 var path = CopyInto(Path.Combine(FileSystem.AppDataDirectory, "Pictures", options?.Directory ?? ""), name, source);
-                return Task.FromResult(new MediaFile(path, options?.SaveToAlbum == true ? path : null));
+                return Task.FromResult(new MediaFile(path));
             }
 
             public Task<MediaFile> PickPhotoAsync(PickMediaOptions options = null)

@@ -45,12 +45,11 @@ namespace Xamarin.CommunityToolkit.Behaviors
     {
         public static readonly BindableProperty MaskProperty = BindableProperty.Create(nameof(Mask), typeof(string), typeof(MaskedBehavior), null,
             propertyChanged: (b, o, n) => ((MaskedBehavior)b).ApplyMask());
-        public static readonly BindableProperty UnMaskedCharacterProperty = BindableProperty.Create(nameof(UnMaskedCharacter), typeof(char), typeof(MaskedBehavior), 'X');
 
         InputView _view;
 
         public string Mask { get => (string)GetValue(MaskProperty); set => SetValue(MaskProperty, value); }
-        public char UnMaskedCharacter { get => (char)GetValue(UnMaskedCharacterProperty); set => SetValue(UnMaskedCharacterProperty, value); }
+        const char UnMaskedCharacter = 'X';
 
         protected override void OnAttachedTo(InputView bindable)
         {

@@ -9,10 +9,8 @@ namespace Xamarin.Essentials
     {
         static Assembly App => AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == "SafetyProduct") ?? Assembly.GetEntryAssembly();
         public static string Name => App?.GetName().Name;
-        public static string PackageName => "com.safetyproduct.app";
         public static Version Version => App?.GetName().Version ?? new Version(1, 0, 0, 0);
         public static string VersionString => Version.ToString(3);
-        public static string BuildString => Math.Max(Version.Revision, 0).ToString();
         public static void ShowSettingsUI() => Console.WriteLine("[settings] open app settings");
     }
 
@@ -24,25 +22,12 @@ namespace Xamarin.Essentials
         public override string ToString() => Name;
     }
 
-    public readonly record struct DeviceIdiom(string Name)
-    {
-        public static DeviceIdiom Phone { get; } = new DeviceIdiom("Phone");
-        public static DeviceIdiom Tablet { get; } = new DeviceIdiom("Tablet");
-        public override string ToString() => Name;
-    }
-
-    public enum DeviceType { Unknown, Physical, Virtual }
-
     public static class DeviceInfo
     {
         public static DevicePlatform Platform => DevicePlatform.Android;
         public static Version Version => new Version(13, 0);
         public static string VersionString => "13";
-        public static string Model => "Pixel 6";
-        public static string Manufacturer => "Google";
         public static string Name => "Pixel 6";
-        public static DeviceIdiom Idiom => DeviceIdiom.Phone;
-        public static DeviceType DeviceType => DeviceType.Physical;
     }
 
     public enum DisplayOrientation { Unknown, Portrait, Landscape }
@@ -66,7 +51,6 @@ namespace Xamarin.Essentials
 
     public static class MainThread
     {
-        public static bool IsMainThread => true;
         public static void BeginInvokeOnMainThread(Action action) => action();
     }
 
@@ -79,15 +63,8 @@ namespace Xamarin.Essentials
 
     public enum NetworkAccess { Unknown, None, Local, ConstrainedInternet, Internet }
 
-    public class ConnectivityChangedEventArgs : EventArgs
-    {
-        public ConnectivityChangedEventArgs(NetworkAccess access) { NetworkAccess = access; }
-        public NetworkAccess NetworkAccess { get; }
-    }
-
     public static class Connectivity
     {
         public static NetworkAccess NetworkAccess => Environment.GetEnvironmentVariable("SAFETYPRODUCT_OFFLINE") == "1" ? NetworkAccess.None : NetworkAccess.Internet;
-        public static event EventHandler<ConnectivityChangedEventArgs> ConnectivityChanged { add { } remove { } }
     }
 }

@@ -36,14 +36,6 @@ namespace Xamarin.Essentials
         public FileBase(string fullPath) { FullPath = fullPath; FileName = Path.GetFileName(fullPath); }
         public string FullPath { get; }
         public string FileName { get; set; }
-        public string ContentType => Path.GetExtension(FullPath).ToLowerInvariant() switch
-        {
-            ".jpg" or ".jpeg" => "image/jpeg",
-            ".png" => "image/png",
-            ".pdf" => "application/pdf",
-            ".txt" => "text/plain",
-            _ => "application/octet-stream"
-        };
         public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(FullPath));
     }
 
@@ -80,10 +72,9 @@ namespace Xamarin.Essentials
 
     public class Location
     {
-        public Location(double latitude, double longitude) { Latitude = latitude; Longitude = longitude; Timestamp = DateTimeOffset.UtcNow; }
+        public Location(double latitude, double longitude) { Latitude = latitude; Longitude = longitude; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
-        public DateTimeOffset Timestamp { get; set; }
     }
 
     public static class Geolocation

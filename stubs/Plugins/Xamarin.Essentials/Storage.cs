@@ -1,8 +1,6 @@
 // Stand-in for Xamarin.Essentials: FileSystem folders under $SAFETYPRODUCT_DATA, Preferences and SecureStorage kept in JSON files there.
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -43,9 +41,7 @@ namespace Xamarin.Essentials
     {
         static readonly JsonStore Store = new JsonStore("preferences.json");
 
-        public static bool ContainsKey(string key) => Store.Read(o => o.ContainsKey(key));
         public static void Remove(string key) => Store.Write(o => o.Remove(key));
-        public static void Clear() => Store.Write(o => o.RemoveAll());
 
         public static string Get(string key, string defaultValue) => Get<string>(key, defaultValue);
         public static bool Get(string key, bool defaultValue) => Get<bool>(key, defaultValue);
@@ -74,19 +70,11 @@ namespace Xamarin.Essentials
     {
         static readonly JsonStore Store = new JsonStore("securestorage.json");
 
-        public static Task<string> GetAsync(string key) => Task.FromResult(Store.Read(o => (string)o[key]));
-        public static Task SetAsync(string key, string value)
-        {
-            if (value == null) throw new ArgumentNullException(nameof(value));
-            Store.Write(o => o[key] = value);
-            return Task.CompletedTask;
-        }
         public static bool Remove(string key)
         {
             bool removed = false;
             Store.Write(o => removed = o.Remove(key));
             return removed;
         }
-        public static void RemoveAll() => Store.Write(o => o.RemoveAll());
     }
 }
