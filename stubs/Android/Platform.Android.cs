@@ -33,17 +33,10 @@ namespace Xamarin.Forms.Platform.Android
 
     public class FormsAppCompatActivity : global::Android.App.Activity
     {
-        public static FormsAppCompatActivity Current { get; private set; }
-        public static Application LoadedApplication { get; private set; }
-
-        // The page on screen: the top modal page, else the application's MainPage.
-        public static Page ShownPage => LoadedApplication == null ? null : LoadedApplication.ModalStack.LastOrDefault() ?? LoadedApplication.MainPage;
-
         protected void LoadApplication(Application application)
         {
             if (!Forms.IsInitialized) throw new InvalidOperationException("Call Forms.Init() before LoadApplication()");
-            Current = this;
-            Application.Current = LoadedApplication = application ?? throw new ArgumentNullException(nameof(application));
+            Application.Current = application ?? throw new ArgumentNullException(nameof(application));
             application.SendStart();
         }
     }

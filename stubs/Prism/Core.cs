@@ -1,9 +1,8 @@
-// Stand-in for Prism.Core (Prism.Mvvm, Prism.Events; Prism.Commands only as an imported namespace) and Prism.Forms' ViewModelLocator, IPageLifecycleAware, IPageDialogService.
+// Stand-in for Prism.Core (Prism.Mvvm, Prism.Events; Prism.Commands only as an imported namespace) and Prism.Forms' ViewModelLocator, IPageLifecycleAware; Prism.Services only as an imported namespace.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using System.Threading.Tasks;
 using Xamarin.Forms;
 
 namespace Prism.Mvvm
@@ -107,8 +106,5 @@ namespace Prism.AppModel
 
 namespace Prism.Services
 {
-    public interface IPageDialogService
-    {
-        Task DisplayAlertAsync(string title, string message, string cancelButton);
-    }
+    static class NamespaceAnchor { }
 }

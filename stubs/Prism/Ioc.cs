@@ -25,7 +25,6 @@ namespace Prism.Ioc
         void RegisterSingleton(Type from, Type to);
         void Register(Type from, Type to);
         void Register(Type from, Type to, string name);
-        bool IsRegistered(Type type);
         bool IsRegistered(Type type, string name);
     }
 
@@ -43,17 +42,8 @@ namespace Prism.Ioc
         public static void RegisterSingleton<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom => registry.RegisterSingleton(typeof(TFrom), typeof(TTo));
         public static void RegisterSingleton<T>(this IContainerRegistry registry) => registry.RegisterSingleton(typeof(T), typeof(T));
         public static void Register<TFrom, TTo>(this IContainerRegistry registry) where TTo : TFrom => registry.Register(typeof(TFrom), typeof(TTo));
-        public static void Register<T>(this IContainerRegistry registry) => registry.Register(typeof(T), typeof(T));
 
         public static void RegisterForNavigation(this IContainerRegistry registry, Type viewType, string name) => registry.Register(typeof(object), viewType, name);
-        public static void RegisterForNavigation<TView>(this IContainerRegistry registry, string name = null) where TView : Page
-            => registry.RegisterForNavigation(typeof(TView), name ?? typeof(TView).Name);
-
-        public static void RegisterForNavigation<TView, TViewModel>(this IContainerRegistry registry, string name = null) where TView : Page where TViewModel : class
-        {
-            registry.RegisterForNavigation<TView>(name);
-            ViewModelLocationProvider.Register<TView, TViewModel>();
-        }
     }
 }
 
@@ -131,7 +121,6 @@ namespace Prism.Unity
         // Unity takes the longest constructor it can fill; a page with a parameterless one (e.g. NavigationPage) is built with that.
         static InjectionMember[] PageConstructor(Type type)
             => typeof(Page).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null ? new InjectionMember[] { new InjectionConstructor() } : new InjectionMember[0];
-        public bool IsRegistered(Type type) => Instance.IsRegistered(type);
         public bool IsRegistered(Type type, string name) => Instance.IsRegistered(type, name);
     }
 }

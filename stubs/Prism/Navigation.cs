@@ -18,7 +18,6 @@ namespace Prism.Common
 
         public object this[string key] => _entries.FirstOrDefault(e => e.Key == key).Value;
         public int Count => _entries.Count;
-        public IEnumerable<string> Keys => _entries.Select(e => e.Key);
         public void Add(string key, object value) => _entries.Add(new KeyValuePair<string, object>(key, value));
         public bool ContainsKey(string key) => _entries.Any(e => e.Key == key);
         public T GetValue<T>(string key) => TryGetValue(key, out T value) ? value : default;
@@ -72,7 +71,6 @@ namespace Prism.Navigation
     {
         object this[string key] { get; }
         int Count { get; }
-        IEnumerable<string> Keys { get; }
         void Add(string key, object value);
         bool ContainsKey(string key);
         T GetValue<T>(string key);

@@ -21,7 +21,7 @@ namespace SafetyProduct.Server
 {
     public static partial class BackendServer
     {
-        static readonly string[] Anonymous = { "/APIMobileVersion/", "/files/", "/File/DownloadAudio", "/elearning/" };
+        static readonly string[] Anonymous = { "/APIMobileVersion/", "/files/", "/File/DownloadAudio" };
         static readonly JsonNodeOptions NodeOptions = new() { PropertyNameCaseInsensitive = true };
 
         public static State State { get; private set; }
@@ -60,7 +60,6 @@ namespace SafetyProduct.Server
                 ? Results.File(f.Content, Mime(f.FileType), f.FileName) : Results.NotFound());
             app.MapGet("/File/DownloadAudio", (int fileId) => state.Files.FirstOrDefault(f => f.Id == fileId) is { } f
                 ? Results.File(f.Content, Mime(f.FileType), f.FileName) : Results.NotFound());
-            app.MapGet("/elearning/{id:int}", (int id) => Results.Content($"<html><body>E-learning course for credential assignment {id}</body></html>", "text/html"));
             return app;
         }
 

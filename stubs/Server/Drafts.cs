@@ -1,4 +1,4 @@
-// Stand-in for the app's REST backend: report drafts (the app's IDraftService has no known URLs; these are this backend's own).
+// Stand-in for the app's REST backend: report drafts (the URLs the app's DraftService calls).
 using System;
 using System.Linq;
 using Microsoft.AspNetCore.Builder;
@@ -16,16 +16,16 @@ namespace SafetyProduct.Server
                 .Select(d => new
                 {
                     d.Id, ReportTypeId = d.Data.Int("Type"), DraftData = d.Data.ToJsonString(), CreatedDate = d.Created, ModifiedDate = d.Modified,
-                    Description = DescriptionKeys.Select(k => d.Data.Str(k)).FirstOrDefault(v => !string.IsNullOrWhiteSpace(v))
+                    Description = DescriptionOf(d.Data)
                 })));
 
             app.MapGet("/api/DraftsApi/{id:int}", (HttpContext c, int id) => Mine(c, id) is { } d ? Results.Json(d.Data) : NotFound("The draft"));
 
-            app.MapPost("/api/DraftsApi", async (HttpContext c, int? id) =>
+            app.MapPost("/api/DraftsApi", async (HttpContext c) =>
             {
                 var b = await Body(c.Request);
                 if (b == null || b.Count == 0) return Bad("The draft is empty or not JSON.");
-                var existingId = id ?? b.Int("ReportDraftId") ?? b.Int("Id");
+                var existingId = b.Int("ReportDraftId");
                 var d = Mine(c, existingId);
                 if (existingId is > 0 && d == null) return NotFound("The draft");
                 if (d == null) s.Drafts.Add(d = new Draft { Id = s.NewId(), UserName = U(c).UserName, Created = DateTime.UtcNow });
@@ -40,11 +40,6 @@ namespace SafetyProduct.Server
                 s.Drafts.Remove(d);
                 return Results.Json(true);
             });
-
-            app.MapGet("/api/DraftsApi/audio/{fileId:int}", (HttpContext c, int fileId) =>
-                s.Files.FirstOrDefault(f => f.Id == fileId && f.Kind == "audio" && f.UserName == U(c).UserName) is { } f
-                    ? Results.Json(new { f.Id, AudioStorageURL = FileUrl(c, f.Id), ContentAsBase64 = Convert.ToBase64String(f.Content), Type = "." + f.FileType })
-                    : NotFound("The audio file"));
         }
     }
 }

@@ -62,7 +62,7 @@ namespace SafetyProduct.Server
                     {
                         r.Id, ReportDate = new DateTimeOffset(r.Submitted), ReportType = TypeName(s, r.Type),
                         Classification = r.Data.Bool("IsEmergency") == true ? "Emergency" : r.Data.Str("Classification") ?? TypeName(s, r.Type),
-                        Facility = s.Facility(r.Data.Int("FacilityId"))?.Name, Location = LocationText(s, r), Description = DescriptionOf(r)
+                        Facility = s.Facility(r.Data.Int("FacilityId"))?.Name, Location = LocationText(s, r), Description = DescriptionOf(r.Data) ?? ""
                     })
                 });
             });
@@ -76,7 +76,7 @@ namespace SafetyProduct.Server
                 return Results.Json(new
                 {
                     LanguageId = u.LanguageId, IncidentId = r.Id, SummaryDate = new DateTimeOffset(r.Submitted),
-                    FacilityName = s.Facility(r.Data.Int("FacilityId"))?.Name, IncidentActivityDescription = DescriptionOf(r),
+                    FacilityName = s.Facility(r.Data.Int("FacilityId"))?.Name, IncidentActivityDescription = DescriptionOf(r.Data) ?? "",
                     InvestigationSummary = actions.Where(t => t.TaskTypeId == 3).Select(t => t.Title + (t.IsComplete ? ": " + t.Resolution : "")).ToList(),
                     PreventativeActions = actions.Where(t => t.TaskTypeId == 2).Select(t => new
                     {
@@ -91,7 +91,7 @@ namespace SafetyProduct.Server
 
         static string TypeName(State s, int type) => s.Company.ReportTypes.TryGetValue(type.ToString(), out var n) ? n : "Report";
 
-        static string DescriptionOf(Report r) => DescriptionKeys.Select(k => r.Data.Str(k)).FirstOrDefault(v => !string.IsNullOrWhiteSpace(v)) ?? "";
+        static string DescriptionOf(JsonObject data) => DescriptionKeys.Select(k => data.Str(k)).FirstOrDefault(v => !string.IsNullOrWhiteSpace(v));
 
         static string LocationText(State s, Report r) =>
             r.Data.Str("IncidentLocationDetail") ?? s.Location(r.Data.Int("FacilitiesLocationId"))?.Name ?? r.Data.Str("IncidentLocation");

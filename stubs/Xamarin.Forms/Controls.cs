@@ -123,12 +123,22 @@ namespace Xamarin.Forms
         public override string ToString() => string.Concat(Spans.Select(s => s.Text));
     }
 
-    internal static class CommandHelper
+    internal static class ButtonElement
     {
-        internal static void Changed(VisualElement owner, ICommand o, ICommand n, EventHandler handler)
+        internal static BindableProperty Command<T>() => P.Create<T>(nameof(Button.Command), typeof(ICommand), null, BindingMode.OneWay, (b, o, n) =>
         {
-            if (o != null) o.CanExecuteChanged -= handler;
-            if (n != null) n.CanExecuteChanged += handler;
+            var x = (VisualElement)b;
+            if (o is ICommand oc) oc.CanExecuteChanged -= x.OnCanExecuteChanged;
+            if (n is ICommand nc) nc.CanExecuteChanged += x.OnCanExecuteChanged;
+            x.OnCanExecuteChanged(null, null);
+        });
+        internal static BindableProperty CommandParameter<T>()
+            => P.Create<T>(nameof(Button.CommandParameter), typeof(object), null, BindingMode.OneWay, (b, o, n) => ((VisualElement)b).OnCanExecuteChanged(null, null));
+        internal static void SendClicked(VisualElement x, ICommand command, object parameter, EventHandler clicked)
+        {
+            if (!x.IsEnabled) return;
+            command?.Execute(parameter);
+            clicked?.Invoke(x, EventArgs.Empty);
         }
     }
 
@@ -139,10 +149,8 @@ namespace Xamarin.Forms
         public static readonly BindableProperty FontSizeProperty = P.Create<Button>(nameof(FontSize), typeof(double), 14d);
         public static readonly BindableProperty FontFamilyProperty = P.Create<Button>(nameof(FontFamily), typeof(string));
         public static readonly BindableProperty FontAttributesProperty = P.Create<Button>(nameof(FontAttributes), typeof(FontAttributes), FontAttributes.None);
-        public static readonly BindableProperty CommandProperty = P.Create<Button>(nameof(Command), typeof(ICommand), null, BindingMode.OneWay,
-            (b, o, n) => { var x = (Button)b; CommandHelper.Changed(x, (ICommand)o, (ICommand)n, x.OnCanExecuteChanged); x.RefreshIsEnabledProperty(); });
-        public static readonly BindableProperty CommandParameterProperty = P.Create<Button>(nameof(CommandParameter), typeof(object), null, BindingMode.OneWay,
-            (b, o, n) => ((Button)b).RefreshIsEnabledProperty());
+        public static readonly BindableProperty CommandProperty = ButtonElement.Command<Button>();
+        public static readonly BindableProperty CommandParameterProperty = ButtonElement.CommandParameter<Button>();
         public static readonly BindableProperty ImageSourceProperty = P.Create<Button>(nameof(ImageSource), typeof(ImageSource));
         public static readonly BindableProperty CornerRadiusProperty = P.Create<Button>(nameof(CornerRadius), typeof(int), -1);
         public static readonly BindableProperty BorderColorProperty = P.Create<Button>(nameof(BorderColor), typeof(Color), Color.Default);
@@ -164,24 +172,15 @@ namespace Xamarin.Forms
         public TextTransform TextTransform { get => (TextTransform)GetValue(TextTransformProperty); set => SetValue(TextTransformProperty, value); }
         public event EventHandler Clicked;
         protected override bool IsEnabledCore => Command?.CanExecute(CommandParameter) ?? true;
-        void OnCanExecuteChanged(object s, EventArgs e) => RefreshIsEnabledProperty();
-
-        public void SendClicked()
-        {
-            if (!IsEnabled) return;
-            Command?.Execute(CommandParameter);
-            Clicked?.Invoke(this, EventArgs.Empty);
-        }
+        public void SendClicked() => ButtonElement.SendClicked(this, Command, CommandParameter, Clicked);
     }
 
     public class ImageButton : View
     {
         public static readonly BindableProperty SourceProperty = P.Create<ImageButton>(nameof(Source), typeof(ImageSource));
         public static readonly BindableProperty AspectProperty = P.Create<ImageButton>(nameof(Aspect), typeof(Aspect), Aspect.AspectFit);
-        public static readonly BindableProperty CommandProperty = P.Create<ImageButton>(nameof(Command), typeof(ICommand), null, BindingMode.OneWay,
-            (b, o, n) => { var x = (ImageButton)b; CommandHelper.Changed(x, (ICommand)o, (ICommand)n, x.OnCanExecuteChanged); x.RefreshIsEnabledProperty(); });
-        public static readonly BindableProperty CommandParameterProperty = P.Create<ImageButton>(nameof(CommandParameter), typeof(object), null, BindingMode.OneWay,
-            (b, o, n) => ((ImageButton)b).RefreshIsEnabledProperty());
+        public static readonly BindableProperty CommandProperty = ButtonElement.Command<ImageButton>();
+        public static readonly BindableProperty CommandParameterProperty = ButtonElement.CommandParameter<ImageButton>();
         public static readonly BindableProperty CornerRadiusProperty = P.Create<ImageButton>(nameof(CornerRadius), typeof(int), 0);
         public static readonly BindableProperty BorderColorProperty = P.Create<ImageButton>(nameof(BorderColor), typeof(Color), Color.Default);
         public static readonly BindableProperty BorderWidthProperty = P.Create<ImageButton>(nameof(BorderWidth), typeof(double), -1d);
@@ -196,14 +195,7 @@ namespace Xamarin.Forms
         public Thickness Padding { get => (Thickness)GetValue(PaddingProperty); set => SetValue(PaddingProperty, value); }
         public event EventHandler Clicked;
         protected override bool IsEnabledCore => Command?.CanExecute(CommandParameter) ?? true;
-        void OnCanExecuteChanged(object s, EventArgs e) => RefreshIsEnabledProperty();
-
-        public void SendClicked()
-        {
-            if (!IsEnabled) return;
-            Command?.Execute(CommandParameter);
-            Clicked?.Invoke(this, EventArgs.Empty);
-        }
+        public void SendClicked() => ButtonElement.SendClicked(this, Command, CommandParameter, Clicked);
     }
 
     public class InputView : View

@@ -100,6 +100,13 @@ namespace Xamarin.Forms
             foreach (var c in _children.ToArray()) c.RefreshAncestorBindings();
         }
 
+        internal void ResourcesReplaced(ResourceDictionary old, ResourceDictionary value)
+        {
+            foreach (var k in (old?.Keys ?? Enumerable.Empty<string>()).Concat(value?.Keys ?? Enumerable.Empty<string>()).ToList()) ResourceChanged(k);
+            AncestryChanged();
+            OnPropertyChanged(nameof(IResourcesProvider.Resources));
+        }
+
         internal void AncestryChanged()
         {
             ResolveDynamicResources(null);

@@ -26,15 +26,7 @@ namespace Xamarin.Forms
         public ResourceDictionary Resources
         {
             get => _resources ??= new ResourceDictionary();
-            set
-            {
-                if (_resources == value) return;
-                var old = _resources;
-                _resources = value;
-                foreach (var k in (old?.Keys ?? Enumerable.Empty<string>()).Concat(value?.Keys ?? Enumerable.Empty<string>()).ToList()) ResourceChanged(k);
-                AncestryChanged();
-                OnPropertyChanged();
-            }
+            set { var old = _resources; _resources = value; if (old != value) ResourcesReplaced(old, value); }
         }
 
         public Page MainPage

@@ -97,21 +97,13 @@ namespace Xamarin.Forms
         public ResourceDictionary Resources
         {
             get => _resources ??= new ResourceDictionary();
-            set
-            {
-                if (_resources == value) return;
-                var old = _resources;
-                _resources = value;
-                foreach (var k in (old?.Keys ?? Enumerable.Empty<string>()).Concat(value?.Keys ?? Enumerable.Empty<string>()).ToList()) ResourceChanged(k);
-                if (value != null) AncestryChanged();
-                OnPropertyChanged();
-            }
+            set { var old = _resources; _resources = value; if (old != value) ResourcesReplaced(old, value); }
         }
 
         internal override IEnumerable<BindableObject> ContextChildren => _behaviors ?? Enumerable.Empty<BindableObject>();
 
         protected virtual bool IsEnabledCore => true;
-        protected void RefreshIsEnabledProperty() => OnPropertyChanged(nameof(IsEnabled));
+        internal void OnCanExecuteChanged(object s, EventArgs e) => OnPropertyChanged(nameof(IsEnabled));
 
         public void Layout(Rectangle bounds)
         {

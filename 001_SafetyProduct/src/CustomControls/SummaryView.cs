@@ -949,7 +949,7 @@ namespace SafetyProduct.CustomControls
                                             var companyNumber = ReportData.SharedInstance.GetStatementDataAnswer(question.AnswerKeys[4],
                                                 question.SpecialQuestionType);
 
-                                            finalResultString.Add(CountryUtils.GetFormattedParsedPhoneNumberWithCode(vehicalCode, companyNumber));
+                                            finalResultString.Add(CountryUtils.GetFormattedParsedPhoneNumberWithCode(companyNumber, vehicalCode));
                                         }
                                         else if (question.QId == QuestionID.IsTherePoliceReportQuestion && firstQIndex == 4)
                                         {
@@ -958,7 +958,7 @@ namespace SafetyProduct.CustomControls
                                             var companyNumber = ReportData.SharedInstance.GetStatementDataAnswer(question.AnswerKeys[5],
                                                 question.SpecialQuestionType);
 
-                                            finalResultString.Add(CountryUtils.GetFormattedParsedPhoneNumberWithCode(counterCode, companyNumber));
+                                            finalResultString.Add(CountryUtils.GetFormattedParsedPhoneNumberWithCode(companyNumber, counterCode));
                                         }
                                         else
                                         {

@@ -24,8 +24,6 @@ namespace SafetyProduct.Utilities
 
         public static string GetFormattedParsedPhoneNumberWithCode(string phoneNumber, string isoCode)
         {
-            if (IsIsoCode(phoneNumber) && !IsIsoCode(isoCode))
-                (phoneNumber, isoCode) = (isoCode, phoneNumber);
             if (string.IsNullOrWhiteSpace(phoneNumber))
                 return phoneNumber;
             try
@@ -52,7 +50,5 @@ namespace SafetyProduct.Utilities
                 return isoCode.ToUpperInvariant();
             }
         }
-
-        private static bool IsIsoCode(string value) => value?.Length == 2 && value.All(char.IsLetter);
     }
 }

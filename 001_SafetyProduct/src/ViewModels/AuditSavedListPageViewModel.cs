@@ -86,10 +86,7 @@ namespace SafetyProduct.ViewModels
 
         private void ApplySearch()
         {
-            var query = SearchText?.Trim().ToLowerInvariant();
-            SavedAuditForms = new ObservableCollection<AuditForm>(string.IsNullOrEmpty(query)
-                ? _allSavedForms
-                : _allSavedForms.Where(form => form.NameWithId?.ToLowerInvariant().Contains(query) ?? false));
+            SavedAuditForms = new ObservableCollection<AuditForm>(_allSavedForms.WhereNameContains(SearchText, form => form.NameWithId));
         }
 
         private async Task OpenSavedAuditAsync(AuditForm savedForm)

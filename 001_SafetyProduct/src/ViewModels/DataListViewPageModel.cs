@@ -5,7 +5,6 @@ using Prism.Mvvm;
 using Rg.Plugins.Popup.Extensions;
 using SafetyProduct.Data.WebServices.Response_Objects;
 using SafetyProduct.Legacy.Data.Audit;
-using SafetyProduct.Legacy.Data.WebServices.ResponseObjects;
 using SafetyProduct.Resources;
 using Xamarin.Forms;
 
@@ -98,19 +97,8 @@ namespace SafetyProduct.ViewModels
 
         private void ApplyFilter()
         {
-            IEnumerable<ResponseObject> items = _allItems;
-            if (IsVisibleFilter && !IsDisplayAll && _businessUnitId != 0)
-            {
-                items = items.Where(item => !(item is IBusinessUnit unit) || unit.BusinessUnitId == _businessUnitId);
-            }
-
-            if (!string.IsNullOrWhiteSpace(SearchText))
-            {
-                var query = SearchText.Trim().ToLowerInvariant();
-                items = items.Where(item => item.ToString()?.ToLowerInvariant().Contains(query) ?? false);
-            }
-
-            Items = items.ToList();
+            var items = IsVisibleFilter && !IsDisplayAll ? _allItems.InBusinessUnit(_businessUnitId) : _allItems;
+            Items = items.WhereNameContains(SearchText, item => item.ToString()).ToList();
         }
 
         private static bool IsSameItem(ResponseObject first, ResponseObject second)

@@ -18,7 +18,6 @@ namespace Auth0.OidcClient
     {
         public string Domain { get; set; }
         public string ClientId { get; set; }
-        public string Scope { get; set; } = "openid profile email";
         public HttpMessageHandler BackchannelHandler { get; set; }
     }
 
@@ -31,9 +30,7 @@ namespace Auth0.OidcClient
     public class Auth0Client : IAuth0Client
     {
         public const string UserVariable = "SAFETYPRODUCT_USER", DefaultUser = "admin@acme.test";
-        readonly Auth0ClientOptions _options;
-
-        public Auth0Client(Auth0ClientOptions options) { _options = options ?? throw new ArgumentNullException(nameof(options)); }
+        public Auth0Client(Auth0ClientOptions options) { ArgumentNullException.ThrowIfNull(options); }
 
         public async Task<LoginResult> LoginAsync(object extraParameters = null, CancellationToken cancellationToken = default)
         {
@@ -42,15 +39,13 @@ namespace Auth0.OidcClient
 
             var secret = SafetyProduct.Server.BackendServer.SecretFromSeed(Path.Combine(AppContext.BaseDirectory, "seed.json"));
             var token = SafetyProduct.Server.BackendServer.TokenFor(user, secret);
-            var json = JsonSerializer.Serialize(new { id_token = token, access_token = token, token_type = "Bearer", expires_in = 86400, scope = _options.Scope });
+            var json = JsonSerializer.Serialize(new { id_token = token, token_type = "Bearer" });
             var tokenResponse = await ProtocolResponse.FromHttpResponseAsync<TokenResponse>(new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(json) });
 
             var identity = new ClaimsIdentity(new[] { new Claim("sub", "auth0|" + user), new Claim("name", user), new Claim("email", user) }, "Auth0", "name", "role");
             var result = new LoginResult();
             foreach (var (name, value) in new (string, object)[] {
-                (nameof(LoginResult.User), new ClaimsPrincipal(identity)), (nameof(LoginResult.IdentityToken), token), (nameof(LoginResult.AccessToken), token),
-                (nameof(LoginResult.AccessTokenExpiration), DateTimeOffset.Now.AddSeconds(86400)), (nameof(LoginResult.AuthenticationTime), (DateTimeOffset?)DateTimeOffset.Now),
-                (nameof(LoginResult.TokenResponse), tokenResponse) })
+                (nameof(LoginResult.User), new ClaimsPrincipal(identity)), (nameof(LoginResult.IdentityToken), token), (nameof(LoginResult.TokenResponse), tokenResponse) })
                 typeof(LoginResult).GetProperty(name).SetValue(result, value); // LoginResult's setters are internal to IdentityModel.OidcClient
             return result;
         }

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 namespace Acr.UserDialogs
 {
     public enum ToastPosition { Bottom, Top }
-    public enum MaskType { Black, Clear, Gradient, None }
 
     public class PromptConfig
     {
@@ -50,8 +49,8 @@ namespace Acr.UserDialogs
         Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null);
         Task<PromptResult> PromptAsync(PromptConfig config, CancellationToken? cancelToken = null);
         Task<string> ActionSheetAsync(string title, string cancel, string destructive, CancellationToken? cancelToken = null, params string[] buttons);
-        IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null);
-        void ShowLoading(string title = null, MaskType? maskType = null);
+        IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true);
+        void ShowLoading(string title = null);
         void HideLoading();
         IDisposable Toast(ToastConfig cfg);
     }
@@ -100,10 +99,10 @@ namespace Acr.UserDialogs
             return Task.FromResult(choice);
         }
 
-        public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true, MaskType? maskType = null)
+        public IProgressDialog Loading(string title = null, Action onCancel = null, string cancelText = null, bool show = true)
             => new Progress(title, show);
 
-        public void ShowLoading(string title = null, MaskType? maskType = null) => Print("loading", title);
+        public void ShowLoading(string title = null) => Print("loading", title);
 
         public void HideLoading() => Print("loading", "hide");
 

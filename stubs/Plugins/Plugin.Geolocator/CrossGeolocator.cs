@@ -17,8 +17,6 @@ namespace Plugin.Geolocator.Abstractions
     public interface IGeolocator
     {
         double DesiredAccuracy { get; set; }
-        bool IsGeolocationAvailable { get; }
-        bool IsGeolocationEnabled { get; }
         Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false);
     }
 }
@@ -32,8 +30,6 @@ namespace Plugin.Geolocator
         sealed class Geolocator : IGeolocator
         {
             public double DesiredAccuracy { get; set; } = 100;
-            public bool IsGeolocationAvailable => true;
-            public bool IsGeolocationEnabled => true;
 
             public Task<Position> GetPositionAsync(TimeSpan? timeout = null, CancellationToken? token = null, bool includeHeading = false)
             {

@@ -8,7 +8,6 @@ namespace Xamarin.Essentials
     public static class AppInfo
     {
         static Assembly App => AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => a.GetName().Name == "SafetyProduct") ?? Assembly.GetEntryAssembly();
-        public static string Name => App?.GetName().Name;
         public static Version Version => App?.GetName().Version ?? new Version(1, 0, 0, 0);
         public static string VersionString => Version.ToString(3);
         public static void ShowSettingsUI() => Console.WriteLine("[settings] open app settings");
@@ -18,7 +17,6 @@ namespace Xamarin.Essentials
     {
         public static DevicePlatform Android { get; } = new DevicePlatform("Android");
         public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
-        public static DevicePlatform Unknown { get; } = new DevicePlatform("Unknown");
         public override string ToString() => Name;
     }
 
@@ -26,27 +24,23 @@ namespace Xamarin.Essentials
     {
         public static DevicePlatform Platform => DevicePlatform.Android;
         public static Version Version => new Version(13, 0);
-        public static string VersionString => "13";
-        public static string Name => "Pixel 6";
     }
 
     public enum DisplayOrientation { Unknown, Portrait, Landscape }
-    public enum DisplayRotation { Unknown, Rotation0, Rotation90, Rotation180, Rotation270 }
 
     public readonly struct DisplayInfo
     {
-        public DisplayInfo(double width, double height, double density, DisplayOrientation orientation, DisplayRotation rotation)
-        { Width = width; Height = height; Density = density; Orientation = orientation; Rotation = rotation; }
+        public DisplayInfo(double width, double height, double density, DisplayOrientation orientation)
+        { Width = width; Height = height; Density = density; Orientation = orientation; }
         public double Width { get; }
         public double Height { get; }
         public double Density { get; }
         public DisplayOrientation Orientation { get; }
-        public DisplayRotation Rotation { get; }
     }
 
     public static class DeviceDisplay
     {
-        public static DisplayInfo MainDisplayInfo => new DisplayInfo(1080, 2400, 2.625, DisplayOrientation.Portrait, DisplayRotation.Rotation0);
+        public static DisplayInfo MainDisplayInfo => new DisplayInfo(1080, 2400, 2.625, DisplayOrientation.Portrait);
     }
 
     public static class MainThread
@@ -57,7 +51,6 @@ namespace Xamarin.Essentials
     public static class Vibration
     {
         public static void Vibrate(double duration) { }
-        public static void Vibrate(TimeSpan duration) { }
         public static void Cancel() { }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials: FileSystem folders under $SAFETYPRODUCT_DATA, Preferences and SecureStorage kept in JSON files there.
+// Stand-in for Xamarin.Essentials: FileSystem folders under $SAFETYPRODUCT_DATA, Preferences kept in a JSON file there.
 using System;
 using System.IO;
 using Newtonsoft.Json;
@@ -44,17 +44,9 @@ namespace Xamarin.Essentials
         public static void Remove(string key) => Store.Write(o => o.Remove(key));
 
         public static string Get(string key, string defaultValue) => Get<string>(key, defaultValue);
-        public static bool Get(string key, bool defaultValue) => Get<bool>(key, defaultValue);
-        public static int Get(string key, int defaultValue) => Get<int>(key, defaultValue);
-        public static long Get(string key, long defaultValue) => Get<long>(key, defaultValue);
-        public static double Get(string key, double defaultValue) => Get<double>(key, defaultValue);
         public static DateTime Get(string key, DateTime defaultValue) => DateTime.FromBinary(Get<long>(key, defaultValue.ToBinary()));
 
         public static void Set(string key, string value) => Set<string>(key, value);
-        public static void Set(string key, bool value) => Set<bool>(key, value);
-        public static void Set(string key, int value) => Set<int>(key, value);
-        public static void Set(string key, long value) => Set<long>(key, value);
-        public static void Set(string key, double value) => Set<double>(key, value);
         public static void Set(string key, DateTime value) => Set<long>(key, value.ToBinary());
 
         static T Get<T>(string key, T defaultValue) => Store.Read(o => o.TryGetValue(key, out var v) && v.Type != JTokenType.Null ? v.ToObject<T>() : defaultValue);
@@ -64,17 +56,5 @@ namespace Xamarin.Essentials
             if (value == null) o.Remove(key);
             else o[key] = JToken.FromObject(value);
         });
-    }
-
-    public static class SecureStorage
-    {
-        static readonly JsonStore Store = new JsonStore("securestorage.json");
-
-        public static bool Remove(string key)
-        {
-            bool removed = false;
-            Store.Write(o => removed = o.Remove(key));
-            return removed;
-        }
     }
 }

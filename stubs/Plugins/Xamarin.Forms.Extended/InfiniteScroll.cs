@@ -12,7 +12,6 @@ namespace Xamarin.Forms.Extended
 {
     public interface IInfiniteScrollLoader
     {
-        bool CanLoadMore { get; }
         Task LoadMoreAsync();
     }
 
@@ -20,13 +19,7 @@ namespace Xamarin.Forms.Extended
     {
         bool _isLoadingMore;
 
-        public InfiniteScrollCollection() { }
-        public InfiniteScrollCollection(IEnumerable<T> collection) : base(collection) { }
-
-        public Func<bool> OnCanLoadMore { get; set; }
         public Func<Task<IEnumerable<T>>> OnLoadMore { get; set; }
-
-        public bool CanLoadMore => OnCanLoadMore?.Invoke() ?? true;
 
         public bool IsLoadingMore
         {
@@ -90,7 +83,7 @@ namespace Xamarin.Forms.Extended
         async void OnItemAppearing(object sender, ItemVisibilityEventArgs e)
         {
             if (IsLoadingMore || !(_listView?.ItemsSource is IList items) || items.Count == 0 || !Equals(items[items.Count - 1], e.Item)) return;
-            if (!(items is IInfiniteScrollLoader loader) || !loader.CanLoadMore) return;
+            if (!(items is IInfiniteScrollLoader loader)) return;
             IsLoadingMore = true;
             try { await loader.LoadMoreAsync(); }
             finally { IsLoadingMore = false; }

@@ -164,49 +164,18 @@ namespace Xamarin.Forms.Xaml
     }
 
     [ContentProperty(nameof(Default))]
-    public sealed class OnPlatformExtension : IMarkupExtension
-    {
-        public object Default { get; set; }
-        public object Android { get; set; }
-        public object iOS { get; set; }
-        public object UWP { get; set; }
-        public object macOS { get; set; }
-        public object Tizen { get; set; }
-        public object WPF { get; set; }
-        public object GTK { get; set; }
-        public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
-        public object ProvideValue(IServiceProvider serviceProvider)
-        {
-            var pick = (Device.RuntimePlatform == null ? null : GetType().GetProperty(Device.RuntimePlatform)?.GetValue(this)) ?? Default;
-            return Pick(pick, Converter, ConverterParameter, serviceProvider);
-        }
-
-        internal static object Pick(object value, IValueConverter converter, object parameter, IServiceProvider sp)
-        {
-            var type = Services.TargetType(sp);
-            if (converter != null) return converter.Convert(value, type, parameter, System.Globalization.CultureInfo.CurrentUICulture);
-            if (value == null) return type.IsValueType ? Activator.CreateInstance(type) : null;
-            var ctx = sp.Get<IProvideValueTarget>() as SimpleValueTargetProvider;
-            return value is string s ? XamlValues.FromString(s, type, null, ctx?.Resolver) : BindableProperty.ConvertTo(value, type);
-        }
-    }
-
-    [ContentProperty(nameof(Default))]
     public sealed class OnIdiomExtension : IMarkupExtension
     {
         public object Default { get; set; }
         public object Phone { get; set; }
         public object Tablet { get; set; }
-        public object Desktop { get; set; }
-        public object TV { get; set; }
-        public object Watch { get; set; }
-        public IValueConverter Converter { get; set; }
-        public object ConverterParameter { get; set; }
         public object ProvideValue(IServiceProvider serviceProvider)
         {
-            var pick = GetType().GetProperty(Device.Idiom.ToString())?.GetValue(this) ?? Default;
-            return OnPlatformExtension.Pick(pick, Converter, ConverterParameter, serviceProvider);
+            var value = (Device.Idiom == TargetIdiom.Tablet ? Tablet : Phone) ?? Default;
+            var type = Services.TargetType(serviceProvider);
+            if (value == null) return type.IsValueType ? Activator.CreateInstance(type) : null;
+            var ctx = serviceProvider.Get<IProvideValueTarget>() as SimpleValueTargetProvider;
+            return value is string s ? XamlValues.FromString(s, type, null, ctx?.Resolver) : BindableProperty.ConvertTo(value, type);
         }
     }
 }

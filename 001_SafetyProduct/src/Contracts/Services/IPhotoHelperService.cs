@@ -10,7 +10,7 @@ namespace SafetyProduct.Contracts.Services
         Task ShowFullPhotoAsync(string imageUrl);
         Task UploadImageListPhotosAsync(List<AuditQuestion> questions);
         Task<MediaFile> ChooseOrTakeCameraPhotoAsync();
-        Task<MediaFile> TakePhotoAsync();
+        Task<MediaFile> TakePhotoAsync(bool allowCropping = false);
         Task<MediaFile> ChoosePhotoAsync();
     }
 }

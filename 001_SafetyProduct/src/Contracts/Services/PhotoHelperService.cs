@@ -72,7 +72,7 @@ namespace SafetyProduct.Contracts.Services
             return file;
         }
 
-        public async Task<MediaFile> TakePhotoAsync()
+        public async Task<MediaFile> TakePhotoAsync(bool allowCropping = false)
         {
             MediaFile mediaFile = null;
             try
@@ -89,7 +89,7 @@ namespace SafetyProduct.Contracts.Services
                         PhotoSize = PhotoSize.Medium,
                         CompressionQuality = 45,
                         SaveToAlbum = false,
-                        AllowCropping = false,
+                        AllowCropping = allowCropping,
                         SaveMetaData = false,
                     });
                 }

@@ -87,13 +87,7 @@ namespace SafetyProduct.ViewModels.CertificationManagement
                 items = items.Where(item => item.BusinessUnitId == _settingsManager.BusinessUnitId);
             }
 
-            if (!string.IsNullOrWhiteSpace(SearchText))
-            {
-                var query = SearchText.Trim().ToLowerInvariant();
-                items = items.Where(item => item.Name?.ToLowerInvariant().Contains(query) ?? false);
-            }
-
-            Items = new ObservableCollection<CheckBoxItem>(items);
+            Items = new ObservableCollection<CheckBoxItem>(items.WhereNameContains(SearchText, item => item.Name));
         }
     }
 }

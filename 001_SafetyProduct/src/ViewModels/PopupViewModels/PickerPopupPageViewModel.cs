@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows.Input;
 using Prism.Navigation;
 using SafetyProduct.Contracts.Data;
-using SafetyProduct.Legacy.Data.WebServices.ResponseObjects;
 using Xamarin.Forms;
 
 namespace SafetyProduct.ViewModels.PopupViewModels
@@ -79,19 +78,13 @@ namespace SafetyProduct.ViewModels.PopupViewModels
         private void ApplyFilter()
         {
             IEnumerable<TItem> items = _configuration.Items ?? new List<TItem>();
-            if (IsVisibleFilter && !IsDisplayAll && _settingsManager.BusinessUnitId != 0)
+            if (IsVisibleFilter && !IsDisplayAll)
             {
-                items = items.Where(item => !(item is IBusinessUnit unit) || unit.BusinessUnitId == _settingsManager.BusinessUnitId);
+                items = items.InBusinessUnit(_settingsManager.BusinessUnitId);
             }
 
-            var displayed = items.Select(item => new PickerItem(_configuration.DisplayNameSelector?.Invoke(item) ?? item?.ToString(), item));
-            if (!string.IsNullOrWhiteSpace(SearchText))
-            {
-                var query = SearchText.Trim().ToLowerInvariant();
-                displayed = displayed.Where(item => item.Name?.ToLowerInvariant().Contains(query) ?? false);
-            }
-
-            Items = displayed.ToList();
+            Items = items.Select(item => new PickerItem(_configuration.DisplayNameSelector?.Invoke(item) ?? item?.ToString(), item))
+                .WhereNameContains(SearchText, item => item.Name).ToList();
         }
 
         public class PickerItem
