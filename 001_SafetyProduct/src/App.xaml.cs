@@ -90,6 +90,12 @@ namespace SafetyProduct
             (typeof(Views.UserSettings.UserSettingsMenuPage), typeof(ViewModels.UserSettings.UserSettingsMenuPageViewModel)),
             (typeof(Views.UserSettings.LanguageSettingsPage), typeof(ViewModels.UserSettings.LanguageSettingsPageViewModel)),
             (typeof(Views.UserSettings.UserSettingsPage), typeof(ViewModels.UserSettings.UserSettingsPageViewModel)),
+
+            // pop-ups opened through ITplPopupNavigation
+            (typeof(Views.PopupPages.PickerPopupPage), typeof(ViewModels.PopupViewModels.PickerPopupPageViewModel<>)),
+            (typeof(Views.PopupPages.ContractorWorkItemPopupPage), typeof(ViewModels.PopupViewModels.ContractorWorkItemViewModel)),
+            (typeof(Views.PopupPages.CertificateDetailsPopupPage), typeof(ViewModels.PopupViewModels.CertificateDetailsPopupPageViewModel)),
+            (typeof(Views.PopupPages.ImageViewPopupPage), typeof(ViewModels.PopupViewModels.ImageViewPopupPageViewModel)),
         };
 
         public void EraseUserData()
