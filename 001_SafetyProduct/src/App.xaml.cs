@@ -91,6 +91,12 @@ namespace SafetyProduct
             (typeof(Views.UserSettings.LanguageSettingsPage), typeof(ViewModels.UserSettings.LanguageSettingsPageViewModel)),
             (typeof(Views.UserSettings.UserSettingsPage), typeof(ViewModels.UserSettings.UserSettingsPageViewModel)),
 
+            // J17-J19: safety data sheets and the documents library
+            (typeof(Views.SDS.SDSMaterialsListPage), typeof(ViewModels.SDS.SDSMaterialsListPageViewModel)),
+            (typeof(Views.SDS.MaterialDetailPage), typeof(ViewModels.SDS.MaterialDetailPageViewModel)),
+            (typeof(Views.SDS.NewSDSRequestPage), typeof(NewSDSRequestPageViewModel)),
+            (typeof(Legacy.Pages.DocumentPage), typeof(Legacy.ViewModels.DocumentPageViewModel)),
+
             // pop-ups opened through ITplPopupNavigation
             (typeof(Views.PopupPages.PickerPopupPage), typeof(ViewModels.PopupViewModels.PickerPopupPageViewModel<>)),
             (typeof(Views.PopupPages.ContractorWorkItemPopupPage), typeof(ViewModels.PopupViewModels.ContractorWorkItemViewModel)),

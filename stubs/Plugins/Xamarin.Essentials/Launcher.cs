@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Essentials: Launcher and Browser print the address they open and succeed.
+// Stand-in for Xamarin.Essentials: Launcher and Browser print the address (or file) they open and succeed.
 using System;
 using System.Threading.Tasks;
 
@@ -10,6 +10,19 @@ namespace Xamarin.Essentials
         public static Task<bool> CanOpenAsync(Uri uri) => Task.FromResult(uri != null);
         public static Task OpenAsync(string uri) { Console.WriteLine($"[launcher] open {uri}"); return Task.CompletedTask; }
         public static Task OpenAsync(Uri uri) => OpenAsync(uri?.ToString());
+        public static Task OpenAsync(OpenFileRequest request) { Console.WriteLine($"[launcher] open file {request.File.FullPath}"); return Task.CompletedTask; }
+    }
+
+    public class ReadOnlyFile : FileBase
+    {
+        public ReadOnlyFile(string fullPath) : base(fullPath) { }
+    }
+
+    public class OpenFileRequest
+    {
+        public OpenFileRequest(string title, ReadOnlyFile file) { Title = title; File = file; }
+        public string Title { get; set; }
+        public ReadOnlyFile File { get; set; }
     }
 
     public static class Browser

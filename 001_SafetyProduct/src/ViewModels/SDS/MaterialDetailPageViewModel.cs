@@ -6,6 +6,7 @@ using SafetyProduct.Data.Remote.Services.SdsService;
 using SafetyProduct.Data.WebServices;
 using SafetyProduct.Models.SDS;
 using SafetyProduct.Resources;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 
 namespace SafetyProduct.ViewModels.SDS
@@ -63,7 +64,8 @@ namespace SafetyProduct.ViewModels.SDS
                 response = await _materialService.GetPDFStreamAsync(Material.Id);
                 if (response?.IsSuccess == true && response.Data?.Content?.Length > 0)
                 {
-                    await _saveAndOpenFile.SaveFilesAsync(response.Data.FileName ?? $"{Material.SheetCode}.pdf", response.Data.Content);
+                    var path = await _saveAndOpenFile.SaveFilesAsync(response.Data.FileName ?? $"{Material.SheetCode}.pdf", response.Data.Content);
+                    await Launcher.OpenAsync(new OpenFileRequest(Material.Name, new ReadOnlyFile(path)));
                     return;
                 }
             }

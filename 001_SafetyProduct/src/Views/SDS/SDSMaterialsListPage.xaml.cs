@@ -17,6 +17,7 @@ namespace SafetyProduct.Views.SDS
 		public SDSMaterialsListPage()
 		{
 			InitializeComponent();
+			ListViewSDSMaterialsList.ItemTemplate = LoadDataTemplate();
 		}
 
 		protected override void OnAppearing()

@@ -1,0 +1,131 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
+using Rg.Plugins.Popup.Services;
+using SafetyProduct.Legacy.Pages;
+using SafetyProduct.Legacy.ViewModels;
+using SafetyProduct.Models.SDS;
+using SafetyProduct.ViewModels;
+using SafetyProduct.ViewModels.PopupViewModels;
+using SafetyProduct.ViewModels.SDS;
+using Xamarin.Forms;
+using Xunit;
+
+namespace SafetyProduct.Tests
+{
+    public class SdsAndDocumentTests
+    {
+        static async Task<SelectReportPageViewModel> HomeAsync(AppHarness app)
+        {
+            app.ViewModel<LogInPageViewModel>().LogInCommand.Execute(null);
+            return await app.WaitForAsync<SelectReportPageViewModel>();
+        }
+
+        static IEnumerable<Element> All(Element e) => new[] { e }.Concat(e.LogicalChildren.SelectMany(All));
+
+        static void Tap(Cell cell) =>
+            All(((ViewCell)cell).View).OfType<View>().SelectMany(v => v.GestureRecognizers).OfType<TapGestureRecognizer>().First().SendTapped(null);
+
+        [Fact]
+        public async Task SdsListOpensAMaterialAndItsSheet()
+        {
+            using var app = new AppHarness();
+            var home = await HomeAsync(app);
+            home.OpenSDSCommand.Execute(null);
+            var sds = await app.WaitForAsync<SDSMaterialsListPageViewModel>();
+            Assert.True(await AppHarness.WaitAsync(() => sds.Total == 10), app.Output);
+            Assert.Equal("Main Plant", sds.FacilityText);
+
+            Tap(All(app.Shown).OfType<ListView>().Single().TemplatedItems[1]);
+            var detail = await app.WaitForAsync<MaterialDetailPageViewModel>();
+            Assert.Equal("Antifreeze", detail.Material.Name);
+            detail.OpenPdfCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains("[launcher] open file ")), app.Output);
+            var path = Regex.Match(app.Output, @"\[launcher\] open file (.*)").Groups[1].Value.Trim();
+            Assert.Contains("Safety data sheet SDS-0009: Antifreeze", File.ReadAllText(path));
+            File.Delete(path);
+            detail.CloseCommand.Execute(null);
+            await app.WaitForAsync<SDSMaterialsListPageViewModel>();
+        }
+    
+        [Fact]
+        public async Task NewSdsRequestIsCheckedAndSentWithItsFile()
+        {
+            var picked = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "sp-tests", Path.GetRandomFileName())).FullName;
+            File.WriteAllText(Path.Combine(picked, "a-label.pdf"), "label");
+            File.WriteAllText(Path.Combine(picked, "b-sheet.pdf"), "old sheet");
+            System.Environment.SetEnvironmentVariable("SAFETYPRODUCT_PICKER_DIR", picked);
+            try
+            {
+                using var app = new AppHarness();
+                (await HomeAsync(app)).OpenSDSCommand.Execute(null);
+                var sds = await app.WaitForAsync<SDSMaterialsListPageViewModel>();
+                sds.GoToRequestNewSdsCommand.Execute(null);
+                (await app.WaitForAsync<NewSDSRequestPageViewModel>()).CancelCommand.Execute(null);
+                await app.WaitForAsync<SDSMaterialsListPageViewModel>();
+                sds.GoToRequestNewSdsCommand.Execute(null);
+                var request = await app.WaitForAsync<NewSDSRequestPageViewModel>();
+                Assert.Equal("admin@acme.test", request.SDSEmail);
+
+                request.SDSRequestModel.ManufacturerName = "Zep";
+                request.SubmitCommand.Execute(null);
+                Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains("[dialog] alert: Warning | Product name is required.")), app.Output);
+                Assert.Empty(app.State.SdsRequests);
+
+                request.PickFileCommand.Execute(null);
+                Assert.True(await AppHarness.WaitAsync(() => request.FileDescription == "a-label.pdf"));
+                request.DeleteFileCommand.Execute(null);
+                Assert.Equal(("", null), (request.FileDescription, request.SDSRequestModel.File));
+                request.PickFileCommand.Execute(null);
+                Assert.True(await AppHarness.WaitAsync(() => request.FileDescription == "b-sheet.pdf"));
+                request.SDSRequestModel.ProductName = "Degreaser X";
+                request.SDSRequestModel.Notes = "Used in the shop";
+                request.SubmitCommand.Execute(null);
+
+                await app.WaitForAsync<SDSMaterialsListPageViewModel>();
+                var sent = Assert.Single(app.State.SdsRequests).Data;
+                Assert.Equal(("Degreaser X", "Zep", "admin@acme.test", "Used in the shop"),
+                    ((string)sent["productName"], (string)sent["manufacturerName"], (string)sent["contactEmail"], (string)sent["notes"]));
+                Assert.Equal("old sheet", System.Text.Encoding.ASCII.GetString(app.State.Files.Single(f => f.Id == (int)sent["storageDetailId"]).Content));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("SAFETYPRODUCT_PICKER_DIR", null);
+            }
+        }
+
+        [Fact]
+        public async Task DocumentsFilterByTagAndDownloadADocument()
+        {
+            using var app = new AppHarness();
+            var home = await HomeAsync(app);
+            Assert.True(home.IsDocumentModuleEnabled);
+            home.DocumentCommand.Execute(null);
+            var documents = await app.WaitForAsync<DocumentPageViewModel>();
+            Assert.True(await AppHarness.WaitAsync(() => documents.Documents.Count == 6), app.Output);
+            Assert.Equal("Emergency Action Plan", documents.Documents[0].Name);
+            Assert.Equal("All", documents.SelectedTags.Single().Label);
+
+            documents.TagCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => PopupNavigation.Instance.PopupStack.Any()));
+            var tags = (DataListViewPageModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+            tags.ItemSelectedCommand.Execute(tags.Items.Single(t => t.ToString() == "Emergency"));
+            Assert.True(await AppHarness.WaitAsync(() => documents.Documents.Count == 2), app.Output);
+            Assert.Equal(new[] { "Emergency Action Plan", "Spill Response Procedure" }, documents.Documents.Select(d => d.Name));
+
+            documents.DocumentTapCommand.Execute(documents.Documents[1]);
+            Assert.True(await AppHarness.WaitAsync(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is DocumentDetailsPopupPage));
+            var details = (DocumentDetailsPopupPageViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+            Assert.Equal("Procedure, Emergency", details.Tags);
+            details.DownloadCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains("[launcher] open http")), app.Output);
+            var url = Regex.Match(app.Output, @"\[launcher\] open (http\S*)").Groups[1].Value;
+            var pdf = await new System.Net.Http.HttpClient().GetStringAsync(url);
+            Assert.Contains("Containment and clean-up of chemical spills.", pdf);
+            details.CloseCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => !PopupNavigation.Instance.PopupStack.Any()));
+        }
+    }
+}
