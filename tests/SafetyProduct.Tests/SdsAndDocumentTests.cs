@@ -28,6 +28,19 @@ namespace SafetyProduct.Tests
         static void Tap(Cell cell) =>
             All(((ViewCell)cell).View).OfType<View>().SelectMany(v => v.GestureRecognizers).OfType<TapGestureRecognizer>().First().SendTapped(null);
 
+        static async Task<object> WaitPopupAsync()
+        {
+            Assert.True(await AppHarness.WaitAsync(() => PopupNavigation.Instance.PopupStack.Any()));
+            return PopupNavigation.Instance.PopupStack.Last().BindingContext;
+        }
+
+        static async Task PickAsync<T>(string name, bool all = false)
+        {
+            var picker = (PickerPopupPageViewModel<T>)await WaitPopupAsync();
+            picker.IsDisplayAll = all;
+            picker.ItemSelectedCommand.Execute(picker.Items.Single(i => i.Name == name));
+        }
+
         [Fact]
         public async Task SdsListOpensAMaterialAndItsSheet()
         {
@@ -49,7 +62,7 @@ namespace SafetyProduct.Tests
             detail.CloseCommand.Execute(null);
             await app.WaitForAsync<SDSMaterialsListPageViewModel>();
         }
-    
+
         [Fact]
         public async Task NewSdsRequestIsCheckedAndSentWithItsFile()
         {
@@ -97,35 +110,101 @@ namespace SafetyProduct.Tests
         }
 
         [Fact]
-        public async Task DocumentsFilterByTagAndDownloadADocument()
+        public async Task DocumentsListOpensADocumentAndDownloadsIt()
         {
             using var app = new AppHarness();
             var home = await HomeAsync(app);
             Assert.True(home.IsDocumentModuleEnabled);
             home.DocumentCommand.Execute(null);
             var documents = await app.WaitForAsync<DocumentPageViewModel>();
-            Assert.True(await AppHarness.WaitAsync(() => documents.Documents.Count == 6), app.Output);
-            Assert.Equal("Emergency Action Plan", documents.Documents[0].Name);
+            Assert.True(await AppHarness.WaitAsync(() => documents.Documents.Count == 10), app.Output);
             Assert.Equal("All", documents.SelectedTags.Single().Label);
 
-            documents.TagCommand.Execute(null);
-            Assert.True(await AppHarness.WaitAsync(() => PopupNavigation.Instance.PopupStack.Any()));
-            var tags = (DataListViewPageModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
-            tags.ItemSelectedCommand.Execute(tags.Items.Single(t => t.ToString() == "Emergency"));
-            Assert.True(await AppHarness.WaitAsync(() => documents.Documents.Count == 2), app.Output);
-            Assert.Equal(new[] { "Emergency Action Plan", "Spill Response Procedure" }, documents.Documents.Select(d => d.Name));
-
-            documents.DocumentTapCommand.Execute(documents.Documents[1]);
+            documents.DocumentTapCommand.Execute(documents.Documents.Single(d => d.Name == "Lockout/Tagout Procedure"));
             Assert.True(await AppHarness.WaitAsync(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is DocumentDetailsPopupPage));
             var details = (DocumentDetailsPopupPageViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
-            Assert.Equal("Procedure, Emergency", details.Tags);
+            Assert.Equal("Procedure", details.Tags);
             details.DownloadCommand.Execute(null);
             Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains("[launcher] open http")), app.Output);
             var url = Regex.Match(app.Output, @"\[launcher\] open (http\S*)").Groups[1].Value;
             var pdf = await new System.Net.Http.HttpClient().GetStringAsync(url);
-            Assert.Contains("Containment and clean-up of chemical spills.", pdf);
+            Assert.Contains("Steps to isolate energy before service work.", pdf);
             details.CloseCommand.Execute(null);
             Assert.True(await AppHarness.WaitAsync(() => !PopupNavigation.Instance.PopupStack.Any()));
+        }
+
+        [Fact]
+        public async Task SdsSearchFacilityAndLocationFiltersAndLoadMore()
+        {
+            using var app = new AppHarness();
+            (await HomeAsync(app)).OpenSDSCommand.Execute(null);
+            var sds = await app.WaitForAsync<SDSMaterialsListPageViewModel>();
+            Assert.True(await AppHarness.WaitAsync(() => sds.Total == 10));
+            string[] Names() => sds.SdsModelsList.Select(m => m.Name).ToArray();
+
+            sds.SearchText = "acid";
+            sds.SearchCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => sds.Total == 1));
+            Assert.Equal(new[] { "Battery acid" }, Names());
+
+            sds.TapOnFacilityCommand.Execute(null);
+            Assert.Equal(new[] { "Main Plant" }, ((PickerPopupPageViewModel<SdsFacilityFilterModel>)(await WaitPopupAsync())).Items.Select(i => i.Name));
+            await PickAsync<SdsFacilityFilterModel>("River Terminal", all: true);
+            Assert.True(await AppHarness.WaitAsync(() => sds.FacilityText == "River Terminal"));
+            sds.SearchCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => Names().SequenceEqual(new[] { "Sulfuric acid 93%" })));
+
+            sds.TapOnLocationCommand.Execute(null);
+            await PickAsync<FacilityLocationViewModel>("Control Room");
+            Assert.True(await AppHarness.WaitAsync(() => sds.LocationText == "Control Room"));
+            sds.SearchText = "a";
+            sds.SearchCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => Names().SequenceEqual(new[] { "Hand sanitizer", "Isopropyl alcohol 70%" })));
+
+            sds.SearchText = "";
+            Assert.True(await AppHarness.WaitAsync(() => sds.Total == 12 && sds.SdsModelsList.Count == 10));
+            Assert.Equal(("Select facility", "Select location"), (sds.FacilityText, sds.LocationText));
+            var list = All(app.Shown).OfType<ListView>().Single();
+            list.SendItemAppearing(sds.SdsModelsList.Last());
+            Assert.True(await AppHarness.WaitAsync(() => sds.TotalDownloaded == 12));
+            Assert.Equal(app.State.Materials.Select(m => m.Name).OrderBy(n => n), Names());
+        }
+
+        [Fact]
+        public async Task DocumentSearchTagsAndLoadMore()
+        {
+            using var app = new AppHarness();
+            (await HomeAsync(app)).DocumentCommand.Execute(null);
+            var documents = await app.WaitForAsync<DocumentPageViewModel>();
+            Assert.True(await AppHarness.WaitAsync(() => documents.Documents.Count == 10));
+            string[] Names() => documents.Documents.Select(d => d.Name).ToArray();
+
+            var collection = All(app.Shown).OfType<CollectionView>().Single();
+            collection.SendRemainingItemsThresholdReached();
+            Assert.True(await AppHarness.WaitAsync(() => documents.Documents.Count == 11));
+            collection.SendRemainingItemsThresholdReached();
+            await Task.Delay(300);
+            Assert.Equal(11, documents.Documents.Count);
+
+            Assert.Equal("Emergency Action Plan", Names()[0]);
+            documents.SearchText = "spill";
+            documents.SearchCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => Names().SequenceEqual(new[] { "Spill Response Procedure" })));
+
+            documents.SearchText = "";
+            foreach (var (tag, count) in new[] { ("Training", 4), ("Policy", 7) })
+            {
+                documents.TagCommand.Execute(null);
+                var tags = (DataListViewPageModel)await WaitPopupAsync();
+                tags.ItemSelectedCommand.Execute(tags.Items.Single(t => t.ToString() == tag));
+                Assert.True(await AppHarness.WaitAsync(() => Names().Length == count));
+            }
+            Assert.Equal(new[] { "Training", "Policy" }, documents.SelectedTags.Select(t => t.Label));
+
+            documents.RemoveTagCommand.Execute(documents.SelectedTags[0]);
+            Assert.True(await AppHarness.WaitAsync(() => Names().SequenceEqual(new[] { "Emergency Action Plan", "Hazard Communication Program", "Hearing Conservation Program", "Personal Protective Equipment Policy" })));
+            documents.RemoveTagCommand.Execute(documents.SelectedTags[0]);
+            Assert.True(await AppHarness.WaitAsync(() => documents.Documents.Count == 10 && documents.SelectedTags.Single().Label == "All"));
         }
     }
 }
