@@ -64,6 +64,7 @@ namespace SafetyProduct
             containerRegistry.RegisterSingleton<ITplPopupNavigation, TplPopupNavigation>();
             containerRegistry.RegisterSingleton<Contracts.LocalisationServices.ILocalizationService, Contracts.LocalisationServices.LocalizationService>();
             containerRegistry.RegisterSingleton<FendenexClientLocator>();
+            containerRegistry.RegisterSingleton<ICredentialsFilterService, Legacy.Adapters.CredentialsFilterService>();
             containerRegistry.RegisterInstance<IDbConnectionLocator>(MainRepositoryConnectionLocator.Instance);
             containerRegistry.RegisterInstance(MainRepositoryConnectionLocator.Instance);
             containerRegistry.RegisterInstance<IPopupNavigation>(PopupNavigation.Instance);
@@ -90,6 +91,12 @@ namespace SafetyProduct
             (typeof(Views.UserSettings.UserSettingsMenuPage), typeof(ViewModels.UserSettings.UserSettingsMenuPageViewModel)),
             (typeof(Views.UserSettings.LanguageSettingsPage), typeof(ViewModels.UserSettings.LanguageSettingsPageViewModel)),
             (typeof(Views.UserSettings.UserSettingsPage), typeof(ViewModels.UserSettings.UserSettingsPageViewModel)),
+
+            // credentials (J15, J16)
+            (typeof(Views.CertificationManagement.CertificationsDashboardPage), typeof(ViewModels.CertificationManagement.CertificationsDashboardPageViewModel)),
+            (typeof(Views.CertificationManagement.MultySelectionCheckBoxListPage), typeof(ViewModels.CertificationManagement.MultySelectionCheckBoxListPageViewModel)),
+            (typeof(Views.CertificationManagement.CertificationsEmployeesListPage), typeof(ViewModels.CertificationManagement.CertificationEmployeesListPageViewModel)),
+            (typeof(Views.CertificationManagement.EmployeeCertificationDetailsPage), typeof(ViewModels.CertificationManagement.EmployeeCertificationDetailsPageViewModel)),
 
             // pop-ups opened through ITplPopupNavigation
             (typeof(Views.PopupPages.PickerPopupPage), typeof(ViewModels.PopupViewModels.PickerPopupPageViewModel<>)),

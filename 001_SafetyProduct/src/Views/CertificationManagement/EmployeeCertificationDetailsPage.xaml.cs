@@ -10,6 +10,7 @@ namespace SafetyProduct.Views.CertificationManagement
         public EmployeeCertificationDetailsPage()
         {
             InitializeComponent();
+            CertificationsListView.ItemTemplate = new DataTemplate(LoadCertificationItemTemplate);
         }
     }
 }
