@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
+using System.Windows.Input;
 using Prism.Ioc;
 using Rg.Plugins.Popup.Services;
 using SafetyProduct.Contracts.Repositories;
@@ -10,6 +12,7 @@ using SafetyProduct.Server;
 using SafetyProduct.ViewModels;
 using SafetyProduct.ViewModels.CertificationManagement;
 using SafetyProduct.ViewModels.PopupViewModels;
+using Xamarin.Forms;
 using Xunit;
 
 namespace SafetyProduct.Tests
@@ -38,7 +41,7 @@ namespace SafetyProduct.Tests
         }
 
         // Ticks the named items of the filter page opened by the command, then goes back to the dashboard.
-        static async Task PickAsync(AppHarness app, System.Windows.Input.ICommand open, params string[] names)
+        static async Task PickAsync(AppHarness app, ICommand open, params string[] names)
         {
             open.Execute(null);
             var page = await app.WaitForAsync<MultySelectionCheckBoxListPageViewModel>();
@@ -47,7 +50,7 @@ namespace SafetyProduct.Tests
             await app.Shown.Navigation.PopAsync();
         }
 
-        static System.Collections.Generic.IEnumerable<Xamarin.Forms.Element> Descendants(Xamarin.Forms.Element e) =>
+        static IEnumerable<Element> Descendants(Element e) =>
             e.LogicalChildren.SelectMany(c => Descendants(c).Prepend(c));
 
         static (int, int, int) Counts(CertificationsDashboardPageViewModel d) => (d.CertifiedEmployeesCount, d.SoonExpiredEmployeesCount, d.ExpiredEmployeesCount);
@@ -58,7 +61,7 @@ namespace SafetyProduct.Tests
             using var app = new AppHarness();
             var dash = await DashboardAsync(app);
             Assert.Equal((6, 2, 2), Counts(dash));
-            var local = ((App)Xamarin.Forms.Application.Current).Container.Resolve<ICertificationManagementRepository>();
+            var local = ((App)Application.Current).Container.Resolve<ICertificationManagementRepository>();
             Assert.Equal(5, (await local.GetAllCertificatesAsync()).Data.Count);
             Assert.Equal(3, (await local.GetAllCertifiedEmployeesGroupsAsync()).Data.Count);
 
@@ -75,6 +78,10 @@ namespace SafetyProduct.Tests
             Assert.True(await AppHarness.WaitAsync(() => list.EmployeesList != null));
             Assert.Equal("Emma Wilson", Assert.Single(list.EmployeesList).FullName);
             Assert.StartsWith("User groups:\nWarehouse Operators", list.FiltersList);
+
+            await app.Shown.Navigation.PopAsync();
+            dash.OpenMyCredentialsCommand.Execute(null);
+            Assert.Equal("Alice Morgan", (await DetailsAsync(app)).EmployeeModel.Name);
         }
 
         [Fact]
@@ -137,7 +144,7 @@ namespace SafetyProduct.Tests
             popup.CloseCommand.Execute(null);
             Assert.True(await AppHarness.WaitAsync(() => PopupNavigation.Instance.PopupStack.Count == popups));
 
-            var start = Descendants(app.Shown).OfType<Xamarin.Forms.Button>().Single(b => b.Text == "START" && b.IsVisible);
+            var start = Descendants(app.Shown).OfType<Button>().Single(b => b.Text == "START" && b.IsVisible);
             start.Command.Execute(start.CommandParameter);
             Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains("/elearning/1\n")), app.Output);
             var stored = app.State.EmployeeCredentials.Single(a => a.Id == 1);
