@@ -64,6 +64,7 @@ namespace SafetyProduct
             containerRegistry.RegisterSingleton<ITplPopupNavigation, TplPopupNavigation>();
             containerRegistry.RegisterSingleton<Contracts.LocalisationServices.ILocalizationService, Contracts.LocalisationServices.LocalizationService>();
             containerRegistry.RegisterSingleton<FendenexClientLocator>();
+            containerRegistry.RegisterSingleton<ICredentialsFilterService, Legacy.Adapters.CredentialsFilterService>();
             containerRegistry.RegisterInstance<IDbConnectionLocator>(MainRepositoryConnectionLocator.Instance);
             containerRegistry.RegisterInstance(MainRepositoryConnectionLocator.Instance);
             containerRegistry.RegisterInstance<IPopupNavigation>(PopupNavigation.Instance);
@@ -96,6 +97,12 @@ namespace SafetyProduct
             (typeof(Views.SDS.MaterialDetailPage), typeof(ViewModels.SDS.MaterialDetailPageViewModel)),
             (typeof(Views.SDS.NewSDSRequestPage), typeof(NewSDSRequestPageViewModel)),
             (typeof(Legacy.Pages.DocumentPage), typeof(Legacy.ViewModels.DocumentPageViewModel)),
+
+            // credentials (J15, J16)
+            (typeof(Views.CertificationManagement.CertificationsDashboardPage), typeof(ViewModels.CertificationManagement.CertificationsDashboardPageViewModel)),
+            (typeof(Views.CertificationManagement.MultySelectionCheckBoxListPage), typeof(ViewModels.CertificationManagement.MultySelectionCheckBoxListPageViewModel)),
+            (typeof(Views.CertificationManagement.CertificationsEmployeesListPage), typeof(ViewModels.CertificationManagement.CertificationEmployeesListPageViewModel)),
+            (typeof(Views.CertificationManagement.EmployeeCertificationDetailsPage), typeof(ViewModels.CertificationManagement.EmployeeCertificationDetailsPageViewModel)),
 
             // pop-ups opened through ITplPopupNavigation
             (typeof(Views.PopupPages.PickerPopupPage), typeof(ViewModels.PopupViewModels.PickerPopupPageViewModel<>)),
