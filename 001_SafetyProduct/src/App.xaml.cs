@@ -91,6 +91,15 @@ namespace SafetyProduct
             (typeof(Views.UserSettings.LanguageSettingsPage), typeof(ViewModels.UserSettings.LanguageSettingsPageViewModel)),
             (typeof(Views.UserSettings.UserSettingsPage), typeof(ViewModels.UserSettings.UserSettingsPageViewModel)),
 
+            // J12-J14 tasks: my assigned tasks, working on a task, creating a task
+            (typeof(Views.Tasks.MyAssignedTasksPage), typeof(ViewModels.Tasks.MyAssignedTasksPageViewModel)),
+            (typeof(Views.Tasks.ActionTaskPage), typeof(ViewModels.Tasks.ActionTaskPageViewModel)),
+            (typeof(Views.Tasks.AddStatusUpdatePage), typeof(ViewModels.Tasks.AddStatusUpdatePageViewModel)),
+            (typeof(Views.Tasks.ReassignPage), typeof(ViewModels.Tasks.ReassignPageViewModel)),
+            (typeof(Views.Tasks.CompleteWitnessTaskPage), typeof(ViewModels.Tasks.CompleteWitnessTaskPageViewModel)),
+            (typeof(Views.Tasks.AddNewTaskPage), typeof(ViewModels.Tasks.AddNewTaskPageViewModel)),
+            (typeof(Views.CertificationManagement.EmployeeCertificationDetailsPage), typeof(ViewModels.CertificationManagement.EmployeeCertificationDetailsPageViewModel)), // J16's page, opened by J13's course link
+
             // pop-ups opened through ITplPopupNavigation
             (typeof(Views.PopupPages.PickerPopupPage), typeof(ViewModels.PopupViewModels.PickerPopupPageViewModel<>)),
             (typeof(Views.PopupPages.ContractorWorkItemPopupPage), typeof(ViewModels.PopupViewModels.ContractorWorkItemViewModel)),
