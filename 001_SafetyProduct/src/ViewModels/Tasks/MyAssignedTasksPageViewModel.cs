@@ -310,8 +310,8 @@ namespace SafetyProduct.ViewModels.Tasks
             AssignedByText = LocalizationStrings.SelectAssignedBy;
             TaskId = null;
             SearchText = string.Empty;
-            AllTasksList = null;
-            OpenedTasksList = null;
+            AllTasksList.Clear();
+            OpenedTasksList.Clear();
 
             _openedPageNumber = 0;
             _allPageNumber = 0;
