@@ -71,7 +71,7 @@ namespace SafetyProduct.Tests
             var tasks = await OpenTasksAsync(app);
             Assert.Equal(new[] { "Restock first-aid kit in the warehouse/Brian Lee", "Fix horn on forklift FL-100/Brian Lee", "Renew forklift operator credential/Alice Morgan" },
                 tasks.OpenedTasksList.Select(t => $"{t.Title}/{t.UserAssignedByFullName}"));
-            Assert.Equal(3, tasks.TotalAll);
+            Assert.True(await AppHarness.WaitAsync(() => tasks.TotalAll == 3));
 
             var task = await OpenTaskAsync(app, tasks, 4);
             Assert.IsType<ActionTaskPage>(app.Shown);
@@ -232,9 +232,9 @@ namespace SafetyProduct.Tests
             tasks.SearchText = "HORN";
             tasks.SearchCommand.Execute(null);
             Assert.Equal(new[] { 1 }, await OpenIdsAsync(1));
-            tasks.SearchText = "3";
+            tasks.SearchText = "4";
             tasks.SearchCommand.Execute(null);
-            await OpenIdsAsync(0);
+            Assert.Equal(new[] { 4 }, await OpenIdsAsync(1));
 
             tasks.ClearCommand.Execute(null);
             Assert.Equal(new[] { 1, 3, 4 }, await OpenIdsAsync(3));
@@ -259,7 +259,7 @@ namespace SafetyProduct.Tests
 
             Tree(app.Shown).OfType<CustomToggleControl>().Single().IsToggled = true;
             Assert.True(tasks.IsDisplayAll);
-            Assert.Equal(10, tasks.AllTasksList.Count);
+            Assert.True(await AppHarness.WaitAsync(() => tasks.TotalAll == 16 && tasks.AllTasksList.Count == 10), app.Output);
             ListOf(tasks.AllTasksList).SendItemAppearing(tasks.AllTasksList.Last());
             Assert.True(await AppHarness.WaitAsync(() => tasks.AllTasksList.Count == 16), app.Output);
             Assert.Contains(tasks.AllTasksList, t => t.Id == 113 && t.IsComplete == true);
