@@ -196,7 +196,6 @@ namespace Prism.Navigation
             else if (ModalNavigation.ModalStack.Count > 0) await ModalNavigation.PopModalAsync(animated);
             else throw new InvalidOperationException("There is no page to go back to.");
 
-            PageUtilities.InvokeViewAndViewModelAction<INavigatingAware>(PageUtilities.GetCurrentPage(_app.MainPage), a => a.OnNavigatingTo(parameters));
             PageUtilities.InvokeViewAndViewModelAction<INavigatedAware>(from, a => a.OnNavigatedFrom(parameters));
             PageUtilities.InvokeViewAndViewModelAction<INavigatedAware>(PageUtilities.GetCurrentPage(_app.MainPage), a => a.OnNavigatedTo(parameters));
         }

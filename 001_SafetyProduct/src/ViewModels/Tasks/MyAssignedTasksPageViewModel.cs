@@ -296,6 +296,18 @@ namespace SafetyProduct.ViewModels.Tasks
 
             base.OnNavigatingTo(parameters);
         }
+
+        /// <summary>
+        /// receive the parameters that a task page sends back (completed, reassigned, new task)
+        /// </summary>
+        /// <param name="parameters">navigation parameters</param>
+        public override void OnNavigatedTo(NavigationParameters parameters)
+        {
+            if (!_isThisFirsInit)
+            {
+                OnNavigatingTo(parameters);
+            }
+        }
         #endregion
 
         #region Private Methods
