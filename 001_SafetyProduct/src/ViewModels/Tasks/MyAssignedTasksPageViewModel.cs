@@ -296,6 +296,18 @@ namespace SafetyProduct.ViewModels.Tasks
 
             base.OnNavigatingTo(parameters);
         }
+
+        /// <summary>
+        /// receive the parameters that a task page sends back (completed, reassigned, new task)
+        /// </summary>
+        /// <param name="parameters">navigation parameters</param>
+        public override void OnNavigatedTo(NavigationParameters parameters)
+        {
+            if (!_isThisFirsInit)
+            {
+                OnNavigatingTo(parameters);
+            }
+        }
         #endregion
 
         #region Private Methods
@@ -310,8 +322,8 @@ namespace SafetyProduct.ViewModels.Tasks
             AssignedByText = LocalizationStrings.SelectAssignedBy;
             TaskId = null;
             SearchText = string.Empty;
-            AllTasksList = null;
-            OpenedTasksList = null;
+            AllTasksList.Clear();
+            OpenedTasksList.Clear();
 
             _openedPageNumber = 0;
             _allPageNumber = 0;
