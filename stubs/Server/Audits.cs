@@ -23,7 +23,7 @@ namespace SafetyProduct.Server
 
         static void MapAudits(WebApplication app, State s)
         {
-            bool Visible(Form f, User u) => f.IsActive && (f.AssignedBusinessUnits.Count == 0 || f.AssignedBusinessUnits.Contains(s.BusinessUnitOf(u)));
+            bool Visible(Form f, User u) => f.IsActive; // forms of every business unit: the app filters by its own
             Form ByActive(int? id) => s.Forms.FirstOrDefault(f => f.ActiveFormId == id) ?? s.Forms.FirstOrDefault(f => f.FormId == id);
             AuditInstance Mine(HttpContext c, int id) => s.Instances.FirstOrDefault(i => i.Id == id && i.UserName == U(c).UserName);
 

@@ -19,7 +19,7 @@ namespace SafetyProduct.Pages
                         new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) },
                         new ColumnDefinition { Width = GridLength.Auto }
                     },
-                    Padding = (Thickness)Resources["StandardCellPadding"],
+                    Padding = (Thickness)GetStaticResource("StandardCellPadding"),
                 };
                 grid.SetDynamicResource(VisualElement.BackgroundColorProperty, "AuditListViewBackgroundColor");
 

@@ -13,7 +13,7 @@ namespace SafetyProduct.Pages
             return new DataTemplate(() => {
                 Grid grid = new Grid()
                 {
-                    Padding = (OnPlatform<Thickness>)FindStaticResource("StandardCellPadding")
+                    Padding = (Thickness)FindStaticResource("StandardCellPadding")
                 };
                 grid.SetDynamicResource(VisualElement.BackgroundColorProperty, "AuditListViewBackgroundColor");
                 grid.SetBinding(BindableObject.BindingContextProperty, new Binding("Question"));

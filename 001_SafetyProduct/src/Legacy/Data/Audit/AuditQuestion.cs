@@ -175,7 +175,20 @@ namespace SafetyProduct.Legacy.Data.Audit
 
         public int? TaskId { get; set; }
 
-        public AuditFailResult FailResult { get; set; }
+        private AuditFailResult _failResult;
+
+        // the fail result of the question, read from its saved fail fields until one is set
+        public AuditFailResult FailResult
+        {
+            get => _failResult ??= new AuditFailResult
+            {
+                QuestionID = ID, TaskId = TaskId, Problem = Problem, Resolution = Resolution, ResolvedBy = ResolvedBy, IsResolved = IsResolved ?? false,
+                DueDate = DueDate ?? DateTime.MinValue, CompletedDate = CompletedDate ?? DateTime.MinValue, AssignedToID = AssignedToID, ResolvedByID = ResolvedByID,
+                AssignedToContractorID = AssignedToContractorID, ResolvedByContractorID = ResolvedByContractorID,
+                IsAssignedToEmployee = !(AssignedToContractorID > 0 || ResolvedByContractorID > 0), PhotoIDs = ImageIDs ?? new List<long>()
+            };
+            set => _failResult = value;
+        }
 
         public string Problem { get; set; }
 
