@@ -19,8 +19,13 @@ namespace SafetyProduct.Tests
             app.ViewModel<LogInPageViewModel>().LogInCommand.Execute(null);
             (await app.WaitForAsync<SelectReportPageViewModel>()).OpenInspectionsCommand.Execute(null);
             var list = await app.WaitForAsync<AuditListPageViewModel>();
-            list.RefreshAuditsCommand.Execute(null);
-            Assert.True(await AppHarness.WaitAsync(() => !list.IsRefreshing && list.AuditForms?.Count > 0), app.Output);
+            // the offline queue's run at start syncs the forms too: pull again while the two syncs cross
+            for (var pulls = 0; pulls == 0 || (pulls < 3 && !(list.AuditForms?.Count > 0)); pulls++)
+            {
+                list.RefreshAuditsCommand.Execute(null);
+                await AppHarness.WaitAsync(() => !list.IsRefreshing);
+            }
+            Assert.True(list.AuditForms?.Count > 0, app.Output);
             return list;
         }
 
@@ -41,8 +46,13 @@ namespace SafetyProduct.Tests
             Assert.True(await AppHarness.WaitAsync(() => PopupNavigation.Instance.PopupStack.Any()));
             dynamic popup = PopupNavigation.Instance.PopupStack.Last().BindingContext;
             object chosen = null;
-            foreach (dynamic item in popup.Items) if ((item is ViewModels.PopupViewModels.PickerPopupPageViewModel<object>.PickerItem ? item.Name : item.ToString()) == name) chosen = item;
-            Assert.NotNull(chosen);
+            var shown = new System.Collections.Generic.List<string>();
+            foreach (object item in popup.Items)
+            {
+                shown.Add((item.GetType().GetProperty("Name")?.GetValue(item) ?? item).ToString());
+                if (shown[^1] == name) chosen = item;
+            }
+            Assert.True(chosen != null, string.Join(", ", shown));
             popup.ItemSelectedCommand.Execute(chosen);
             Assert.True(await AppHarness.WaitAsync(() => !PopupNavigation.Instance.PopupStack.Any()));
         }
@@ -58,9 +68,10 @@ namespace SafetyProduct.Tests
             Assert.Contains(list.AuditForms, f => f.Name == "Monthly Fire Extinguisher Check");
             list.IsDisplayAllBU = false;
 
-            list.TapOnFavoriteAuditCommand.Execute(list.AuditForms.Single(f => f.Name == "Site Safety Walk"));
-            var admin = app.State.Users.Find(u => u.UserName == "admin@acme.test");
-            Assert.True(await AppHarness.WaitAsync(() => admin.Favorites.Contains(2)), app.Output);
+            var walk = list.AuditForms.Single(f => f.Name == "Site Safety Walk");
+            list.TapOnFavoriteAuditCommand.Execute(walk);
+            Assert.True(await AppHarness.WaitAsync(() => walk.IsFavorite), app.Output);
+            Assert.Contains(2, app.State.Users.Find(u => u.UserName == "admin@acme.test").Favorites);
             list.IsDisplayAll = false;
             Assert.Equal(new[] { "Site Safety Walk" }, list.AuditForms.Select(f => f.Name));
 
@@ -75,6 +86,51 @@ namespace SafetyProduct.Tests
             Assert.IsType<AuditListPage>(app.Shown);
             ((AuditSlideOutMenuPage)menu.Flyout).ListView.SelectedItem = new MasterPageItem { Title = LocalizationStrings.Home };
             await app.WaitForAsync<SelectReportPageViewModel>();
+        }
+
+        [Fact]
+        public async Task InspectionIsAnsweredSignedAndSubmittedOnceTheRequiredAnswersAreGiven()
+        {
+            using var app = new AppHarness();
+            var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Daily Forklift Inspection");
+            form.SelectFacilityCommand.Execute(null);
+            await PickAsync("Main Plant");
+            form.SelectLocationCommand.Execute(null);
+            await PickAsync("Loading Dock");
+            form.Notes = "Morning shift";
+            form.SelectAllPassAnswerCommand.Execute(1);
+            Question(form, "Seat belt fastened").Question.BoolResponse = true;
+            var leak = Question(form, "Any fluid leaks under the truck?");
+            leak.Question.BoolResponse = true;
+            app.Answer("Drip under the mast");
+            leak.ShowConfirmPopupCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => leak.Question.AdditionalQuestionsList[0].YesAnswer == "Drip under the mast"), app.Output);
+            Question(form, "Battery charge").Question.DecimalResponse = 85.5m;
+            Question(form, "Last service date").Question.DateResponse = new System.DateTime(2025, 3, 1);
+            Question(form, "Comments").Question.StringResponse = "Ready for use";
+            var signature = Question(form, "Operator signature").SignatureViewModel;
+            signature.SelectEmployeeCommand.Execute(null);
+            await PickAsync("Brian Lee - E002");
+            signature.PhoneNumber = "(555) 123-4567";
+            signature.SignatureTappedCommand.Execute(null);
+            (await app.WaitForAsync<ViewModels.Inspections.SignaturePageViewModel>()).SaveImageCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => signature.IDSignature > 0), app.Output);
+
+            form.SaveAndSubmitCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains(LocalizationStrings.FieldsRequired)), app.Output);
+            Assert.Same(form, app.ViewModel<AuditViewModel>());
+            Assert.Empty(app.State.Instances);
+
+            Question(form, "Hour meter reading").Question.IntResponse = 1234;
+            form.SaveAndSubmitCommand.Execute(null);
+            await app.WaitForAsync<AuditListPageViewModel>();
+            var stored = Assert.Single(app.State.Instances);
+            Assert.True(stored.IsComplete);
+            var answers = stored.Data["Questions"].AsArray().ToDictionary(q => (int)q["QuestionId"], q => q);
+            Assert.Equal(("Pass", true, 1234, "Drip under the mast"), ((string)answers[3]["Answer"], (bool)answers[4]["BoolResponse"], (int)answers[6]["IntResponse"], (string)answers[5]["StringResponse"]));
+            Assert.Equal(2, (int)answers[12]["SignatureUserId"]);
+            Assert.Contains(app.State.Files, f => f.Kind == "signature" && f.Id == (int)answers[12]["Signature"]["Id"]);
+            Assert.Equal(("1", 12, "Morning shift"), ((string)stored.Data["FacilityID"], (int)stored.Data["FacilityLocationId"], (string)stored.Data["Notes"]));
         }
     }
 }

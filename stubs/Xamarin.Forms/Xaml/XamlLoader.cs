@@ -151,6 +151,7 @@ namespace Xamarin.Forms.Xaml
         {
             public INameScope Names;
             public List<object> Stack;
+            public object Root; // the page being loaded, whose x:Name fields are set as their elements are created (as XamlC does)
             public List<Action> Deferred = new List<Action>();
             public bool Final;
             public void RunDeferred() { Final = true; foreach (var a in Deferred) a(); Deferred.Clear(); }
@@ -180,9 +181,9 @@ namespace Xamarin.Forms.Xaml
             catch (XmlException e) { throw new XamlParseException(e.Message, null, e); }
             var names = _root is BindableObject bo ? NameScope.GetNameScope(bo) : null;
             if (names == null) { names = new NameScope(); if (_root is BindableObject b) NameScope.SetNameScope(b, names); }
-            var c = new Ctx { Names = names, Stack = new List<object> { _root } };
+            var c = new Ctx { Names = names, Stack = new List<object> { _root }, Root = _root };
             Register(el, _root, c);
-            Fill(_root, el, c);
+            Fill(_root, el, c, rootLast: true);
             c.RunDeferred();
         }
 
@@ -194,6 +195,8 @@ namespace Xamarin.Forms.Xaml
         {
             var name = X(e, "Name")?.Trim();
             if (!string.IsNullOrEmpty(name)) c.Names.RegisterName(name, o);
+            if (!string.IsNullOrEmpty(name) && c.Root?.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) is { } f && f.FieldType.IsInstanceOfType(o))
+                f.SetValue(c.Root, o);
         }
 
         Type ElementType(XElement e)
@@ -289,10 +292,11 @@ namespace Xamarin.Forms.Xaml
             return v is string s ? XamlValues.FromString(s, type, info, new XamlTypeResolver(e), name) : BindableProperty.ConvertTo(v, type);
         }
 
-        void Fill(object o, XElement e, Ctx c, HashSet<XAttribute> consumed = null)
+        // The page's own attributes (rootLast) are applied after its children, as Xamarin.Forms applies properties bottom-up.
+        void Fill(object o, XElement e, Ctx c, HashSet<XAttribute> consumed = null, bool rootLast = false)
         {
             c.Stack.Add(o);
-            ApplyAttributes(o, e, c, consumed);
+            if (!rootLast) ApplyAttributes(o, e, c, consumed);
             var type = o.GetType();
             var content = e.Elements().Where(x => !IsPropertyElement(x) && !(IsX(x.Name.Namespace) && x.Name.LocalName == "Arguments")).ToList();
             Member cm = null;
@@ -312,6 +316,7 @@ namespace Xamarin.Forms.Xaml
                 var text = string.Concat(e.Nodes().OfType<XText>().Select(t => t.Value)).Trim();
                 if (text.Length > 0) SetMember(o, cm, text, e, c);
             }
+            if (rootLast) ApplyAttributes(o, e, c, consumed);
             c.Stack.RemoveAt(c.Stack.Count - 1);
         }
 
