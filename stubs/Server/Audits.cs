@@ -177,7 +177,7 @@ namespace SafetyProduct.Server
             var answers = (i.Data["Questions"] as JsonArray)?.OfType<JsonObject>().ToDictionary(q => q.Int("QuestionId") ?? 0) ?? new();
             foreach (var q in o["Categories"].AsArray().SelectMany(c => c["Questions"].AsArray()).OfType<JsonObject>())
                 if (answers.TryGetValue(q.Int("QuestionId") ?? 0, out var a))
-                    foreach (var kv in a.Where(kv => kv.Key != "QuestionId").ToList())
+                    foreach (var kv in a.Where(kv => kv.Key != "QuestionId" && kv.Value != null).ToList())
                         q[kv.Key] = kv.Value?.DeepClone();
             return o;
         }

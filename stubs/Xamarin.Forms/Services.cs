@@ -69,12 +69,15 @@ namespace Xamarin.Forms
 
         public static void BeginInvokeOnMainThread(Action action) => action();
 
+        // A timer lives as long as the app that started it: an app launched again (a new process) stops it.
         public static void StartTimer(TimeSpan interval, Func<bool> callback)
         {
             Timer timer = null;
             var gate = new object();
+            var app = Application.Current;
             timer = new Timer(_ =>
             {
+                if (Application.Current != app) { timer.Dispose(); return; }
                 bool again;
                 lock (gate)
                 {

@@ -132,5 +132,74 @@ namespace SafetyProduct.Tests
             Assert.Contains(app.State.Files, f => f.Kind == "signature" && f.Id == (int)answers[12]["Signature"]["Id"]);
             Assert.Equal(("1", 12, "Morning shift"), ((string)stored.Data["FacilityID"], (int)stored.Data["FacilityLocationId"], (string)stored.Data["Notes"]));
         }
+
+        [Fact]
+        public async Task SavedInspectionsAreListedContinuedAndDeleted()
+        {
+            using var app = new AppHarness();
+            var list = await OpenFormsAsync(app);
+            var form = await OpenFormAsync(app, list, "Daily Forklift Inspection");
+            form.SelectFacilityCommand.Execute(null);
+            await PickAsync("Main Plant");
+            form.SelectLocationCommand.Execute(null);
+            await PickAsync("Warehouse");
+            Question(form, "Tires and wheels").AuditQuestionAnswerCommand.Execute(AuditAnswer.Pass);
+            form.SaveCommand.Execute(null);
+            await app.WaitForAsync<AuditListPageViewModel>();
+            list.IsDisplayAllBU = true;
+            form = await OpenFormAsync(app, list, "Monthly Fire Extinguisher Check");
+            Assert.Equal(("River Terminal", "-"), (form.FacilityText, form.OtherLocation));
+            form.SaveCommand.Execute(null);
+            await app.WaitForAsync<AuditListPageViewModel>();
+            Assert.Equal(2, app.State.Instances.Count(i => !i.IsComplete));
+
+            var tabs = (AuditTabPage)((NavigationPage)((AuditMasterDetailPage)Application.Current.MainPage.Navigation.ModalStack.Last()).Detail).RootPage;
+            tabs.CurrentPage = tabs.Children[1];
+            var saved = await app.WaitForAsync<AuditSavedListPageViewModel>();
+            saved.RefreshCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => !saved.IsRefreshing && saved.SavedAuditForms.Count == 2), app.Output);
+            var forklift = app.State.Instances.Single(i => i.FormId == 1);
+            saved.SelectSavedAuditCommand.Execute(saved.SavedAuditForms.Single(f => f.InstanceID == forklift.Id));
+            form = await app.WaitForAsync<AuditViewModel>();
+            form.HeaderSelectedCommand.Execute(form.Categories[0]);
+            Assert.Equal(("Main Plant", "Warehouse", AuditAnswer.Pass), (form.FacilityText, form.LocationText, Question(form, "Tires and wheels").Question.AuditAnswer));
+            Question(form, "Horn and lights").AuditQuestionAnswerCommand.Execute(AuditAnswer.NA);
+            form.SaveCommand.Execute(null);
+            await app.WaitForAsync<AuditSavedListPageViewModel>();
+            Assert.Equal(new[] { "Pass", "NA" }, forklift.Data["Questions"].AsArray().Select(q => (string)q["Answer"]).Where(a => a != null));
+
+            var extinguisher = app.State.Instances.Single(i => i.FormId == 3);
+            saved.DeleteSavedAuditCommand.Execute(saved.SavedAuditForms.Single(f => f.InstanceID == extinguisher.Id));
+            Assert.True(await AppHarness.WaitAsync(() => saved.SavedAuditForms.Count == 1), app.Output);
+            Assert.Contains(extinguisher.Id, app.State.DeletedInstanceIds);
+            Assert.DoesNotContain(extinguisher, app.State.Instances);
+        }
+
+        [Fact]
+        public async Task UnfinishedInspectionIsOfferedOnHomeAfterTheAppStartsAgain()
+        {
+            using var app = new AppHarness();
+            var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Daily Forklift Inspection");
+            form.SelectFacilityCommand.Execute(null);
+            await PickAsync("Main Plant");
+            form.SelectLocationCommand.Execute(null);
+            await PickAsync("Maintenance Shop");
+            Question(form, "Tires and wheels").AuditQuestionAnswerCommand.Execute(AuditAnswer.NA);
+            Assert.True(await AppHarness.WaitAsync(() => Data.Repositories.AuditFormRepository.SharedInstance.GetOneSavedFormsState() != null), app.Output);
+
+            // the app is closed on the form and started again: a new process, with fresh statics
+            ReportData.SharedInstance.IsUserWorkingOnAuditPage = false;
+            AndroidHost.Program.Launch();
+            app.ViewModel<LogInPageViewModel>().LogInCommand.Execute(null);
+            await app.WaitForAsync<SelectReportPageViewModel>();
+            Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains(LocalizationStrings.IncompleteInspectionExists + ":  Daily Forklift Inspection")), app.Output);
+            form = await app.WaitForAsync<AuditViewModel>();
+            Assert.Equal(("Main Plant", AuditAnswer.NA), (form.FacilityText, form.AuditForm.Questions.Single(q => q.Text == "Tires and wheels").AuditAnswer));
+
+            app.Answer("true");
+            form.CancelCommand.Execute(null);
+            await app.WaitForAsync<AuditListPageViewModel>();
+            Assert.Null(Data.Repositories.AuditFormRepository.SharedInstance.GetOneSavedFormsState());
+        }
     }
 }
