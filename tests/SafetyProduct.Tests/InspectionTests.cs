@@ -201,5 +201,37 @@ namespace SafetyProduct.Tests
             await app.WaitForAsync<AuditListPageViewModel>();
             Assert.Null(Data.Repositories.AuditFormRepository.SharedInstance.GetOneSavedFormsState());
         }
+
+        [Fact]
+        public async Task OfflineTheFormOpensFromStorageAndItsSaveIsSentWhenTheQueueRuns()
+        {
+            using var app = new AppHarness();
+            var list = await OpenFormsAsync(app);
+            System.Environment.SetEnvironmentVariable("SAFETYPRODUCT_OFFLINE", "1");
+            try
+            {
+                var form = await OpenFormAsync(app, list, "Daily Forklift Inspection");
+                form.SelectFacilityCommand.Execute(null);
+                await PickAsync("Main Plant");
+                form.SelectLocationCommand.Execute(null);
+                await PickAsync("Warehouse");
+                Question(form, "Forks, chains and mast").AuditQuestionAnswerCommand.Execute(AuditAnswer.Pass);
+                Question(form, "Comments").Question.StringResponse = "Checked without network";
+                form.SaveCommand.Execute(null);
+                await app.WaitForAsync<AuditListPageViewModel>();
+                Assert.Contains(LocalizationStrings.AuditionOfflineUploadWarning, app.Output);
+                Assert.Empty(app.State.Instances);
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("SAFETYPRODUCT_OFFLINE", null);
+            }
+
+            AndroidHost.Program.Launch(); // started again with the network back: the queue runs
+            Assert.True(await AppHarness.WaitAsync(() => app.State.Instances.Count == 1), app.Output);
+            var answers = app.State.Instances[0].Data["Questions"].AsArray();
+            Assert.Contains(answers, q => (int)q["QuestionId"] == 2 && (string)q["Answer"] == "Pass");
+            Assert.Contains(answers, q => (string)q["StringResponse"] == "Checked without network");
+        }
     }
 }
