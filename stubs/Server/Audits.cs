@@ -134,6 +134,9 @@ namespace SafetyProduct.Server
 
         static object Ids(IEnumerable<int> ids) { var l = ids.ToList(); return new { TotalRecords = l.Count, Values = l }; }
 
+        static IEnumerable<object> Scores(FormCategory c) =>
+            (c.Scores ?? new List<string>()).Select((label, i) => new { Id = c.Id * 100 + i + 1, FormCategoryId = c.Id, ScoreValue = i + 1, ScoreLabel = label, SubCategoryId = 0 }).ToList();
+
         internal static JsonObject FormJson(State s, Form f, User u)
         {
             var types = s.AnswerTypes.ToDictionary(a => a.Id);
@@ -146,7 +149,7 @@ namespace SafetyProduct.Server
                 {
                     CategoryId = c.Id, c.Name, c.Order, c.WidgetId,
                     SubCategories = c.SubCategories.Select(sc => new { sc.Id, sc.Name, WidgetId = Array.IndexOf(SubCategoryTypes, sc.Type), sc.OrderId }),
-                    Scores = (c.Scores ?? new List<string>()).Select((label, i) => new { Id = c.Id * 100 + i + 1, FormCategoryId = c.Id, ScoreValue = i + 1, ScoreLabel = label, SubCategoryId = 0 }),
+                    Scores = Scores(c),
                     Questions = c.Questions.OrderBy(q => q.Order).Select(q =>
                     {
                         var at = types.GetValueOrDefault(q.AnswerTypeId) ?? new AnswerType();
@@ -156,6 +159,7 @@ namespace SafetyProduct.Server
                         {
                             QuestionId = q.Id, ID = q.Id, CategoryID = c.Id, q.Text, QuestionText = q.Text, q.Order, q.AnswerTypeId, AnswerType = at.FormatTypeId,
                             q.SubCategoryId, SubCategoryTypeId = sub, SubCategoryType = sub, UnitTypeId = unit, UnitType = unit, q.IsOther, q.IsNone,
+                            Scores = c.Scores == null ? null : Scores(c), c.Threshold, q.AssignedTasks,
                             AnswerTypeModelForValidation = at,
                             AdditionalQuestions = q.AdditionalText == null ? new object[0] : new object[]
                             {

@@ -73,11 +73,13 @@ namespace SafetyProduct.Server
     {
         public int Id, AnswerTypeId, SubCategoryId, Order; public string Text, Unit, AdditionalText;
         public bool IsOther, IsNone, AdditionalOnYes = true;
+        public List<string> AssignedTasks; // the photos a photo-list question asks for
     }
 
     public class FormCategory
     {
         public int Id, Order; public int? WidgetId; public string Name;
+        public int? Threshold; // scores at or under it need an action
         public List<SubCategory> SubCategories = new(); public List<SeedQuestion> Questions = new(); public List<string> Scores;
     }
 

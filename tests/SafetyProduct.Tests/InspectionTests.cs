@@ -5,6 +5,7 @@ using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Pages;
 using SafetyProduct.Resources;
 using SafetyProduct.ViewModels;
+using SafetyProduct.ViewModels.Inspections.Score;
 using SafetyProduct.Views;
 using Xamarin.Forms;
 using Xunit;
@@ -55,6 +56,15 @@ namespace SafetyProduct.Tests
             Assert.True(chosen != null, string.Join(", ", shown));
             popup.ItemSelectedCommand.Execute(chosen);
             Assert.True(await AppHarness.WaitAsync(() => !PopupNavigation.Instance.PopupStack.Any()));
+        }
+
+        // The camera and gallery hand out these photos (1x1 PNGs), one each time.
+        internal static void CameraHolds(int photos)
+        {
+            var dir = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sp-tests", "photos-" + System.Guid.NewGuid().ToString("N"))).FullName;
+            for (var i = 0; i < photos; i++)
+                System.IO.File.WriteAllBytes(System.IO.Path.Combine(dir, $"photo{i}.png"), System.Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg=="));
+            System.Environment.SetEnvironmentVariable("SAFETYPRODUCT_PICKER_DIR", dir);
         }
 
         [Fact]
@@ -232,6 +242,109 @@ namespace SafetyProduct.Tests
             var answers = app.State.Instances[0].Data["Questions"].AsArray();
             Assert.Contains(answers, q => (int)q["QuestionId"] == 2 && (string)q["Answer"] == "Pass");
             Assert.Contains(answers, q => (string)q["StringResponse"] == "Checked without network");
+        }
+
+        [Fact]
+        public async Task FailedAnswerGetsItsCorrectiveActionAndBecomesATaskOnSubmit()
+        {
+            using var app = new AppHarness();
+            var list = await OpenFormsAsync(app);
+            list.IsDisplayAllBU = true;
+            var form = await OpenFormAsync(app, list, "Monthly Fire Extinguisher Check");
+            Question(form, "Pressure gauge in green zone").AuditQuestionAnswerCommand.Execute(AuditAnswer.Pass);
+            Question(form, "Tamper seal intact").AuditQuestionAnswerCommand.Execute(AuditAnswer.Fail);
+            var fail = await app.WaitForAsync<FailResultViewModel>();
+            fail.Problem = "Seal missing";
+            fail.ChooseEmployeeCommand.Execute(null);
+            await PickAsync("David Chen - E004");
+            CameraHolds(1);
+            app.Answer(LocalizationStrings.TakePhoto, "Seal area");
+            fail.AddPhotoCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => fail.Photos.Count == 1 && fail.Photos[0].ID > 0), app.Output);
+            fail.SaveCommand.Execute(null);
+            Assert.Same(form, await app.WaitForAsync<AuditViewModel>());
+            Assert.True(Question(form, "Tamper seal intact").IsFailAnswer);
+
+            form.SaveAndSubmitCommand.Execute(null);
+            await app.WaitForAsync<AuditListPageViewModel>();
+            var answer = app.State.Instances.Single().Data["Questions"].AsArray().Single(q => (int)q["QuestionId"] == 22);
+            Assert.Equal(("Fail", "Seal missing", 4, (int)fail.Photos[0].ID), ((string)answer["Answer"], (string)answer["Problem"], (int)answer["AssignedToId"], (int)answer["ImageIds"][0]));
+            var task = Assert.Single(app.State.Tasks, t => t.AuditInstanceId == app.State.Instances[0].Id);
+            Assert.Equal(("Tamper seal intact", 4, "Seal missing"), (task.Title, task.AssignedTo, task.Description));
+            Assert.Equal("Seal area", app.State.Files.Single(f => f.Id == fail.Photos[0].ID).Description);
+        }
+
+        [Fact]
+        public async Task ScoresAreSetExplainedAndActionedThenSubmittedWithCrewHazardsAndPhotos()
+        {
+            using var app = new AppHarness();
+            var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Site Safety Walk");
+            form.SelectFacilityCommand.Execute(null);
+            await PickAsync("Main Plant");
+            form.SelectLocationCommand.Execute(null);
+            await PickAsync("Warehouse");
+
+            var walkways = Question(form, "Walkways clear").OneToFiveScoreItem;
+            walkways.ScoreReviewCommand.Execute(null);
+            var number = await app.WaitForAsync<ScoreSetNumberPageViewModel>();
+            var good = number.ScoreItemsCollection.Single(i => i.ScoreLabel == "Good");
+            good.ScoreSelectedCommand.Execute(good);
+            number.GoToNextCommand.Execute(null);
+            var explanation = await app.WaitForAsync<ScoreExplanationPageViewModel>();
+            explanation.Problem = "Pallets at the aisle end";
+            explanation.GoToNextCommand.Execute(null);
+            Assert.Same(form, await app.WaitForAsync<AuditViewModel>());
+            Assert.Equal(4, walkways.ScoreValue);
+
+            var storage = Question(form, "Materials stored safely").OneToFiveScoreItem;
+            storage.ScoreReviewCommand.Execute(null);
+            number = await app.WaitForAsync<ScoreSetNumberPageViewModel>();
+            var poor = number.ScoreItemsCollection.Single(i => i.ScoreLabel == "Poor");
+            poor.ScoreSelectedCommand.Execute(poor);
+            number.GoToNextCommand.Execute(null);
+            explanation = await app.WaitForAsync<ScoreExplanationPageViewModel>();
+            explanation.Problem = "Drums stacked three high";
+            explanation.GoToNextCommand.Execute(null);
+            var action = await app.WaitForAsync<ActionRequiredPageViewModel>();
+            action.HowCanBeResolved = "Restack two high";
+            action.AssignedToEmployeeCommand.Execute(null);
+            action.ChooseEmployeeCommand.Execute(null);
+            await PickAsync("Brian Lee - E002");
+            action.AssignCommand.Execute(null);
+            Assert.Same(form, await app.WaitForAsync<AuditViewModel>());
+            Assert.Equal(string.Format(LocalizationStrings.ScoreInfoText, 6, 10, 60), storage.ScoreCountLabel);
+            Assert.Equal(Color.Red, storage.ScoreColor);
+
+            storage.ScoreReviewCommand.Execute(null);
+            var review = await app.WaitForAsync<ScoreReviewPageViewModel>();
+            Assert.Equal(("Brian Lee", LocalizationStrings.Open, true), (review.AssignedPersonsName, review.CompletitionStatus, review.IsNeedToShowAssignValues));
+            review.CloseCommand.Execute(null);
+            await app.WaitForAsync<AuditViewModel>();
+
+            var crew = Question(form, "Crew members present").MultyEmployeeListVM;
+            crew.AddNewTappedCommand.Execute(null);
+            crew.EmployeeCollection[0].SelectEmployeeCommand.Execute(null);
+            await PickAsync("David Chen - E004");
+            Question(form, "Slip or trip hazards").Question.BoolResponse = true;
+            var other = Question(form, "Other hazard").Question;
+            other.BoolResponse = true;
+            other.StringResponse = "Loose cable";
+            CameraHolds(1);
+            app.Answer(LocalizationStrings.TakePhoto);
+            Question(form, "Site photos").PhotoCollection[0].TakeOrViewCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => Question(form, "Site photos").PhotoCollection[0].IsPhotoExist), app.Output);
+
+            form.SaveAndSubmitCommand.Execute(null);
+            await app.WaitForAsync<AuditListPageViewModel>();
+            var instance = Assert.Single(app.State.Instances);
+            var answers = instance.Data["Questions"].AsArray().ToDictionary(q => (int)q["QuestionId"], q => q);
+            Assert.Equal((304, "Pallets at the aisle end"), ((int)answers[13]["ScoreId"], (string)answers[13]["Problem"]));
+            Assert.Equal((302, 2, "Restack two high"), ((int)answers[14]["ScoreId"], (int)answers[14]["AssignedToId"], (string)answers[14]["StringResponse"]));
+            Assert.Equal(4, (int)answers[15]["EmployeeLists"][0]["UserId"]);
+            Assert.Equal((true, "Loose cable"), ((bool)answers[18]["BoolResponse"], (string)answers[18]["StringResponse"]));
+            Assert.Contains(app.State.Files, f => f.Id == (int)answers[20]["ImageTasks"][0]["ImageId"]);
+            var task = Assert.Single(app.State.Tasks, t => t.AuditInstanceId == instance.Id);
+            Assert.Equal(("Materials stored safely", 2, 6), (task.Title, task.AssignedTo, task.TaskTypeId));
         }
     }
 }
