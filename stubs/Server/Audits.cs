@@ -148,7 +148,7 @@ namespace SafetyProduct.Server
                 Categories = f.Categories.OrderBy(c => c.Order).Select(c => new
                 {
                     CategoryId = c.Id, c.Name, c.Order, c.WidgetId,
-                    SubCategories = c.SubCategories.Select(sc => new { sc.Id, sc.Name, WidgetId = Array.IndexOf(SubCategoryTypes, sc.Type), sc.OrderId }),
+                    SubCategories = c.SubCategories.Select(sc => new { sc.Id, sc.Name, WidgetId = sc.Type switch { "Procedure" => 5, "MultiAssetSelection" => 2, _ => 1 }, sc.OrderId }), // the widget kind (AuditWidgetType)
                     Scores = Scores(c),
                     Questions = c.Questions.OrderBy(q => q.Order).Select(q =>
                     {

@@ -2,10 +2,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Services;
 using SafetyProduct.Legacy.Data.Audit;
+using SafetyProduct.Legacy.ViewModels;
 using SafetyProduct.Pages;
 using SafetyProduct.Resources;
 using SafetyProduct.ViewModels;
 using SafetyProduct.ViewModels.Inspections.Score;
+using SafetyProduct.ViewModels.PopupViewModels;
 using SafetyProduct.Views;
 using Xamarin.Forms;
 using Xunit;
@@ -30,11 +32,11 @@ namespace SafetyProduct.Tests
             return list;
         }
 
-        internal static async Task<AuditViewModel> OpenFormAsync(AppHarness app, AuditListPageViewModel list, string name)
+        internal static async Task<AuditViewModel> OpenFormAsync(AppHarness app, AuditListPageViewModel list, string name, bool expand = true)
         {
             list.AuditSelectedCommand.Execute(list.AuditForms.Single(f => f.Name == name));
             var form = await app.WaitForAsync<AuditViewModel>();
-            foreach (var group in form.Categories.Where(g => !g.Key.IsSelected).ToList()) form.HeaderSelectedCommand.Execute(group);
+            foreach (var group in form.Categories.Where(g => expand && !g.Key.IsSelected).ToList()) form.HeaderSelectedCommand.Execute(group);
             return form;
         }
 
@@ -58,6 +60,18 @@ namespace SafetyProduct.Tests
             Assert.True(await AppHarness.WaitAsync(() => !PopupNavigation.Instance.PopupStack.Any()));
         }
 
+        // The same, for a pop-up opened from another pop-up: the first one stays.
+        internal static async Task PickNestedAsync(string name)
+        {
+            Assert.True(await AppHarness.WaitAsync(() => PopupNavigation.Instance.PopupStack.Count == 2));
+            dynamic popup = PopupNavigation.Instance.PopupStack.Last().BindingContext;
+            object chosen = null;
+            foreach (object item in popup.Items) if ((item.GetType().GetProperty("Name")?.GetValue(item) ?? item).ToString() == name) chosen = item;
+            Assert.NotNull(chosen);
+            popup.ItemSelectedCommand.Execute(chosen);
+            Assert.True(await AppHarness.WaitAsync(() => PopupNavigation.Instance.PopupStack.Count == 1));
+        }
+
         // The camera and gallery hand out these photos (1x1 PNGs), one each time.
         internal static void CameraHolds(int photos)
         {
@@ -73,7 +87,7 @@ namespace SafetyProduct.Tests
             using var app = new AppHarness(seed: s => s.Company.MaxOpenedForms = 0);
             var list = await OpenFormsAsync(app);
             Assert.IsType<AuditMasterDetailPage>(Application.Current.MainPage.Navigation.ModalStack.Last());
-            Assert.Equal(new[] { "Daily Forklift Inspection", "Site Safety Walk" }, list.AuditForms.Select(f => f.Name));
+            Assert.Equal(new[] { "Contractor Site Visit", "Daily Forklift Inspection", "Forklift Asset Check", "Inbound Delivery", "Site Safety Walk" }, list.AuditForms.Select(f => f.Name));
             list.IsDisplayAllBU = true;
             Assert.Contains(list.AuditForms, f => f.Name == "Monthly Fire Extinguisher Check");
             list.IsDisplayAllBU = false;
@@ -345,6 +359,117 @@ namespace SafetyProduct.Tests
             Assert.Contains(app.State.Files, f => f.Id == (int)answers[20]["ImageTasks"][0]["ImageId"]);
             var task = Assert.Single(app.State.Tasks, t => t.AuditInstanceId == instance.Id);
             Assert.Equal(("Materials stored safely", 2, 6), (task.Title, task.AssignedTo, task.TaskTypeId));
+        }
+
+        static async Task<AuditViewModel> OpenSiteVisitAsync(AppHarness app)
+        {
+            app.ViewModel<LogInPageViewModel>().LogInCommand.Execute(null);
+            var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Contractor Site Visit", expand: false);
+            foreach (var group in form.Categories.Where(g => g.Key.Category.Name is "Crew on site" or "Contractors")) form.HeaderSelectedCommand.Execute(group);
+            form.SelectFacilityCommand.Execute(null);
+            await PickAsync("Main Plant");
+            form.SelectLocationCommand.Execute(null);
+            await PickAsync("Loading Dock");
+            var crew = Question(form, "Crew assignments").PersonnelAssignmentListVM.Single();
+            crew.SelectSuperintendentCommand.Execute(null);
+            await PickAsync("Frank Novak - E006");
+            return form;
+        }
+
+        [Fact]
+        public async Task SiteVisitShowsItsProcedureAndRecordsCrewSignaturesAndContractorWork()
+        {
+            using var app = new AppHarness();
+            var form = await OpenSiteVisitAsync(app);
+            Question(form, "<p>Wear a hard hat and sign in at the gate.</p>").OpenWebViewCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.PopupPages.WebViewPopupPage), app.Output);
+            var help = PopupNavigation.Instance.PopupStack.Last();
+            Assert.Contains("hard hat", ((HtmlWebViewSource)help.FindByName<WebView>("webView").Source).Html);
+            ((WebViewPopupPageViewModel)help.BindingContext).CloseCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => !PopupNavigation.Instance.PopupStack.Any()));
+
+            var crew = Question(form, "Crew assignments").PersonnelAssignmentListVM.Single();
+            crew.FirtsAssignmentTappedCommand.Execute(null);
+            (await app.WaitForAsync<ViewModels.Inspections.SignaturePageViewModel>()).SaveImageCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => crew.IDFirstSignature > 0), app.Output);
+
+            var contractors = Question(form, "Contractor work today").ContractorsViewModel;
+            contractors.AddNewTappedCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => PopupNavigation.Instance.PopupStack.LastOrDefault()?.BindingContext is ContractorWorkItemViewModel));
+            var workItem = (ContractorWorkItemViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
+            workItem.OnSelectContractor.Execute(null);
+            await PickNestedAsync(LocalizationStrings.AddNew);
+            workItem.NewContractor.Name = "Lift Crew Ltd";
+            workItem.OnSelectWorkType.Execute(null);
+            await PickNestedAsync("Scaffolding");
+            workItem.WorkItemModel.WorkersNumber = 3;
+            workItem.SaveCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => contractors.AuditFormContractorWorkItemCollection.Count == 1), app.Output);
+
+            form.SaveAndSubmitCommand.Execute(null);
+            await app.WaitForAsync<AuditListPageViewModel>();
+            var answers = Assert.Single(app.State.Instances).Data["Questions"].AsArray().ToDictionary(q => (int)q["QuestionId"], q => q);
+            var assignment = answers[26]["PersonnelAssignments"][0];
+            Assert.Equal(("Rigging", 6), ((string)assignment["AssignedTask"], (int)assignment["UserId"]));
+            Assert.Equal(crew.IDFirstSignature, (int)assignment["Signature"]["Id"]);
+            Assert.Contains(app.State.Files, f => f.Kind == "signature" && f.Id == crew.IDFirstSignature);
+            var work = answers[27]["ContractorCompletionStatus"][0];
+            Assert.Equal(("Lift Crew Ltd", 2, 3), ((string)work["ContractorName"], (int)work["WorkTypeId"], (int)work["WorkersNumber"]));
+        }
+
+        [Fact]
+        public async Task MultiAssetPageRecordsPalletsWithTheirDamageAndNonConformingPhotos()
+        {
+            using var app = new AppHarness();
+            var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Inbound Delivery", expand: false);
+            form.HeaderSelectedCommand.Execute(form.Categories.Single());
+            var assets = await app.WaitForAsync<MultiAssetPageViewModel>();
+            assets.ProjectsDropdownCommand.Execute(null);
+            await PickAsync("Spring inbound shipment");
+            assets.DefaultAssetTemplateCommand.Execute(null);
+            await PickAsync("Pallet");
+            assets.AssetsList[0].TrackingId = "P-001";
+            assets.UnfocusCommand.Execute(assets.AssetsList[0]);
+            assets.AssetsList[1].TrackingId = "P-002";
+            assets.UnfocusCommand.Execute(assets.AssetsList[1]);
+            Assert.Equal(new[] { "P-001", "P-002", null }, assets.AssetsList.Select(a => a.TrackingId));
+
+            CameraHolds(4);
+            app.Answer(LocalizationStrings.TakePhoto, LocalizationStrings.TakePhoto, LocalizationStrings.TakePhoto, LocalizationStrings.TakePhoto);
+            assets.DamagedCommand.Execute(assets.AssetsList[0]);
+            var damaged = await app.WaitForAsync<MultiAssetDamagedPageViewModel>();
+            foreach (var kind in new[] { Enums.ImageDataType.Damaged, Enums.ImageDataType.Bol, Enums.ImageDataType.AssetId })
+            {
+                var before = damaged.DamageList.Count + damaged.BillOfLandingWithDamageNotedList.Count + damaged.AssetIdList.Count;
+                damaged.AddPhotoCommand.Execute(kind);
+                Assert.True(await AppHarness.WaitAsync(() => damaged.DamageList.Count + damaged.BillOfLandingWithDamageNotedList.Count + damaged.AssetIdList.Count > before));
+            }
+            damaged.SaveCommand.Execute(null);
+            Assert.Same(assets, await app.WaitForAsync<MultiAssetPageViewModel>());
+            assets.NonConfirmCommand.Execute(assets.AssetsList[1]);
+            var nonConforming = await app.WaitForAsync<MultiAssetNonConformingPageViewModel>();
+            nonConforming.AddPhotoCommand.Execute(Enums.ImageDataType.Damaged);
+            Assert.True(await AppHarness.WaitAsync(() => nonConforming.ImageList.Count == 1));
+            nonConforming.ImageList[0].Description = "Wrong pallet size";
+            nonConforming.SaveCommand.Execute(null);
+            Assert.Same(assets, await app.WaitForAsync<MultiAssetPageViewModel>());
+            assets.RemoveTrackingCommand.Execute(assets.AssetsList[2]);
+            assets.SaveCommand.Execute(null);
+            Assert.Same(form, await app.WaitForAsync<AuditViewModel>());
+
+            form.SelectFacilityCommand.Execute(null);
+            await PickAsync("Main Plant");
+            form.SelectLocationCommand.Execute(null);
+            await PickAsync("Loading Dock");
+            form.SaveCommand.Execute(null);
+            await app.WaitForAsync<AuditListPageViewModel>();
+            var answer = Assert.Single(app.State.Instances).Data["Questions"].AsArray().Single(q => (int)q["QuestionId"] == 28);
+            Assert.Equal((1, 1), ((int)answer["ProjectId"], (int)answer["DefaultAssetTemplateId"]));
+            var pallets = answer["AssetModels"].AsArray();
+            Assert.Equal(new[] { "P-001", "P-002" }, pallets.Select(p => (string)p["SerialNumber"]));
+            Assert.True((bool)pallets[0]["Damaged"] && (bool)pallets[1]["NonConforming"]);
+            Assert.Equal("Wrong pallet size", app.State.Files.Single(f => f.Id == (int)pallets[1]["NonConformingPalletId"]).Description);
+            Assert.Equal(3, new[] { pallets[0]["DamagedImageIds"][0], pallets[0]["BoLImageId"], pallets[0]["DamagedPalletImageId"] }.Select(id => (int)id).Distinct().Count(id => app.State.Files.Any(f => f.Id == id)));
         }
     }
 }

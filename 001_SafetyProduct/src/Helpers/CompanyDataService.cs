@@ -163,6 +163,9 @@ namespace SafetyProduct.Helpers
                 if (contractors?.Count > 0)
                 {
                     ReportData.SharedInstance.ContractorList = contractors;
+                    // the work types are those of the contractors: no other call brings them
+                    ReportData.SharedInstance.WorkTypeList = contractors.Where(c => c.WorkTypeId != null).GroupBy(c => c.WorkTypeId)
+                        .Select(g => new WorkTypeRm { ID = g.Key.Value, Name = g.First().WorkTypeName }).ToList();
                 }
 
                 await GetFillDataForPickersLocalizationDependingAsync();

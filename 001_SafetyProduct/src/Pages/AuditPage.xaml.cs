@@ -65,6 +65,8 @@ namespace SafetyProduct.Pages
 			InitSelectAllTemplate();
 			AdjustSearchContactBar();
 			ClosePopupsAndLoadCountries();
+			BindableLayout.SetItemTemplate(assetAttributesLayout, CreateAssetAttributeTemplate());
+			BindableLayout.SetItemTemplate(approverCommentsLayout, CreateApproverCommentTemplate());
 			var parents = new object[] { this };
 			AuditQuestionListView.GroupHeaderTemplate = CreateGroupHeaderTemplate();
 			AuditQuestionListView.ItemTemplate = new AuditionQuestionTemplateSelector
@@ -85,7 +87,7 @@ namespace SafetyProduct.Pages
 				PersonnelAssignmentDataTemplate = CreatePersonnelAssignmentTemplate(),
 				SignatureDataTemplate = new DataTemplate(CreateSignatureQuestionCell),
 				MultyEmployeeListDataTemplate = new DataTemplate(new dw { parentValues = parents, root = this }.LoadDataTemplate),
-				PhotoListtDataTemplate = AuditQuestionListView.ItemTemplate,
+				PhotoListtDataTemplate = CreatePhotoListTemplate(AuditQuestionListView.ItemTemplate),
 				OneToFiveDataTemplate = new DataTemplate(CreateOneToFiveScoreCell),
 				ContractorCompletionStatusDataTemplate = new DataTemplate(new ContractorsCellTemplate { parentValues = parents, root = this }.LoadDataTemplate),
 				DateDataTemplate = new DataTemplate(new AuditQuestionTemplate().LoadDataTemplate),
@@ -95,6 +97,14 @@ namespace SafetyProduct.Pages
 				MultiAssetSelectionDataTemplate = CreateMultiAssetSelectionTemplate()
 			};
 		}
+
+		// the photo-list cell of the XAML, its photos shown with the photo-task template of AuditPage.7
+		DataTemplate CreatePhotoListTemplate(DataTemplate xamlCell) => new DataTemplate(() =>
+		{
+			var cell = (ViewCell)xamlCell.CreateContent();
+			BindableLayout.SetItemTemplate(cell.View, CreateAuditImageTemplate());
+			return cell;
+		});
 
 		void RecalculateVisibilityFor(int row, bool animated) => ScrollToCategory(row, animated);
 

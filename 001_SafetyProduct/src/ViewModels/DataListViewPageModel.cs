@@ -5,6 +5,7 @@ using Prism.Mvvm;
 using Rg.Plugins.Popup.Extensions;
 using SafetyProduct.Data.WebServices.Response_Objects;
 using SafetyProduct.Legacy.Data.Audit;
+using SafetyProduct.Legacy.Data.WebServices.Response_Objects;
 using SafetyProduct.Resources;
 using Xamarin.Forms;
 
@@ -38,6 +39,14 @@ namespace SafetyProduct.ViewModels
                 case EListDataType.Contractors:
                     PageTitle = LocalizationStrings.SelectContractor;
                     source = ReportData.SharedInstance.ContractorList ?? new List<ContractorResponse>();
+                    break;
+                case EListDataType.ProjectTemplate: // stored by MultiAssetPageViewModel when it loads the projects
+                    PageTitle = LocalizationStrings.PleaseSpecify;
+                    source = DataAccess.Instance.GetItems<ProjectTemplateResponse>();
+                    break;
+                case EListDataType.AssetTemplate: // parameter: the project id
+                    PageTitle = LocalizationStrings.PleaseSpecify;
+                    source = DataAccess.Instance.GetItems<AssetTemplateResponse>().Where(a => a.ProjectId == (parameter as int? ?? 0));
                     break;
                 case EListDataType.Tag:
                     PageTitle = LocalizationStrings.SelectTag;
