@@ -132,6 +132,8 @@ namespace SafetyProduct.Tests
             Question(form, "Battery charge").Question.DecimalResponse = 85.5m;
             Question(form, "Last service date").Question.DateResponse = new System.DateTime(2025, 3, 1);
             Question(form, "Comments").Question.StringResponse = "Ready for use";
+            (Question(form, "Inspection start time").Question.TimeSpanResponse, Question(form, "Inspection start time").Question.IsValidTime) = (new System.TimeSpan(7, 30, 0), true);
+            Question(form, "Supervisor phone").PhoneWithCountriesViewModel.Phone = "2015550123";
             var signature = Question(form, "Operator signature").SignatureViewModel;
             signature.SelectEmployeeCommand.Execute(null);
             await PickAsync("Brian Lee - E002");
@@ -153,6 +155,7 @@ namespace SafetyProduct.Tests
             var answers = stored.Data["Questions"].AsArray().ToDictionary(q => (int)q["QuestionId"], q => q);
             Assert.Equal(("Pass", true, 1234, "Drip under the mast"), ((string)answers[3]["Answer"], (bool)answers[4]["BoolResponse"], (int)answers[6]["IntResponse"], (string)answers[5]["StringResponse"]));
             Assert.Equal(2, (int)answers[12]["SignatureUserId"]);
+            Assert.Equal(("2015550123", "us", 7), ((string)answers[10]["Phone"], (string)answers[10]["PhoneISOCode"], System.DateTime.Parse((string)answers[9]["TimeResponse"]).Hour));
             Assert.Contains(app.State.Files, f => f.Kind == "signature" && f.Id == (int)answers[12]["Signature"]["Id"]);
             Assert.Equal(("1", 12, "Morning shift"), ((string)stored.Data["FacilityID"], (int)stored.Data["FacilityLocationId"], (string)stored.Data["Notes"]));
         }
@@ -183,8 +186,10 @@ namespace SafetyProduct.Tests
             saved.RefreshCommand.Execute(null);
             Assert.True(await AppHarness.WaitAsync(() => !saved.IsRefreshing && saved.SavedAuditForms.Count == 2), app.Output);
             var forklift = app.State.Instances.Single(i => i.FormId == 1);
+            forklift.Data["InspectionApproverComments"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"Id\":1,\"Content\":\"Check the horn again\"}]"); // an approver's note from the web
             saved.SelectSavedAuditCommand.Execute(saved.SavedAuditForms.Single(f => f.InstanceID == forklift.Id));
             form = await app.WaitForAsync<AuditViewModel>();
+            Assert.Contains("label: Check the horn again", AndroidHost.Program.Describe(app.Shown));
             form.HeaderSelectedCommand.Execute(form.Categories[0]);
             Assert.Equal(("Main Plant", "Warehouse", AuditAnswer.Pass), (form.FacilityText, form.LocationText, Question(form, "Tires and wheels").Question.AuditAnswer));
             Question(form, "Horn and lights").AuditQuestionAnswerCommand.Execute(AuditAnswer.NA);
@@ -470,6 +475,34 @@ namespace SafetyProduct.Tests
             Assert.True((bool)pallets[0]["Damaged"] && (bool)pallets[1]["NonConforming"]);
             Assert.Equal("Wrong pallet size", app.State.Files.Single(f => f.Id == (int)pallets[1]["NonConformingPalletId"]).Description);
             Assert.Equal(3, new[] { pallets[0]["DamagedImageIds"][0], pallets[0]["BoLImageId"], pallets[0]["DamagedPalletImageId"] }.Select(id => (int)id).Distinct().Count(id => app.State.Files.Any(f => f.Id == id)));
+        }
+
+        [Fact]
+        public async Task AssetFormTakesItsAssetWithAttributesAndPhotosFromItsGallery()
+        {
+            using var app = new AppHarness();
+            var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Forklift Asset Check");
+            Assert.True(form.IsAssetForm);
+            form.PickAssetCommand.Execute(null);
+            await PickAsync("FL-100 - Toyota");
+            Assert.True(await AppHarness.WaitAsync(() => form.SelectedAsset?.AssetAttributeDataModels?.Count == 2), app.Output);
+            Assert.Contains("label: Capacity (lb) : 5000", AndroidHost.Program.Describe(app.Shown));
+
+            form.PhotosCommand.Execute(null);
+            var gallery = await app.WaitForAsync<AuditImageListViewModel>();
+            CameraHolds(1);
+            app.Answer(LocalizationStrings.TakePhoto, "Data plate");
+            gallery.AddPhotoCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => gallery.HasImages), app.Output);
+            await Application.Current.MainPage.Navigation.ModalStack.Last().Navigation.PopAsync();
+            Assert.Same(form, await app.WaitForAsync<AuditViewModel>());
+
+            Question(form, "Data plate readable").AuditQuestionAnswerCommand.Execute(AuditAnswer.Pass);
+            form.SaveAndSubmitCommand.Execute(null);
+            await app.WaitForAsync<AuditListPageViewModel>();
+            var stored = Assert.Single(app.State.Instances).Data;
+            Assert.Equal((1, "1", 11), ((int)stored["AssetId"], (string)stored["FacilityID"], (int)stored["FacilityLocationID"]));
+            Assert.Equal("Data plate", app.State.Files.Single(f => f.Id == (int)stored["ImageIDs"][0]).Description);
         }
     }
 }

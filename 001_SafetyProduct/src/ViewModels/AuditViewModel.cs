@@ -1878,6 +1878,7 @@ namespace SafetyProduct.ViewModels
                 List<AssetAttributeDataApiModel> attributes =
                     await _assetService.GetAssetAttributeByIdAsync(SelectedAsset.ID);
                 SelectedAsset.AssetAttributeDataModels = attributes;
+                RaisePropertyChanged(nameof(SelectedAsset));
             }
         }
 
