@@ -368,7 +368,6 @@ namespace SafetyProduct.Tests
 
         static async Task<AuditViewModel> OpenSiteVisitAsync(AppHarness app)
         {
-            app.ViewModel<LogInPageViewModel>().LogInCommand.Execute(null);
             var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Contractor Site Visit", expand: false);
             foreach (var group in form.Categories.Where(g => g.Key.Category.Name is "Crew on site" or "Contractors")) form.HeaderSelectedCommand.Execute(group);
             form.SelectFacilityCommand.Execute(null);
