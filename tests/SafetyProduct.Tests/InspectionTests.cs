@@ -88,6 +88,7 @@ namespace SafetyProduct.Tests
             var list = await OpenFormsAsync(app);
             Assert.IsType<AuditMasterDetailPage>(Application.Current.MainPage.Navigation.ModalStack.Last());
             Assert.Equal(new[] { "Contractor Site Visit", "Daily Forklift Inspection", "Forklift Asset Check", "Inbound Delivery", "Site Safety Walk" }, list.AuditForms.Select(f => f.Name));
+            Assert.DoesNotContain(LocalizationStrings.NoAvailableFormsToDisplay, AndroidHost.Program.Describe(app.Shown));
             list.IsDisplayAllBU = true;
             Assert.Contains(list.AuditForms, f => f.Name == "Monthly Fire Extinguisher Check");
             list.IsDisplayAllBU = false;
