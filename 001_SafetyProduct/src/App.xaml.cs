@@ -92,14 +92,14 @@ namespace SafetyProduct
             (typeof(Views.UserSettings.LanguageSettingsPage), typeof(ViewModels.UserSettings.LanguageSettingsPageViewModel)),
             (typeof(Views.UserSettings.UserSettingsPage), typeof(ViewModels.UserSettings.UserSettingsPageViewModel)),
 
-            // inspections: forms, saved inspections (J10, J11)
-            (typeof(Pages.AuditMasterDetailPage), typeof(AuditMasterDetailPageViewModel)),
-
             // pop-ups opened through ITplPopupNavigation
             (typeof(Views.PopupPages.PickerPopupPage), typeof(ViewModels.PopupViewModels.PickerPopupPageViewModel<>)),
             (typeof(Views.PopupPages.ContractorWorkItemPopupPage), typeof(ViewModels.PopupViewModels.ContractorWorkItemViewModel)),
             (typeof(Views.PopupPages.CertificateDetailsPopupPage), typeof(ViewModels.PopupViewModels.CertificateDetailsPopupPageViewModel)),
             (typeof(Views.PopupPages.ImageViewPopupPage), typeof(ViewModels.PopupViewModels.ImageViewPopupPageViewModel)),
+
+            // inspections: forms, saved inspections (J10, J11)
+            (typeof(Pages.AuditMasterDetailPage), typeof(AuditMasterDetailPageViewModel)),
         };
 
         public void EraseUserData()
