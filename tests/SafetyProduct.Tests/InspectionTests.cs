@@ -43,6 +43,18 @@ namespace SafetyProduct.Tests
         internal static AuditQuestionViewModel Question(AuditViewModel form, string text) =>
             form.Categories.SelectMany(g => g).Single(q => q.UtilityType == null && q.Question?.Text == text);
 
+        // The forms menu's Saved tab, refreshed from the server.
+        internal static async Task<AuditSavedListPageViewModel> OpenSavedListAsync(AppHarness app)
+        {
+            await app.WaitForAsync<AuditListPageViewModel>();
+            var tabs = (AuditTabPage)((NavigationPage)((AuditMasterDetailPage)Application.Current.MainPage.Navigation.ModalStack.Last()).Detail).RootPage;
+            tabs.CurrentPage = tabs.Children[1];
+            var saved = await app.WaitForAsync<AuditSavedListPageViewModel>();
+            saved.RefreshCommand.Execute(null);
+            Assert.True(await AppHarness.WaitAsync(() => !saved.IsRefreshing && saved.SavedAuditForms.Count > 0), app.Output);
+            return saved;
+        }
+
         // Chooses an item of the pop-up on top (a picker or a data list) by its shown name.
         internal static async Task PickAsync(string name)
         {
@@ -181,11 +193,8 @@ namespace SafetyProduct.Tests
             await app.WaitForAsync<AuditListPageViewModel>();
             Assert.Equal(2, app.State.Instances.Count(i => !i.IsComplete));
 
-            var tabs = (AuditTabPage)((NavigationPage)((AuditMasterDetailPage)Application.Current.MainPage.Navigation.ModalStack.Last()).Detail).RootPage;
-            tabs.CurrentPage = tabs.Children[1];
-            var saved = await app.WaitForAsync<AuditSavedListPageViewModel>();
-            saved.RefreshCommand.Execute(null);
-            Assert.True(await AppHarness.WaitAsync(() => !saved.IsRefreshing && saved.SavedAuditForms.Count == 2), app.Output);
+            var saved = await OpenSavedListAsync(app);
+            Assert.Equal(2, saved.SavedAuditForms.Count);
             var forklift = app.State.Instances.Single(i => i.FormId == 1);
             forklift.Data["InspectionApproverComments"] = System.Text.Json.Nodes.JsonNode.Parse("[{\"Id\":1,\"Content\":\"Check the horn again\"}]"); // an approver's note from the web
             saved.SelectSavedAuditCommand.Execute(saved.SavedAuditForms.Single(f => f.InstanceID == forklift.Id));
@@ -214,7 +223,13 @@ namespace SafetyProduct.Tests
             await PickAsync("Main Plant");
             form.SelectLocationCommand.Execute(null);
             await PickAsync("Maintenance Shop");
-            Question(form, "Tires and wheels").AuditQuestionAnswerCommand.Execute(AuditAnswer.NA);
+            Question(form, "Tires and wheels").AuditQuestionAnswerCommand.Execute(AuditAnswer.Pass);
+            form.SaveCommand.Execute(null);
+            var saved = await OpenSavedListAsync(app);
+            saved.SelectSavedAuditCommand.Execute(saved.SavedAuditForms.Single());
+            form = await app.WaitForAsync<AuditViewModel>();
+            form.HeaderSelectedCommand.Execute(form.Categories[0]);
+            Question(form, "Horn and lights").AuditQuestionAnswerCommand.Execute(AuditAnswer.NA);
             Assert.True(await AppHarness.WaitAsync(() => Data.Repositories.AuditFormRepository.SharedInstance.GetOneSavedFormsState() != null), app.Output);
 
             // the app is closed on the form and started again: a new process, with fresh statics
@@ -224,7 +239,8 @@ namespace SafetyProduct.Tests
             await app.WaitForAsync<SelectReportPageViewModel>();
             Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains(LocalizationStrings.IncompleteInspectionExists + ":  Daily Forklift Inspection")), app.Output);
             form = await app.WaitForAsync<AuditViewModel>();
-            Assert.Equal(("Main Plant", AuditAnswer.NA), (form.FacilityText, form.AuditForm.Questions.Single(q => q.Text == "Tires and wheels").AuditAnswer));
+            var answers = form.AuditForm.Questions.ToDictionary(q => q.Text, q => q.AuditAnswer);
+            Assert.Equal(("Main Plant", AuditAnswer.Pass, AuditAnswer.NA), (form.FacilityText, answers["Tires and wheels"], answers["Horn and lights"]));
 
             app.Answer("true");
             form.CancelCommand.Execute(null);
@@ -237,6 +253,8 @@ namespace SafetyProduct.Tests
         {
             using var app = new AppHarness();
             var list = await OpenFormsAsync(app);
+            // the queue's run at start ends first: a run that finds the save while offline drops it
+            Assert.True(await AppHarness.WaitAsync(() => !Data.Offline_Queue.OfflineQueue.SharedInstance.IsRunning));
             System.Environment.SetEnvironmentVariable("SAFETYPRODUCT_OFFLINE", "1");
             try
             {
