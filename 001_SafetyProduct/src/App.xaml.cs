@@ -80,6 +80,7 @@ namespace SafetyProduct
             // pages created with `new` that autowire a view model outside Prism's naming convention
             Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.VerifyPhonePopupPage, ViewModels.PopupViewModels.VerifyPhonePopupPageViewModel>();
             Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.ChooseCountryPopupPage, ViewModels.PopupViewModels.ChooseCountryPopupPageViewModel>();
+            Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.WebViewPopupPage, ViewModels.WebViewPopupPageViewModel>(); // inspections' help (J10)
         }
 
         static readonly (Type Page, Type ViewModel)[] Pages =
@@ -117,6 +118,9 @@ namespace SafetyProduct
             (typeof(Views.PopupPages.ContractorWorkItemPopupPage), typeof(ViewModels.PopupViewModels.ContractorWorkItemViewModel)),
             (typeof(Views.PopupPages.CertificateDetailsPopupPage), typeof(ViewModels.PopupViewModels.CertificateDetailsPopupPageViewModel)),
             (typeof(Views.PopupPages.ImageViewPopupPage), typeof(ViewModels.PopupViewModels.ImageViewPopupPageViewModel)),
+
+            // inspections: forms, saved inspections (J10, J11)
+            (typeof(Pages.AuditMasterDetailPage), typeof(AuditMasterDetailPageViewModel)),
         };
 
         public void EraseUserData()

@@ -23,7 +23,7 @@ namespace SafetyProduct.Server
 
         static void MapAudits(WebApplication app, State s)
         {
-            bool Visible(Form f, User u) => f.IsActive && (f.AssignedBusinessUnits.Count == 0 || f.AssignedBusinessUnits.Contains(s.BusinessUnitOf(u)));
+            bool Visible(Form f, User u) => f.IsActive; // forms of every business unit: the app filters by its own
             Form ByActive(int? id) => s.Forms.FirstOrDefault(f => f.ActiveFormId == id) ?? s.Forms.FirstOrDefault(f => f.FormId == id);
             AuditInstance Mine(HttpContext c, int id) => s.Instances.FirstOrDefault(i => i.Id == id && i.UserName == U(c).UserName);
 
@@ -134,6 +134,9 @@ namespace SafetyProduct.Server
 
         static object Ids(IEnumerable<int> ids) { var l = ids.ToList(); return new { TotalRecords = l.Count, Values = l }; }
 
+        static IEnumerable<object> Scores(FormCategory c) =>
+            (c.Scores ?? new List<string>()).Select((label, i) => new { Id = c.Id * 100 + i + 1, FormCategoryId = c.Id, ScoreValue = i + 1, ScoreLabel = label, SubCategoryId = 0 }).ToList();
+
         internal static JsonObject FormJson(State s, Form f, User u)
         {
             var types = s.AnswerTypes.ToDictionary(a => a.Id);
@@ -145,8 +148,8 @@ namespace SafetyProduct.Server
                 Categories = f.Categories.OrderBy(c => c.Order).Select(c => new
                 {
                     CategoryId = c.Id, c.Name, c.Order, c.WidgetId,
-                    SubCategories = c.SubCategories.Select(sc => new { sc.Id, sc.Name, WidgetId = Array.IndexOf(SubCategoryTypes, sc.Type), sc.OrderId }),
-                    Scores = (c.Scores ?? new List<string>()).Select((label, i) => new { Id = c.Id * 100 + i + 1, FormCategoryId = c.Id, ScoreValue = i + 1, ScoreLabel = label, SubCategoryId = 0 }),
+                    SubCategories = c.SubCategories.Select(sc => new { sc.Id, sc.Name, WidgetId = sc.Type switch { "Procedure" => 5, "MultiAssetSelection" => 2, _ => 1 }, sc.OrderId }), // the widget kind (AuditWidgetType)
+                    Scores = Scores(c),
                     Questions = c.Questions.OrderBy(q => q.Order).Select(q =>
                     {
                         var at = types.GetValueOrDefault(q.AnswerTypeId) ?? new AnswerType();
@@ -156,6 +159,7 @@ namespace SafetyProduct.Server
                         {
                             QuestionId = q.Id, ID = q.Id, CategoryID = c.Id, q.Text, QuestionText = q.Text, q.Order, q.AnswerTypeId, AnswerType = at.FormatTypeId,
                             q.SubCategoryId, SubCategoryTypeId = sub, SubCategoryType = sub, UnitTypeId = unit, UnitType = unit, q.IsOther, q.IsNone,
+                            Scores = c.Scores == null ? null : Scores(c), c.Threshold, q.AssignedTasks,
                             AnswerTypeModelForValidation = at,
                             AdditionalQuestions = q.AdditionalText == null ? new object[0] : new object[]
                             {
@@ -177,7 +181,7 @@ namespace SafetyProduct.Server
             var answers = (i.Data["Questions"] as JsonArray)?.OfType<JsonObject>().ToDictionary(q => q.Int("QuestionId") ?? 0) ?? new();
             foreach (var q in o["Categories"].AsArray().SelectMany(c => c["Questions"].AsArray()).OfType<JsonObject>())
                 if (answers.TryGetValue(q.Int("QuestionId") ?? 0, out var a))
-                    foreach (var kv in a.Where(kv => kv.Key != "QuestionId").ToList())
+                    foreach (var kv in a.Where(kv => kv.Key != "QuestionId" && kv.Value != null).ToList())
                         q[kv.Key] = kv.Value?.DeepClone();
             return o;
         }
