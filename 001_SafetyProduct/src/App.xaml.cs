@@ -41,7 +41,17 @@ namespace SafetyProduct
         {
             InitializeComponent();
             SettingsManagerInstance = Container.Resolve<ISettingsManager>();
-            await NavigationService.SetRoot<LogInPageViewModel>();
+            if (string.IsNullOrEmpty(SettingsManagerInstance.IdToken))
+            {
+                await NavigationService.SetRoot<LogInPageViewModel>();
+            }
+            else
+            {
+                // still signed in from the last run: its token, and home as the first page (where it offers to resume an unfinished report)
+                WebServices.TokenString = SettingsManagerInstance.IdToken;
+                WebServices.TokenType = SettingsManagerInstance.TokenType;
+                await NavigationService.NavigateAsync($"/{typeof(BaseNavigationPageViewModel).FullName}/{typeof(SelectReportPageViewModel).FullName}");
+            }
             if (Connectivity.NetworkAccess == NetworkAccess.Internet)
             {
                 _ = OfflineQueue.SharedInstance.RunQueueAsync();

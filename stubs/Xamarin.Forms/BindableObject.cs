@@ -161,6 +161,7 @@ namespace Xamarin.Forms
                 if (s.Binding != null && s.Binding.Mode == BindingMode.OneWay) { s.Binding.Detach(); s.Binding = null; }
                 if (!s.DynStyled) s.DynKey = null;
             }
+            if (!BindableProperty.TryConvert(ref value, p.ReturnType)) return; // as Xamarin.Forms does, a value of the wrong type is ignored
             value = Coerce(p, value);
             s.Local = value; s.HasLocal = true;
             if (p == BindingContextProperty) s.Inherited = false;
