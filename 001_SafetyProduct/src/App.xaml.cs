@@ -89,6 +89,7 @@ namespace SafetyProduct
             // pages created with `new` that autowire a view model outside Prism's naming convention
             Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.VerifyPhonePopupPage, ViewModels.PopupViewModels.VerifyPhonePopupPageViewModel>();
             Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.ChooseCountryPopupPage, ViewModels.PopupViewModels.ChooseCountryPopupPageViewModel>();
+            Prism.Mvvm.ViewModelLocationProvider.Register<Legacy.Pages.MaterialAmountPopupPage, ViewModels.PopupViewModels.MaterialAmountPopupPageViewModel>();
         }
 
         static readonly (Type Page, Type ViewModel)[] Pages =

@@ -74,7 +74,7 @@ namespace SafetyProduct.Server
                 return Results.Json(new
                 {
                     TotalRecords = items.Count,
-                    Values = items.Select(o => new { o.Id, o.IsActive, o.IsOther, Titles = o.Titles.Select((t, i) => new { Id = i + 1, Name = t }) })
+                    Values = items.Select(o => new { o.Id, o.IsActive, IsOther = o.IsOther ? true : (bool?)null, Titles = o.Titles.Select((t, i) => new { Id = i + 1, Name = t }) })
                 });
             }
             app.MapGet("/getInvolvedWorkingSituationOptions", (HttpRequest r) => Options(r, s.InvolvedOptions));

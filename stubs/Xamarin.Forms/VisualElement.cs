@@ -103,7 +103,8 @@ namespace Xamarin.Forms
         internal override IEnumerable<BindableObject> ContextChildren => _behaviors ?? Enumerable.Empty<BindableObject>();
 
         protected virtual bool IsEnabledCore => true;
-        internal void OnCanExecuteChanged(object s, EventArgs e) => OnPropertyChanged(nameof(IsEnabled));
+        // as in Xamarin.Forms, a button's command (set, or its CanExecute changed) sets IsEnabled to what the command allows
+        internal void OnCanExecuteChanged(object s, EventArgs e) { SetValueCore(IsEnabledProperty, IsEnabledCore, false); OnPropertyChanged(nameof(IsEnabled)); }
 
         public void Layout(Rectangle bounds)
         {

@@ -10,12 +10,15 @@ using SafetyProduct.Server;
 using SafetyProduct.ViewModels;
 using Xamarin.Forms;
 using Xunit;
+using L = SafetyProduct.Resources.LocalizationStrings;
 
 namespace SafetyProduct.Tests
 {
     // J3-J7 and the offline queue, driven from the app's start as a user drives them.
     public class ReportTests
     {
+        static string S(System.Text.Json.Nodes.JsonNode node) => node?.ToString();
+
         [Fact]
         public async Task HomeShowsTheTilesOfTheUsersModulesAndSyncPullsTheCompanyData()
         {
@@ -59,65 +62,37 @@ namespace SafetyProduct.Tests
             }
             finally { Wizard.Forget(); }
         }
-    }
 
-    // Drives QuestionNavigationPage, the code-built report wizard, through the controls it shows.
-    public sealed class Wizard
-    {
-        readonly AppHarness _app;
-        Wizard(AppHarness app) { _app = app; }
-
-        public QuestionNavigationPage Page => (QuestionNavigationPage)_app.Shown;
-        public View Question => Page.ShownQuestionView;
-        public Dictionary<string, string> Answers => ReportData.SharedInstance.CurrentStatementData.Answers;
-
-        public static async Task<SelectReportPageViewModel> SignInAsync(AppHarness app)
+        [Fact]
+        public async Task IncidentWithInjurySpillTwoVehiclesAudioAndPhotosIsSent()
         {
-            app.ViewModel<ViewModels.LogInPageViewModel>().LogInCommand.Execute(null);
-            return await app.WaitForAsync<SelectReportPageViewModel>();
-        }
-
-        public static async Task<Wizard> OpenAsync(AppHarness app, Func<SelectReportPageViewModel, System.Windows.Input.ICommand> tile)
-        {
-            var home = await SignInAsync(app);
-            tile(home).Execute(null);
-            Assert.True(await AppHarness.WaitAsync(() => app.Shown is QuestionNavigationPage), app.Output);
-            return new Wizard(app);
-        }
-
-        // Leaves no report behind for the next app started in this process (the app's storage is one file a process).
-        public static void Forget()
-        {
-            ((App)Application.Current).ClearAllSavedStates();
-            ReportData.SharedInstance.ClearAllStates();
-        }
-
-        public static IEnumerable<T> All<T>(Element root) where T : Element
-        {
-            foreach (var child in root.LogicalChildren)
+            using var app = new AppHarness(seed: Wizard.SeedStructure);
+            try
             {
-                if (child is VisualElement { IsVisible: false }) continue;
-                if (child is T t) yield return t;
-                foreach (var d in All<T>(child)) yield return d;
+                Wizard.Devices(photos: 3);
+                var wizard = await Wizard.OpenAsync(app, h => h.OpenIncidentReportCommand);
+                await wizard.AnswerAllAsync();
+                await wizard.SubmitAsync();
+
+                var report = app.State.Reports.Single();
+                var data = report.Data;
+                Assert.Equal((2, "admin@acme.test", "Yes", "Yes", "Yes", "No"), (report.Type, report.UserName, S(data["IsInjury"]), S(data["IsEnvironmentalDamage"]),
+                    S(data["IsMotorVehicleAccident"]), S(data["IsPropertyDamage"])));
+                Assert.Equal(("1", 12, "Loading Dock", "39.7817, -89.6501"), (S(data["FacilityId"]), int.Parse(S(data["FacilitiesLocationId"])), S(data["IncidentLocationDetail"]), S(data["IncidentUserLocation"])));
+                Assert.Equal(("4", "True", "True"), (S(data["InjuryHappenedToEmployeeId"]), S(data["InjuryIsBurn"]), S(data["TreatedByFirstAidOnSite"])));
+                Assert.True(data["BodyParts"]["Forehead"].GetValue<bool>() && data["BodyParts"]["Chest"].GetValue<bool>());
+                Assert.Equal("Diesel fuel", data["StatementMaterials"][0]["HazMatText"].GetValue<string>());
+                var vehicles = data["StatementMotorVehicles"].AsArray();
+                Assert.Equal(("3", "10", "4", "Honda", "Pat Doe"), (vehicles[0]["AssetId"].GetValue<string>(), vehicles[0]["AnotherEmployeeId"].GetValue<string>(),
+                    vehicles[0]["TrailerId"].GetValue<string>(), vehicles[1]["Make"].GetValue<string>(), vehicles[1]["DriversName"].GetValue<string>()));
+                Assert.Equal(new[] { "Sam Green", "Brian Lee" }, data["StatementWitnesses"].AsArray().Select(w => w["PersonName"].GetValue<string>()));
+                Assert.Equal(("7", "PotentialSIF", "CA"), (S(data["StructuralAssetId"]), S(data["SIFTypeValue"]), S(data["PoliceOfficersContactInfoISOCode"])));
+                var photos = data["ImageIds"].AsArray().Select(i => (int)i).Select(id => app.State.Files.Single(f => f.Id == id).Description);
+                Assert.Equal(new[] { "Pallet on the floor", "Diesel on the gravel" }, photos);
+                Assert.DoesNotContain(app.State.Files, f => f.Description == "Blurry");
+                Assert.Equal("audio", app.State.Files.Single(f => f.Id == int.Parse(S(data["AudioId"]))).Kind);
             }
+            finally { Wizard.Forget(); }
         }
-
-        public Button Button(string text) => All<Button>(Page).First(b => b.Text?.Trim() == text);
-
-        public static void Tap(Element e)
-        {
-            if (e is Button b) { b.SendClicked(); return; }
-            foreach (var g in ((View)e).GestureRecognizers.OfType<TapGestureRecognizer>()) g.SendTapped((View)e);
-        }
-
-        public async Task NextAsync(bool moves = true)
-        {
-            var before = Question;
-            Tap(Button(LocalizationStringsNext));
-            if (moves) Assert.True(await AppHarness.WaitAsync(() => Question != before), $"still on {Page.shownQuestion.QId}\n{_app.Output}");
-            else await Task.Delay(300);
-        }
-
-        static string LocalizationStringsNext => Resources.LocalizationStrings.Next;
     }
 }

@@ -8,7 +8,7 @@ namespace SafetyProduct.CustomControls
 {
     public class ChooseCountryWithPhoneNumberControl : ContentView
     {
-        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(ChooseCountryWithPhoneNumberControl), null, BindingMode.TwoWay,
+        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(ChooseCountryWithPhoneNumberControl), string.Empty, BindingMode.TwoWay,
             propertyChanged: (b, o, n) => ((ChooseCountryWithPhoneNumberControl)b).OnTextChanged());
         public static readonly BindableProperty CountryProperty = BindableProperty.Create(nameof(Country), typeof(CountryModel), typeof(ChooseCountryWithPhoneNumberControl), null,
             propertyChanged: (b, o, n) => ((ChooseCountryWithPhoneNumberControl)b).OnCountryChanged());

@@ -37,12 +37,30 @@ namespace SafetyProduct.Legacy.Pages
             secondEntry = NewEntry("HazMatWidth", "Width", secondEntry_TextChanged);
             firdEntry = NewEntry("HazMatDepth", "Depth", thirdEntry_TextChanged);
             releasedEntry = NewEntry("HazMatAmountReleased", "AmountReleased", MatAmountReleased_TextChanged);
+            Picker NewUnitPicker(string selected)
+            {
+                var picker = new Picker { ItemDisplayBinding = new Binding("Name") };
+                picker.SetBinding(Picker.ItemsSourceProperty, "UnitsCollection");
+                picker.SetBinding(Picker.SelectedItemProperty, selected, BindingMode.TwoWay);
+                picker.SetBinding(Picker.TitleProperty, Translate("PickUnit"));
+                return picker;
+            }
+            var waterAmount = new Entry { Keyboard = Keyboard.Numeric };
+            waterAmount.SetBinding(Entry.TextProperty, "HowMuchMaterialEntered", BindingMode.TwoWay);
+            waterAmount.SetBinding(Entry.PlaceholderProperty, Translate("HowMuchMaterial"));
+            var water = new Entry();
+            water.SetBinding(Entry.TextProperty, "WhatWaterReleasedTo", BindingMode.TwoWay);
+            water.SetBinding(Entry.PlaceholderProperty, Translate("WhatWaterReleased"));
+            var where = new Label();
+            where.SetBinding(Label.TextProperty, Translate("WhereTheMaterialReleased"));
             Content = new ScrollView
             {
                 Content = new StackLayout
                 {
                     Padding = new Thickness(16),
-                    Children = { materialNameEntry, firstEntry, secondEntry, firdEntry, releasedEntry, NewButton("SaveCommand", "Save"), NewButton("CancelCommand", "Cancel") }
+                    Children = { materialNameEntry, NewButton("TapOnEstimateCommand", "Dimensions"), firstEntry, secondEntry, firdEntry, NewButton("TapOnProvideCommand", "AmountReleased"), releasedEntry, NewUnitPicker("SelectedUnit"),
+                        where, NewButton("IsLandCheckedCommand", "Land"), NewButton("IsAirCheckedCommand", "Air"), NewButton("IsWaterCheckedCommand", "Water"), waterAmount, NewUnitPicker("SelectedUnitWater"), water,
+                        NewButton("SaveCommand", "Save"), NewButton("CancelCommand", "Cancel") }
                 }
             };
         }
