@@ -94,5 +94,77 @@ namespace SafetyProduct.Tests
             }
             finally { Wizard.Forget(); }
         }
+
+        [Fact]
+        public async Task EmergencyFromTheHomeTileRefusesIncognitoAndIsSentAsEmergency()
+        {
+            using var app = new AppHarness("supervisor@acme.test");
+            try
+            {
+                var home = await Wizard.SignInAsync(app);
+                home.IncognitoTap.Execute(null);
+                Assert.True(ReportData.SharedInstance.IncognitoMode);
+                home.OpenEmergencyCommand.Execute(null);
+                Assert.True(await AppHarness.WaitAsync(() => app.Shown is QuestionNavigationPage), app.Output);
+                Assert.Contains($"confirm: {L.EmergencyHeader} | {L.CannotEmergencyAlertIfIncognito}", app.Output);
+                Assert.True(ReportData.SharedInstance.EmergencyMode && !ReportData.SharedInstance.IncognitoMode);
+
+                var wizard = Wizard.Of(app);
+                wizard.Types = new[] { "No", "No", "No", "No", "Yes" };
+                (wizard.Corrective, wizard.Photos, wizard.Place) = ("No", 0, "Tank Farm");
+                await wizard.SwitchAsync(L.Incognito, true);
+                Assert.Contains(L.CannotIncognitoIfEmergencyAlert, app.Output);
+                Assert.False(ReportData.SharedInstance.IncognitoMode);
+                await wizard.AnswerAllAsync();
+                await wizard.SubmitAsync();
+
+                var report = app.State.Reports.Single();
+                Assert.Equal(("True", "false", "supervisor@acme.test", "Yes", "True"), (S(report.Data["IsEmergency"]), S(report.Data["IsIncognito"]), report.UserName,
+                    S(report.Data["IsSecurityThreat"]), S(report.Data["ThreatIsVandalism"])));
+            }
+            finally { Wizard.Forget(); }
+        }
+
+        [Fact]
+        public async Task IncidentSwitchedToEmergencyInTheMenuIsSentAsEmergency()
+        {
+            using var app = new AppHarness("supervisor@acme.test");
+            try
+            {
+                var wizard = await Wizard.OpenAsync(app, h => h.OpenIncidentReportCommand);
+                wizard.Types = new[] { "No", "No", "No", "No", "Yes" };
+                (wizard.Corrective, wizard.Photos, wizard.Place) = ("No", 0, "Tank Farm");
+                await wizard.SwitchAsync(L.Emergency_Cell, true);
+                Assert.Contains($"[Alert] {L.EmergencyHeader}: {L.EmergencyAlertBody}", app.Output);
+                Assert.True(ReportData.SharedInstance.EmergencyMode);
+                await wizard.AnswerAllAsync();
+                await wizard.SubmitAsync();
+                Assert.Equal("True", S(app.State.Reports.Single().Data["IsEmergency"]));
+            }
+            finally { Wizard.Forget(); }
+        }
+
+        [Fact]
+        public async Task IncognitoReportIsStoredWithoutTheReporter()
+        {
+            using var app = new AppHarness("supervisor@acme.test");
+            try
+            {
+                var home = await Wizard.SignInAsync(app);
+                home.IncognitoTap.Execute(null);
+                home.OpenIncidentReportCommand.Execute(null);
+                Assert.True(await AppHarness.WaitAsync(() => app.Shown is QuestionNavigationPage), app.Output);
+                var wizard = Wizard.Of(app);
+                wizard.Types = new[] { "No", "No", "No", "No", "Yes" };
+                (wizard.Corrective, wizard.Photos, wizard.Place) = ("No", 0, "Tank Farm");
+                await wizard.AnswerAllAsync();
+                await wizard.SubmitAsync();
+
+                var report = app.State.Reports.Single();
+                Assert.Equal(("true", null), (S(report.Data["IsIncognito"]), report.UserName));
+                Assert.False(home.IsIncognitoOn);
+            }
+            finally { Wizard.Forget(); }
+        }
     }
 }

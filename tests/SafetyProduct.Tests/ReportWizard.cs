@@ -18,6 +18,13 @@ namespace SafetyProduct.Tests
         readonly AppHarness _app;
         Wizard(AppHarness app) { _app = app; }
 
+        // The answers that vary between reports: what happened (injury, vehicle, property, environment, security),
+        // whether corrective actions were taken, how many photos to take, and the location at the user's facility.
+        public string[] Types = { "Yes", "Yes", "No", "Yes", "No" };
+        public string Corrective = "Yes";
+        public int Photos = 3;
+        public string Place = "Loading Dock";
+
         public QuestionNavigationPage Page => (QuestionNavigationPage)_app.Shown;
         public View Question => Page.ShownQuestionView;
         // The question the page shows (in review its view shows another question than the page's shownQuestion).
@@ -31,6 +38,8 @@ namespace SafetyProduct.Tests
             app.ViewModel<ViewModels.LogInPageViewModel>().LogInCommand.Execute(null);
             return await app.WaitForAsync<SelectReportPageViewModel>();
         }
+
+        public static Wizard Of(AppHarness app) => new Wizard(app);
 
         public static async Task<Wizard> OpenAsync(AppHarness app, Func<SelectReportPageViewModel, System.Windows.Input.ICommand> tile)
         {
@@ -54,6 +63,16 @@ namespace SafetyProduct.Tests
         {
             s.AssetCategories.Add(new AssetCategory { Id = 5, Name = "Structures", AssetCategoryTypeId = 5 });
             s.Assets.Add(new Asset { Id = 7, SerialNumber = "DOCK-1", Manufacturer = "Acme", Description = "Loading dock canopy", AssetCategoryId = 5, FacilityId = 1, FacilityLocationId = 12, Modified = DateTime.UtcNow });
+        }
+
+        // Opens the report's menu and sets its incognito or emergency switch.
+        public async Task SwitchAsync(string name, bool on)
+        {
+            var menu = All<CustomControls.HamburgerMenuView>(Page).Single();
+            if (menu.TranslationX == 0) Tap(All<Button>(Page).First(b => (b.ImageSource as FileImageSource)?.File?.StartsWith("hamburger") == true));
+            var row = name == L.Incognito ? menu.IncognitoStack : menu.EmergancyStack;
+            All<Switch>(row).Single().IsToggled = on;
+            await Task.Delay(300);
         }
 
         // Answers every question up to the summary.
@@ -175,12 +194,12 @@ namespace SafetyProduct.Tests
                     await NextAsync(false); // a mistake: no location picked yet, so the page stays
                     Assert.Equal(QuestionID.IncidentLocation, Shown);
                     Tap(Button(Resources.LocalizationStrings.SelectLocation));
-                    await PickAsync("Loading Dock");
+                    await PickAsync(Place);
                     Tap(Button(Resources.LocalizationStrings.GetMyGPSLocation));
                     break;
                 case QuestionID.Injuries:
                     await NextAsync(false);
-                    Segments("Yes", "Yes", "No", "Yes", "No");
+                    Segments(Types);
                     break;
                 case QuestionID.SpecificTask:
                     Write("Moving pallets with the forklift");
@@ -362,12 +381,17 @@ namespace SafetyProduct.Tests
                 case QuestionID.SIFTypeIncident:
                     Radio(L.PotentialSIF);
                     break;
+                case QuestionID.Photos when Photos == 0:
+                    break;
                 case QuestionID.Photos:
                     await PhotoAsync(L.TakePhoto, "Pallet on the floor", 1);
                     await PhotoAsync(L.Pick_Photo, "Diesel on the gravel", 2);
                     await PhotoAsync(L.TakePhoto, "Blurry", 3);
                     Tap(All<ImageButton>(All<Cells.PhotoCell>(Question).Last()).First());
                     Assert.True(await AppHarness.WaitAsync(() => All<Cells.PhotoCell>(Question).Count() == 2), _app.Output);
+                    break;
+                case QuestionID.CloseCallCorrectiveActions when Corrective == "No":
+                    Segments("No");
                     break;
                 case QuestionID.CloseCallCorrectiveActions:
                 case QuestionID.ObservationCorrectiveActions:
@@ -376,6 +400,15 @@ namespace SafetyProduct.Tests
                     break;
                 case QuestionID.CloseCallCorrectiveActionsPhotos:
                 case QuestionID.ObservationCorrectiveActionsPhotos:
+                    break;
+                case QuestionID.Security_WhoWhatInvolved:
+                    Check("Company assets");
+                    break;
+                case QuestionID.Security_SecurityType:
+                    Check("Vandalism");
+                    break;
+                case QuestionID.FuturePrevention:
+                    Write("Lock the yard gate at night");
                     break;
                 default:
                     return false;
