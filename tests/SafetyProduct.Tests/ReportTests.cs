@@ -166,5 +166,52 @@ namespace SafetyProduct.Tests
             }
             finally { Wizard.Forget(); }
         }
+
+        [Fact]
+        public async Task CloseCallLoadsTheCompanySettingsFirstAndIsSentWithAContractor()
+        {
+            using var app = new AppHarness(seed: s => { Wizard.SeedStructure(s); s.Units.Add(new Named { Id = 9, Name = "Barrels" }); });
+            try
+            {
+                Wizard.Devices(photos: 1);
+                var wizard = await Wizard.OpenAsync(app, h => h.OpenCloseCallCommand);
+                Assert.Contains(ReportData.SharedInstance.UnitsList, u => u.Name == "Barrels");
+                Assert.Contains(ReportData.SharedInstance.AnswerTypesList, a => a.Name == "Whole number");
+                (wizard.Photos, wizard.CorrectivePhotos) = (0, 1);
+                await wizard.AnswerAllAsync();
+                await wizard.SubmitAsync();
+
+                var report = app.State.Reports.Single();
+                Assert.Equal((1, "True", "1", "Ray Volt", null), (report.Type, S(report.Data["SpecificContractorInvolved"]), S(report.Data["SpecificContractorId"]),
+                    S(report.Data["SpecificPersonInvolved"]), S(report.Data["IsInjury"])));
+                var capa = report.Data["PreventativeActionImagesIds"].AsArray().Single();
+                Assert.Equal("Spill pallet in place", app.State.Files.Single(f => f.Id == (int)capa).Description);
+            }
+            finally { Wizard.Forget(); }
+        }
+
+        [Fact]
+        public async Task MakeUsBetterLoadsTheTagsAndIsSentAsAnObservation()
+        {
+            using var app = new AppHarness(seed: Wizard.SeedStructure);
+            try
+            {
+                var home = await Wizard.SignInAsync(app);
+                app.State.ObservationTags.Add(new Tag { Id = 8, Name = "Forklift traffic", BusinessUnits = { 1 } });
+                home.OpenMakeUsBetterCommand.Execute(null);
+                Assert.True(await AppHarness.WaitAsync(() => app.Shown is QuestionNavigationPage), app.Output);
+                var wizard = Wizard.Of(app);
+                Assert.Equal(QuestionID.SuggestionLocation, wizard.Shown);
+                (wizard.Photos, wizard.Corrective) = (0, "No");
+                await wizard.AnswerAllAsync();
+                await wizard.SubmitAsync();
+
+                var report = app.State.Reports.Single();
+                Assert.Equal((3, "ObservationTypeAtRiskBehavior", "Add a mirror at the blind corner"), (report.Type, S(report.Data["ObservationType"]), S(report.Data["SuggestionIdea"])));
+                Assert.Equal(new[] { 1, 8 }, report.Data["ObservationTags"].AsArray().Select(t => (int)t).OrderBy(t => t));
+                Assert.NotNull(report.Data["IncidentDate"]);
+            }
+            finally { Wizard.Forget(); }
+        }
     }
 }

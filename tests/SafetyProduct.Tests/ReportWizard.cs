@@ -19,11 +19,12 @@ namespace SafetyProduct.Tests
         Wizard(AppHarness app) { _app = app; }
 
         // The answers that vary between reports: what happened (injury, vehicle, property, environment, security),
-        // whether corrective actions were taken, how many photos to take, and the location at the user's facility.
+        // whether corrective actions were taken, how many photos to take (and of the corrective actions), and the location at the user's facility.
         public string[] Types = { "Yes", "Yes", "No", "Yes", "No" };
         public string Corrective = "Yes";
         public int Photos = 3;
         public string Place = "Loading Dock";
+        public int CorrectivePhotos;
 
         public QuestionNavigationPage Page => (QuestionNavigationPage)_app.Shown;
         public View Question => Page.ShownQuestionView;
@@ -191,8 +192,9 @@ namespace SafetyProduct.Tests
                 case QuestionID.IncidentDate:
                     break;
                 case QuestionID.IncidentLocation:
+                case QuestionID.SuggestionLocation:
                     await NextAsync(false); // a mistake: no location picked yet, so the page stays
-                    Assert.Equal(QuestionID.IncidentLocation, Shown);
+                    Assert.Contains(Shown, new[] { QuestionID.IncidentLocation, QuestionID.SuggestionLocation });
                     Tap(Button(Resources.LocalizationStrings.SelectLocation));
                     await PickAsync(Place);
                     Tap(Button(Resources.LocalizationStrings.GetMyGPSLocation));
@@ -400,6 +402,7 @@ namespace SafetyProduct.Tests
                     break;
                 case QuestionID.CloseCallCorrectiveActionsPhotos:
                 case QuestionID.ObservationCorrectiveActionsPhotos:
+                    for (var i = 1; i <= CorrectivePhotos; i++) await PhotoAsync(L.Pick_Photo, "Spill pallet in place", i);
                     break;
                 case QuestionID.Security_WhoWhatInvolved:
                     Check("Company assets");
@@ -409,6 +412,26 @@ namespace SafetyProduct.Tests
                     break;
                 case QuestionID.FuturePrevention:
                     Write("Lock the yard gate at night");
+                    break;
+                case QuestionID.SpecificContractorInvolved:
+                    Radio("Yes, a contractor");
+                    Tap(Button(L.SelectContractor));
+                    await PickAsync("Bright Electric");
+                    Fill(Question, L.PersonInvolved, "Ray Volt");
+                    All<CustomControls.ChooseCountryWithPhoneNumberControl>(Question).First().Text = "2025550188";
+                    break;
+                case QuestionID.ObservationType:
+                    Radio("At-risk behavior");
+                    break;
+                case QuestionID.ObservationCompanyTags:
+                    Check("Forklift traffic");
+                    Check("PPE");
+                    break;
+                case QuestionID.ImproveWorkplace:
+                    Write("Add a mirror at the blind corner");
+                    break;
+                case QuestionID.SIFTypeObservation:
+                    Radio(L.PotentialSIF);
                     break;
                 default:
                     return false;
