@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using SafetyProduct.Data.Offline_Queue;
 using SafetyProduct.Data.Repositories;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Models.UserSettings;
@@ -210,6 +211,38 @@ namespace SafetyProduct.Tests
                 Assert.Equal((3, "ObservationTypeAtRiskBehavior", "Add a mirror at the blind corner"), (report.Type, S(report.Data["ObservationType"]), S(report.Data["SuggestionIdea"])));
                 Assert.Equal(new[] { 1, 8 }, report.Data["ObservationTags"].AsArray().Select(t => (int)t).OrderBy(t => t));
                 Assert.NotNull(report.Data["IncidentDate"]);
+            }
+            finally { Wizard.Forget(); }
+        }
+
+        [Fact]
+        public async Task ReportSubmittedOfflineIsQueuedAndSentWithItsPhotosOnceTheNetworkIsBack()
+        {
+            using var app = new AppHarness("supervisor@acme.test");
+            try
+            {
+                OfflineQueue.SharedInstance.FlushQueue();
+                Wizard.Devices(photos: 4);
+                var wizard = await Wizard.OpenAsync(app, h => h.OpenCloseCallCommand);
+                (wizard.Photos, wizard.CorrectivePhotos, wizard.Place, wizard.OfflineFrom) = (3, 1, "Tank Farm", QuestionID.Photos);
+                await wizard.AnswerAllAsync();
+                await wizard.SubmitAsync();
+                Assert.Contains(L.ReportOfflineUploadWarning, app.Output);
+                Assert.Empty(app.State.Reports);
+                Assert.Equal(1, OfflineQueue.SharedInstance.ReportsCount);
+
+                AndroidHost.Program.Launch(); // started again, still offline: the report waits
+                await Task.Delay(1000);
+                Assert.Equal(1, OfflineQueue.SharedInstance.ReportsCount);
+
+                Environment.SetEnvironmentVariable("SAFETYPRODUCT_OFFLINE", null);
+                AndroidHost.Program.Launch();
+                Assert.True(await AppHarness.WaitAsync(() => app.State.Reports.Count == 1 && OfflineQueue.SharedInstance.ReportsCount == 0), app.Output);
+                var report = app.State.Reports.Single();
+                Assert.Equal((1, "supervisor@acme.test", "Yes"), (report.Type, report.UserName, S(report.Data["WerePreventativeActionsTaken"])));
+                string Description(System.Text.Json.Nodes.JsonNode id) => app.State.Files.Single(f => f.Id == (int)id).Description;
+                Assert.Equal(new[] { "Pallet on the floor", "Diesel on the gravel" }, report.Data["ImageIds"].AsArray().Select(Description));
+                Assert.Equal("Spill pallet in place", Description(report.Data["PreventativeActionImagesIds"].AsArray().Single()));
             }
             finally { Wizard.Forget(); }
         }

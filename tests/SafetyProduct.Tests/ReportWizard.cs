@@ -25,6 +25,7 @@ namespace SafetyProduct.Tests
         public int Photos = 3;
         public string Place = "Loading Dock";
         public int CorrectivePhotos;
+        public QuestionID? OfflineFrom; // the network drops when this question shows
 
         public QuestionNavigationPage Page => (QuestionNavigationPage)_app.Shown;
         public View Question => Page.ShownQuestionView;
@@ -187,6 +188,7 @@ namespace SafetyProduct.Tests
         public async Task<bool> AnswerAsync()
         {
             if (Question is CustomControls.SummaryView) return false;
+            if (Shown == OfflineFrom) Environment.SetEnvironmentVariable("SAFETYPRODUCT_OFFLINE", "1");
             switch (Shown)
             {
                 case QuestionID.IncidentDate:
