@@ -8,6 +8,7 @@ using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Models.UserSettings;
 using SafetyProduct.Pages;
 using SafetyProduct.Server;
+using Prism.Ioc;
 using SafetyProduct.ViewModels;
 using Xamarin.Forms;
 using Xunit;
@@ -243,6 +244,25 @@ namespace SafetyProduct.Tests
                 string Description(System.Text.Json.Nodes.JsonNode id) => app.State.Files.Single(f => f.Id == (int)id).Description;
                 Assert.Equal(new[] { "Pallet on the floor", "Diesel on the gravel" }, report.Data["ImageIds"].AsArray().Select(Description));
                 Assert.Equal("Spill pallet in place", Description(report.Data["PreventativeActionImagesIds"].AsArray().Single()));
+            }
+            finally { Wizard.Forget(); }
+        }
+
+        [Fact]
+        public async Task ReportMenuHomeLeavesTheReportUnsaved()
+        {
+            using var app = new AppHarness();
+            try
+            {
+                var wizard = await Wizard.OpenAsync(app, h => h.OpenIncidentReportCommand);
+                await wizard.NextAsync();
+                var state = ((App)Application.Current).Container.Resolve<Views.UserSettings.ICurrentUserState>();
+                Assert.NotNull(state.CurrentReportState);
+                var menu = wizard.Menu();
+                Wizard.Tap(Wizard.All<StackLayout>(menu).First(s => s.GestureRecognizers.Count > 0));
+                Assert.True(await AppHarness.WaitAsync(() => app.Shown is Views.SelectReportPage), app.Output);
+                Assert.Contains($"confirm: {L.Warning} | {L.NotSavedChangesReportDialog}", app.Output);
+                Assert.Null(state.CurrentReportState);
             }
             finally { Wizard.Forget(); }
         }

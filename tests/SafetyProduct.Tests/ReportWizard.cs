@@ -67,11 +67,18 @@ namespace SafetyProduct.Tests
             s.Assets.Add(new Asset { Id = 7, SerialNumber = "DOCK-1", Manufacturer = "Acme", Description = "Loading dock canopy", AssetCategoryId = 5, FacilityId = 1, FacilityLocationId = 12, Modified = DateTime.UtcNow });
         }
 
-        // Opens the report's menu and sets its incognito or emergency switch.
-        public async Task SwitchAsync(string name, bool on)
+        // Opens the report's menu.
+        public CustomControls.HamburgerMenuView Menu()
         {
             var menu = All<CustomControls.HamburgerMenuView>(Page).Single();
             if (menu.TranslationX == 0) Tap(All<Button>(Page).First(b => (b.ImageSource as FileImageSource)?.File?.StartsWith("hamburger") == true));
+            return menu;
+        }
+
+        // Opens the report's menu and sets its incognito or emergency switch.
+        public async Task SwitchAsync(string name, bool on)
+        {
+            var menu = Menu();
             var row = name == L.Incognito ? menu.IncognitoStack : menu.EmergancyStack;
             All<Switch>(row).Single().IsToggled = on;
             await Task.Delay(300);
