@@ -25,24 +25,35 @@ namespace SafetyProduct.Tests
         public async Task HomeShowsTheTilesOfTheUsersModulesAndSyncPullsTheCompanyData()
         {
             using var app = new AppHarness("supervisor@acme.test", s => s.UserByName("supervisor@acme.test").Modules.Remove("Incident"));
-            var home = await Wizard.SignInAsync(app);
-            Assert.Equal((false, true, true, true, true),
-                (home.IsIncidentEnabled, home.IsAuditModuleEnabled, home.IsCertificationManagementEnabled, home.IsSDSEnabled, home.IsDocumentModuleEnabled));
+            try
+            {
+                var home = await Wizard.SignInAsync(app);
+                Assert.Equal((false, true, true, true, true),
+                    (home.IsIncidentEnabled, home.IsAuditModuleEnabled, home.IsCertificationManagementEnabled, home.IsSDSEnabled, home.IsDocumentModuleEnabled));
 
-            var s = app.State;
-            s.UserByName("supervisor@acme.test").Modules.Add("Incident");
-            s.Contractors.Add(new Contractor { Id = 9, Name = "Delta Cranes", WorkTypeId = 2 });
-            s.Forms.Add(new Form { FormId = 7, ActiveFormId = 107, Name = "Crane Pre-lift Check", Modified = DateTime.UtcNow });
-            s.Instances.Add(new AuditInstance { Id = 77, FormId = 1, UserName = "supervisor@acme.test", Created = DateTime.UtcNow, Modified = DateTime.UtcNow,
-                Data = new System.Text.Json.Nodes.JsonObject { ["InstanceID"] = 77, ["ActiveFormId"] = 101 } });
-            s.Languages.Add(new Named { Id = 4, Name = "Deutsch" });
-            home.OnSyncDataCommand.Execute(null);
+                var s = app.State;
+                s.UserByName("supervisor@acme.test").Modules.Add("Incident");
+                s.Contractors.Add(new Contractor { Id = 9, Name = "Delta Cranes", WorkTypeId = 2 });
+                s.Forms.Add(new Form { FormId = 7, ActiveFormId = 107, Name = "Crane Pre-lift Check", Modified = DateTime.UtcNow });
+                s.Instances.Add(new AuditInstance { Id = 77, FormId = 1, UserName = "supervisor@acme.test", Created = DateTime.UtcNow, Modified = DateTime.UtcNow,
+                    Data = new System.Text.Json.Nodes.JsonObject { ["InstanceID"] = 77, ["ActiveFormId"] = 101 } });
+                s.Languages.Add(new Named { Id = 4, Name = "Deutsch" });
+                home.OnSyncDataCommand.Execute(null);
 
-            Assert.True(await AppHarness.WaitAsync(() => home.IsIncidentEnabled && app.Output.Contains("loading: Loading data") && app.Output.EndsWith("loading: hide\n")), app.Output);
-            Assert.Contains(ReportData.SharedInstance.ContractorList, c => c.Name == "Delta Cranes");
-            Assert.Contains(AuditFormRepository.SharedInstance.GetAllForms(), f => f.Name == "Crane Pre-lift Check");
-            Assert.Contains(AuditFormRepository.SharedInstance.GetAllSavedForms(), f => f.InstanceID == 77);
-            Assert.Contains(DataAccess.Instance.GetItems<NameApiModel>(), l => l.Name == "Deutsch");
+                bool Synced() { var start = app.Output.IndexOf("loading: " + L.LoadingData); return start >= 0 && app.Output.IndexOf("loading: hide", start) > start; }
+                Assert.True(await AppHarness.WaitAsync(Synced), app.Output);
+                Assert.True(home.IsIncidentEnabled);
+                Assert.Contains(ReportData.SharedInstance.ContractorList, c => c.Name == "Delta Cranes");
+                Assert.Contains(AuditFormRepository.SharedInstance.GetAllForms(), f => f.Name == "Crane Pre-lift Check");
+                Assert.Contains(AuditFormRepository.SharedInstance.GetAllSavedForms(), f => f.InstanceID == 77);
+                Assert.Contains(DataAccess.Instance.GetItems<NameApiModel>(), l => l.Name == "Deutsch");
+            }
+            finally
+            {
+                // the forms stored here stay out of the next app's storage (one file a process)
+                AuditFormRepository.SharedInstance.FlushNewForms();
+                AuditFormRepository.SharedInstance.FlushSavedForms();
+            }
         }
 
         [Fact]
