@@ -218,6 +218,7 @@ namespace SafetyProduct.Tests
                     Tap(Button("🔴 " + Resources.LocalizationStrings.StartUpperCase));
                     await Task.Delay(200);
                     Tap(Button("⬜ " + Resources.LocalizationStrings.StopUpperCase));
+                    Assert.True(await AppHarness.WaitAsync(() => _app.Output.Contains($"[Alert] {L.Audio_Recorded}")), _app.Output); // uploaded
                     break;
                 case QuestionID.Injury_InjuredPerson:
                     Tap(ButtonStarting("Alice Morgan"));
