@@ -63,7 +63,8 @@ namespace SafetyProduct.Legacy.Data.Audit
 
         public void InsertItems<T>(IEnumerable<T> items)
         {
-            Write(items, o => _db.Insert(o, Table(o.GetType()).MappedType));
+            // a row of the same key, written meanwhile by another thread refilling the same table, is replaced rather than a failure
+            Write(items, o => { var map = Table(o.GetType()); if (map.PK is { IsAutoInc: false }) _db.InsertOrReplace(o, map.MappedType); else _db.Insert(o, map.MappedType); });
         }
 
         public void SaveItem<T>(T item)
