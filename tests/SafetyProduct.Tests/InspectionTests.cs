@@ -234,8 +234,7 @@ namespace SafetyProduct.Tests
 
             // the app is closed on the form and started again: a new process, with fresh statics
             ReportData.SharedInstance.IsUserWorkingOnAuditPage = false;
-            AndroidHost.Program.Launch();
-            app.ViewModel<LogInPageViewModel>().LogInCommand.Execute(null);
+            AndroidHost.Program.Launch(); // still signed in: home
             await app.WaitForAsync<SelectReportPageViewModel>();
             Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains(LocalizationStrings.IncompleteInspectionExists + ":  Daily Forklift Inspection")), app.Output);
             form = await app.WaitForAsync<AuditViewModel>();
