@@ -92,6 +92,7 @@ namespace SafetyProduct
             Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.ChooseCountryPopupPage, ViewModels.PopupViewModels.ChooseCountryPopupPageViewModel>();
             Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.WebViewPopupPage, ViewModels.WebViewPopupPageViewModel>(); // inspections' help (J10)
             Prism.Mvvm.ViewModelLocationProvider.Register<Legacy.Pages.MaterialAmountPopupPage, ViewModels.PopupViewModels.MaterialAmountPopupPageViewModel>();
+            Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.SummaryReviewPopupPage, ViewModels.PopupViewModels.SummaryReviewPopupPageViewModel>(); // a submitted report's summary (J9)
         }
 
         static readonly (Type Page, Type ViewModel)[] Pages =
@@ -132,6 +133,10 @@ namespace SafetyProduct
 
             // inspections: forms, saved inspections (J10, J11)
             (typeof(Pages.AuditMasterDetailPage), typeof(AuditMasterDetailPageViewModel)),
+
+            // J8, J9: drafts and my submitted reports (MySubmittedReportsPage is a tab of DraftTabPage)
+            (typeof(Views.Draft.DraftTabPage), typeof(ViewModels.Draft.DraftTabPageViewModel)),
+            (typeof(Views.Draft.DraftsPage), typeof(ViewModels.Draft.DraftsPageViewModel)),
         };
 
         public void EraseUserData()

@@ -149,7 +149,8 @@ namespace Prism.Navigation
             if (pages.Count == 0) throw new ArgumentException($"No page named in '{name}'.");
             var current = Page ?? _app.MainPage;
             var from = absolute ? PageUtilities.GetCurrentPage(_app.MainPage) : PageUtilities.Leaf(current);
-            foreach (var page in pages) PageUtilities.InvokeViewAndViewModelAction<INavigatingAware>(page, a => a.OnNavigatingTo(parameters));
+            foreach (var page in pages.SelectMany(p => p is TabbedPage t ? t.Children.Prepend(p) : new[] { p })) // as Prism 7: each tab of a TabbedPage too
+                PageUtilities.InvokeViewAndViewModelAction<INavigatingAware>(page, a => a.OnNavigatingTo(parameters));
 
             // Pages placed inside a page created here (navigation root, flyout detail) are composed before it shows; the rest is pushed after, in order.
             var actions = new List<Func<Task>>();
@@ -180,13 +181,14 @@ namespace Prism.Navigation
             foreach (var action in actions) await action();
 
             if (from != null && !pages.Contains(from)) PageUtilities.InvokeViewAndViewModelAction<INavigatedAware>(from, a => a.OnNavigatedFrom(parameters));
-            foreach (var page in pages) PageUtilities.InvokeViewAndViewModelAction<INavigatedAware>(page, a => a.OnNavigatedTo(parameters));
+            foreach (var page in pages.SelectMany(p => p is TabbedPage t ? new[] { p, t.CurrentPage } : new[] { p })) // and its selected tab
+                PageUtilities.InvokeViewAndViewModelAction<INavigatedAware>(page, a => a.OnNavigatedTo(parameters));
         }
 
         async Task GoBack(NavigationParameters parameters, bool? useModalNavigation, bool animated)
         {
             var page = Page ?? _app.MainPage ?? throw new InvalidOperationException("There is no page.");
-            var nav = page as NavigationPage ?? page.Parent as NavigationPage;
+            var nav = page as NavigationPage ?? page.Parent as NavigationPage ?? (page.Parent as TabbedPage)?.Parent as NavigationPage; // a tab goes back from its TabbedPage
             var from = PageUtilities.Leaf(page);
             if (!(useModalNavigation ?? (nav == null || nav.CurrentPage == nav.RootPage)))
             {

@@ -1,6 +1,8 @@
 // Stand-in for the app's REST backend: report drafts (the URLs the app's DraftService calls).
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Http;
 
@@ -19,7 +21,25 @@ namespace SafetyProduct.Server
                     Description = DescriptionOf(d.Data)
                 })));
 
-            app.MapGet("/api/DraftsApi/{id:int}", (HttpContext c, int id) => Mine(c, id) is { } d ? Results.Json(d.Data) : NotFound("The draft"));
+            // a draft comes back with its photos, as the wizard shows them: each list of image ids also as a list of images
+            app.MapGet("/api/DraftsApi/{id:int}", (HttpContext c, int id) =>
+            {
+                if (Mine(c, id) is not { } d) return NotFound("The draft");
+                var o = (JsonObject)d.Data.DeepClone();
+                JsonArray Images(IEnumerable<int> ids) => new(ids.Select(i => (JsonNode)new JsonObject
+                {
+                    ["Id"] = i, ["ImageUrl"] = FileUrl(c, i), ["Description"] = s.Files.FirstOrDefault(f => f.Id == i)?.Description
+                }).ToArray());
+                var vehicles = (o["StatementMotorVehicles"] as JsonArray)?.OfType<JsonObject>().ToList() ?? new List<JsonObject>();
+                o["Id"] = d.Id;
+                o["Images"] = Images(o.Ints("ImageIds"));
+                o["PreventativeActionImages"] = Images(o.Ints("PreventativeActionImagesIds"));
+                o["CompanyCitationImages"] = Images(o.Ints("CompanyCitationImageIds"));
+                o["DriverCitationImages"] = Images(o.Ints("DriverCitationImageIds"));
+                o["MotorVehicleImages"] = Images(vehicles.SelectMany(v => v.Where(p => p.Key.EndsWith("ImageId")).Select(p => v.Int(p.Key) ?? 0)).Where(i => i != 0));
+                o["TrailerImages"] = Images(vehicles.SelectMany(v => v.Ints("TrailerImages")));
+                return Results.Json(o);
+            });
 
             app.MapPost("/api/DraftsApi", async (HttpContext c) =>
             {

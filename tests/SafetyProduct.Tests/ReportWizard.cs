@@ -98,6 +98,13 @@ namespace SafetyProduct.Tests
             Assert.True(await AppHarness.WaitAsync(() => _app.Shown is Views.SelectReportPage), _app.Output);
         }
 
+        // Taps "Save as draft" in the page's bar.
+        public async Task SaveAsDraftAsync()
+        {
+            Tap(All<Frame>(Page).First(f => f.Content is Label { Text: var text } && text == L.SaveAsDraft));
+            await Task.Delay(300);
+        }
+
         public static IEnumerable<T> All<T>(Element root) where T : Element
         {
             foreach (var child in root.LogicalChildren)
@@ -164,7 +171,7 @@ namespace SafetyProduct.Tests
         }
 
         // Takes or picks the next photo of the picker folder and gives it a description; waits until it is uploaded.
-        async Task PhotoAsync(string button, string description, int count)
+        public async Task PhotoAsync(string button, string description, int count)
         {
             _app.Answer(description);
             Tap(Button(button));

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using SafetyProduct.Data.Remote.Services.ClientLocators;
 using SafetyProduct.Data.WebServices;
 using SafetyProduct.Legacy.Data.Audit;
@@ -30,13 +32,28 @@ namespace SafetyProduct.Services.Draft
 
         public Task<IResponseData<object>> SaveAsDraftAsync(Dictionary<string, string> answers)
         {
+            // the draft holds what a submitted report holds (WebServices.EndSessionUploadAsync): no empty answers, lists as lists,
+            // the photos, audio, materials, injured body parts and vehicles, and the report's facility, type and draft id
+            var report = ReportData.SharedInstance;
+            var data = report.CurrentStatementData;
             var draft = new Dictionary<string, object>();
             foreach (var answer in answers ?? new Dictionary<string, string>())
-                draft[answer.Key] = answer.Value;
+                if (!string.IsNullOrWhiteSpace(answer.Value))
+                    draft[answer.Key] = answer.Key == StatementProperties.WitnessPass.StatementWitnesses || answer.Key == StatementProperties.CompanyTag.ObservationTags
+                        ? JToken.Parse(answer.Value) : answer.Value;
 
-            draft[StatementProperties.Type] = (int)ReportData.SharedInstance.CurrentReportType;
-            if (ReportData.SharedInstance.ReportDraftId != 0)
-                draft[StatementProperties.ReportDraftId] = ReportData.SharedInstance.ReportDraftId;
+            draft["ImageIds"] = data.ImageIds;
+            if (data.AudioId > 0)
+                draft[nameof(data.AudioId)] = data.AudioId;
+            draft[StatementProperties.StatementMaterials] = data.MaterialsDataList;
+            draft["BodyParts"] = report.SelectedInjuryAreas?.ToDictionary(area => area.ToString(), area => true);
+            draft["StatementMotorVehicles"] = data.VehicleDataList.Select(vehicle =>
+            {
+                var values = vehicle.Answers.Where(a => !string.IsNullOrWhiteSpace(a.Value)).ToDictionary(a => a.Key, a => (object)a.Value);
+                values[StatementProperties.MotorVehicleStatementProperties.TrailerImages] = vehicle.TrailerPhotoURLs.Select(trailer => trailer.ID);
+                return values;
+            });
+            WebServices.AddCommonValuesForUpdateIncident(draft);
 
             return PostAsync<object>(DraftsUrl, null, new JsonContent(draft));
         }
