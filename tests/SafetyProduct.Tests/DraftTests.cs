@@ -53,11 +53,16 @@ namespace SafetyProduct.Tests
                 home.OpenMyReportsCommand.Execute(null);
                 var drafts = await app.WaitForAsync<DraftsPageViewModel>();
                 Assert.True(await AppHarness.WaitAsync(() => drafts.Drafts?.Count == 2), app.Output);
+                Assert.Contains(Wizard.All<Label>(app.Shown), l => l.Text == L.Incident);
+                app.State.Drafts.Add(new Draft { Id = app.State.NewId(), UserName = "admin@acme.test", Created = DateTime.UtcNow, Modified = DateTime.UtcNow, Data = new JsonObject { ["Type"] = 1 } });
+                drafts.RefreshCommand.Execute(null); // a draft saved on another phone
+                Assert.True(await AppHarness.WaitAsync(() => drafts.Drafts.Count == 3 && !drafts.IsRefreshing), app.Output);
                 var observation = drafts.Drafts.Single(d => d.ReportTypeId == "3");
                 observation.DeleteDraftCommand.Execute(observation);
-                Assert.True(await AppHarness.WaitAsync(() => drafts.Drafts.Count == 1 && app.State.Drafts.Count == 1), app.Output);
+                Assert.True(await AppHarness.WaitAsync(() => drafts.Drafts.Count == 2 && app.State.Drafts.Count == 2), app.Output);
 
-                drafts.Drafts.Single().SelectDraftCommand.Execute(drafts.Drafts.Single());
+                var resumed = drafts.Drafts.Single(d => d.ReportTypeId == "2");
+                resumed.SelectDraftCommand.Execute(resumed);
                 Assert.True(await AppHarness.WaitAsync(() => app.Shown is QuestionNavigationPage), app.Output);
                 Assert.Equal("A drum tipped over and splashed my arm", wizard.Answers[StatementProperties.IncidentActivityDescription]);
                 Assert.False(string.IsNullOrEmpty(ReportData.SharedInstance.AudioRecordingBase64));
@@ -71,7 +76,7 @@ namespace SafetyProduct.Tests
                 string File(JsonNode id) => app.State.Files.Single(f => f.Id == (int)id).Description;
                 Assert.Equal(new[] { "Pallet on the floor", "Diesel on the gravel" }, report["ImageIds"].AsArray().Select(File));
                 Assert.Equal(("audio", "Moved the drums onto a spill pallet"), (app.State.Files.Single(f => f.Id == (int)report["AudioId"]).Kind, S(report["PreventativeActionDescription"])));
-                Assert.Empty(app.State.Drafts);
+                Assert.Equal("1", S(app.State.Drafts.Single().Data["Type"])); // the submitted draft is gone
             }
             finally { Wizard.Forget(); }
         }
