@@ -5,6 +5,7 @@ using Acr.UserDialogs;
 using Microsoft.AspNetCore.Builder;
 using SafetyProduct.AndroidHost;
 using SafetyProduct.Server;
+using SafetyProduct.ViewModels;
 using Program = SafetyProduct.AndroidHost.Program;
 using Xamarin.Forms;
 using Xunit;
@@ -40,6 +41,12 @@ namespace SafetyProduct.Tests
         public string Output => _output.ToString();
 
         public T ViewModel<T>() where T : class => Shown?.BindingContext as T;
+
+        public async Task<SelectReportPageViewModel> SignInAsync()
+        {
+            ViewModel<LogInPageViewModel>().LogInCommand.Execute(null);
+            return await WaitForAsync<SelectReportPageViewModel>();
+        }
 
         public void Answer(params string[] answers) { foreach (var a in answers) UserDialogs.Answers.Enqueue(a); }
 

@@ -18,8 +18,7 @@ namespace SafetyProduct.Tests
         public async Task TheAppsServicesReadBackWhatTheyStoredAndAForeignTokenIsRefused()
         {
             using var app = new AppHarness();
-            app.ViewModel<LogInPageViewModel>().LogInCommand.Execute(null);
-            await app.WaitForAsync<SelectReportPageViewModel>();
+            await app.SignInAsync();
             var container = ((App)Xamarin.Forms.Application.Current).Container;
             var tasks = container.Resolve<ITasksService>();
 

@@ -19,15 +19,9 @@ namespace SafetyProduct.Tests
 {
     public class CredentialTests
     {
-        static async Task<SelectReportPageViewModel> HomeAsync(AppHarness app)
-        {
-            app.ViewModel<LogInPageViewModel>().LogInCommand.Execute(null);
-            return await app.WaitForAsync<SelectReportPageViewModel>();
-        }
-
         static async Task<CertificationsDashboardPageViewModel> DashboardAsync(AppHarness app)
         {
-            (await HomeAsync(app)).OpenCertificationManagementCommand.Execute(null);
+            (await app.SignInAsync()).OpenCertificationManagementCommand.Execute(null);
             var dash = await app.WaitForAsync<CertificationsDashboardPageViewModel>();
             Assert.True(await AppHarness.WaitAsync(() => dash.CertificateFilterTitle != null), app.Output);
             return dash;
@@ -124,7 +118,7 @@ namespace SafetyProduct.Tests
         {
             using var app = new AppHarness("employee@acme.test");
             var popups = PopupNavigation.Instance.PopupStack.Count;
-            (await HomeAsync(app)).OpenCertificationManagementCommand.Execute(null);
+            (await app.SignInAsync()).OpenCertificationManagementCommand.Execute(null);
             var details = await DetailsAsync(app);
             Assert.Equal("Emma Wilson", details.EmployeeModel.Name);
             var forklift = Assert.Single(details.CertificationsList);
@@ -206,7 +200,7 @@ namespace SafetyProduct.Tests
                 Credential(50, 0), Credential(51, 30), Credential(52, 31), Credential(53, -1), Credential(54, null), Credential(55, 200, "Revoked"),
                 new Assignment { Id = 56, EmployeeId = 5, CredentialId = 5, CertifiedDate = today.AddDays(-900), IsNonExpiring = true }
             }));
-            (await HomeAsync(app)).OpenCertificationManagementCommand.Execute(null);
+            (await app.SignInAsync()).OpenCertificationManagementCommand.Execute(null);
             var details = await DetailsAsync(app);
 
             string Statuses() => string.Join(" ", details.CertificationsList.Select(c => $"{c.Id}:{c.ExpiryStatusFormatted}"));

@@ -43,7 +43,7 @@ namespace SafetyProduct.Tests
             using var app = new AppHarness();
             try
             {
-                await Wizard.SignInAsync(app);
+                await app.SignInAsync();
                 int File(string kind, string description) => app.State.AddFile("admin@acme.test", kind, kind == "audio" ? "m4a" : "png", null, description, Content.For("x.png")).Id;
                 var (photo, capa, front, trailer, audio) = (File("photo", "Spill"), File("photo", "Spill pallet"), File("photo", "Front bumper"), File("photo", "Trailer side"), File("audio", null));
 

@@ -19,8 +19,7 @@ namespace SafetyProduct.Tests
     {
         internal static async Task<AuditListPageViewModel> OpenFormsAsync(AppHarness app)
         {
-            app.ViewModel<LogInPageViewModel>().LogInCommand.Execute(null);
-            (await app.WaitForAsync<SelectReportPageViewModel>()).OpenInspectionsCommand.Execute(null);
+            (await app.SignInAsync()).OpenInspectionsCommand.Execute(null);
             var list = await app.WaitForAsync<AuditListPageViewModel>();
             // the offline queue's run at start syncs the forms too: pull again while the two syncs cross
             for (var pulls = 0; pulls == 0 || (pulls < 3 && !(list.AuditForms?.Count > 0)); pulls++)

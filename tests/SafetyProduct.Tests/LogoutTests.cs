@@ -13,8 +13,7 @@ namespace SafetyProduct.Tests
         public async Task LogoutFromHomeAsksThenSignsOutAndErasesTheUser()
         {
             using var app = new AppHarness();
-            app.ViewModel<LogInPageViewModel>().LogInCommand.Execute(null);
-            var home = await app.WaitForAsync<SelectReportPageViewModel>();
+            var home = await app.SignInAsync();
             var admin = app.State.Users.Find(u => u.UserName == "admin@acme.test");
 
             app.Answer("false");

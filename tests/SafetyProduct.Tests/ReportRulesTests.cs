@@ -149,7 +149,7 @@ namespace SafetyProduct.Tests
             using var app = new AppHarness();
             try
             {
-                await Wizard.SignInAsync(app);
+                await app.SignInAsync();
                 Report.PrepareForNewIncidentReport();
                 (Report.EmergencyMode, Report.ReportDraftId, Report.FacilitiesLocationId) = (true, 55, 12);
                 Report.CurrentStatementData.FacilityId = "1";
@@ -177,7 +177,7 @@ namespace SafetyProduct.Tests
             using var app = new AppHarness(seed: s => s.Facility(2).IsActive = false);
             try
             {
-                await Wizard.SignInAsync(app);
+                await app.SignInAsync();
                 Report.PrepareForNewIncidentReport();
                 Report.CurrentStatementData.FacilityId = "2";
                 Report.SetQuestionAnswer(StatementProperties.IncidentActivityDescription, "Valve leak");
@@ -197,7 +197,7 @@ namespace SafetyProduct.Tests
             using var app = new AppHarness(seed: s => s.Facility(2).IsActive = false);
             try
             {
-                await Wizard.SignInAsync(app);
+                await app.SignInAsync();
                 var queue = OfflineQueue.SharedInstance;
                 queue.FlushQueue();
                 queue.EnqueueEndSession(Queued("Gas alarm", emergency: true, facility: "1"));

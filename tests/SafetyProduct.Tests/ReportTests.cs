@@ -27,7 +27,7 @@ namespace SafetyProduct.Tests
             using var app = new AppHarness("supervisor@acme.test", s => s.UserByName("supervisor@acme.test").Modules.Remove("Incident"));
             try
             {
-                var home = await Wizard.SignInAsync(app);
+                var home = await app.SignInAsync();
                 Assert.Equal((false, true, true, true, true),
                     (home.IsIncidentEnabled, home.IsAuditModuleEnabled, home.IsCertificationManagementEnabled, home.IsSDSEnabled, home.IsDocumentModuleEnabled));
 
@@ -114,7 +114,7 @@ namespace SafetyProduct.Tests
             using var app = new AppHarness("supervisor@acme.test");
             try
             {
-                var home = await Wizard.SignInAsync(app);
+                var home = await app.SignInAsync();
                 home.IncognitoTap.Execute(null);
                 Assert.True(ReportData.SharedInstance.IncognitoMode);
                 home.OpenEmergencyCommand.Execute(null);
@@ -163,7 +163,7 @@ namespace SafetyProduct.Tests
             using var app = new AppHarness("supervisor@acme.test");
             try
             {
-                var home = await Wizard.SignInAsync(app);
+                var home = await app.SignInAsync();
                 home.IncognitoTap.Execute(null);
                 home.OpenIncidentReportCommand.Execute(null);
                 Assert.True(await AppHarness.WaitAsync(() => app.Shown is QuestionNavigationPage), app.Output);
@@ -209,7 +209,7 @@ namespace SafetyProduct.Tests
             using var app = new AppHarness(seed: Wizard.SeedStructure);
             try
             {
-                var home = await Wizard.SignInAsync(app);
+                var home = await app.SignInAsync();
                 app.State.ObservationTags.Add(new Tag { Id = 8, Name = "Forklift traffic", BusinessUnits = { 1 } });
                 home.OpenMakeUsBetterCommand.Execute(null);
                 Assert.True(await AppHarness.WaitAsync(() => app.Shown is QuestionNavigationPage), app.Output);

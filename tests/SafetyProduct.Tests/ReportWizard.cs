@@ -35,17 +35,11 @@ namespace SafetyProduct.Tests
         public Button NextButton => All<Button>(Page).First(b => b.Text == L.Next || b.Text == L.Summary || b.Text == L.Submit);
         public Dictionary<string, string> Answers => ReportData.SharedInstance.CurrentStatementData.Answers;
 
-        public static async Task<SelectReportPageViewModel> SignInAsync(AppHarness app)
-        {
-            app.ViewModel<ViewModels.LogInPageViewModel>().LogInCommand.Execute(null);
-            return await app.WaitForAsync<SelectReportPageViewModel>();
-        }
-
         public static Wizard Of(AppHarness app) => new Wizard(app);
 
         public static async Task<Wizard> OpenAsync(AppHarness app, Func<SelectReportPageViewModel, System.Windows.Input.ICommand> tile)
         {
-            var home = await SignInAsync(app);
+            var home = await app.SignInAsync();
             tile(home).Execute(null);
             Assert.True(await AppHarness.WaitAsync(() => app.Shown is QuestionNavigationPage), app.Output);
             return new Wizard(app);

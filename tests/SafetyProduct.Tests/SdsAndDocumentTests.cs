@@ -17,12 +17,6 @@ namespace SafetyProduct.Tests
 {
     public class SdsAndDocumentTests
     {
-        static async Task<SelectReportPageViewModel> HomeAsync(AppHarness app)
-        {
-            app.ViewModel<LogInPageViewModel>().LogInCommand.Execute(null);
-            return await app.WaitForAsync<SelectReportPageViewModel>();
-        }
-
         static IEnumerable<Element> All(Element e) => new[] { e }.Concat(e.LogicalChildren.SelectMany(All));
 
         static void Tap(Cell cell) =>
@@ -45,7 +39,7 @@ namespace SafetyProduct.Tests
         public async Task SdsListOpensAMaterialAndItsSheet()
         {
             using var app = new AppHarness();
-            var home = await HomeAsync(app);
+            var home = await app.SignInAsync();
             home.OpenSDSCommand.Execute(null);
             var sds = await app.WaitForAsync<SDSMaterialsListPageViewModel>();
             Assert.True(await AppHarness.WaitAsync(() => sds.Total == 10), app.Output);
@@ -73,7 +67,7 @@ namespace SafetyProduct.Tests
             try
             {
                 using var app = new AppHarness();
-                (await HomeAsync(app)).OpenSDSCommand.Execute(null);
+                (await app.SignInAsync()).OpenSDSCommand.Execute(null);
                 var sds = await app.WaitForAsync<SDSMaterialsListPageViewModel>();
                 sds.GoToRequestNewSdsCommand.Execute(null);
                 (await app.WaitForAsync<NewSDSRequestPageViewModel>()).CancelCommand.Execute(null);
@@ -113,7 +107,7 @@ namespace SafetyProduct.Tests
         public async Task DocumentsListOpensADocumentAndDownloadsIt()
         {
             using var app = new AppHarness();
-            var home = await HomeAsync(app);
+            var home = await app.SignInAsync();
             Assert.True(home.IsDocumentModuleEnabled);
             home.DocumentCommand.Execute(null);
             var documents = await app.WaitForAsync<DocumentPageViewModel>();
@@ -137,7 +131,7 @@ namespace SafetyProduct.Tests
         public async Task SdsSearchFacilityAndLocationFiltersAndLoadMore()
         {
             using var app = new AppHarness();
-            (await HomeAsync(app)).OpenSDSCommand.Execute(null);
+            (await app.SignInAsync()).OpenSDSCommand.Execute(null);
             var sds = await app.WaitForAsync<SDSMaterialsListPageViewModel>();
             Assert.True(await AppHarness.WaitAsync(() => sds.Total == 10));
             string[] Names() => sds.SdsModelsList.Select(m => m.Name).ToArray();
@@ -174,7 +168,7 @@ namespace SafetyProduct.Tests
         public async Task DocumentSearchTagsAndLoadMore()
         {
             using var app = new AppHarness();
-            (await HomeAsync(app)).DocumentCommand.Execute(null);
+            (await app.SignInAsync()).DocumentCommand.Execute(null);
             var documents = await app.WaitForAsync<DocumentPageViewModel>();
             Assert.True(await AppHarness.WaitAsync(() => documents.Documents.Count == 10));
             string[] Names() => documents.Documents.Select(d => d.Name).ToArray();

@@ -17,8 +17,7 @@ namespace SafetyProduct.Tests
     {
         static async Task<UserSettingsMenuPageViewModel> OpenMenuAsync(AppHarness app)
         {
-            app.ViewModel<LogInPageViewModel>().LogInCommand.Execute(null);
-            (await app.WaitForAsync<SelectReportPageViewModel>()).GoToSettingsCommand.Execute(null);
+            (await app.SignInAsync()).GoToSettingsCommand.Execute(null);
             return await app.WaitForAsync<UserSettingsMenuPageViewModel>();
         }
 

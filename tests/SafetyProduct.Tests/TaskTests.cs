@@ -27,8 +27,7 @@ namespace SafetyProduct.Tests
         // Signs in, syncs from home (the employee pickers read the synced employees) and opens My Assigned Tasks.
         static async Task<MyAssignedTasksPageViewModel> OpenTasksAsync(AppHarness app, int open = 3)
         {
-            app.ViewModel<LogInPageViewModel>().LogInCommand.Execute(null);
-            var home = await app.WaitForAsync<SelectReportPageViewModel>();
+            var home = await app.SignInAsync();
             home.OnSyncDataCommand.Execute(null);
             Assert.True(await AppHarness.WaitAsync(() => ReportData.SharedInstance.EmployeeList?.Count > 0), app.Output);
             home.OpenMyAssignedTasksCommand.Execute(null);
