@@ -274,7 +274,7 @@ namespace SafetyProduct.Tests
             }
 
             AndroidHost.Program.Launch(); // started again with the network back: the queue runs
-            Assert.True(await AppHarness.WaitAsync(() => app.State.Instances.Count == 1), app.Output);
+            Assert.True(await AppHarness.WaitAsync(() => app.State.Instances.Count == 1), $"not sent: queued forms={Legacy.Data.Audit.DataAccess.Instance.GetItemCount<Data.Offline_Queue.AuditionOfflineDataDb>()} running={Data.Offline_Queue.OfflineQueue.SharedInstance.IsRunning} shown={AndroidHost.Program.Describe(app.Shown)} instances={app.State.Instances.Count}\n" + app.Output);
             var answers = app.State.Instances[0].Data["Questions"].AsArray();
             Assert.Contains(answers, q => (int)q["QuestionId"] == 2 && (string)q["Answer"] == "Pass");
             Assert.Contains(answers, q => (string)q["StringResponse"] == "Checked without network");
