@@ -23,14 +23,14 @@ namespace SafetyProduct.Server
 
         static void MapAudits(WebApplication app, State s)
         {
-            bool Visible(Form f, User u) => f.IsActive; // forms of every business unit: the app filters by its own
             Form ByActive(int? id) => s.Forms.FirstOrDefault(f => f.ActiveFormId == id) ?? s.Forms.FirstOrDefault(f => f.FormId == id);
             AuditInstance Mine(HttpContext c, int id) => s.Instances.FirstOrDefault(i => i.Id == id && i.UserName == U(c).UserName);
 
             app.MapGet("/getAllFormsByPage", (HttpContext c, int? page) =>
             {
                 var u = U(c); var since = Since(c.Request);
-                var items = s.Forms.Where(f => Visible(f, u) && (since == null || f.Modified >= since || u.FavoriteChanged.GetValueOrDefault(f.FormId) >= since))
+                // forms of every business unit: the app filters by its own
+                var items = s.Forms.Where(f => f.IsActive && (since == null || f.Modified >= since || u.FavoriteChanged.GetValueOrDefault(f.FormId) >= since))
                     .OrderBy(f => f.FormId).ToList();
                 return Results.Json(new { TotalRecords = items.Count, Values = Page(items, page, SyncPageSize).Select(f => FormJson(s, f, u)) });
             });
@@ -45,7 +45,7 @@ namespace SafetyProduct.Server
             });
 
             app.MapGet("/api/audit/{id:int}", (HttpContext c, int id) =>
-                s.Forms.FirstOrDefault(f => f.FormId == id) is { } f && Visible(f, U(c)) ? Results.Json(FormJson(s, f, U(c))) : NotFound("The form"));
+                s.Forms.FirstOrDefault(f => f.FormId == id) is { } f && f.IsActive ? Results.Json(FormJson(s, f, U(c))) : NotFound("The form"));
 
             app.MapPut("/api/audit", async (HttpContext c) =>
             {

@@ -91,10 +91,7 @@ namespace SafetyProduct.Tests
         {
             using var app = new AppHarness();
             var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Site Safety Walk");
-            form.SelectFacilityCommand.Execute(null);
-            await PickAsync("Main Plant");
-            form.SelectLocationCommand.Execute(null);
-            await PickAsync("Warehouse");
+            await PickPlaceAsync(form, "Main Plant", "Warehouse");
             var crew = Question(form, "Crew members present").MultyEmployeeListVM;
             crew.AddNewTappedCommand.Execute(null);
             crew.EmployeeCollection[0].SelectEmployeeCommand.Execute(null);

@@ -55,6 +55,15 @@ namespace SafetyProduct.Tests
         }
 
         // Chooses an item of the pop-up on top (a picker or a data list) by its shown name.
+        // The form's facility and location, chosen in their picker pop-ups.
+        internal static async Task PickPlaceAsync(AuditViewModel form, string facility, string location)
+        {
+            form.SelectFacilityCommand.Execute(null);
+            await PickAsync(facility);
+            form.SelectLocationCommand.Execute(null);
+            await PickAsync(location);
+        }
+
         internal static async Task PickAsync(string name)
         {
             Assert.True(await AppHarness.WaitAsync(() => PopupNavigation.Instance.PopupStack.Any()));
@@ -129,10 +138,7 @@ namespace SafetyProduct.Tests
         {
             using var app = new AppHarness();
             var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Daily Forklift Inspection");
-            form.SelectFacilityCommand.Execute(null);
-            await PickAsync("Main Plant");
-            form.SelectLocationCommand.Execute(null);
-            await PickAsync("Loading Dock");
+            await PickPlaceAsync(form, "Main Plant", "Loading Dock");
             form.Notes = "Morning shift";
             form.SelectAllPassAnswerCommand.Execute(1);
             Question(form, "Seat belt fastened").Question.BoolResponse = true;
@@ -178,10 +184,7 @@ namespace SafetyProduct.Tests
             using var app = new AppHarness();
             var list = await OpenFormsAsync(app);
             var form = await OpenFormAsync(app, list, "Daily Forklift Inspection");
-            form.SelectFacilityCommand.Execute(null);
-            await PickAsync("Main Plant");
-            form.SelectLocationCommand.Execute(null);
-            await PickAsync("Warehouse");
+            await PickPlaceAsync(form, "Main Plant", "Warehouse");
             Question(form, "Tires and wheels").AuditQuestionAnswerCommand.Execute(AuditAnswer.Pass);
             form.SaveCommand.Execute(null);
             await app.WaitForAsync<AuditListPageViewModel>();
@@ -218,10 +221,7 @@ namespace SafetyProduct.Tests
         {
             using var app = new AppHarness();
             var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Daily Forklift Inspection");
-            form.SelectFacilityCommand.Execute(null);
-            await PickAsync("Main Plant");
-            form.SelectLocationCommand.Execute(null);
-            await PickAsync("Maintenance Shop");
+            await PickPlaceAsync(form, "Main Plant", "Maintenance Shop");
             Question(form, "Tires and wheels").AuditQuestionAnswerCommand.Execute(AuditAnswer.Pass);
             form.SaveCommand.Execute(null);
             var saved = await OpenSavedListAsync(app);
@@ -257,10 +257,7 @@ namespace SafetyProduct.Tests
             try
             {
                 var form = await OpenFormAsync(app, list, "Daily Forklift Inspection");
-                form.SelectFacilityCommand.Execute(null);
-                await PickAsync("Main Plant");
-                form.SelectLocationCommand.Execute(null);
-                await PickAsync("Warehouse");
+                await PickPlaceAsync(form, "Main Plant", "Warehouse");
                 Question(form, "Forks, chains and mast").AuditQuestionAnswerCommand.Execute(AuditAnswer.Pass);
                 Question(form, "Comments").Question.StringResponse = "Checked without network";
                 form.SaveCommand.Execute(null);
@@ -315,10 +312,7 @@ namespace SafetyProduct.Tests
         {
             using var app = new AppHarness();
             var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Site Safety Walk");
-            form.SelectFacilityCommand.Execute(null);
-            await PickAsync("Main Plant");
-            form.SelectLocationCommand.Execute(null);
-            await PickAsync("Warehouse");
+            await PickPlaceAsync(form, "Main Plant", "Warehouse");
 
             var walkways = Question(form, "Walkways clear").OneToFiveScoreItem;
             walkways.ScoreReviewCommand.Execute(null);
@@ -387,10 +381,7 @@ namespace SafetyProduct.Tests
         {
             var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Contractor Site Visit", expand: false);
             foreach (var group in form.Categories.Where(g => g.Key.Category.Name is "Crew on site" or "Contractors")) form.HeaderSelectedCommand.Execute(group);
-            form.SelectFacilityCommand.Execute(null);
-            await PickAsync("Main Plant");
-            form.SelectLocationCommand.Execute(null);
-            await PickAsync("Loading Dock");
+            await PickPlaceAsync(form, "Main Plant", "Loading Dock");
             var crew = Question(form, "Crew assignments").PersonnelAssignmentListVM.Single();
             crew.SelectSuperintendentCommand.Execute(null);
             await PickAsync("Frank Novak - E006");
@@ -478,10 +469,7 @@ namespace SafetyProduct.Tests
             assets.SaveCommand.Execute(null);
             Assert.Same(form, await app.WaitForAsync<AuditViewModel>());
 
-            form.SelectFacilityCommand.Execute(null);
-            await PickAsync("Main Plant");
-            form.SelectLocationCommand.Execute(null);
-            await PickAsync("Loading Dock");
+            await PickPlaceAsync(form, "Main Plant", "Loading Dock");
             form.SaveCommand.Execute(null);
             await app.WaitForAsync<AuditListPageViewModel>();
             var answer = Assert.Single(app.State.Instances).Data["Questions"].AsArray().Single(q => (int)q["QuestionId"] == 28);

@@ -7,7 +7,6 @@ using Prism.Navigation;
 using SafetyProduct.Contracts.Data;
 using SafetyProduct.Contracts.Files;
 using SafetyProduct.Data.Remote.Services.SdsService;
-using SafetyProduct.Data.WebServices;
 using SafetyProduct.Legacy.Data.Audit;
 using SafetyProduct.Models.SDS;
 using SafetyProduct.Resources;
@@ -118,24 +117,10 @@ namespace SafetyProduct.ViewModels
                 return;
             }
 
-            if (!WebServices.HasNetworkConnection())
-            {
-                await DialogService.AlertAsync(LocalizationStrings.NoInternet, LocalizationStrings.Info, LocalizationStrings.OK);
-                return;
-            }
-
             SDSRequestModel.ContactEmail = SDSEmail.Trim();
             SDSRequestModel.CreatedDate = DateTimeOffset.Now;
-
-            IResponseData<bool?> response;
-            using (DialogService.Loading(LocalizationStrings.Sending))
+            if (!await SendAsync(LocalizationStrings.NoInternet, LocalizationStrings.ExceptionCodeSDSError, () => _newSdsService.PostNewSDSAsync(SDSRequestModel)))
             {
-                response = await _newSdsService.PostNewSDSAsync(SDSRequestModel);
-            }
-
-            if (response == null || !response.IsSuccess)
-            {
-                await DialogService.AlertAsync(response?.ErrorMessage ?? LocalizationStrings.ExceptionCodeSDSError, response?.TitleMessage ?? LocalizationStrings.Error, LocalizationStrings.OK);
                 return;
             }
 

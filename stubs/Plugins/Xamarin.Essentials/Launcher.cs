@@ -20,9 +20,8 @@ namespace Xamarin.Essentials
 
     public class OpenFileRequest
     {
-        public OpenFileRequest(string title, ReadOnlyFile file) { Title = title; File = file; }
-        public string Title { get; set; }
-        public ReadOnlyFile File { get; set; }
+        public OpenFileRequest(string title, ReadOnlyFile file) { File = file; }
+        public ReadOnlyFile File { get; }
     }
 
     public static class Browser

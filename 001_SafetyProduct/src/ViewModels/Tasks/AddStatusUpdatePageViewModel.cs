@@ -120,14 +120,7 @@ namespace SafetyProduct.ViewModels.Tasks
                 return;
             }
 
-            if (!WebServices.HasNetworkConnection())
-            {
-                await DialogService.AlertAsync(LocalizationStrings.OnlyOnlineUse, LocalizationStrings.Info, LocalizationStrings.OK);
-                return;
-            }
-
-            IResponseData<object> response;
-            using (DialogService.Loading(LocalizationStrings.Sending))
+            if (!await SendAsync(LocalizationStrings.OnlyOnlineUse, LocalizationStrings.SomethingWentWrong, async () =>
             {
                 var imageIds = new List<int>();
                 foreach (var photo in Photos)
@@ -143,18 +136,15 @@ namespace SafetyProduct.ViewModels.Tasks
                     }
                 }
 
-                response = await _tasksService.UpdateTaskStatusAsync(new TaskUpdateModel
+                return await _tasksService.UpdateTaskStatusAsync(new TaskUpdateModel
                 {
                     TaskId = _model.Id,
                     Text = ActionTaken.Trim(),
                     IsComplete = _isComplete,
                     ImageIds = imageIds
                 });
-            }
-
-            if (response == null || !response.IsSuccess)
+            }))
             {
-                await DialogService.AlertAsync(response?.ErrorMessage ?? LocalizationStrings.SomethingWentWrong, response?.TitleMessage ?? LocalizationStrings.Error, LocalizationStrings.OK);
                 return;
             }
 

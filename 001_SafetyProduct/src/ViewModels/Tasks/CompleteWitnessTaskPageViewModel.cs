@@ -60,21 +60,9 @@ namespace SafetyProduct.ViewModels.Tasks
                 return;
             }
 
-            if (!WebServices.HasNetworkConnection())
+            if (!await SendAsync(LocalizationStrings.OnlyOnlineUse, LocalizationStrings.SomethingWentWrong,
+                () => _tasksService.UpdateTaskStatusAsync(new TaskUpdateModel { TaskId = Model.Id, Text = WitnessStatement.Trim(), IsComplete = true })))
             {
-                await DialogService.AlertAsync(LocalizationStrings.OnlyOnlineUse, LocalizationStrings.Info, LocalizationStrings.OK);
-                return;
-            }
-
-            IResponseData<object> response;
-            using (DialogService.Loading(LocalizationStrings.Sending))
-            {
-                response = await _tasksService.UpdateTaskStatusAsync(new TaskUpdateModel { TaskId = Model.Id, Text = WitnessStatement.Trim(), IsComplete = true });
-            }
-
-            if (response == null || !response.IsSuccess)
-            {
-                await DialogService.AlertAsync(response?.ErrorMessage ?? LocalizationStrings.SomethingWentWrong, response?.TitleMessage ?? LocalizationStrings.Error, LocalizationStrings.OK);
                 return;
             }
 

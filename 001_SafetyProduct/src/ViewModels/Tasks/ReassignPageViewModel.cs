@@ -80,21 +80,9 @@ namespace SafetyProduct.ViewModels.Tasks
                 return;
             }
 
-            if (!WebServices.HasNetworkConnection())
+            if (!await SendAsync(LocalizationStrings.OnlyOnlineUse, LocalizationStrings.SomethingWentWrong,
+                () => _tasksService.ReassignTasksAsync(new TaskReassignModel { TaskId = _model.Id, AssignedTo = employeeId, Text = Comment?.Trim() })))
             {
-                await DialogService.AlertAsync(LocalizationStrings.OnlyOnlineUse, LocalizationStrings.Info, LocalizationStrings.OK);
-                return;
-            }
-
-            IResponseData<object> response;
-            using (DialogService.Loading(LocalizationStrings.Sending))
-            {
-                response = await _tasksService.ReassignTasksAsync(new TaskReassignModel { TaskId = _model.Id, AssignedTo = employeeId, Text = Comment?.Trim() });
-            }
-
-            if (response == null || !response.IsSuccess)
-            {
-                await DialogService.AlertAsync(response?.ErrorMessage ?? LocalizationStrings.SomethingWentWrong, response?.TitleMessage ?? LocalizationStrings.Error, LocalizationStrings.OK);
                 return;
             }
 
