@@ -31,6 +31,10 @@ namespace SafetyProduct.Tests
             return list;
         }
 
+        // The list applies its search filter once, 450 ms after it first loads (SubscribeOnSearch), and a filter changed
+        // before then is undone: a test that changes the filters lets the list settle first, as a user does.
+        static Task ListSettledAsync() => Task.Delay(1000);
+
         internal static async Task<AuditViewModel> OpenFormAsync(AppHarness app, AuditListPageViewModel list, string name, bool expand = true)
         {
             list.AuditSelectedCommand.Execute(list.AuditForms.Single(f => f.Name == name));
@@ -106,6 +110,7 @@ namespace SafetyProduct.Tests
         {
             using var app = new AppHarness(seed: s => s.Company.MaxOpenedForms = 0);
             var list = await OpenFormsAsync(app);
+            await ListSettledAsync();
             Assert.IsType<AuditMasterDetailPage>(Application.Current.MainPage.Navigation.ModalStack.Last());
             Assert.Equal(new[] { "Contractor Site Visit", "Daily Forklift Inspection", "Forklift Asset Check", "Inbound Delivery", "Site Safety Walk" }, list.AuditForms.Select(f => f.Name));
             Assert.DoesNotContain(LocalizationStrings.NoAvailableFormsToDisplay, AndroidHost.Program.Describe(app.Shown));
@@ -233,7 +238,7 @@ namespace SafetyProduct.Tests
 
             // the app is closed on the form and started again: a new process, with fresh statics
             ReportData.SharedInstance.IsUserWorkingOnAuditPage = false;
-            AndroidHost.Program.Launch(); // still signed in: home
+            await app.RelaunchAsync(); // still signed in: home
             await app.WaitForAsync<SelectReportPageViewModel>();
             Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains(LocalizationStrings.IncompleteInspectionExists + ":  Daily Forklift Inspection")), app.Output);
             form = await app.WaitForAsync<AuditViewModel>();
@@ -270,7 +275,7 @@ namespace SafetyProduct.Tests
                 System.Environment.SetEnvironmentVariable("SAFETYPRODUCT_OFFLINE", null);
             }
 
-            AndroidHost.Program.Launch(); // started again with the network back: the queue runs
+            await app.RelaunchAsync(); // started again with the network back: the queue runs
             Assert.True(await AppHarness.WaitAsync(() => app.State.Instances.Count == 1), $"not sent: queued forms={Legacy.Data.Audit.DataAccess.Instance.GetItemCount<Data.Offline_Queue.AuditionOfflineDataDb>()} running={Data.Offline_Queue.OfflineQueue.SharedInstance.IsRunning} shown={AndroidHost.Program.Describe(app.Shown)} instances={app.State.Instances.Count}\n" + app.Output);
             var answers = app.State.Instances[0].Data["Questions"].AsArray();
             Assert.Contains(answers, q => (int)q["QuestionId"] == 2 && (string)q["Answer"] == "Pass");
@@ -282,6 +287,7 @@ namespace SafetyProduct.Tests
         {
             using var app = new AppHarness();
             var list = await OpenFormsAsync(app);
+            await ListSettledAsync();
             list.IsDisplayAllBU = true;
             var form = await OpenFormAsync(app, list, "Monthly Fire Extinguisher Check");
             Question(form, "Pressure gauge in green zone").AuditQuestionAnswerCommand.Execute(AuditAnswer.Pass);
@@ -490,7 +496,7 @@ namespace SafetyProduct.Tests
             form.PickAssetCommand.Execute(null);
             await PickAsync("FL-100 - Toyota");
             Assert.True(await AppHarness.WaitAsync(() => form.SelectedAsset?.AssetAttributeDataModels?.Count == 2), app.Output);
-            Assert.Contains("label: Capacity (lb) : 5000", AndroidHost.Program.Describe(app.Shown));
+            Assert.True(await AppHarness.WaitAsync(() => AndroidHost.Program.Describe(app.Shown).Contains("label: Capacity (lb) : 5000")), AndroidHost.Program.Describe(app.Shown));
 
             form.PhotosCommand.Execute(null);
             var gallery = await app.WaitForAsync<AuditImageListViewModel>();

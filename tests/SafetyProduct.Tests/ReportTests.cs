@@ -68,7 +68,7 @@ namespace SafetyProduct.Tests
                 Assert.Equal(QuestionID.IncidentLocation, wizard.Page.shownQuestion.QId);
                 var date = wizard.Answers[StatementProperties.IncidentDate];
 
-                AndroidHost.Program.Launch();
+                await app.RelaunchAsync();
                 Assert.True(await AppHarness.WaitAsync(() => app.Shown is QuestionNavigationPage), app.Output);
                 Assert.Contains("[dialog] confirm: Info | You have an incomplete Incident report.", app.Output);
                 Assert.Equal(date, ReportData.SharedInstance.CurrentStatementData.Answers[StatementProperties.IncidentDate]);
@@ -243,12 +243,12 @@ namespace SafetyProduct.Tests
                 Assert.Empty(app.State.Reports);
                 Assert.Equal(1, OfflineQueue.SharedInstance.ReportsCount);
 
-                AndroidHost.Program.Launch(); // started again, still offline: the report waits
+                await app.RelaunchAsync(); // started again, still offline: the report waits
                 await Task.Delay(1000);
                 Assert.Equal(1, OfflineQueue.SharedInstance.ReportsCount);
 
                 Environment.SetEnvironmentVariable("SAFETYPRODUCT_OFFLINE", null);
-                AndroidHost.Program.Launch();
+                await app.RelaunchAsync();
                 Assert.True(await AppHarness.WaitAsync(() => app.State.Reports.Count == 1 && OfflineQueue.SharedInstance.ReportsCount == 0), app.Output);
                 var report = app.State.Reports.Single();
                 Assert.Equal((1, "supervisor@acme.test", "Yes"), (report.Type, report.UserName, S(report.Data["WerePreventativeActionsTaken"])));
