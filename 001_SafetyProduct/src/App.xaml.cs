@@ -91,6 +91,7 @@ namespace SafetyProduct
             Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.VerifyPhonePopupPage, ViewModels.PopupViewModels.VerifyPhonePopupPageViewModel>();
             Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.ChooseCountryPopupPage, ViewModels.PopupViewModels.ChooseCountryPopupPageViewModel>();
             Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.WebViewPopupPage, ViewModels.WebViewPopupPageViewModel>(); // inspections' help (J10)
+            Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.ShowPhotoPopupPage, ViewModels.WebViewPopupPageViewModel>(); // the full-size photo: its Close pops it as the help's does
             Prism.Mvvm.ViewModelLocationProvider.Register<Legacy.Pages.MaterialAmountPopupPage, ViewModels.PopupViewModels.MaterialAmountPopupPageViewModel>();
             Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.SummaryReviewPopupPage, ViewModels.PopupViewModels.SummaryReviewPopupPageViewModel>(); // a submitted report's summary (J9)
         }

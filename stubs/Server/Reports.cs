@@ -9,7 +9,7 @@ namespace SafetyProduct.Server
 {
     public static partial class BackendServer
     {
-        static readonly string[] DescriptionKeys = { "IncidentActivityDescription", "Description", "IncidentDescription", "ObservationDescription", "ImprovementIdeas", "IncidentPreventionText", "HazMatText" };
+        static readonly string[] DescriptionKeys = { "IncidentActivityDescription", "Description", "IncidentDescription", "ObservationDescription", "SuggestionIdea", "IncidentPreventionText", "HazMatText" };
 
         static void MapReports(WebApplication app, State s)
         {

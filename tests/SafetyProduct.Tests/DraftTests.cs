@@ -54,6 +54,7 @@ namespace SafetyProduct.Tests
                 var drafts = await app.WaitForAsync<DraftsPageViewModel>();
                 Assert.True(await AppHarness.WaitAsync(() => drafts.Drafts?.Count == 2), app.Output);
                 Assert.Contains(Wizard.All<Label>(app.Shown), l => l.Text == L.Incident);
+                Assert.Contains(Wizard.All<Label>(app.Shown), l => l.Text == drafts.Drafts[0].CreatedDate.ToString(L.DateTimeFormatShort));
                 app.State.Drafts.Add(new Draft { Id = app.State.NewId(), UserName = "admin@acme.test", Created = DateTime.UtcNow, Modified = DateTime.UtcNow, Data = new JsonObject { ["Type"] = 1 } });
                 drafts.RefreshCommand.Execute(null); // a draft saved on another phone
                 Assert.True(await AppHarness.WaitAsync(() => drafts.Drafts.Count == 3 && !drafts.IsRefreshing), app.Output);
@@ -110,7 +111,8 @@ namespace SafetyProduct.Tests
                 var reports = app.ViewModel<MySubmittedReportsPageViewModel>();
                 Assert.True(await AppHarness.WaitAsync(() => reports.Total == 2), app.Output);
                 Assert.Equal(new[] { "Observation", "Incident" }, reports.MySubmittedReportsCollection.Select(r => r.ReportType));
-                Assert.Contains(Wizard.All<Label>(app.Shown), l => l.FormattedText?.Spans.Any(s => s.Text == "Forklift clipped a rack") == true);
+                foreach (var description in new[] { "Add a mirror at the blind corner", "Forklift clipped a rack" })
+                    Assert.Contains(Wizard.All<Label>(app.Shown), l => l.FormattedText?.Spans.Any(s => s.Text == description) == true);
 
                 reports.SelectedReportTypeItem = reports.TypesCollection.Single(t => t.IncidentTypeCode == 3);
                 reports.SearchCommand.Execute(null);
@@ -133,6 +135,7 @@ namespace SafetyProduct.Tests
                 Assert.True(await AppHarness.WaitAsync(() => PopupNavigation.Instance.PopupStack.LastOrDefault() is Views.PopupPages.SummaryReviewPopupPage), app.Output);
                 var summary = (SummaryReviewPopupPageViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
                 Assert.Equal((mine.Id, "Loading Dock", 3), (summary.IncidentId, summary.SummaryModel.LocationDetails, summary.SummaryModel.IncidentTypeId));
+                Assert.Contains(Wizard.All<Label>(PopupNavigation.Instance.PopupStack.Last()), l => l.Text == "Add a mirror at the blind corner");
             }
             finally
             {

@@ -17,9 +17,9 @@ namespace SafetyProduct.Tests
     // J10 and J11: inspection forms from home's Forms tile, their sub-flows and saved inspections.
     public class InspectionTests
     {
-        internal static async Task<AuditListPageViewModel> OpenFormsAsync(AppHarness app)
+        internal static async Task<AuditListPageViewModel> OpenFormsAsync(AppHarness app, SelectReportPageViewModel home = null)
         {
-            (await app.SignInAsync()).OpenInspectionsCommand.Execute(null);
+            (home ?? await app.SignInAsync()).OpenInspectionsCommand.Execute(null);
             var list = await app.WaitForAsync<AuditListPageViewModel>();
             // the offline queue's run at start syncs the forms too: pull again while the two syncs cross
             for (var pulls = 0; pulls == 0 || (pulls < 3 && !(list.AuditForms?.Count > 0)); pulls++)
@@ -417,7 +417,7 @@ namespace SafetyProduct.Tests
             var workItem = (ContractorWorkItemViewModel)PopupNavigation.Instance.PopupStack.Last().BindingContext;
             workItem.OnSelectContractor.Execute(null);
             await PickNestedAsync(LocalizationStrings.AddNew);
-            workItem.NewContractor.Name = "Lift Crew Ltd";
+            Wizard.Fill(PopupNavigation.Instance.PopupStack.Last(), LocalizationStrings.EnterName, "Lift Crew Ltd");
             workItem.OnSelectWorkType.Execute(null);
             await PickNestedAsync("Scaffolding");
             workItem.WorkItemModel.WorkersNumber = 3;
@@ -491,7 +491,10 @@ namespace SafetyProduct.Tests
         public async Task AssetFormTakesItsAssetWithAttributesAndPhotosFromItsGallery()
         {
             using var app = new AppHarness();
-            var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Forklift Asset Check");
+            ReportData.SharedInstance.AssetsList = null; // the first sign-in on a new phone fills the asset picker
+            var home = await app.SignInAsync();
+            Assert.NotEmpty(ReportData.SharedInstance.AssetsList ?? new());
+            var form = await OpenFormAsync(app, await OpenFormsAsync(app, home), "Forklift Asset Check");
             Assert.True(form.IsAssetForm);
             form.PickAssetCommand.Execute(null);
             await PickAsync("FL-100 - Toyota");

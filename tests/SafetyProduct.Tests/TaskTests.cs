@@ -44,6 +44,9 @@ namespace SafetyProduct.Tests
             return task;
         }
 
+        // Taps the task page's button that shows the text.
+        static void Press(AppHarness app, string text) => Wizard.Tap(Wizard.All<Button>(app.Shown).Single(b => b.Text == text));
+
         static async Task<T> PopupAsync<T>() where T : class
         {
             Assert.True(await AppHarness.WaitAsync(() => PopupNavigation.Instance.PopupStack.LastOrDefault()?.BindingContext is T));
@@ -74,7 +77,8 @@ namespace SafetyProduct.Tests
 
             var task = await OpenTaskAsync(app, tasks, 4);
             Assert.IsType<ActionTaskPage>(app.Shown);
-            Assert.Equal(("Restock first-aid kit in the warehouse", true, "Task assigned"), (task.ModelTitle, task.IsActionButtonsVisible, task.TaskLogsCollection.Single().Title));
+            Assert.Equal(("Restock first-aid kit in the warehouse", "Task assigned"), (app.Shown.Title, task.TaskLogsCollection.Single().Title));
+            Assert.Equal(new[] { LocalizationStrings.Update, LocalizationStrings.Completed, LocalizationStrings.Assign }, Wizard.All<Button>(app.Shown).Select(b => b.Text));
         }
 
         [Fact]
@@ -90,7 +94,7 @@ namespace SafetyProduct.Tests
                 var tasks = await OpenTasksAsync(app);
                 var task = await OpenTaskAsync(app, tasks, 4);
 
-                task.AddStatusUpdateCommand.Execute(null);
+                Press(app, LocalizationStrings.Update);
                 var update = await app.WaitForAsync<AddStatusUpdatePageViewModel>();
                 app.Answer(LocalizationStrings.ChoosePhoto, "Empty shelf");
                 update.AddPhotoCommand.Execute(null);
@@ -108,14 +112,14 @@ namespace SafetyProduct.Tests
                 Assert.Equal("Empty shelf", task.PhotosList.Single().Description);
 
                 task.ShowFullPhotoCommand.Execute(task.PhotosList[0]);
-                Assert.IsType<Views.PopupPages.ShowPhotoPopupPage>(PopupNavigation.Instance.PopupStack.Last());
-                await PopupNavigation.Instance.PopAsync();
+                Wizard.Tap(Wizard.All<Button>(Assert.IsType<Views.PopupPages.ShowPhotoPopupPage>(PopupNavigation.Instance.PopupStack.Last())).Single(b => b.Text == LocalizationStrings.Close));
+                Assert.True(await AppHarness.WaitAsync(() => !PopupNavigation.Instance.PopupStack.Any()));
 
                 task.DeleteLogCommand.Execute(task.TaskLogsCollection.Single(l => l.IsVisibleDeleteButton));
                 Assert.True(await AppHarness.WaitAsync(() => task.TaskLogsCollection.Count == 1));
                 Assert.DoesNotContain(stored.Logs, l => l.LogAction == 1);
 
-                task.CompleteActionCommand.Execute(null);
+                Press(app, LocalizationStrings.Completed);
                 var complete = await app.WaitForAsync<AddStatusUpdatePageViewModel>();
                 Assert.Equal(LocalizationStrings.Resolution, complete.QuestionText);
                 complete.ActionTaken = "Kit restocked";
@@ -135,7 +139,8 @@ namespace SafetyProduct.Tests
         {
             using var app = new AppHarness("employee@acme.test");
             var tasks = await OpenTasksAsync(app);
-            (await OpenTaskAsync(app, tasks, 1)).ReassignCommand.Execute(null);
+            await OpenTaskAsync(app, tasks, 1);
+            Press(app, LocalizationStrings.Assign);
             var reassign = await app.WaitForAsync<ReassignPageViewModel>();
             reassign.ReassignCommand.Execute(null);
             Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains(LocalizationStrings.SelectPersonToUpdate)));
@@ -158,7 +163,7 @@ namespace SafetyProduct.Tests
             var tasks = await OpenTasksAsync(app, open: 1);
             var task = await OpenTaskAsync(app, tasks, 6);
             Assert.Equal((true, false, true), (task.IsWitnessTask, task.IsActionButtonsVisible, task.IsCompleteButtonsVisible));
-            task.CompleteActionCommand.Execute(null);
+            Press(app, LocalizationStrings.Completed);
             var witness = await app.WaitForAsync<CompleteWitnessTaskPageViewModel>();
             Assert.Equal("Witness statement for the tank farm spill", witness.Model.Title);
             witness.WitnessStatement = "The valve on tank 3 was left open.";
@@ -175,7 +180,7 @@ namespace SafetyProduct.Tests
             using var app = new AppHarness("employee@acme.test");
             var task = await OpenTaskAsync(app, await OpenTasksAsync(app), 3);
             Assert.Equal((true, false), (task.IsElerningVisible, task.IsCompleteButtonsVisible));
-            task.ClickCourseCommand.Execute(null);
+            Press(app, LocalizationStrings.StartUpperCase);
             var credentials = await app.WaitForAsync<EmployeeCertificationDetailsPageViewModel>();
             Assert.True(await AppHarness.WaitAsync(() => credentials.CertificationsList?.Count > 0), app.Output);
             Assert.Equal("Emma Wilson", credentials.EmployeeModel.FullName);

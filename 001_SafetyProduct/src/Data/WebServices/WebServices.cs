@@ -583,11 +583,11 @@ namespace SafetyProduct.Data.WebServices
 
         public async static Task<List<AssetModelRmt>> GetAssetsAsync()
         {
-            var assetsFromDb = DataAccess.Instance.GetItems<AssetModelRmt>();
             if(HasNetworkConnection())
             {
                 await _syncDataService.SyncAssetsAsync();
             }
+            var assetsFromDb = DataAccess.Instance.GetItems<AssetModelRmt>();
             return assetsFromDb;
         }
 

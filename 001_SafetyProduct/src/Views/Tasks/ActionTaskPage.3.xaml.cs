@@ -15,13 +15,14 @@ namespace SafetyProduct.Views.Tasks {
             return view;
         }
         
-        static Button CommandButton(string commandPath, string visibilityPath) {
-            var button = new Button();
+        static Button CommandButton(string commandPath, string visibilityPath, string text) {
+            var button = new Button { Text = text };
             button.SetBinding(Button.CommandProperty, commandPath);
             return VisibleWhen(button, visibilityPath);
         }
         
         void InitializeComponent() {
+            this.SetBinding(TitleProperty, "ModelTitle");
             Content = new ScrollView { Content = BuildTaskDetails() };
         }
         
@@ -41,7 +42,7 @@ namespace SafetyProduct.Views.Tasks {
             var createdBlock = VisibleWhen(new StackLayout(), "IsCreatedVisisble");
             createdBlock.Children.Add(BoundLabel("Model.CreatedDate"));
             
-            var courseButton = VisibleWhen(new Button(), "IsElerningVisible");
+            var courseButton = VisibleWhen(new Button { Text = SafetyProduct.Resources.LocalizationStrings.StartUpperCase }, "IsElerningVisible");
             courseButton.SetBinding(Button.CommandProperty, "ClickCourseCommand");
             
             var resolutionBlock = VisibleWhen(new StackLayout(), "IsVisibleResolutionCompletedBlock");
@@ -63,6 +64,7 @@ namespace SafetyProduct.Views.Tasks {
             taskLogs.ItemTemplate = new DataTemplate(new TaskLogItemTemplate { parentValues = new object[] { taskLogs, this }, root = this }.LoadDataTemplate);
             
             var layout = new StackLayout();
+            layout.Children.Add(BoundLabel("Header"));
             layout.Children.Add(scoreBlock);
             layout.Children.Add(failBlock);
             layout.Children.Add(BoundLabel("DateTitle"));
@@ -72,9 +74,9 @@ namespace SafetyProduct.Views.Tasks {
             layout.Children.Add(courseButton);
             layout.Children.Add(resolutionBlock);
             layout.Children.Add(photosBlock);
-            layout.Children.Add(CommandButton("AddStatusUpdateCommand", "IsActionButtonsVisible"));
-            layout.Children.Add(CommandButton("CompleteActionCommand", "IsCompleteButtonsVisible"));
-            layout.Children.Add(CommandButton("ReassignCommand", "IsActionButtonsVisible"));
+            layout.Children.Add(CommandButton("AddStatusUpdateCommand", "IsActionButtonsVisible", SafetyProduct.Resources.LocalizationStrings.Update));
+            layout.Children.Add(CommandButton("CompleteActionCommand", "IsCompleteButtonsVisible", SafetyProduct.Resources.LocalizationStrings.Completed));
+            layout.Children.Add(CommandButton("ReassignCommand", "IsActionButtonsVisible", SafetyProduct.Resources.LocalizationStrings.Assign));
             layout.Children.Add(taskLogs);
             return layout;
         }

@@ -53,7 +53,7 @@ namespace SafetyProduct.Helpers.UI.Converters
         else if (value is DateTime)
         {
           var localDateTime = (DateTime)value;
-          return String.Format(resultString, localDateTime);
+          return localDateTime.ToString(resultString, CultureInfo.DefaultThreadCurrentCulture);
         }
       }
       return String.Empty;
