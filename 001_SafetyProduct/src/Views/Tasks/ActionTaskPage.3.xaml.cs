@@ -1,4 +1,5 @@
 namespace SafetyProduct.Views.Tasks {
+    using SafetyProduct.Resources;
     using Xamarin.Forms;
     
     
@@ -42,7 +43,7 @@ namespace SafetyProduct.Views.Tasks {
             var createdBlock = VisibleWhen(new StackLayout(), "IsCreatedVisisble");
             createdBlock.Children.Add(BoundLabel("Model.CreatedDate"));
             
-            var courseButton = VisibleWhen(new Button { Text = SafetyProduct.Resources.LocalizationStrings.StartUpperCase }, "IsElerningVisible");
+            var courseButton = VisibleWhen(new Button { Text = LocalizationStrings.StartUpperCase }, "IsElerningVisible");
             courseButton.SetBinding(Button.CommandProperty, "ClickCourseCommand");
             
             var resolutionBlock = VisibleWhen(new StackLayout(), "IsVisibleResolutionCompletedBlock");
@@ -74,9 +75,9 @@ namespace SafetyProduct.Views.Tasks {
             layout.Children.Add(courseButton);
             layout.Children.Add(resolutionBlock);
             layout.Children.Add(photosBlock);
-            layout.Children.Add(CommandButton("AddStatusUpdateCommand", "IsActionButtonsVisible", SafetyProduct.Resources.LocalizationStrings.Update));
-            layout.Children.Add(CommandButton("CompleteActionCommand", "IsCompleteButtonsVisible", SafetyProduct.Resources.LocalizationStrings.Completed));
-            layout.Children.Add(CommandButton("ReassignCommand", "IsActionButtonsVisible", SafetyProduct.Resources.LocalizationStrings.Assign));
+            layout.Children.Add(CommandButton("AddStatusUpdateCommand", "IsActionButtonsVisible", LocalizationStrings.Update));
+            layout.Children.Add(CommandButton("CompleteActionCommand", "IsCompleteButtonsVisible", LocalizationStrings.Completed));
+            layout.Children.Add(CommandButton("ReassignCommand", "IsActionButtonsVisible", LocalizationStrings.Assign));
             layout.Children.Add(taskLogs);
             return layout;
         }
