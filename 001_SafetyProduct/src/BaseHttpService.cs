@@ -47,7 +47,7 @@ namespace SafetyProduct
             }
             try
             {
-                var response = await Client.GetAsync(url, token).ConfigureAwait(false);
+                var response = await Client.SendAsync(CreateRequest(HttpMethod.Get, url, headers), token).ConfigureAwait(false);
                 if (response.IsSuccessStatusCode)
                 {
                     using (HttpContent stringContentResponse = response.Content)
@@ -112,7 +112,7 @@ namespace SafetyProduct
             }
             try
             {
-                var postResult = await Client.DeleteAsync(url, none).ConfigureAwait(false);
+                var postResult = await Client.SendAsync(CreateRequest(HttpMethod.Delete, url, headers), none).ConfigureAwait(false);
 
                 using (HttpContent stringContentResult = postResult.Content)
                 {
@@ -171,7 +171,7 @@ namespace SafetyProduct
 
                 string result = string.Empty;
 
-                var postResult = await Client.PostAsync(url, content, token).ConfigureAwait(false);
+                var postResult = await Client.SendAsync(CreateRequest(HttpMethod.Post, url, headers, content), token).ConfigureAwait(false);
 
                 using (var stringContentResponse = postResult.Content)
                 {
@@ -232,6 +232,23 @@ namespace SafetyProduct
             return stringBuilder.ToString();
         }
 
+        private HttpRequestMessage CreateRequest(HttpMethod method, string url, Dictionary<string, object> headers, HttpContent content = null)
+        {
+            var request = new HttpRequestMessage(method, url) { Content = content };
+            if (headers != null)
+            {
+                foreach (var header in headers)
+                {
+                    var value = header.Value?.ToString();
+                    if (!request.Headers.TryAddWithoutValidation(header.Key, value))
+                    {
+                        request.Content?.Headers.TryAddWithoutValidation(header.Key, value);
+                    }
+                }
+            }
+            return request;
+        }
+
         protected Task<IResponseData<T>> PutAsync<T>(string url, Dictionary<string, object> headers = null, HttpContent content = null) where T : new()
         {
             return PutAsync<T>(url, CancellationToken.None, headers, content);
@@ -251,7 +268,7 @@ namespace SafetyProduct
                 {
                     content.Headers.ContentType = new MediaTypeWithQualityHeaderValue("application/json");
                 }
-                var postResult = await Client.PutAsync(url, content, token).ConfigureAwait(false);
+                var postResult = await Client.SendAsync(CreateRequest(HttpMethod.Put, url, headers, content), token).ConfigureAwait(false);
 
                 using (HttpContent stringContentResult = postResult.Content)
                 {
