@@ -186,9 +186,9 @@ namespace SafetyProduct.Behaviors
                     || _questionObj.AnswerTypeModelForValidation.MinValue.HasValue))
             {
                 var minVal = _questionObj.AnswerTypeModelForValidation.MinValue.HasValue 
-                    ? _questionObj.AnswerTypeModelForValidation.MinValue.Value.ToString() : MinValue;
+                    ? _questionObj.AnswerTypeModelForValidation.MinValue.Value.ToString(CultureInfo.InvariantCulture) : MinValue;
                 var maxVal = _questionObj.AnswerTypeModelForValidation.MaxValue.HasValue
-                    ? _questionObj.AnswerTypeModelForValidation.MaxValue.Value.ToString() : MaxValue;
+                    ? _questionObj.AnswerTypeModelForValidation.MaxValue.Value.ToString(CultureInfo.InvariantCulture) : MaxValue;
                 
                 decimal.TryParse(minVal, NumberStyles.Currency, CultureInfo.InvariantCulture, out _minValue);
                 decimal.TryParse(maxVal, NumberStyles.Currency, CultureInfo.InvariantCulture, out _maxValue);
