@@ -1,6 +1,7 @@
-// Stand-in for Xamarin.Essentials: FileSystem folders under $SAFETYPRODUCT_DATA, Preferences kept in a JSON file there.
+// Stand-in for Xamarin.Essentials: FileSystem folders under $SAFETYPRODUCT_DATA, Preferences and SecureStorage kept in JSON files there.
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -56,5 +57,25 @@ namespace Xamarin.Essentials
             if (value == null) o.Remove(key);
             else o[key] = JToken.FromObject(value);
         });
+    }
+
+    public static class SecureStorage
+    {
+        static readonly JsonStore Store = new JsonStore("securestorage.json");
+
+        public static Task<string> GetAsync(string key) => Task.FromResult(Store.Read(o => (string)o[key]));
+
+        public static Task SetAsync(string key, string value)
+        {
+            Store.Write(o => o[key] = value);
+            return Task.CompletedTask;
+        }
+
+        public static bool Remove(string key)
+        {
+            var removed = false;
+            Store.Write(o => removed = o.Remove(key));
+            return removed;
+        }
     }
 }

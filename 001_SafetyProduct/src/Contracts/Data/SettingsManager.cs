@@ -9,7 +9,7 @@ namespace SafetyProduct.Contracts.Data
 {
     public class SettingsManager : ISettingsManager
     {
-        public string IdToken { get => Get(); set => Set(value); }
+        public string IdToken { get => GetSecure(); set => SetSecure(value); }
         public string TokenType { get => Get(); set => Set(value); }
         public long UsersId { get => long.TryParse(Get(), out var v) ? v : 0; set => Set(value); }
         public string UserName { get => Get(); set => Set(value); }
@@ -66,5 +66,23 @@ namespace SafetyProduct.Contracts.Data
 
         private static void SetObject(object value, [CallerMemberName] string key = null) =>
             Set(value == null ? null : JsonConvert.SerializeObject(value), key);
+
+        private static string GetSecure([CallerMemberName] string key = null)
+        {
+            var value = SecureStorage.GetAsync(key).GetAwaiter().GetResult();
+            if (value != null) return value;
+            value = Get(key);
+            if (value != null) SetSecure(value, key);
+            return value;
+        }
+
+        private static void SetSecure(string value, [CallerMemberName] string key = null)
+        {
+            if (value == null)
+                SecureStorage.Remove(key);
+            else
+                SecureStorage.SetAsync(key, value).GetAwaiter().GetResult();
+            Preferences.Remove(key);
+        }
     }
 }
