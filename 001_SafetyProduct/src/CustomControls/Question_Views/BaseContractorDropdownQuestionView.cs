@@ -388,8 +388,8 @@ namespace SafetyProduct.CustomControls.Question_Views
             {
                 if (this.Y + ((VisualElement)CurrentFocusView.Parent).Bounds.Y + CurrentFocusView.Bounds.Bottom > keyboardRect.Y - 60d)
                 {
-                    ViewOffsetByKeyboard = keyboardRect.Y - (this.Y + ((VisualElement)CurrentFocusView.Parent).Bounds.Y +
-                                                             CurrentFocusView.Bounds.Bottom) + 60d;
+                    ViewOffsetByKeyboard = (this.Y + ((VisualElement)CurrentFocusView.Parent).Bounds.Y +
+                                            CurrentFocusView.Bounds.Bottom) - keyboardRect.Y + 60d;
                 }
 
                 if (ViewOffsetByKeyboard > 0d)
