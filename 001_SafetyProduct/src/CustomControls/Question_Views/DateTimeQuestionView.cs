@@ -111,7 +111,14 @@ namespace SafetyProduct.CustomControls.Question_Views
                     {
                         storedAnswer = storedAnswer.Replace(".", "/");
                     }
-                    dateTimeObj = DateTime.Parse(storedAnswer);
+                    if (storedAnswer.Contains("/") && DateTime.TryParseExact(storedAnswer, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dayFirstDate))
+                    {
+                        dateTimeObj = dayFirstDate;
+                    }
+                    else
+                    {
+                        dateTimeObj = DateTime.Parse(storedAnswer);
+                    }
                 }
                 catch(Exception)
                 {
