@@ -627,7 +627,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 }
                 catch (Exception)
                 {
-                    InitRecord();
+                    return;
                 }
             });
         }
@@ -800,6 +800,10 @@ namespace SafetyProduct.CustomControls.Question_Views
 
                 _soundRecorder.PlaybackDidEnd -= PlaybackDidEnd;
             }
+
+            CrossMediaManager.Current.MediaItemFinished -= Current_MediaItemFinished;
+            CrossMediaManager.Current.StateChanged -= Current_OnStateChanged;
+            CrossMediaManager.Current.PositionChanged -= Current_PositionChanged;
 
             _soundRecorder?.CleanUp();
         }
