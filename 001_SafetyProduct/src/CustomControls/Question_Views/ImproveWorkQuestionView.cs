@@ -236,9 +236,9 @@ namespace SafetyProduct.CustomControls.Question_Views
                         await SetPauseAsync();
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
-                    InitRecord();
+                    return;
                 }
 
             });
@@ -359,6 +359,10 @@ namespace SafetyProduct.CustomControls.Question_Views
             _recordButton.Clicked -= RecordButtonClicked;
             _stopButton.Clicked -= StopButtonClicked;
             _improvementsEditor.TextChanged -= ImprovementsChanged;
+
+            CrossMediaManager.Current.MediaItemFinished -= Current_MediaItemFinished;
+            CrossMediaManager.Current.StateChanged -= Current_OnStateChanged;
+            CrossMediaManager.Current.PositionChanged -= Current_PositionChanged;
 
             if (_soundRecorder != null)
             {
@@ -765,7 +769,7 @@ namespace SafetyProduct.CustomControls.Question_Views
             viewOffsetByKeyboard = 0;
             if (Y + _improvementsEditor.Bounds.Bottom > keyboardRect.Y)
             {
-                viewOffsetByKeyboard = keyboardRect.Y - (Y + _improvementsEditor.Bounds.Bottom);
+                viewOffsetByKeyboard = (Y + _improvementsEditor.Bounds.Bottom) - keyboardRect.Y;
             }
 
             if (viewOffsetByKeyboard > 0)
