@@ -362,6 +362,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                     _facilityButton.Text = _selectedFacility.FacilityName;
                     ReportData.SharedInstance.SelectedFacilityId = _selectedFacility.ID;
                     _previouslySelectedFacility = _selectedFacility;
+                    _locationButton.IsEnabled = true;
                 }
             }
         }
@@ -399,7 +400,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 { 
                     await Task.Delay(800);
                     LocationMessageTextColor = SafetyProduct.Resources.Colors.Red;
-                    _isValidOther = false;
+                    _isValidOther = !string.IsNullOrWhiteSpace(_locationEntry.Text);
                     LocationMessage = SafetyProduct.Resources.LocalizationStrings.LocationFailureMessage;
                     _locationMessageLabel.IsEnabled = true;
                     return;
@@ -428,7 +429,7 @@ namespace SafetyProduct.CustomControls.Question_Views
             catch (Exception)
             {
                 LocationMessageTextColor = SafetyProduct.Resources.Colors.Red;
-                _isValidOther = false;
+                _isValidOther = !string.IsNullOrWhiteSpace(_locationEntry.Text);
                 LocationMessage = SafetyProduct.Resources.LocalizationStrings.LocationFailureMessage;
                 _locationMessageLabel.IsEnabled = true;
             }
@@ -559,6 +560,7 @@ namespace SafetyProduct.CustomControls.Question_Views
 
         private void SetSelectedFacility()
         {
+            _locationButton.IsEnabled = _isFacilitySelected;
             CheckAllDataCaptured();
         }
 
