@@ -96,8 +96,14 @@ namespace SafetyProduct.CustomControls.Question_Views
                 if (await UserDialogs.Instance.ConfirmAsync(LocalizationStrings.DeleteMVQuestion, LocalizationStrings.Delete,
                     LocalizationStrings.Delete, LocalizationStrings.Cancel))
                 {
-                    Legacy.Data.Audit.ReportData.SharedInstance.CurrentStatementData.VehicleDataList.RemoveAt(mvOrder);
-                    this._vehicleCollection.RemoveAt(mvOrder);
+                    var vehicleList = Legacy.Data.Audit.ReportData.SharedInstance.CurrentStatementData.VehicleDataList;
+                    var vehicle = vehicleList.FirstOrDefault(v => v.OrderNumber == mvOrder);
+                    vehicleList.Remove(vehicle);
+                    this._vehicleCollection.Remove(vehicle);
+                    for (var i = 0; i < vehicleList.Count; i++)
+                    {
+                        vehicleList[i].OrderNumber = i;
+                    }
                 }
                    
             }
