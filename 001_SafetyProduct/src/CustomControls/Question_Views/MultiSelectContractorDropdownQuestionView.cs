@@ -72,7 +72,7 @@ namespace SafetyProduct.CustomControls.Question_Views
             {
                 var workItem = ReportData.SharedInstance.WorkTypeList.FirstOrDefault(w => w.Name == currentWorkTypeName);
                 SelectedWorkItem = workItem;
-                WorkItemsButton.Text = workItem.Name;
+                WorkItemsButton.Text = workItem?.Name ?? LocalizationStrings.SelectWorkType;
                 WorkItemsButton.IsVisible = true;
             }
             else
@@ -214,7 +214,7 @@ namespace SafetyProduct.CustomControls.Question_Views
             }
             else
             {
-                WorkItemsButton.IsVisible = false;
+                WorkItemsButton.IsVisible = _checkedBoxes.Any(c => c.Text == AvailableAnswers.Last()) && SelectedContractor != null && SelectedContractor.Name.Contains(LocalizationStrings.AddNew);
             }
 
             CheckIfNextButtonShouldBeEnabled();
