@@ -284,6 +284,8 @@ namespace SafetyProduct.CustomControls.Question_Views
 		        ReportData.SharedInstance.CurrentStatementData.UnuploadedImageData.Add(photoToUpload);
                 AddPhotoToView(photoToUpload);
 		    }
+
+			NavPage.IsTakingOrSelectingImage = false;
 		}
 
         async void RemovePhotoURL(string imagePath)
