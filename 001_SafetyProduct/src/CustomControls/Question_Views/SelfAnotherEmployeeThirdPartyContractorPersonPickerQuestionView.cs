@@ -182,7 +182,7 @@ namespace SafetyProduct.CustomControls.Question_Views {
                     var contractorWorkType = ReportData.SharedInstance.WorkTypeList.FirstOrDefault(w => w.Name == contractorWorkTypeName);
                     SelectedWorkItem = contractorWorkType;
                     WorkItemsButton.IsVisible = true;
-                    WorkItemsButton.Text = contractorWorkType.Name;
+                    WorkItemsButton.Text = contractorWorkType?.Name ?? LocalizationStrings.SelectWorkType;
                 }
 
 
