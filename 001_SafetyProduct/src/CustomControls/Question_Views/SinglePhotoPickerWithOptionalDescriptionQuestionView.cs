@@ -417,6 +417,8 @@ namespace SafetyProduct.CustomControls.Question_Views
                 ReportData.SharedInstance.CurrentStatementData.UnuploadedImageData.Add(photo);
                 AddPhotoToView(photo);
             }
+
+            NavPage.IsTakingOrSelectingImage = false;
         }
 
         private async void RemovePhotoURL(string imagePath)
