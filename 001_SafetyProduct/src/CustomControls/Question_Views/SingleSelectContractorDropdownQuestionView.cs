@@ -143,7 +143,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 var lastWorkItem = ReportData.SharedInstance.WorkTypeList.FirstOrDefault(w => w.Name == contractorWorkTypeName);
                 SelectedWorkItem = lastWorkItem;
                 WorkItemsButton.IsVisible = true;
-                WorkItemsButton.Text = lastWorkItem.Name;
+                WorkItemsButton.Text = lastWorkItem?.Name ?? LocalizationStrings.SelectWorkType;
             }
 
             if (ReportData.SharedInstance.CurrentStatementData.Answers.TryGetValue(DisplayedQuestion.AnswerKeys[4],
@@ -153,7 +153,7 @@ namespace SafetyProduct.CustomControls.Question_Views
 
                 SelectedContractor = ReportData.SharedInstance.ContractorList.FirstOrDefault(t => t.ID == contractorId);
 
-                ContractorSelectionButton.Text = SelectedContractor.Name;
+                ContractorSelectionButton.Text = SelectedContractor?.Name ?? LocalizationStrings.SelectContractor;
             }
 
             PersonInvolvedEntry.Text = ReportData.SharedInstance.GetStatementDataAnswer(DisplayedQuestion.AnswerKeys[5]);
