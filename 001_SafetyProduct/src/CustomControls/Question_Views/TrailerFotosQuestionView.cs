@@ -76,7 +76,8 @@ namespace SafetyProduct.CustomControls.Question_Views
                 try
                 {
                     var photo = ReportData.SharedInstance.CurrentStatementData
-                        .CurrentVehicleData.TrailerPhotoURLs?.FirstOrDefault(t => t.ID == 0);
+                        .CurrentVehicleData.TrailerPhotoURLs?.FirstOrDefault(t => t.ID == 0
+                            && !ReportData.SharedInstance.CurrentStatementData.UnuploadedImageData.Any(u => u.ImageURI == t.ImageURI));
                     if (photo != null)
                     {
                         photo.ID = model.ImageID;
