@@ -30,7 +30,7 @@ namespace SafetyProduct.CustomControls
             base.OnBindingContextChanged();
             if (BindingContext == null)
                 return;
-            if (UseCustomFont)
+            if (UseCustomFont && string.IsNullOrEmpty(FontFamily))
             {
                 FontFamily = Fonts.DefaultTextFont;
             }
