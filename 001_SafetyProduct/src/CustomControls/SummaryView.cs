@@ -996,7 +996,7 @@ namespace SafetyProduct.CustomControls
                     if (isQRCode)
                     {
                         var selectedVehicle = ReportData.SharedInstance.AssetsList.FirstOrDefault(a => a.ID == int.Parse(answers.GetValueSafe(question.AnswerKeys[2]) ?? "-1"));
-                        return new SummaryTextView(question.QuestionText, selectedVehicle.ToString());
+                        return new SummaryTextView(question.QuestionText, selectedVehicle?.ToString() ?? LocalizationStrings.NotFound);
                     }
 
                     var assetType = answers.GetValueSafe(question.AnswerKeys[3]);
@@ -1052,7 +1052,7 @@ namespace SafetyProduct.CustomControls
                        
 
                         return new SummaryContractorsTextView(question.QuestionText, string.Empty,
-                            question.AvailableAnswers[0], employee.FullName, string.Empty, string.Empty, string.Empty,
+                            question.AvailableAnswers[0], employee?.FullName, string.Empty, string.Empty, string.Empty,
                             string.Empty, string.Empty, string.Empty, new ContractorResponse());
                     }
 
@@ -1128,7 +1128,7 @@ namespace SafetyProduct.CustomControls
                     if (isRealTrailerResult == "Yes")
                     {
                         var selectedVehicle = ReportData.SharedInstance.AssetsList.FirstOrDefault(a => a.ID == int.Parse(answers.GetValueSafe(question.AnswerKeys[2]) ?? "-1"));
-                        return new SummaryTextView(question.QuestionText, selectedVehicle.ToString());
+                        return new SummaryTextView(question.QuestionText, selectedVehicle?.ToString() ?? LocalizationStrings.NotFound);
                     }
 
                     return new SummaryTextView(question.QuestionText, LocalizationStrings.No);
