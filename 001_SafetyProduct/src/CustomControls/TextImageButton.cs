@@ -74,7 +74,6 @@ namespace SafetyProduct.CustomControls
             AbsoluteLayout.SetLayoutBounds(stackLayout, boundsRect);
             AbsoluteLayout.SetLayoutBounds(button, boundsRect);
                 
-            absLayout.Children.Add(stackLayout);
             Content = absLayout;
         }
     }
