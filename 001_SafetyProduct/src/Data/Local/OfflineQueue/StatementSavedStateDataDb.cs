@@ -89,7 +89,7 @@ namespace SafetyProduct.Data.Local.OfflineQueue
             {
                 result.VehicleDataList = JsonConvert.DeserializeObject<List<MotorVehicleStatementDataModel>>(VehicleDataList);
 
-                if(ReportData.SharedInstance.CurrentStatementData != null)
+                if(ReportData.SharedInstance.CurrentStatementData != null && result.CurrentVehicleData != null)
                 {
                     var statementToReWriteJSON = result.VehicleDataList?.FirstOrDefault(v => v.OrderNumber == result.CurrentVehicleData.OrderNumber);
 
