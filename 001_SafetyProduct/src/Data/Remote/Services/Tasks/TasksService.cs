@@ -42,7 +42,7 @@ namespace SafetyProduct.Data.Remote.Services.Tasks
                 {
                     resp.Data?.Values?.ForEach(task =>
                     {
-                        task.IsDueDateInPast = System.DateTime.Now < task.DueDate;
+                        task.IsDueDateInPast = System.DateTime.Now > task.DueDate;
                     });
                     resp.Data?.Values?.ForEach(task =>
                     {
