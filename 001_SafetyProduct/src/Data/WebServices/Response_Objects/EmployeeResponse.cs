@@ -102,7 +102,8 @@ namespace SafetyProduct.Data.WebServices.Response_Objects
 
         public override string ToString()
         {
-            if (ReportData.SharedInstance.IsUserIDsEnabled)
+            if (ReportData.SharedInstance.IsUserIDsEnabled &&
+                !(string.IsNullOrEmpty(FirstName) && string.IsNullOrEmpty(LastName)))
             {
                 return FullCombinedName;
             }
