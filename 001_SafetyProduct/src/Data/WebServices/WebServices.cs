@@ -317,9 +317,13 @@ namespace SafetyProduct.Data.WebServices
                     };
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                return new ResponseObject()
+                {
+                    Error = LocalizationStrings.SomethingWentWrong,
+                    ErrorMessage = ex.Message
+                };
             }
 
             return new ResponseObject()
@@ -336,8 +340,12 @@ namespace SafetyProduct.Data.WebServices
 
         public static async Task<ResponseObject> SubmitAuditFormAsync(AuditForm auditForm, List<AuditQuestion> questions, List<AuditFailResult> failResults, List<ScoreItemFullModel> scores)
         {
-            AuditFormRepository.SharedInstance.DeleteSavedAudition(auditForm);
-            return await SaveOrSubmitAuditFormAsync(auditForm, questions, failResults, scores, true);
+            var response = await SaveOrSubmitAuditFormAsync(auditForm, questions, failResults, scores, true);
+            if (response.ResponseCode == System.Net.HttpStatusCode.OK)
+            {
+                AuditFormRepository.SharedInstance.DeleteSavedAudition(auditForm);
+            }
+            return response;
         }
 
         public static async Task<List<PhotoData>> GetAuditImagesAsync(List<long> imageIDs)
@@ -625,7 +633,7 @@ namespace SafetyProduct.Data.WebServices
             }
 
             // Wait for upload to complete
-            await ExecuteQueue();           // Run queue synchronously to prevent error
+            await (_activeService ?? ExecuteQueue());           // Run queue synchronously to prevent error
             RunQueue = false;
 
             var sessionData = new Dictionary<string, object>();
@@ -696,7 +704,7 @@ namespace SafetyProduct.Data.WebServices
                     var customDictionary = vehicleData[i].ToDictionary(k => k.Key, k => (object)k.Value);
 
                     customDictionary.Remove(StatementProperties.MotorVehicleStatementProperties.TrailerImages);
-                    customDictionary.Add(StatementProperties.MotorVehicleStatementProperties.TrailerImages, ReportData.SharedInstance.CurrentStatementData.CurrentVehicleData.TrailerPhotoURLs.Select(trailer => trailer.ID));
+                    customDictionary.Add(StatementProperties.MotorVehicleStatementProperties.TrailerImages, ReportData.SharedInstance.CurrentStatementData.VehicleDataList.ElementAt(i).TrailerPhotoURLs.Select(trailer => trailer.ID));
 
                     forwardedVehicles.Add(customDictionary);
                 }
@@ -781,6 +789,11 @@ namespace SafetyProduct.Data.WebServices
                                 _serviceQueue.Remove(service);
                             }
                         }
+                    }
+                    if (_serviceQueue.Contains(service))
+                    {
+                        service.TimesAttempted++;
+                        if (service.TimesAttempted >= 3) { _serviceQueue.Remove(service); }
                     }
                 }
 
