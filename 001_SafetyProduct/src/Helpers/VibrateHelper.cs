@@ -15,9 +15,6 @@ namespace SafetyProduct.Helpers
             catch (Exception ex)
             {
                 // Other error has occurred.
-            }
-            finally
-            {
                 Vibration.Cancel();
             }
         }
