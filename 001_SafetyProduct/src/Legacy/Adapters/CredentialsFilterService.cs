@@ -138,6 +138,7 @@ namespace SafetyProduct.Legacy.Adapters
 
         public void ClearCredentialsFilter()
         {
+            _settingsManager = _settingsManager ?? (Xamarin.Forms.Application.Current as App).Container.Resolve<ISettingsManager>();
             CredentialsFilterFullModel.CredentialsFilter.Items.Clear();
             CredentialsFilterFullModel.EmployeeGroupsFilter.Items.Clear();
             CredentialsFilterFullModel.FacilityFilter.Items.Clear();
@@ -299,6 +300,7 @@ namespace SafetyProduct.Legacy.Adapters
 
         public void SaveLocallyCredentialsFilterFullModel()
         {
+            _settingsManager = _settingsManager ?? (Xamarin.Forms.Application.Current as App).Container.Resolve<ISettingsManager>();
             _settingsManager.UsersCredentialsFilter = JsonConvert.SerializeObject(CredentialsFilterFullModel);
         }
 
