@@ -122,7 +122,7 @@ namespace SafetyProduct.Legacy.Adapters
                     }
                 }
 
-                if (_draftedInfo.CompanyCitationImageIds != null)
+                if (_draftedInfo.CompanyCitationImages != null)
                 {
                     foreach (var image in _draftedInfo.CompanyCitationImages)
                     {
@@ -130,7 +130,7 @@ namespace SafetyProduct.Legacy.Adapters
                         ReportData.SharedInstance.EmployeeCitationURLs.Add(photo);
                     }
                 }
-                if (_draftedInfo.DriverCitationImageIds != null)
+                if (_draftedInfo.DriverCitationImages != null)
                 {
                     foreach (var image in _draftedInfo.DriverCitationImages)
                     {
