@@ -34,7 +34,7 @@ namespace SafetyProduct.Legacy.Adapters
                             };
                             
                             return settingVM;
-                        }).ToList()
+                        }).ToList() ?? new List<UserAlertFacilitySettingViewModel>()
                     };
 
                     resultAlert.BackupList.Insert(0, new UserAlertFacilitySettingViewModel() {FacilityId = -1});
