@@ -38,11 +38,11 @@ namespace SafetyProduct.Legacy.Adapters
                 {
                     if (scoreViewModel.ScoreItemFullModel.ResolvedById != null)
                     {
-                        question.AssignedToID = (int)scoreViewModel.ScoreItemFullModel.ResolvedById;
+                        question.ResolvedByID = (int)scoreViewModel.ScoreItemFullModel.ResolvedById;
                     }
                     if (scoreViewModel.ScoreItemFullModel.ResolvedByContractorId != null)
                     {
-                        question.AssignedToID = (int)scoreViewModel.ScoreItemFullModel.ResolvedByContractorId;
+                        question.ResolvedByContractorID = (int)scoreViewModel.ScoreItemFullModel.ResolvedByContractorId;
                     }
                 }
                 question.IsResolved = scoreViewModel.ScoreItemFullModel.IsResolved;
