@@ -58,8 +58,8 @@ namespace SafetyProduct.Legacy.Cells
                 WidthRequest = 40,
                 Padding = 10
             };
-            leftEditButton.SetBinding(Button.CommandProperty, new Binding("DeleteCommand"));
-            leftEditButton.SetBinding(Button.CommandParameterProperty, new Binding("."));
+            leftEditButton.SetBinding(ImageButton.CommandProperty, new Binding("DeleteCommand"));
+            leftEditButton.SetBinding(ImageButton.CommandParameterProperty, new Binding("."));
 
             stackLayout.Children.Add(EmplFLabel);
             stackLayout.Children.Add(leftEditButton);
