@@ -62,8 +62,8 @@ namespace SafetyProduct.Legacy.Cells
             deleteButton.BackgroundColor = Color.Transparent;
             deleteButton.Source = "red_del";
             deleteButton.Padding = 10;
-            deleteButton.SetBinding(Button.CommandProperty, new Binding("DeletePersonCommand"));
-            deleteButton.SetBinding(Button.CommandParameterProperty, new Binding("PersonListId"));
+            deleteButton.SetBinding(ImageButton.CommandProperty, new Binding("DeletePersonCommand"));
+            deleteButton.SetBinding(ImageButton.CommandParameterProperty, new Binding("PersonListId"));
 
             StackLayout firstStackLayout = new StackLayout
             {
