@@ -57,8 +57,8 @@ namespace SafetyProduct.Legacy.Cells
                 WidthRequest = 40,
                 Padding = 10
             };
-            deleteButton.SetBinding(Button.CommandProperty, new Binding("DeleteCommand"));
-            deleteButton.SetBinding(Button.CommandParameterProperty, new Binding("."));
+            deleteButton.SetBinding(ImageButton.CommandProperty, new Binding("DeleteCommand"));
+            deleteButton.SetBinding(ImageButton.CommandParameterProperty, new Binding("."));
 
             stackLayout.Children.Add(nameButton);
             stackLayout.Children.Add(deleteButton);
