@@ -331,11 +331,11 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
 
             if (_backSelection)
             {
-                _bodyBG.Source = "bodybacktorso";
+                _bodyBG.Source = _backImage;
             }
             else
             {
-                _bodyBG.Source = "bodyfronttorso";
+                _bodyBG.Source = _frontImage;
             }
         }
 
