@@ -134,7 +134,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
 
             if (ReportData.SharedInstance.CurrentStatementData.Answers.TryGetValue(StatementProperties.CompanyTag.ObservationTags, out var currentAnsver))
             {
-                if (currentAnsver != null)
+                if (currentAnsver != null && TagsSingletone.GetInstance().TagsModelsList != null)
                 {
                     this.CreateButtonsArea();
 
