@@ -236,7 +236,8 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
                     photoData,
                     photoData.ImageDescription);
 
-                ReportData.SharedInstance.CurrentStatementData.AllImageData.Add(photoData);
+                if (!ReportData.SharedInstance.CurrentStatementData.AllImageData.Contains(photoData))
+                    ReportData.SharedInstance.CurrentStatementData.AllImageData.Add(photoData);
             }
             else
             {
@@ -300,7 +301,8 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
                     photoData,
                     photoData.ImageDescription);
 
-                ReportData.SharedInstance.CurrentStatementData.AllImageData.Add(photoData);
+                if (!ReportData.SharedInstance.CurrentStatementData.AllImageData.Contains(photoData))
+                    ReportData.SharedInstance.CurrentStatementData.AllImageData.Add(photoData);
             }
             else
             {
