@@ -75,7 +75,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
                 var startingWorkItem = ReportData.SharedInstance.WorkTypeList.FirstOrDefault(w => w.Name == workType);
                 SelectedWorkItem = startingWorkItem;
 
-                WorkItemsButton.Text = startingWorkItem.Name;
+                WorkItemsButton.Text = startingWorkItem?.Name ?? LocalizationStrings.SelectWorkType;
                 WorkItemsButton.IsVisible = true;
             }
             else
