@@ -146,6 +146,10 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
                     {
                         NavPage?.SetNextButtonEnabled(SelectedContractor != null && IsValidPhoneNumber && !string.IsNullOrWhiteSpace(PersonInvolvedEntry.Text));
                     }
+                    else
+                    {
+                        NavPage?.SetNextButtonEnabled(false);
+                    }
                 }
             });
         }
@@ -269,7 +273,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
                         var selectedWorkItem = Data.Audit.ReportData.SharedInstance.WorkTypeList.FirstOrDefault(w => w.Name == contractorWorkTypeName);
                         SelectedWorkItem = selectedWorkItem;
                         WorkItemsButton.IsVisible = true;                        
-                        WorkItemsButton.Text = selectedWorkItem.Name;
+                        WorkItemsButton.Text = selectedWorkItem?.Name ?? LocalizationStrings.SelectWorkType;
                     }
 
                     OnContractorSelected();
