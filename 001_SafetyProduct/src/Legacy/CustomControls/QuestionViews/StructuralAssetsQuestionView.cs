@@ -77,6 +77,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
         private async Task TapOnStructuralAssetButtonAsync()
         {
             PrepareAssetCollection();
+            var previousAsset = _selectedStructurallAsset;
             ClearAssetSelected();
             var assetPickerConfig = new PickerConfigurationModel<AssetModelRmt>
             {
@@ -91,7 +92,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
             };
 
             var assetResponse = await _popupService?.GetPopupTaskForResult<PickerPopupPageViewModel<AssetModelRmt>, AssetModelRmt>(assetNavigationParameter);
-            _selectedStructurallAsset = assetResponse ?? _selectedStructurallAsset;
+            _selectedStructurallAsset = assetResponse ?? previousAsset;
             _structuralAssetButton.Text = _selectedStructurallAsset?.ToString() ?? LocalizationStrings.PleaseSpecify;    
             Validate();
         }
