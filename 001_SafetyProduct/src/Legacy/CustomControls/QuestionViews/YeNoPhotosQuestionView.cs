@@ -408,7 +408,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
                 }
             }
 
-            if (_photosSectionStack.Children.Count == 0)
+            if (_photosToUploadList.Count == 0)
             {
                 NavPage.SetNextButtonEnabled(false);
             }
