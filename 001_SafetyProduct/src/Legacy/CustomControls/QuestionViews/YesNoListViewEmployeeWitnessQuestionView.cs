@@ -342,7 +342,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
                 if (selectedPerson.EmployeeId != null)
                 {
                     _selectedEmployee = ReportData.SharedInstance.EmployeeList.FirstOrDefault(t => t.EmployeeId == selectedPerson.EmployeeId.ToString());
-                    _employeeSelectionButton.Text = _selectedEmployee.FullName;
+                    _employeeSelectionButton.Text = _selectedEmployee?.FullName ?? LocalizationStrings.SelectEmployee;
                 }
             }
             else
