@@ -7,7 +7,7 @@ namespace SafetyProduct.Legacy.Data.Audit
 {
     public class AuditInstanceQuestion
     {
-        private const string DATE_TIME_SERVER_FORMAT = "MM/dd/yy";
+        private const string DATE_TIME_SERVER_FORMAT = "MM'/'dd'/'yy";
 
         [JsonProperty("QuestionId")]
         public long QuestionId { get; set; }
