@@ -138,7 +138,7 @@ namespace SafetyProduct.Legacy.Data.Audit
 
         public void Clear()
         {
-            UnuploadedImageData = null;
+            UnuploadedImageData = new List<PhotoData>();
             UnuploadedAudioUri = null;
             IncidentId = null;
             StatementId = null;
@@ -150,8 +150,8 @@ namespace SafetyProduct.Legacy.Data.Audit
             VehicleDataList = new List<MotorVehicleStatementDataModel>();
             MaterialsDataList = new List<StatementMaterialViewModel>();
             CurrentVehicleData = null;
-            InvolvedWorkingSituationOption = null;
-            ContributionOptions = null;
+            InvolvedWorkingSituationOption = new List<int>();
+            ContributionOptions = new List<int>();
         }
     }
 
