@@ -192,12 +192,18 @@ namespace SafetyProduct.Legacy.ViewModels
             if (!ValidateAllImagesAdded())
                 return;
             UserDialogs.Instance.ShowLoading(LocalizationStrings.UploadingImage);
-            await UploadImagesAsync(DamageList);
-            await UploadImagesAsync(BillOfLandingWithDamageNotedList);
-            await UploadImagesAsync(AssetIdList);
-            ConvertImagesToMultiAsset();
-            _asset.IsSelectedDamaged = DamageList.Any() || BillOfLandingWithDamageNotedList.Any() || AssetIdList.Any();
-            UserDialogs.Instance.HideLoading();
+            try
+            {
+                await UploadImagesAsync(DamageList);
+                await UploadImagesAsync(BillOfLandingWithDamageNotedList);
+                await UploadImagesAsync(AssetIdList);
+                ConvertImagesToMultiAsset();
+                _asset.IsSelectedDamaged = DamageList.Any() || BillOfLandingWithDamageNotedList.Any() || AssetIdList.Any();
+            }
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
+            }
             await Navigation.PopAsync();
         }
 
