@@ -144,10 +144,16 @@ namespace SafetyProduct.Legacy.ViewModels
                 return;
             }
             UserDialogs.Instance.ShowLoading(LocalizationStrings.UploadingImage);
-            await UploadImagesAsync(ImageList);
-            ConvertImagesToMultiAsset();
-            _asset.IsSelectedNonConforming = ImageList.Any();
-            UserDialogs.Instance.HideLoading();
+            try
+            {
+                await UploadImagesAsync(ImageList);
+                ConvertImagesToMultiAsset();
+                _asset.IsSelectedNonConforming = ImageList.Any();
+            }
+            finally
+            {
+                UserDialogs.Instance.HideLoading();
+            }
             await Navigation.PopAsync();
         }
 
