@@ -189,15 +189,22 @@ namespace SafetyProduct.Legacy.ViewModels
         private async Task InitAssetsAsync(List<AuditFormInstanceMultipleAssetModel> questionAssetModels)
         {
             IResponseData<List<ProjectsAssetsTemplateModel>> projects = null;
-            if (WebServices.HasNetworkConnection())
-                projects = await LoadDataFromServerAsync();
-            else
-                projects = LoadDataFromLocalDb();
+            try
+            {
+                if (WebServices.HasNetworkConnection())
+                    projects = await LoadDataFromServerAsync();
+                else
+                    projects = LoadDataFromLocalDb();
+            }
+            catch (Exception)
+            {
+                projects = null;
+            }
 
             if (projects?.Data == null || projects.Data.Count == 0)
             {
                 _userDialogs.Alert(Resources.LocalizationStrings.ErrorGettingProjects);
-                return;
+                projects = new ResponseData<List<ProjectsAssetsTemplateModel>>(EResponseCode.Ok) { Data = new List<ProjectsAssetsTemplateModel>() };
             }
             SetDefaultProjectAndAsset(projects);
             SetAssetsList(questionAssetModels);
@@ -206,6 +213,8 @@ namespace SafetyProduct.Legacy.ViewModels
         private async Task<IResponseData<List<ProjectsAssetsTemplateModel>>> LoadDataFromServerAsync()
         {
             var projects = await _auditService.GetProjectsAssetsTemplatesAsync();
+            if (projects?.Data == null)
+                return projects;
             ProjectsAssetsTemplates = new ObservableCollection<ProjectsAssetsTemplateModel>(projects.Data);
             foreach (var project in projects?.Data)
             {
@@ -247,7 +256,8 @@ namespace SafetyProduct.Legacy.ViewModels
         private void SetDefaultProjectAndAsset(IResponseData<List<ProjectsAssetsTemplateModel>> projects)
         {
             if (_defaultProjectId != null)
-                SelectedProjectTemplate = projects.Data.FirstOrDefault(x => x.Id == _defaultProjectId.Value);
+                SelectedProjectTemplate = projects.Data.FirstOrDefault(x => x.Id == _defaultProjectId.Value)
+                    ?? new ProjectsAssetsTemplateModel { Id = _defaultProjectId.Value, Name = Resources.LocalizationStrings.PleaseSpecify };
             else if (SelectedProjectTemplate == null)
             {
                 var pleaseSpecifyItem = new ProjectsAssetsTemplateModel { Name = Resources.LocalizationStrings.PleaseSpecify };
@@ -255,7 +265,8 @@ namespace SafetyProduct.Legacy.ViewModels
             }
             if (_defaultAssetId != null)
             {
-                SelectedAssetTemplate = _selectedProjectTemplate?.AssetTemplates.FirstOrDefault(x => x.Id == _defaultAssetId.Value);
+                SelectedAssetTemplate = _selectedProjectTemplate?.AssetTemplates?.FirstOrDefault(x => x.Id == _defaultAssetId.Value)
+                    ?? new AssetModel { Id = _defaultAssetId.Value, Label = Resources.LocalizationStrings.PleaseSpecify };
             }
             else if (SelectedAssetTemplate == null)
             {
@@ -275,7 +286,7 @@ namespace SafetyProduct.Legacy.ViewModels
             {
                 foreach (var model in questionAssetModels)
                 {
-                    var defaultAssetTemplate = _selectedProjectTemplate?.AssetTemplates.FirstOrDefault(x => x.Id == model.AssetTemplateId);
+                    var defaultAssetTemplate = _selectedProjectTemplate?.AssetTemplates?.FirstOrDefault(x => x.Id == model.AssetTemplateId);
                     var multiAssetItemViewModel = new MultiAssetItemViewModel
                     {
                         TrackingId = model.SerialNumber,
@@ -303,6 +314,7 @@ namespace SafetyProduct.Legacy.ViewModels
         private async Task ExecuteProjectsDropdownCommandAsync()
         {
             await PopupNavigation.Instance.PushAsync(new DataListViewPage(EListDataType.ProjectTemplate, lookForFile: false, defaultAssetTemplateId: null)).ConfigureAwait(true);
+            MessagingCenter.Unsubscribe<ResponseObject>(this, "ItemSelected");
             MessagingCenter.Subscribe<ResponseObject>(this, "ItemSelected", (obj) =>
             {
                 MessagingCenter.Unsubscribe<ResponseObject>(this, "ItemSelected");
@@ -328,6 +340,7 @@ namespace SafetyProduct.Legacy.ViewModels
         private async Task ExecuteDefaultAssetTemplateCommand()
         {
             await PopupNavigation.Instance.PushAsync(new DataListViewPage(EListDataType.AssetTemplate, lookForFile: false, defaultAssetTemplateId: null, projectId: SelectedProjectTemplate.Id)).ConfigureAwait(true);
+            MessagingCenter.Unsubscribe<ResponseObject>(this, "ItemSelected");
             MessagingCenter.Subscribe<ResponseObject>(this, "ItemSelected", (obj) =>
             {
                 MessagingCenter.Unsubscribe<ResponseObject>(this, "ItemSelected");
@@ -412,6 +425,7 @@ namespace SafetyProduct.Legacy.ViewModels
         private async Task ExecuteAssetItemClickCommand(MultiAssetItemViewModel asset)
         {
             await PopupNavigation.Instance.PushAsync(new DataListViewPage(EListDataType.AssetTemplate, lookForFile: false, defaultAssetTemplateId: null, projectId: SelectedProjectTemplate.Id)).ConfigureAwait(true);
+            MessagingCenter.Unsubscribe<ResponseObject>(this, "ItemSelected");
             MessagingCenter.Subscribe<ResponseObject>(this, "ItemSelected", (obj) =>
             {
                 MessagingCenter.Unsubscribe<ResponseObject>(this, "ItemSelected");
@@ -471,7 +485,8 @@ namespace SafetyProduct.Legacy.ViewModels
 
         private bool ValidateAssetFormEmptyTrackingId()
         {
-            if (AssetsList.Any(asset => string.IsNullOrWhiteSpace(asset.TrackingId)))
+            if (AssetsList.Take(AssetsList.Count - 1).Any(asset => string.IsNullOrWhiteSpace(asset.TrackingId))
+                || AssetsList.All(asset => string.IsNullOrWhiteSpace(asset.TrackingId)))
                 return true;
             return false;
         }
