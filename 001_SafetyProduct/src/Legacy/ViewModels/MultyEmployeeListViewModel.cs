@@ -17,6 +17,7 @@ namespace SafetyProduct.Legacy.ViewModels
         private Color _employeeColor;
         private ICommand _selectEmployeeCommand;
         private ICommand _deleteCommand;
+        private static MultyEmployeeListViewModel _activeSelector;
 
         public MultyEmployeeListViewModel(INavigation navigation, MultyEmployeeViewModel parentViewModel, bool isNew) : base(navigation)
         {
@@ -56,9 +57,14 @@ namespace SafetyProduct.Legacy.ViewModels
         {
             await PopupNavigation.Instance.PushAsync(new DataListViewPage(EListDataType.Employees, null, true), true);
 
+            _activeSelector = this;
+            MessagingCenter.Unsubscribe<ResponseObject>(this, "ItemSelected");
             MessagingCenter.Subscribe<ResponseObject>(this, "ItemSelected", obj =>
             {
                 MessagingCenter.Unsubscribe<ResponseObject>(this, "ItemSelected");
+                if (_activeSelector != this)
+                    return;
+                _activeSelector = null;
                 if (obj is EmployeeResponse employee)
                 {
                     SelectedEmployee = employee;
