@@ -140,8 +140,15 @@ namespace SafetyProduct.Legacy.ViewModels
                      this.SignatureButtonText = string.Empty;
                      Base64Signature = Convert.ToBase64String(obj);
                      TimeStampSignature = DateTimeOffset.UtcNow;
-                     int signatureId = await _auditService.UploadSignatureAsync(Base64Signature);
-                     IDSignature = signatureId;
+                     try
+                     {
+                         int signatureId = await _auditService.UploadSignatureAsync(Base64Signature);
+                         IDSignature = signatureId;
+                     }
+                     catch (Exception ex)
+                     {
+                         UserDialogs.Instance.Alert(ex.Message);
+                     }
                  }
                  UserDialogs.Instance.Loading(null).Hide();
              });
