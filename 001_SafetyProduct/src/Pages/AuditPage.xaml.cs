@@ -21,6 +21,7 @@ namespace SafetyProduct.Pages
 		uint _animationSpeed = 200; 
 
 		AuditViewModel _vm;
+		int _timerGeneration;
 		public AuditPage()
 		{
 			InitializeComponent();
@@ -122,7 +123,8 @@ namespace SafetyProduct.Pages
 			_currentUserState.CurrentAuditForm = _vm.AuditForm;
 			_currentUserState.CurrentAuditFormViewModel = _vm;
 
-			Device.StartTimer(new TimeSpan(0, 0, 1), OnTimerTick);
+			var generation = ++_timerGeneration;
+			Device.StartTimer(new TimeSpan(0, 0, 1), () => generation == _timerGeneration && OnTimerTick());
 
 			_vm.ShowCurrentCategoryItems = (delta, atribute) =>
 			  {
@@ -169,6 +171,7 @@ namespace SafetyProduct.Pages
 			base.OnDisappearing();
 
 			ReportData.SharedInstance.IsUserWorkingOnAuditPage = false;
+			_timerGeneration++;
 
 			Device.BeginInvokeOnMainThread(() =>
 			{
