@@ -506,7 +506,8 @@ namespace SafetyProduct.Pages
                         QuestionObject q = ReportData.SharedInstance.ReviewQuestions[0];
                         ReportData.SharedInstance.ReviewQuestions.RemoveAt(0);
 
-                        QuestionView custom = QuestionView.CreateQuestionView(ReportData.SharedInstance.FindQuestion(q.QId));
+                        shownQuestion = ReportData.SharedInstance.FindQuestion(q.QId);
+                        QuestionView custom = QuestionView.CreateQuestionView(shownQuestion);
                         custom.NavPage = this;
                         custom.RetrieveStoredAnswers();
 
@@ -904,6 +905,7 @@ namespace SafetyProduct.Pages
             _nextButton.IsEnabled = nextButton_origEnabled;
 
             ShownQuestionView = nextView;
+            _fullContentView.Children.Remove(nextView);
             _displayAreaContent.Children.RemoveAt(0);
             _displayAreaContent.Children.Insert(0, ShownQuestionView);
 
