@@ -68,7 +68,7 @@ namespace SafetyProduct.ViewModels
             Photos = new ObservableCollection<AuditPhotoData>(dataPhoto.Select(t => new AuditPhotoData()
             {
                 AuditID = _auditForm.ID,
-                AuditInstanceID = _auditForm.ID,
+                AuditInstanceID = _auditForm.InstanceID,
                 ID = t.ID == 0? -1 : t.ID,
                 ImageDescription = t.ImageDescription,
                 ImageURI = t.ImageURI
