@@ -158,7 +158,7 @@ namespace SafetyProduct.ViewModels
                                                                                                        (e => e.Name?.ToLowerInvariant().Contains(query) ?? false)).ConfigureAwait(false);
                                })
                                .Switch()
-                               .Subscribe(result => Audit(result));
+                               .Subscribe(result => Device.BeginInvokeOnMainThread(() => Audit(result)));
 
             SearchText = string.Empty;
         }
@@ -314,7 +314,7 @@ namespace SafetyProduct.ViewModels
                         IsFavorite = !auditForm.IsFavorite
                     });
 
-                    if (isSucceded.HasValue)
+                    if (isSucceded == true)
                     {
                         auditForm.IsFavorite = newFavoriteState;
                         var auditFormsList = AuditFormRepository.SharedInstance.GetAllForms();
