@@ -77,7 +77,6 @@ namespace SafetyProduct.ViewModels
 
             set
             {
-                _selectionScoreText = value;
                 SetProperty(ref _selectionScoreText, value);
             }
         }
