@@ -830,10 +830,16 @@ namespace SafetyProduct.ViewModels
         {
             if (AuditForm.AuditFormType == EAuditFormTypes.Standard)
             {
-                AuditForm.FacilityID = _selectedFacility.FacilityId;
+                if (_selectedFacility != null)
+                {
+                    AuditForm.FacilityID = _selectedFacility.FacilityId;
+                }
                 AuditForm.Location = OtherLocation;
 
-                AuditForm.FacilityLocationID = _selectedLocation.ID;
+                if (_selectedLocation != null)
+                {
+                    AuditForm.FacilityLocationID = _selectedLocation.ID;
+                }
             }
             else
             {
