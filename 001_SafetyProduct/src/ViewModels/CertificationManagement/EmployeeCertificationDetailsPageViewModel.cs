@@ -261,7 +261,7 @@ namespace SafetyProduct.ViewModels.CertificationManagement
                         ProfilePictureSource = imagesAndFiles.Data.UserPhoto?.Url;
                     }
 
-                    foreach (var item in EmployeeModel.Certifications)
+                    foreach (var item in EmployeeModel.Certifications ?? new List<AssignCertificationModel>())
                     {
                         if (item.CertificationStatus != CertificationStatuses.Required)
                         {
