@@ -40,7 +40,6 @@ namespace SafetyProduct.ViewModels.Draft
             get { return _isRefreshing; }
             set
             {
-                _isRefreshing = value;
                 SetProperty(ref _isRefreshing, value);
             }
         }
