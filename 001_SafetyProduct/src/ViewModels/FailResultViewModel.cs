@@ -520,7 +520,7 @@ namespace SafetyProduct.ViewModels
                     var localImages = DataAccess.Instance.GetItems<PhotoData>()
                         .Where(p => FailResult?.PhotoIDs?.Contains(p.ID) ?? false);
 
-                    var uploadedLocalImages = allImages.Where(i => FailResult.PhotoIDs?.Contains(i.RemoteId) ?? false).ToList();
+                    var uploadedLocalImages = allImages.Where(i => FailResult?.PhotoIDs?.Contains(i.RemoteId) ?? false).ToList();
 
                     remoteImages = unuploadedImages
                         .Concat(uploadedLocalImages)
@@ -565,6 +565,7 @@ namespace SafetyProduct.ViewModels
                 var unuploadedPhoto = FailResult?.UnuploadedImageList?.FirstOrDefault(i => i.ImageURI == imageURL);
                 if (unuploadedPhoto != null)
                     FailResult.UnuploadedImageList.Remove(unuploadedPhoto);
+                _unuploadedImageList.RemoveAll(i => i.ImageURI == imageURL);
 
                 return true;
             }
