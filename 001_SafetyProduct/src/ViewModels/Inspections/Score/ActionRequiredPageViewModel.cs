@@ -203,7 +203,9 @@ namespace SafetyProduct.ViewModels.Inspections.Score
 
             IsAssignedToEmployee = _scoreViewModel.ScoreItemFullModel.AssignedToId > 0 ? true : false;
 
-            _selectedEmployee = ReportData.SharedInstance.EmployeeList.FirstOrDefault(t => t.EmployeeId == _scoreViewModel.ScoreItemFullModel.ResolvedById.ToString());
+            _selectedEmployee = _scoreViewModel.ScoreItemFullModel.IsResolved == true
+                ? ReportData.SharedInstance.EmployeeList.FirstOrDefault(t => t.EmployeeId == _scoreViewModel.ScoreItemFullModel.ResolvedById.ToString())
+                : null;
 
             DueDate = _scoreViewModel.ScoreItemFullModel.DueDate != null && _scoreViewModel.ScoreItemFullModel.DueDate != DateTime.MinValue
                 ? _scoreViewModel.ScoreItemFullModel.DueDate 
