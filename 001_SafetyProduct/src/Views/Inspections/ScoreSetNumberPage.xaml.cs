@@ -1,4 +1,3 @@
-using System;
 using SafetyProduct.ViewModels.Inspections.Score;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -8,15 +7,10 @@ namespace SafetyProduct.Views.Inspections
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ScoreSetNumberPage : ContentPage
     {
-        readonly ScoreSetNumberPageViewModel _vm;
-
         public ScoreSetNumberPage(ScoreSetNumberPageViewModel viewModel)
         {
             InitializeComponent();
-            BindingContext = _vm = viewModel;
+            BindingContext = viewModel;
         }
-
-        // GoToNextCommand's CanExecute is always false, so the button runs it itself and takes its state from IsEnableNext.
-        void OnNextClicked(object sender, EventArgs e) => _vm.GoToNextCommand.Execute(null);
     }
 }

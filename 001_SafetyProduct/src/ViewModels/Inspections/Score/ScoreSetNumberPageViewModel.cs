@@ -57,7 +57,7 @@ namespace SafetyProduct.ViewModels.Inspections.Score
         public bool IsEnableNext
         {
             get => _isEnableNext;
-            set => SetProperty(ref _isEnableNext, value);
+            set { SetProperty(ref _isEnableNext, value); ((Command)GoToNextCommand).ChangeCanExecute(); }
         }
         #endregion
 
@@ -71,7 +71,7 @@ namespace SafetyProduct.ViewModels.Inspections.Score
         public ICommand GoToNextCommand =>
             _goToNextCommand ?? (_goToNextCommand = new Command(
                                     async () => await GoToNextAsync(),
-                                            () => false));
+                                            () => IsEnableNext));
         #endregion
         #region constructors
         public ScoreSetNumberPageViewModel(INavigation navigation, Legacy.Data.Audit.AuditQuestion auditQuestion,
