@@ -162,7 +162,7 @@ namespace SafetyProduct.ViewModels
                 _settings.TokenType = idClaimsPrinciple.TokenResponse.TokenType;
 
                 var regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$", RegexOptions.IgnoreCase);
-                if (!regex.IsMatch(idClaimsPrinciple.User.Identity.Name))
+                if (!regex.IsMatch(idClaimsPrinciple.User.Identity.Name ?? string.Empty))
                 {
                     if (idClaimsPrinciple.User.Claims?.FirstOrDefault(c => c.Type == "email") != null)
                         _settings.UsersEmail = idClaimsPrinciple.User.Claims.FirstOrDefault(c => c.Type == "email").Value;
