@@ -358,7 +358,7 @@ namespace SafetyProduct.ViewModels.PopupViewModels
                 return LocalizationStrings.Add + ": " + LocalizationStrings.WhereTheMaterialReleased;
             }
 
-            if (IsWaterChecked && (HowMuchMaterialEntered < 1 || SelectedUnitWater is null))
+            if (IsWaterChecked && (!(HowMuchMaterialEntered >= 1) || SelectedUnitWater is null))
             {
                 return LocalizationStrings.Add + ": " + LocalizationStrings.HowMuchMaterial + " " + LocalizationStrings.PickUnit;
             }
