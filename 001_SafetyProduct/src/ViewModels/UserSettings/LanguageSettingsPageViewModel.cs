@@ -120,7 +120,7 @@ namespace SafetyProduct.ViewModels.UserSettings
             {
                 using (DialogService.Loading(LocalizationStrings.Loading))
                 {
-                    response = await _languageSettingsService.SaveLanguageAsync((int) SelectedLanguage.ID);
+                    response = SelectedLanguage == null ? null : await _languageSettingsService.SaveLanguageAsync((int) SelectedLanguage.ID);
                 }
 
                 if (response != null &&response.IsSuccess)
@@ -148,7 +148,7 @@ namespace SafetyProduct.ViewModels.UserSettings
                 }
                 else
                 {
-                    await DialogService.AlertAsync(response.ErrorMessage??LocalizationStrings.Info,
+                    await DialogService.AlertAsync(response?.ErrorMessage??LocalizationStrings.Info,
                         LocalizationStrings.SomethingWentWrong, LocalizationStrings.OK);
                 }
             }
