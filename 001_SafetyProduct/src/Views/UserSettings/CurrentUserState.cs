@@ -96,7 +96,7 @@ namespace SafetyProduct.Views.UserSettings
                 return null;
 
             }
-            set { CurrentReportState = value; }
+            set { SaveCurrentReport(value, CurredtSavedReportType); }
         }
 
         public AuditForm CurrentAuditForm
