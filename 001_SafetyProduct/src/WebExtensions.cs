@@ -10,6 +10,7 @@ namespace SafetyProduct
 		internal static EResponseCode ToDomainCode(this HttpStatusCode statusCode){
 			switch (statusCode)
             {
+				case HttpStatusCode.OK:
 				case HttpStatusCode.Accepted:
 					return EResponseCode.Ok;
 				case HttpStatusCode.BadRequest:
