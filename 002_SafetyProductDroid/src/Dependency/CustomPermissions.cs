@@ -11,7 +11,7 @@ namespace SafetyProduct.Droid.Dependency
         public override (string androidPermission, bool isRuntime)[] RequiredPermissions =>
             new[]
             {
-                (Android.Provider.MediaStore.ActionImageCapture, true)
+                ("android.permission.READ_MEDIA_IMAGES", true)
             };
     }
 
