@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Java bindings: Java.Lang.Object/Throwable, Java.IO.File over the real file system, Java.Util.Locale.
+// Stand-in for Mono.Android's Java bindings: Java.Lang.Object/Throwable and its exceptions, Java.IO.File over the real file system, Java.Util.Locale.
 using System;
 using System.Globalization;
 using System.IO;
@@ -23,7 +23,13 @@ namespace Java.Lang
         public Throwable(string message) : base(message) { }
     }
 
-    public class IllegalStateException : Throwable
+    public class RuntimeException : Throwable
+    {
+        public RuntimeException() { }
+        public RuntimeException(string message) : base(message) { }
+    }
+
+    public class IllegalStateException : RuntimeException
     {
         public IllegalStateException() { }
         public IllegalStateException(string message) : base(message) { }

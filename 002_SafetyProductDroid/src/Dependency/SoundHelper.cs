@@ -106,9 +106,12 @@ namespace SafetyProduct.Droid.Dependency
                 _mediaRecorder?.Reset();
                 _mediaRecorder?.Release();
             }
-            catch (Java.Lang.IllegalStateException e)
+            catch (Java.Lang.RuntimeException e)
             {
-                // stop was called too fast. do nothing, ignore the exeption.
+                // stop was called too fast. reset the recorder and ignore the exeption.
+                IsRecording = false;
+                _mediaRecorder?.Reset();
+                _mediaRecorder?.Release();
             }
             catch (System.Exception)
             {
@@ -159,6 +162,7 @@ namespace SafetyProduct.Droid.Dependency
                 {
                     _stopTimer?.Dispose();
                 }
+                IsPlaying = false;
             }
             catch (System.Exception e)
             {
@@ -207,17 +211,11 @@ namespace SafetyProduct.Droid.Dependency
             _stopTimer?.Dispose();
             _stopTimer = new System.Threading.Timer(AudioEnd);
 
-            if (_audioLength == 0)
-                _audioLength = _mediaPlayer.Duration;
+            _audioLength = _mediaPlayer.Duration;
 
             _stopTimer.Change(_audioLength, 0);
             _mediaPlayer.Start();
-
-            while (!_endPlaying)
-            {
-            }
-            PlaybackEnded();
-            _endPlaying = false;
+            IsPlaying = true;
 
         }
 
@@ -238,6 +236,15 @@ namespace SafetyProduct.Droid.Dependency
         private void AudioEnd(object o)
         {
             _endPlaying = true;
+            try
+            {
+                PlaybackEnded();
+            }
+            catch (System.Exception e)
+            {
+                // Just in case
+            }
+            _endPlaying = false;
         }
 
         private void PlaybackEnded()
