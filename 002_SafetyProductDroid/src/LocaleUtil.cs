@@ -25,6 +25,9 @@ namespace SafetyProduct.Droid
             #pragma warning restore CA1416
 
             context.CreateConfigurationContext(config);
+            #pragma warning disable CS0618 // 'Resources.UpdateConfiguration(Configuration, DisplayMetrics)' is obsolete
+            context.Resources.UpdateConfiguration(config, context.Resources.DisplayMetrics);
+            #pragma warning restore CS0618
         }
     }
 }

@@ -94,6 +94,8 @@ namespace Android.Runtime
 
 namespace Android.Util
 {
+    public class DisplayMetrics : Java.Lang.Object { }
+
     [Flags]
     public enum Base64Flags { Default = 0, NoPadding = 1, NoWrap = 2, Crlf = 4, UrlSafe = 8, NoClose = 16 }
 

@@ -50,7 +50,11 @@ namespace Android.Content.Res
     public class Resources : Java.Lang.Object
     {
         public Resources(Configuration configuration) { Configuration = configuration; }
-        public Configuration Configuration { get; }
+        public Configuration Configuration { get; private set; }
+        public Android.Util.DisplayMetrics DisplayMetrics { get; } = new Android.Util.DisplayMetrics();
+
+        [Obsolete("deprecated")]
+        public void UpdateConfiguration(Configuration config, Android.Util.DisplayMetrics metrics) => Configuration = new Configuration(config);
 
         public Stream OpenRawResource(int id)
         {
