@@ -665,7 +665,7 @@ namespace SafetyProduct.CustomControls.Question_Views
             {
                 if (Y + _currentFocusView.Y + _currentFocusView.Height > keyboardRect.Y)
                 {
-                    _viewOffsetByKeyboard = keyboardRect.Y - _currentFocusView.Bounds.Bottom;
+                    _viewOffsetByKeyboard = (Y + _currentFocusView.Bounds.Bottom) - keyboardRect.Y;
                 }
 
                 if (_viewOffsetByKeyboard > ZERO_VALUE_DOUBLE)

@@ -201,7 +201,7 @@ namespace SafetyProduct.CustomControls.Question_Views
             // Determine if the editor will be covered by the keyboard
             if (Y + _otherDescription.Bounds.Bottom > keyboardRect.Y)
             {
-                _viewOffsetByKeyboard = keyboardRect.Y - (Y + _otherDescription.Bounds.Bottom) + 40;
+                _viewOffsetByKeyboard = (Y + _otherDescription.Bounds.Bottom) - keyboardRect.Y + 40;
             }
 
             // Move the view up
