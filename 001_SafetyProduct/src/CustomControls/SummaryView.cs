@@ -80,7 +80,14 @@ namespace SafetyProduct.CustomControls
                         {
                             incidentTimeResult1 = incidentTimeResult1.Replace(".", "/");
                         }
-                        incidentTimeResult = DateTime.Parse(incidentTimeResult1);
+                        if (incidentTimeResult1.Contains("/") && DateTime.TryParseExact(incidentTimeResult1, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dayFirstDate))
+                        {
+                            incidentTimeResult = dayFirstDate;
+                        }
+                        else
+                        {
+                            incidentTimeResult = DateTime.Parse(incidentTimeResult1);
+                        }
                     }
                     catch (Exception)
                     {
@@ -561,7 +568,14 @@ namespace SafetyProduct.CustomControls
                                 incidentTimeResult1 = incidentTimeResult1.Replace(".", "/");
                             }
 
-                            incidentTimeResult = DateTime.Parse(incidentTimeResult1);
+                            if (incidentTimeResult1.Contains("/") && DateTime.TryParseExact(incidentTimeResult1, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dayFirstDate))
+                            {
+                                incidentTimeResult = dayFirstDate;
+                            }
+                            else
+                            {
+                                incidentTimeResult = DateTime.Parse(incidentTimeResult1);
+                            }
                         }
                         catch 
                         {
