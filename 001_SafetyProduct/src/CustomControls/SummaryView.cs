@@ -867,6 +867,8 @@ namespace SafetyProduct.CustomControls
                         {
 
                             var selectedAsset = ReportData.SharedInstance.AssetsList.FirstOrDefault(a => a.ID == int.Parse(answers.GetValueSafe(question.AnswerKeys[2]) ?? "-1"));
+                            if (selectedAsset == null)
+                                return new SummaryTextView(question.QuestionText, LocalizationStrings.NotFound);
                             return new SummaryAssetView(question.QuestionText,
                                     LocalizationStrings.CompanyAsset,
                                     selectedAsset);
