@@ -241,7 +241,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                             var workType = ReportData.SharedInstance.WorkTypeList.FirstOrDefault(w => w.Name == injuryWorkTypeName);
 
                             SelectedWorkItem = workType;
-                            WorkItemsButton.Text = workType.Name;
+                            WorkItemsButton.Text = workType?.Name ?? LocalizationStrings.SelectWorkType;
                         }
                     }
                 }

@@ -229,7 +229,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
 					{
 						workTypeRm = ReportData.SharedInstance.WorkTypeList.FirstOrDefault((WorkTypeRm w) => w.Name == injuryWorkTypeName);
 						SelectedWorkItem = workTypeRm;
-						WorkItemsButton.Text = workTypeRm.Name;
+						WorkItemsButton.Text = workTypeRm?.Name ?? LocalizationStrings.SelectWorkType;
 					}
 				}
 				WorkItemsButton.IsVisible = (contractorAnswer == "True" && SelectedContractor != null && SelectedContractor.Name.Contains(LocalizationStrings.AddNew));
