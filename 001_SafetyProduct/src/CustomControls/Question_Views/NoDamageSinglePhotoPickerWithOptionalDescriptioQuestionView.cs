@@ -390,6 +390,8 @@ namespace SafetyProduct.CustomControls.Question_Views
                 ReportData.SharedInstance.CurrentStatementData.UnuploadedImageData.Add(photoData);
                 AddPhotoToView(photoData);
             }
+
+            NavPage.IsTakingOrSelectingImage = false;
         }
 
 

@@ -255,6 +255,8 @@ namespace SafetyProduct.CustomControls.Question_Views
                 ReportData.SharedInstance.CurrentStatementData.UnuploadedImageData.Add(photo);
                 AddPhotoToView(photo);
             }
+
+            NavPage.IsTakingOrSelectingImage = false;
         }
 
         async void RemovePhotoURL(string imagePath)

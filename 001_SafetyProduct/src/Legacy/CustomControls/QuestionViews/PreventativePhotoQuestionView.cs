@@ -309,6 +309,8 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
                 ReportData.SharedInstance.CurrentStatementData.UnuploadedImageData.Add(photoData);
                 AddPhotoToView(photoData);
             }
+
+            NavPage.IsTakingOrSelectingImage = false;
         }
 
         async void RemovePhotoURL(string imagePath)

@@ -352,6 +352,8 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
                 ReportData.SharedInstance.CurrentStatementData.UnuploadedImageData.Add(photo);
                 AddPhotoToView(photo);
             }
+
+            NavPage.IsTakingOrSelectingImage = false;
         }
 
         private void AddDataToLists(PhotoData photo)
