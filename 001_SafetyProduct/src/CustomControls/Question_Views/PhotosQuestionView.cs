@@ -70,7 +70,8 @@ namespace SafetyProduct.CustomControls.Question_Views
 			{
 				try
 				{
-					var photo = _photosList?.FirstOrDefault(t => t.ID == 0);
+					var photo = _photosList?.FirstOrDefault(t => t.ID == 0
+						&& !ReportData.SharedInstance.CurrentStatementData.UnuploadedImageData.Any(u => u.ImageURI == t.ImageURI));
 					if (photo != null)
 					{
 						photo.ID = model.ImageID;

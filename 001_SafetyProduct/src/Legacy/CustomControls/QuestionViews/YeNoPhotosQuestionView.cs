@@ -135,7 +135,8 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
             }
             else
             {
-                var photo = _photosToUploadList.First(t => t.ID == 0);
+                var photo = _photosToUploadList.First(t => t.ID == 0
+                    && !ReportData.SharedInstance.CurrentStatementData.UnuploadedImageData.Any(u => u.ImageURI == t.ImageURI));
                 photo.ID = model.ImageID;
                 photo.ImageURI = model.FileName;
                 UserDialogs.Instance.HideLoading();
