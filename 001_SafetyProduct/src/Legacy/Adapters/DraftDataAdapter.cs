@@ -266,16 +266,17 @@ namespace SafetyProduct.Legacy.Adapters
                     vehicleData.Answers.Add("WasVehicleTowed", item.WasVehicleTowed?.ToString());
                     vehicleData.Answers.Add("Year", item.Year?.ToString());
 
-                    if (_draftedInfo.TrailerImages != null && _draftedInfo.TrailerImages.Count > 0)
+                    var trailerImages = _draftedInfo.TrailerImages?.Where(img => item.TrailerImages?.Contains(img.Id) == true).ToList();
+                    if (trailerImages != null && trailerImages.Count > 0)
                     {
 
-                        var ids = _draftedInfo.TrailerImages.Select((img) => { return img.Id; }).ToList<int>();
+                        var ids = trailerImages.Select((img) => { return img.Id; }).ToList<int>();
                         vehicleData.Answers.Add("TrailerImages", JsonConvert.SerializeObject(ids));
                     }
 
-                    if (_draftedInfo.TrailerImages != null)
+                    if (trailerImages != null)
                     {
-                        foreach (var image in _draftedInfo.TrailerImages)
+                        foreach (var image in trailerImages)
                         {
                             var photo = new PhotoData() { ID = image.Id, ImageDescription = image.Description, ImageURI = image.ImageUrl, ImageDataType = ImageDataType.TrailerImages };
                             vehicleData.TrailerPhotoURLs.Add(photo);
