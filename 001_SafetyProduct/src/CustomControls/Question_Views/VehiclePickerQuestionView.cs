@@ -234,6 +234,7 @@ namespace SafetyProduct.CustomControls.Question_Views
             if (_selectedCategory != null)
             {
                 _vehicleButton.Text = LocalizationStrings.SelectVehicle;
+                var previousVehicle = _selectedVechicle;
                 _selectedVechicle = null;
 
                 PickerConfigurationModel<AssetModelRmt> configuration = new PickerConfigurationModel<AssetModelRmt>
@@ -250,7 +251,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 };
 
                 AssetModelRmt selectedSafetyEquipmentModel = await _popupService?.GetPopupTaskForResult<PickerPopupPageViewModel<AssetModelRmt>, AssetModelRmt>(navParam);
-                _selectedVechicle = selectedSafetyEquipmentModel ?? _selectedVechicle;
+                _selectedVechicle = selectedSafetyEquipmentModel ?? previousVehicle;
 
                 if (_selectedVechicle != null)
                 {

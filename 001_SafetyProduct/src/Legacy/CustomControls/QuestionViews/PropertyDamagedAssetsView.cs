@@ -198,6 +198,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
             if (_selectedCategory != null)
             {
                 _assetButton.Text = LocalizationStrings.PleaseSelectAsset;
+                var previousAsset = _selectedAsset;
                 _selectedAsset = null;
 
                 var config = new PickerConfigurationModel<AssetModelRmt>
@@ -214,7 +215,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
                 };
 
                 var result = await _popupService?.GetPopupTaskForResult<PickerPopupPageViewModel<AssetModelRmt>, AssetModelRmt>(parameters);
-                _selectedAsset = result ?? _selectedAsset;
+                _selectedAsset = result ?? previousAsset;
                 if (_selectedAsset != null)
                 {
                     _assetButton.Text = _selectedAsset.ToString();
