@@ -19,6 +19,7 @@ namespace SafetyProduct.Legacy.Data
     public partial class PersonnelAssignmentListViewModel : BaseViewModel
     {
         private PersonnelAssignmentViewModel _parentVM;
+        private static PersonnelAssignmentListViewModel _activeSelector;
         public int MainAssignmentId { get; set; }
         public int? IDFirstSignature { get; set; }
         public int? IDSecondSignature { get; set; }
@@ -155,9 +156,14 @@ namespace SafetyProduct.Legacy.Data
             await PopupNavigation.Instance.PushAsync(new DataListViewPage(SafetyProduct.Legacy.Data.Audit.EListDataType.Employees, null, true),true);
 
 
+            _activeSelector = this;
+            MessagingCenter.Unsubscribe<ResponseObject>(this, "ItemSelected");
             MessagingCenter.Subscribe<ResponseObject>(this, "ItemSelected", (obj) =>
             {
                 MessagingCenter.Unsubscribe<ResponseObject>(this, "ItemSelected");
+                if (_activeSelector != this)
+                    return;
+                _activeSelector = null;
 
                 EmployeeResponse employee = (EmployeeResponse)obj;
                 SelectedEmployee = employee;
