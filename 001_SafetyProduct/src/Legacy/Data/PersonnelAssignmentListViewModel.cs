@@ -210,8 +210,15 @@ namespace SafetyProduct.Legacy.Data
                         Base64FirstSignature = Convert.ToBase64String(obj);
                         TimeStampFirstSignature = DateTimeOffset.UtcNow;
 
-                        var imageID = await _auditService.UploadSignatureAsync(Base64FirstSignature);
-                        IDFirstSignature = imageID;
+                        try
+                        {
+                            var imageID = await _auditService.UploadSignatureAsync(Base64FirstSignature);
+                            IDFirstSignature = imageID;
+                        }
+                        catch (Exception ex)
+                        {
+                            UserDialogs.Instance.Alert(ex.Message);
+                        }
                     }
                 }
                 UserDialogs.Instance.Loading().Hide();
@@ -238,9 +245,16 @@ namespace SafetyProduct.Legacy.Data
                                 SecondButtonText = String.Empty;
                                 TimeStampSecondSignature = DateTimeOffset.UtcNow;
                                 Base64SecondSignature = Convert.ToBase64String(obj);
-                                var imageID = await _auditService.UploadSignatureAsync(Base64SecondSignature);
+                                try
+                                {
+                                    var imageID = await _auditService.UploadSignatureAsync(Base64SecondSignature);
 
-                                IDSecondSignature = imageID;
+                                    IDSecondSignature = imageID;
+                                }
+                                catch (Exception ex)
+                                {
+                                    UserDialogs.Instance.Alert(ex.Message);
+                                }
                             }
                         }
                        
