@@ -107,7 +107,7 @@ namespace SafetyProduct.ViewModels.CertificationManagement
                             (e.FacilityName?.ToLowerInvariant().Contains(query) ?? false))).ConfigureAwait(false);
                 })
                 .Switch()
-                .Subscribe(result => EmployeesList = result.ToList());
+                .Subscribe(result => Device.BeginInvokeOnMainThread(() => EmployeesList = result.ToList()));
 
             SearchText = string.Empty;
         }

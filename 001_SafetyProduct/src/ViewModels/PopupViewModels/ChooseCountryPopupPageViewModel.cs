@@ -116,7 +116,7 @@ namespace SafetyProduct.ViewModels.PopupViewModels
                         .ConfigureAwait(false);
                 })
                 .Switch()
-                .Subscribe(result => Countries = new ObservableCollection<CountryModel>(result));
+                .Subscribe(result => Device.BeginInvokeOnMainThread(() => Countries = new ObservableCollection<CountryModel>(result)));
 
             SearchText = string.Empty;
         }
