@@ -34,6 +34,7 @@ namespace SafetyProduct.Tests
                 await wizard.NextAsync();
                 await wizard.SaveAsDraftAsync();
                 Assert.True(await AppHarness.WaitAsync(() => app.Shown is Views.SelectReportPage), app.Output);
+                Assert.Null(Droid.MainActivity.BackPressedAction); // the closed report's back action went with it
                 var incident = app.State.Drafts.Single().Data;
                 Assert.Equal(("2", 2), (S(incident["Type"]), incident["ImageIds"].AsArray().Count));
 

@@ -122,6 +122,11 @@ namespace SafetyProduct.Tests
             list.TapOnFavoriteAuditCommand.Execute(walk);
             Assert.True(await AppHarness.WaitAsync(() => walk.IsFavorite), app.Output);
             Assert.Contains(2, app.State.Users.Find(u => u.UserName == "admin@acme.test").Favorites);
+            var forklift = list.AuditForms.Single(f => f.Name == "Daily Forklift Inspection");
+            app.State.Forms.RemoveAll(f => f.Name == forklift.Name); // deleted on the server meanwhile: the change is refused
+            list.TapOnFavoriteAuditCommand.Execute(forklift);
+            Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains(LocalizationStrings.SomethingWentWrong)), app.Output);
+            Assert.False(forklift.IsFavorite);
             list.IsDisplayAll = false;
             Assert.Equal(new[] { "Site Safety Walk" }, list.AuditForms.Select(f => f.Name));
 
@@ -485,6 +490,46 @@ namespace SafetyProduct.Tests
             Assert.True((bool)pallets[0]["Damaged"] && (bool)pallets[1]["NonConforming"]);
             Assert.Equal("Wrong pallet size", app.State.Files.Single(f => f.Id == (int)pallets[1]["NonConformingPalletId"]).Description);
             Assert.Equal(3, new[] { pallets[0]["DamagedImageIds"][0], pallets[0]["BoLImageId"], pallets[0]["DamagedPalletImageId"] }.Select(id => (int)id).Distinct().Count(id => app.State.Files.Any(f => f.Id == id)));
+        }
+
+        [Fact]
+        public async Task InboundDeliveryPalletsAreSavedWithTheBlankRowLeftForTheNextPallet()
+        {
+            using var app = new AppHarness();
+            var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Inbound Delivery", expand: false);
+            form.HeaderSelectedCommand.Execute(form.Categories.Single());
+            var assets = await app.WaitForAsync<MultiAssetPageViewModel>();
+            assets.ProjectsDropdownCommand.Execute(null);
+            await PickAsync("Spring inbound shipment");
+            assets.DefaultAssetTemplateCommand.Execute(null);
+            await PickAsync("Pallet");
+            assets.AssetsList[0].TrackingId = "P-001";
+            assets.UnfocusCommand.Execute(assets.AssetsList[0]);
+            assets.SaveCommand.Execute(null);
+            Assert.Same(form, await app.WaitForAsync<AuditViewModel>());
+            await PickPlaceAsync(form, "Main Plant", "Loading Dock");
+            form.SaveCommand.Execute(null);
+            await app.WaitForAsync<AuditListPageViewModel>();
+            var answer = Assert.Single(app.State.Instances).Data["Questions"].AsArray().Single(q => (int)q["QuestionId"] == 28);
+            Assert.Equal("P-001", (string)Assert.Single(answer["AssetModels"].AsArray())["SerialNumber"]);
+        }
+
+        [Fact]
+        public async Task InboundDeliveryIsSavedWhenItsProjectsCannotBeLoaded()
+        {
+            using var app = new AppHarness(seed: s => s.Projects.Clear());
+            var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Inbound Delivery", expand: false);
+            form.HeaderSelectedCommand.Execute(form.Categories.Single());
+            var assets = await app.WaitForAsync<MultiAssetPageViewModel>();
+            Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains(LocalizationStrings.ErrorGettingProjects)), app.Output);
+            assets.AssetsList[0].TrackingId = "P-001";
+            await Application.Current.MainPage.Navigation.ModalStack.Last().Navigation.PopAsync(); // back
+            Assert.Same(form, await app.WaitForAsync<AuditViewModel>());
+            await PickPlaceAsync(form, "Main Plant", "Loading Dock");
+            form.SaveCommand.Execute(null);
+            await app.WaitForAsync<AuditListPageViewModel>();
+            var answer = Assert.Single(app.State.Instances).Data["Questions"].AsArray().Single(q => (int)q["QuestionId"] == 28);
+            Assert.Equal("P-001", (string)Assert.Single(answer["AssetModels"].AsArray())["SerialNumber"]);
         }
 
         [Fact]

@@ -82,8 +82,9 @@ namespace SafetyProduct.Tests
             using var app = new AppHarness(seed: Wizard.SeedStructure);
             try
             {
-                Wizard.Devices(photos: 3);
+                Wizard.Devices(photos: 4);
                 var wizard = await Wizard.OpenAsync(app, h => h.OpenIncidentReportCommand);
+                wizard.TrailerPhoto = true;
                 await wizard.AnswerAllAsync();
                 await wizard.SubmitAsync();
 
@@ -94,10 +95,12 @@ namespace SafetyProduct.Tests
                 Assert.Equal(("1", 12, "Loading Dock", "39.7817, -89.6501"), (S(data["FacilityId"]), int.Parse(S(data["FacilitiesLocationId"])), S(data["IncidentLocationDetail"]), S(data["IncidentUserLocation"])));
                 Assert.Equal(("4", "True", "True"), (S(data["InjuryHappenedToEmployeeId"]), S(data["InjuryIsBurn"]), S(data["TreatedByFirstAidOnSite"])));
                 Assert.True(data["BodyParts"]["Forehead"].GetValue<bool>() && data["BodyParts"]["Chest"].GetValue<bool>());
-                Assert.Equal("Diesel fuel", data["StatementMaterials"][0]["HazMatText"].GetValue<string>());
+                Assert.Equal("Diesel fuel", Assert.Single(data["StatementMaterials"].AsArray())["HazMatText"].GetValue<string>());
                 var vehicles = data["StatementMotorVehicles"].AsArray();
                 Assert.Equal(("3", "10", "4", "Honda", "Pat Doe"), (vehicles[0]["AssetId"].GetValue<string>(), vehicles[0]["AnotherEmployeeId"].GetValue<string>(),
                     vehicles[0]["TrailerId"].GetValue<string>(), vehicles[1]["Make"].GetValue<string>(), vehicles[1]["DriversName"].GetValue<string>()));
+                Assert.Equal("Scraped trailer side", app.State.Files.Single(f => f.Id == (int)Assert.Single(vehicles[0]["TrailerImages"].AsArray())).Description);
+                Assert.Empty(vehicles[1]["TrailerImages"].AsArray());
                 Assert.Equal(new[] { "Sam Green", "Brian Lee" }, data["StatementWitnesses"].AsArray().Select(w => w["PersonName"].GetValue<string>()));
                 Assert.Equal(("7", "PotentialSIF", "CA"), (S(data["StructuralAssetId"]), S(data["SIFTypeValue"]), S(data["PoliceOfficersContactInfoISOCode"])));
                 var photos = data["ImageIds"].AsArray().Select(i => (int)i).Select(id => app.State.Files.Single(f => f.Id == id).Description);

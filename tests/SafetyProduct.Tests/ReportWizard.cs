@@ -25,6 +25,7 @@ namespace SafetyProduct.Tests
         public int Photos = 3;
         public string Place = "Loading Dock";
         public int CorrectivePhotos;
+        public bool TrailerPhoto; // a photo of the first vehicle's trailer damage
         public QuestionID? OfflineFrom; // the network drops when this question shows
 
         public QuestionNavigationPage Page => (QuestionNavigationPage)_app.Shown;
@@ -247,17 +248,22 @@ namespace SafetyProduct.Tests
                 case QuestionID.WasHazMatReleased:
                     Write("United States");
                     Write("Springfield");
-                    Tap(Button(L.AddNewMaterial));
-                    Assert.True(await AppHarness.WaitAsync(() => _app.Shown is Legacy.Pages.MaterialAmountPopupPage), _app.Output);
-                    var popup = _app.Shown;
-                    Fill(popup, L.EnterWhatWasReleased, "Diesel fuel");
-                    Tap(All<Button>(popup).First(b => b.Text == L.AmountReleased));
-                    Fill(popup, L.AmountReleased, "20");
-                    All<Picker>(popup).First().SelectedIndex = 0;
-                    Tap(All<Button>(popup).First(b => b.Text == L.Land));
-                    await Task.Delay(300);
-                    Tap(All<Button>(popup).First(b => b.Text == L.Save));
-                    Assert.True(await AppHarness.WaitAsync(() => _app.Shown is QuestionNavigationPage && ReportData.SharedInstance.CurrentStatementData.MaterialsDataList.Count == 1), _app.Output);
+                    foreach (var (material, count) in new[] { ("Diesel fuel", 1), ("Motor oil", 2) })
+                    {
+                        Tap(Button(L.AddNewMaterial));
+                        Assert.True(await AppHarness.WaitAsync(() => _app.Shown is Legacy.Pages.MaterialAmountPopupPage), _app.Output);
+                        var popup = _app.Shown;
+                        Fill(popup, L.EnterWhatWasReleased, material);
+                        Tap(All<Button>(popup).First(b => b.Text == L.AmountReleased));
+                        Fill(popup, L.AmountReleased, "20");
+                        All<Picker>(popup).First().SelectedIndex = 0;
+                        Tap(All<Button>(popup).First(b => b.Text == L.Land));
+                        await Task.Delay(300);
+                        Tap(All<Button>(popup).First(b => b.Text == L.Save));
+                        Assert.True(await AppHarness.WaitAsync(() => _app.Shown is QuestionNavigationPage && ReportData.SharedInstance.CurrentStatementData.MaterialsDataList.Count == count), _app.Output);
+                    }
+                    Tap(All<ImageButton>(All<Legacy.Cells.MaterialCell>(Question).Last()).First()); // one too many: removed from its row
+                    Assert.True(await AppHarness.WaitAsync(() => ReportData.SharedInstance.CurrentStatementData.MaterialsDataList.Count == 1), _app.Output);
                     break;
                 case QuestionID.Hazard_ContactMaterial:
                     Segments("Yes");
@@ -323,6 +329,9 @@ namespace SafetyProduct.Tests
                 case QuestionID.DescribeDamageToTrailer:
                     Write("Scraped side panel");
                     break;
+                case QuestionID.TrailerDamagePhotos when TrailerPhoto && Vehicle == 0:
+                    await PhotoAsync(L.Pick_Photo, "Scraped trailer side", 1);
+                    break;
                 case QuestionID.TrailerDamagePhotos:
                     break;
                 case QuestionID.WasVehicleTowed:
@@ -370,6 +379,14 @@ namespace SafetyProduct.Tests
                     Tap(Button(L.SelectEmployee));
                     await PickAsync("Brian Lee");
                     Tap(Button(L.Add));
+                    await Task.Delay(700);
+                    Radio("Witness");
+                    Radio("Third party");
+                    Write("Chris Lane");
+                    All<CustomControls.ChooseCountryWithPhoneNumberControl>(Question).First().Text = "2025550102";
+                    Tap(Button(L.Add));
+                    await Task.Delay(700);
+                    Tap(All<ImageButton>(All<Legacy.Cells.PersonInfoCell>(Question).Last()).First()); // one too many: removed from its row
                     await Task.Delay(700);
                     break;
                 case QuestionID.StructuralAssets:
