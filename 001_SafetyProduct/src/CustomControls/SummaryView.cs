@@ -80,7 +80,14 @@ namespace SafetyProduct.CustomControls
                         {
                             incidentTimeResult1 = incidentTimeResult1.Replace(".", "/");
                         }
-                        incidentTimeResult = DateTime.Parse(incidentTimeResult1);
+                        if (incidentTimeResult1.Contains("/") && DateTime.TryParseExact(incidentTimeResult1, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dayFirstDate))
+                        {
+                            incidentTimeResult = dayFirstDate;
+                        }
+                        else
+                        {
+                            incidentTimeResult = DateTime.Parse(incidentTimeResult1);
+                        }
                     }
                     catch (Exception)
                     {
@@ -561,7 +568,14 @@ namespace SafetyProduct.CustomControls
                                 incidentTimeResult1 = incidentTimeResult1.Replace(".", "/");
                             }
 
-                            incidentTimeResult = DateTime.Parse(incidentTimeResult1);
+                            if (incidentTimeResult1.Contains("/") && DateTime.TryParseExact(incidentTimeResult1, "dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dayFirstDate))
+                            {
+                                incidentTimeResult = dayFirstDate;
+                            }
+                            else
+                            {
+                                incidentTimeResult = DateTime.Parse(incidentTimeResult1);
+                            }
                         }
                         catch 
                         {
@@ -853,6 +867,8 @@ namespace SafetyProduct.CustomControls
                         {
 
                             var selectedAsset = ReportData.SharedInstance.AssetsList.FirstOrDefault(a => a.ID == int.Parse(answers.GetValueSafe(question.AnswerKeys[2]) ?? "-1"));
+                            if (selectedAsset == null)
+                                return new SummaryTextView(question.QuestionText, LocalizationStrings.NotFound);
                             return new SummaryAssetView(question.QuestionText,
                                     LocalizationStrings.CompanyAsset,
                                     selectedAsset);
@@ -996,7 +1012,7 @@ namespace SafetyProduct.CustomControls
                     if (isQRCode)
                     {
                         var selectedVehicle = ReportData.SharedInstance.AssetsList.FirstOrDefault(a => a.ID == int.Parse(answers.GetValueSafe(question.AnswerKeys[2]) ?? "-1"));
-                        return new SummaryTextView(question.QuestionText, selectedVehicle.ToString());
+                        return new SummaryTextView(question.QuestionText, selectedVehicle?.ToString() ?? LocalizationStrings.NotFound);
                     }
 
                     var assetType = answers.GetValueSafe(question.AnswerKeys[3]);
@@ -1052,7 +1068,7 @@ namespace SafetyProduct.CustomControls
                        
 
                         return new SummaryContractorsTextView(question.QuestionText, string.Empty,
-                            question.AvailableAnswers[0], employee.FullName, string.Empty, string.Empty, string.Empty,
+                            question.AvailableAnswers[0], employee?.FullName, string.Empty, string.Empty, string.Empty,
                             string.Empty, string.Empty, string.Empty, new ContractorResponse());
                     }
 
@@ -1128,7 +1144,7 @@ namespace SafetyProduct.CustomControls
                     if (isRealTrailerResult == "Yes")
                     {
                         var selectedVehicle = ReportData.SharedInstance.AssetsList.FirstOrDefault(a => a.ID == int.Parse(answers.GetValueSafe(question.AnswerKeys[2]) ?? "-1"));
-                        return new SummaryTextView(question.QuestionText, selectedVehicle.ToString());
+                        return new SummaryTextView(question.QuestionText, selectedVehicle?.ToString() ?? LocalizationStrings.NotFound);
                     }
 
                     return new SummaryTextView(question.QuestionText, LocalizationStrings.No);

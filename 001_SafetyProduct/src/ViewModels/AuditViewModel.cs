@@ -830,10 +830,16 @@ namespace SafetyProduct.ViewModels
         {
             if (AuditForm.AuditFormType == EAuditFormTypes.Standard)
             {
-                AuditForm.FacilityID = _selectedFacility.FacilityId;
+                if (_selectedFacility != null)
+                {
+                    AuditForm.FacilityID = _selectedFacility.FacilityId;
+                }
                 AuditForm.Location = OtherLocation;
 
-                AuditForm.FacilityLocationID = _selectedLocation.ID;
+                if (_selectedLocation != null)
+                {
+                    AuditForm.FacilityLocationID = _selectedLocation.ID;
+                }
             }
             else
             {
@@ -2032,8 +2038,8 @@ namespace SafetyProduct.ViewModels
             {
                 if (multiAsset?.AssetsList != null)
                 {
-                    if (multiAsset.AssetsList
-                        .Any(asset => string.IsNullOrWhiteSpace(asset.TrackingId)))
+                    if (multiAsset.AssetsList.Take(multiAsset.AssetsList.Count - 1).Any(asset => string.IsNullOrWhiteSpace(asset.TrackingId))
+                        || multiAsset.AssetsList.All(asset => string.IsNullOrWhiteSpace(asset.TrackingId)))
                     {
                         return true;
                     }

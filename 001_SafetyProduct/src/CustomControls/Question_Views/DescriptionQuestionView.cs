@@ -627,7 +627,7 @@ namespace SafetyProduct.CustomControls.Question_Views
                 }
                 catch (Exception)
                 {
-                    InitRecord();
+                    return;
                 }
             });
         }
@@ -665,7 +665,7 @@ namespace SafetyProduct.CustomControls.Question_Views
             {
                 if (Y + _currentFocusView.Y + _currentFocusView.Height > keyboardRect.Y)
                 {
-                    _viewOffsetByKeyboard = keyboardRect.Y - _currentFocusView.Bounds.Bottom;
+                    _viewOffsetByKeyboard = (Y + _currentFocusView.Bounds.Bottom) - keyboardRect.Y;
                 }
 
                 if (_viewOffsetByKeyboard > ZERO_VALUE_DOUBLE)
@@ -800,6 +800,10 @@ namespace SafetyProduct.CustomControls.Question_Views
 
                 _soundRecorder.PlaybackDidEnd -= PlaybackDidEnd;
             }
+
+            CrossMediaManager.Current.MediaItemFinished -= Current_MediaItemFinished;
+            CrossMediaManager.Current.StateChanged -= Current_OnStateChanged;
+            CrossMediaManager.Current.PositionChanged -= Current_PositionChanged;
 
             _soundRecorder?.CleanUp();
         }

@@ -70,7 +70,8 @@ namespace SafetyProduct.CustomControls.Question_Views
 			{
 				try
 				{
-					var photo = _photosList?.FirstOrDefault(t => t.ID == 0);
+					var photo = _photosList?.FirstOrDefault(t => t.ID == 0
+						&& !ReportData.SharedInstance.CurrentStatementData.UnuploadedImageData.Any(u => u.ImageURI == t.ImageURI));
 					if (photo != null)
 					{
 						photo.ID = model.ImageID;
@@ -284,6 +285,8 @@ namespace SafetyProduct.CustomControls.Question_Views
 		        ReportData.SharedInstance.CurrentStatementData.UnuploadedImageData.Add(photoToUpload);
                 AddPhotoToView(photoToUpload);
 		    }
+
+			NavPage.IsTakingOrSelectingImage = false;
 		}
 
         async void RemovePhotoURL(string imagePath)

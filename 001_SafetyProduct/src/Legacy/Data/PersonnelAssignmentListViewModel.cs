@@ -19,6 +19,7 @@ namespace SafetyProduct.Legacy.Data
     public partial class PersonnelAssignmentListViewModel : BaseViewModel
     {
         private PersonnelAssignmentViewModel _parentVM;
+        private static PersonnelAssignmentListViewModel _activeSelector;
         public int MainAssignmentId { get; set; }
         public int? IDFirstSignature { get; set; }
         public int? IDSecondSignature { get; set; }
@@ -155,9 +156,14 @@ namespace SafetyProduct.Legacy.Data
             await PopupNavigation.Instance.PushAsync(new DataListViewPage(SafetyProduct.Legacy.Data.Audit.EListDataType.Employees, null, true),true);
 
 
+            _activeSelector = this;
+            MessagingCenter.Unsubscribe<ResponseObject>(this, "ItemSelected");
             MessagingCenter.Subscribe<ResponseObject>(this, "ItemSelected", (obj) =>
             {
                 MessagingCenter.Unsubscribe<ResponseObject>(this, "ItemSelected");
+                if (_activeSelector != this)
+                    return;
+                _activeSelector = null;
 
                 EmployeeResponse employee = (EmployeeResponse)obj;
                 SelectedEmployee = employee;
@@ -204,8 +210,15 @@ namespace SafetyProduct.Legacy.Data
                         Base64FirstSignature = Convert.ToBase64String(obj);
                         TimeStampFirstSignature = DateTimeOffset.UtcNow;
 
-                        var imageID = await _auditService.UploadSignatureAsync(Base64FirstSignature);
-                        IDFirstSignature = imageID;
+                        try
+                        {
+                            var imageID = await _auditService.UploadSignatureAsync(Base64FirstSignature);
+                            IDFirstSignature = imageID;
+                        }
+                        catch (Exception ex)
+                        {
+                            UserDialogs.Instance.Alert(ex.Message);
+                        }
                     }
                 }
                 UserDialogs.Instance.Loading().Hide();
@@ -232,9 +245,16 @@ namespace SafetyProduct.Legacy.Data
                                 SecondButtonText = String.Empty;
                                 TimeStampSecondSignature = DateTimeOffset.UtcNow;
                                 Base64SecondSignature = Convert.ToBase64String(obj);
-                                var imageID = await _auditService.UploadSignatureAsync(Base64SecondSignature);
+                                try
+                                {
+                                    var imageID = await _auditService.UploadSignatureAsync(Base64SecondSignature);
 
-                                IDSecondSignature = imageID;
+                                    IDSecondSignature = imageID;
+                                }
+                                catch (Exception ex)
+                                {
+                                    UserDialogs.Instance.Alert(ex.Message);
+                                }
                             }
                         }
                        

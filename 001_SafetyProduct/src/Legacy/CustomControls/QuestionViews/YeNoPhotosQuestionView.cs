@@ -135,7 +135,8 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
             }
             else
             {
-                var photo = _photosToUploadList.First(t => t.ID == 0);
+                var photo = _photosToUploadList.First(t => t.ID == 0
+                    && !ReportData.SharedInstance.CurrentStatementData.UnuploadedImageData.Any(u => u.ImageURI == t.ImageURI));
                 photo.ID = model.ImageID;
                 photo.ImageURI = model.FileName;
                 UserDialogs.Instance.HideLoading();
@@ -352,6 +353,8 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
                 ReportData.SharedInstance.CurrentStatementData.UnuploadedImageData.Add(photo);
                 AddPhotoToView(photo);
             }
+
+            NavPage.IsTakingOrSelectingImage = false;
         }
 
         private void AddDataToLists(PhotoData photo)
@@ -408,7 +411,7 @@ namespace SafetyProduct.Legacy.CustomControls.QuestionViews
                 }
             }
 
-            if (_photosSectionStack.Children.Count == 0)
+            if (_photosToUploadList.Count == 0)
             {
                 NavPage.SetNextButtonEnabled(false);
             }
