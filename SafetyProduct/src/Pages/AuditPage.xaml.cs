@@ -99,7 +99,7 @@ namespace SafetyProduct.Pages
 			};
 		}
 
-		// the photo-list cell of the XAML, its photos shown with the photo-task template of AuditPage.7
+		// the photo-list cell of the XAML, its photos shown with the photo-task template of AuditPage.AuditImageTemplate.xaml.cs
 		DataTemplate CreatePhotoListTemplate(DataTemplate xamlCell) => new DataTemplate(() =>
 		{
 			var cell = (ViewCell)xamlCell.CreateContent();

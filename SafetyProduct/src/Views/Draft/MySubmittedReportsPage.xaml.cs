@@ -9,7 +9,7 @@ namespace SafetyProduct.Views.Draft
         public MySubmittedReportsPage()
         {
             InitializeComponent();
-            ReportsList.ItemTemplate = CreateReportTemplate(); // the template of a submitted report (MySubmittedReportsPage.3.xaml.cs)
+            ReportsList.ItemTemplate = CreateReportTemplate(); // the template of a submitted report (MySubmittedReportsPage.ReportTemplate.xaml.cs)
         }
     }
 }
