@@ -90,10 +90,10 @@ namespace SafetyProduct
             // pages created with `new` that autowire a view model outside Prism's naming convention
             Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.VerifyPhonePopupPage, ViewModels.PopupViewModels.VerifyPhonePopupPageViewModel>();
             Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.ChooseCountryPopupPage, ViewModels.PopupViewModels.ChooseCountryPopupPageViewModel>();
-            Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.WebViewPopupPage, ViewModels.WebViewPopupPageViewModel>(); // inspections' help (J10)
+            Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.WebViewPopupPage, ViewModels.WebViewPopupPageViewModel>(); // inspections' help
             Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.ShowPhotoPopupPage, ViewModels.WebViewPopupPageViewModel>(); // the full-size photo: its Close pops it as the help's does
             Prism.Mvvm.ViewModelLocationProvider.Register<Legacy.Pages.MaterialAmountPopupPage, ViewModels.PopupViewModels.MaterialAmountPopupPageViewModel>();
-            Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.SummaryReviewPopupPage, ViewModels.PopupViewModels.SummaryReviewPopupPageViewModel>(); // a submitted report's summary (J9)
+            Prism.Mvvm.ViewModelLocationProvider.Register<Views.PopupPages.SummaryReviewPopupPage, ViewModels.PopupViewModels.SummaryReviewPopupPageViewModel>(); // a submitted report's summary
         }
 
         static readonly (Type Page, Type ViewModel)[] Pages =
@@ -106,19 +106,19 @@ namespace SafetyProduct
             (typeof(Views.UserSettings.LanguageSettingsPage), typeof(ViewModels.UserSettings.LanguageSettingsPageViewModel)),
             (typeof(Views.UserSettings.UserSettingsPage), typeof(ViewModels.UserSettings.UserSettingsPageViewModel)),
 
-            // J17-J19: safety data sheets and the documents library
+            // safety data sheets and the documents library
             (typeof(Views.SDS.SDSMaterialsListPage), typeof(ViewModels.SDS.SDSMaterialsListPageViewModel)),
             (typeof(Views.SDS.MaterialDetailPage), typeof(ViewModels.SDS.MaterialDetailPageViewModel)),
             (typeof(Views.SDS.NewSDSRequestPage), typeof(NewSDSRequestPageViewModel)),
             (typeof(Legacy.Pages.DocumentPage), typeof(Legacy.ViewModels.DocumentPageViewModel)),
 
-            // credentials (J15, J16)
+            // credentials
             (typeof(Views.CertificationManagement.CertificationsDashboardPage), typeof(ViewModels.CertificationManagement.CertificationsDashboardPageViewModel)),
             (typeof(Views.CertificationManagement.MultySelectionCheckBoxListPage), typeof(ViewModels.CertificationManagement.MultySelectionCheckBoxListPageViewModel)),
             (typeof(Views.CertificationManagement.CertificationsEmployeesListPage), typeof(ViewModels.CertificationManagement.CertificationEmployeesListPageViewModel)),
             (typeof(Views.CertificationManagement.EmployeeCertificationDetailsPage), typeof(ViewModels.CertificationManagement.EmployeeCertificationDetailsPageViewModel)),
 
-            // J12-J14 tasks: my assigned tasks, working on a task, creating a task
+            // tasks: my assigned tasks, working on a task, creating a task
             (typeof(Views.Tasks.MyAssignedTasksPage), typeof(ViewModels.Tasks.MyAssignedTasksPageViewModel)),
             (typeof(Views.Tasks.ActionTaskPage), typeof(ViewModels.Tasks.ActionTaskPageViewModel)),
             (typeof(Views.Tasks.AddStatusUpdatePage), typeof(ViewModels.Tasks.AddStatusUpdatePageViewModel)),
@@ -132,10 +132,10 @@ namespace SafetyProduct
             (typeof(Views.PopupPages.CertificateDetailsPopupPage), typeof(ViewModels.PopupViewModels.CertificateDetailsPopupPageViewModel)),
             (typeof(Views.PopupPages.ImageViewPopupPage), typeof(ViewModels.PopupViewModels.ImageViewPopupPageViewModel)),
 
-            // inspections: forms, saved inspections (J10, J11)
+            // inspections: forms, saved inspections
             (typeof(Pages.AuditMasterDetailPage), typeof(AuditMasterDetailPageViewModel)),
 
-            // J8, J9: drafts and my submitted reports (MySubmittedReportsPage is a tab of DraftTabPage)
+            // drafts and my submitted reports (MySubmittedReportsPage is a tab of DraftTabPage)
             (typeof(Views.Draft.DraftTabPage), typeof(ViewModels.Draft.DraftTabPageViewModel)),
             (typeof(Views.Draft.DraftsPage), typeof(ViewModels.Draft.DraftsPageViewModel)),
         };

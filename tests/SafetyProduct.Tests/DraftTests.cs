@@ -14,7 +14,7 @@ using L = SafetyProduct.Resources.LocalizationStrings;
 
 namespace SafetyProduct.Tests
 {
-    // J8 drafts and J9 my submitted reports, driven from the app's start as a user drives them.
+    // Drafts and my submitted reports, driven from the app's start as a user drives them.
     public class DraftTests
     {
         static string S(JsonNode node) => node?.ToString();

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace SafetyProduct.Tests
 {
-    // J10 and J11: inspection forms from home's Forms tile, their sub-flows and saved inspections.
+    // Inspection forms from home's Forms tile, their sub-flows and saved inspections.
     public class InspectionTests
     {
         internal static async Task<AuditListPageViewModel> OpenFormsAsync(AppHarness app, SelectReportPageViewModel home = null)

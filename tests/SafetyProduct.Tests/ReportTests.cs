@@ -16,7 +16,7 @@ using L = SafetyProduct.Resources.LocalizationStrings;
 
 namespace SafetyProduct.Tests
 {
-    // J3-J7 and the offline queue, driven from the app's start as a user drives them.
+    // Home, the incident, emergency, close-call and make-us-better reports, and the offline queue, driven from the app's start as a user drives them.
     public class ReportTests
     {
         static string S(System.Text.Json.Nodes.JsonNode node) => node?.ToString();

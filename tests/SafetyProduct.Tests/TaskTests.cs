@@ -20,7 +20,7 @@ using Xunit;
 
 namespace SafetyProduct.Tests
 {
-    // J12-J14: the employee (Emma Wilson, employee 5) has three open tasks in the seed: 1 (corrective action, by Brian Lee),
+    // My assigned tasks, working on a task and creating one: the employee (Emma Wilson, employee 5) has three open tasks in the seed: 1 (corrective action, by Brian Lee),
     // 3 (credential, by Alice Morgan) and 4 (generic, by Brian Lee); the supervisor has the witness task 6.
     public class TaskTests
     {
