@@ -58,7 +58,7 @@ namespace SafetyProduct.Server
                 return Results.Json(new
                 {
                     TotalRecords = items.Count,
-                    Values = Page(items, b.Int("Page"), 10).Select(r => new
+                    Values = Page(items, b.Int("Page"), ListPageSize).Select(r => new
                     {
                         r.Id, ReportDate = new DateTimeOffset(r.Submitted), ReportType = TypeName(s, r.Type),
                         Classification = r.Data.Bool("IsEmergency") == true ? "Emergency" : r.Data.Str("Classification") ?? TypeName(s, r.Type),

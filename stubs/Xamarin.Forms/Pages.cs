@@ -41,7 +41,7 @@ namespace Xamarin.Forms
         NavigationPage Required() => Nav() ?? throw new InvalidOperationException("PushAsync is not supported globally on Android, please use a NavigationPage.");
 
         public IReadOnlyList<Page> ModalStack => ModalHost.Stack;
-        public IReadOnlyList<Page> NavigationStack => (IReadOnlyList<Page>)Nav()?.Stack.AsReadOnly() ?? new List<Page>().AsReadOnly();
+        public IReadOnlyList<Page> NavigationStack => Nav()?.Stack.AsReadOnly() ?? new List<Page>().AsReadOnly();
         public Task<Page> PopAsync() => PopAsync(true);
         public Task<Page> PopAsync(bool animated) => Required().PopAsync(animated);
         public Task<Page> PopModalAsync() => PopModalAsync(true);

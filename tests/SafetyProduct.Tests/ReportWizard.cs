@@ -117,7 +117,7 @@ namespace SafetyProduct.Tests
         public void Option(string text)
         {
             var label = All<Label>(Question).First(l => l.Text == text);
-            Tap(All<View>((Element)label.Parent).First(v => v.GestureRecognizers.Count > 0));
+            Tap(All<View>(label.Parent).First(v => v.GestureRecognizers.Count > 0));
         }
         public void Check(string text) => Tap(All<CustomControls.Checkbox>(Question).First(c => c.Text == text));
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
+using SafetyProduct.Resources;
 using Xamarin.Forms;
 
 namespace SafetyProduct.CustomControls
@@ -43,7 +44,7 @@ namespace SafetyProduct.CustomControls
             for (var i = 0; i < (TextDisplays?.Count ?? 0); i++)
             {
                 var index = i;
-                var button = new Button { Text = TextDisplays[i], BackgroundColor = Color.Transparent, FontSize = 16, Padding = new Thickness(0) };
+                var button = new Button { Text = TextDisplays[i], BackgroundColor = Color.Transparent, FontSize = Fonts.DefaultButtonFontSize, Padding = new Thickness(0) };
                 button.SetDynamicResource(Button.TextColorProperty, "BlueTextColor");
                 button.Clicked += (s, e) => Select(index);
                 _buttons.Add(button);

@@ -166,7 +166,7 @@ namespace Xamarin.Forms.Xaml
             public MethodInfo Getter, Setter;
             public EventInfo Event;
             public MemberInfo Info => (MemberInfo)Prop ?? Getter;
-            public object Target => (object)Bp ?? (object)Prop ?? Setter;
+            public object Target => Bp ?? (object)Prop ?? Setter;
             public bool Found => Bp != null || Prop != null || Setter != null || Event != null;
         }
 
