@@ -440,17 +440,37 @@ namespace SafetyProduct.Tests
             Assert.Equal(("Lift Crew Ltd", 2, 3), ((string)work["ContractorName"], (int)work["WorkTypeId"], (int)work["WorkersNumber"]));
         }
 
-        [Fact]
-        public async Task MultiAssetPageRecordsPalletsWithTheirDamageAndNonConformingPhotos()
+        // The Inbound Delivery form and its pallets page (question 28).
+        static async Task<(AuditViewModel, MultiAssetPageViewModel)> OpenPalletsAsync(AppHarness app)
         {
-            using var app = new AppHarness();
             var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Inbound Delivery", expand: false);
             form.HeaderSelectedCommand.Execute(form.Categories.Single());
-            var assets = await app.WaitForAsync<MultiAssetPageViewModel>();
+            return (form, await app.WaitForAsync<MultiAssetPageViewModel>());
+        }
+
+        static async Task PickPalletProjectAsync(MultiAssetPageViewModel assets)
+        {
             assets.ProjectsDropdownCommand.Execute(null);
             await PickAsync("Spring inbound shipment");
             assets.DefaultAssetTemplateCommand.Execute(null);
             await PickAsync("Pallet");
+        }
+
+        // Saves the form at the loading dock; the pallets question as the backend stored it.
+        static async Task<System.Text.Json.Nodes.JsonNode> SavedPalletsAsync(AppHarness app, AuditViewModel form)
+        {
+            await PickPlaceAsync(form, "Main Plant", "Loading Dock");
+            form.SaveCommand.Execute(null);
+            await app.WaitForAsync<AuditListPageViewModel>();
+            return Assert.Single(app.State.Instances).Data["Questions"].AsArray().Single(q => (int)q["QuestionId"] == 28);
+        }
+
+        [Fact]
+        public async Task MultiAssetPageRecordsPalletsWithTheirDamageAndNonConformingPhotos()
+        {
+            using var app = new AppHarness();
+            var (form, assets) = await OpenPalletsAsync(app);
+            await PickPalletProjectAsync(assets);
             assets.AssetsList[0].TrackingId = "P-001";
             assets.UnfocusCommand.Execute(assets.AssetsList[0]);
             assets.AssetsList[1].TrackingId = "P-002";
@@ -480,10 +500,7 @@ namespace SafetyProduct.Tests
             assets.SaveCommand.Execute(null);
             Assert.Same(form, await app.WaitForAsync<AuditViewModel>());
 
-            await PickPlaceAsync(form, "Main Plant", "Loading Dock");
-            form.SaveCommand.Execute(null);
-            await app.WaitForAsync<AuditListPageViewModel>();
-            var answer = Assert.Single(app.State.Instances).Data["Questions"].AsArray().Single(q => (int)q["QuestionId"] == 28);
+            var answer = await SavedPalletsAsync(app, form);
             Assert.Equal((1, 1), ((int)answer["ProjectId"], (int)answer["DefaultAssetTemplateId"]));
             var pallets = answer["AssetModels"].AsArray();
             Assert.Equal(new[] { "P-001", "P-002" }, pallets.Select(p => (string)p["SerialNumber"]));
@@ -496,21 +513,13 @@ namespace SafetyProduct.Tests
         public async Task InboundDeliveryPalletsAreSavedWithTheBlankRowLeftForTheNextPallet()
         {
             using var app = new AppHarness();
-            var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Inbound Delivery", expand: false);
-            form.HeaderSelectedCommand.Execute(form.Categories.Single());
-            var assets = await app.WaitForAsync<MultiAssetPageViewModel>();
-            assets.ProjectsDropdownCommand.Execute(null);
-            await PickAsync("Spring inbound shipment");
-            assets.DefaultAssetTemplateCommand.Execute(null);
-            await PickAsync("Pallet");
+            var (form, assets) = await OpenPalletsAsync(app);
+            await PickPalletProjectAsync(assets);
             assets.AssetsList[0].TrackingId = "P-001";
             assets.UnfocusCommand.Execute(assets.AssetsList[0]);
             assets.SaveCommand.Execute(null);
             Assert.Same(form, await app.WaitForAsync<AuditViewModel>());
-            await PickPlaceAsync(form, "Main Plant", "Loading Dock");
-            form.SaveCommand.Execute(null);
-            await app.WaitForAsync<AuditListPageViewModel>();
-            var answer = Assert.Single(app.State.Instances).Data["Questions"].AsArray().Single(q => (int)q["QuestionId"] == 28);
+            var answer = await SavedPalletsAsync(app, form);
             Assert.Equal("P-001", (string)Assert.Single(answer["AssetModels"].AsArray())["SerialNumber"]);
         }
 
@@ -518,17 +527,12 @@ namespace SafetyProduct.Tests
         public async Task InboundDeliveryIsSavedWhenItsProjectsCannotBeLoaded()
         {
             using var app = new AppHarness(seed: s => s.Projects.Clear());
-            var form = await OpenFormAsync(app, await OpenFormsAsync(app), "Inbound Delivery", expand: false);
-            form.HeaderSelectedCommand.Execute(form.Categories.Single());
-            var assets = await app.WaitForAsync<MultiAssetPageViewModel>();
+            var (form, assets) = await OpenPalletsAsync(app);
             Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains(LocalizationStrings.ErrorGettingProjects)), app.Output);
             assets.AssetsList[0].TrackingId = "P-001";
             await Application.Current.MainPage.Navigation.ModalStack.Last().Navigation.PopAsync(); // back
             Assert.Same(form, await app.WaitForAsync<AuditViewModel>());
-            await PickPlaceAsync(form, "Main Plant", "Loading Dock");
-            form.SaveCommand.Execute(null);
-            await app.WaitForAsync<AuditListPageViewModel>();
-            var answer = Assert.Single(app.State.Instances).Data["Questions"].AsArray().Single(q => (int)q["QuestionId"] == 28);
+            var answer = await SavedPalletsAsync(app, form);
             Assert.Equal("P-001", (string)Assert.Single(answer["AssetModels"].AsArray())["SerialNumber"]);
         }
 

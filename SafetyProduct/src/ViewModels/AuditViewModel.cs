@@ -2038,8 +2038,7 @@ namespace SafetyProduct.ViewModels
             {
                 if (multiAsset?.AssetsList != null)
                 {
-                    if (multiAsset.AssetsList.Take(multiAsset.AssetsList.Count - 1).Any(asset => string.IsNullOrWhiteSpace(asset.TrackingId))
-                        || multiAsset.AssetsList.All(asset => string.IsNullOrWhiteSpace(asset.TrackingId)))
+                    if (multiAsset.ValidateAssetFormEmptyTrackingId())
                     {
                         return true;
                     }

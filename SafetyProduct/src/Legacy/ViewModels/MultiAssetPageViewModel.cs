@@ -483,7 +483,7 @@ namespace SafetyProduct.Legacy.ViewModels
             }
         }
 
-        private bool ValidateAssetFormEmptyTrackingId()
+        internal bool ValidateAssetFormEmptyTrackingId()
         {
             if (AssetsList.Take(AssetsList.Count - 1).Any(asset => string.IsNullOrWhiteSpace(asset.TrackingId))
                 || AssetsList.All(asset => string.IsNullOrWhiteSpace(asset.TrackingId)))
