@@ -261,7 +261,7 @@ namespace SafetyProduct.Tests
         {
             using var app = new AppHarness();
             var list = await OpenFormsAsync(app);
-            // the queue's run at start ends first: a run that finds the save while offline drops it
+            // the queue's run at start ends first, so the save waits for the next start
             Assert.True(await AppHarness.WaitAsync(() => !Data.Offline_Queue.OfflineQueue.SharedInstance.IsRunning));
             System.Environment.SetEnvironmentVariable("SAFETYPRODUCT_OFFLINE", "1");
             try
@@ -279,6 +279,14 @@ namespace SafetyProduct.Tests
             {
                 System.Environment.SetEnvironmentVariable("SAFETYPRODUCT_OFFLINE", null);
             }
+
+            var plant = app.State.Facilities.Single(f => f.Name == "Main Plant");
+            plant.IsActive = false;
+            await app.RelaunchAsync(); // started again with the network back, but the save is refused: it stays queued
+            Assert.True(await AppHarness.WaitAsync(() => app.Output.Contains("The facility is not active.")), app.Output);
+            Assert.True(await AppHarness.WaitAsync(() => !Data.Offline_Queue.OfflineQueue.SharedInstance.IsRunning));
+            Assert.Equal(1, Legacy.Data.Audit.DataAccess.Instance.GetItemCount<Data.Offline_Queue.AuditionOfflineDataDb>());
+            plant.IsActive = true;
 
             await app.RelaunchAsync(); // started again with the network back: the queue runs
             Assert.True(await AppHarness.WaitAsync(() => app.State.Instances.Count == 1), $"not sent: queued forms={Legacy.Data.Audit.DataAccess.Instance.GetItemCount<Data.Offline_Queue.AuditionOfflineDataDb>()} running={Data.Offline_Queue.OfflineQueue.SharedInstance.IsRunning} shown={AndroidHost.Program.Describe(app.Shown)} instances={app.State.Instances.Count}\n" + app.Output);

@@ -202,19 +202,54 @@ namespace SafetyProduct.Tests
                 queue.FlushQueue();
                 queue.EnqueueEndSession(Queued("Gas alarm", emergency: true, facility: "1"));
                 queue.EnqueueEndSession(Queued("Valve leak", emergency: false, facility: "2"));
-                queue.EnqueueEndSession(Queued("Blocked exit", emergency: false, facility: "1"));
+                var withoutStoredPhotos = Queued("Blocked exit", emergency: false, facility: "1");
+                withoutStoredPhotos.UploadedCAPAPhotos = null;
+                queue.EnqueueEndSession(withoutStoredPhotos);
 
                 await queue.RunQueueAsync();
 
                 Assert.Equal(new[] { "Blocked exit", "Gas alarm" }, app.State.Reports.Select(r => r.Data["IncidentActivityDescription"].ToString()));
                 Assert.Equal(new[] { "False", "True" }, app.State.Reports.Select(r => r.Data["IsEmergency"]?.ToString() ?? "False"));
                 Assert.Contains(Resources.LocalizationStrings.UnsuccesUploadedFormInBackground, app.Output);
-                Assert.Equal(0, queue.ReportsCount);
+                Assert.Equal("Valve leak", Description(DataAccess.Instance.GetItems<StatementDataDb>().Single())); // the refused one waits for the next run
+            }
+            finally { Wizard.Forget(); }
+        }
+
+        [Fact]
+        public async Task QueuedReportWhosePhotoUploadFailsMidwayWaitsAndLendsNoPhotoToTheNext()
+        {
+            using var app = new AppHarness();
+            try
+            {
+                await app.SignInAsync();
+                var queue = OfflineQueue.SharedInstance;
+                queue.FlushQueue();
+                var takenPhoto = System.IO.Path.GetTempFileName();
+                System.IO.File.WriteAllText(takenPhoto, "photo");
+                var failing = Queued("Valve leak", emergency: false, facility: "1");
+                failing.UnuploadedImageUrisList = Newtonsoft.Json.JsonConvert.SerializeObject(new[]
+                {
+                    new PhotoData { ImageURI = takenPhoto, ImageDataType = Enums.ImageDataType.CAPAImage },
+                    new PhotoData { ImageURI = takenPhoto + ".gone" },
+                });
+                queue.EnqueueEndSession(failing);
+                queue.EnqueueEndSession(Queued("Blocked exit", emergency: false, facility: "1"));
+
+                await queue.RunQueueAsync();
+
+                var sent = app.State.Reports.Single();
+                Assert.Equal("Blocked exit", sent.Data["IncidentActivityDescription"].ToString());
+                Assert.Empty(sent.Data["PreventativeActionImagesIds"].AsArray());
+                Assert.Equal("Valve leak", Description(DataAccess.Instance.GetItems<StatementDataDb>().Single()));
             }
             finally { Wizard.Forget(); }
         }
 
         // A report as the wizard queues it when offline (QuestionNavigationPage.UploadDataAsync).
+        static string Description(StatementDataDb item) =>
+            Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(item.AnswersData)[StatementProperties.IncidentActivityDescription];
+
         static StatementDataDb Queued(string description, bool emergency, string facility)
         {
             var data = new StatementData { FacilityId = facility };

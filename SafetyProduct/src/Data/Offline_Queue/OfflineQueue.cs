@@ -158,31 +158,29 @@ namespace SafetyProduct.Data.Offline_Queue
 
             foreach (var item in items)
             {
-                try
+                _unuploadedCapaImagesList = new List<PhotoData>();
+                _unuploaded3PartyCitationImagesList = new List<PhotoData>();
+                _unuploadedEmployeeCitationImagesList = new List<PhotoData>();
+                _unuploadedTrailerImagesList = new List<PhotoData>();
+                _vehicleDataList = JsonConvert.DeserializeObject<List<MotorVehicleStatementDataModel>>(item.VehicleDataList);
+
+                bool didMediaUploadFinish = await FinishEndSessionMediaUploadAsync(item);
+
+                if (didMediaUploadFinish)
                 {
-                    _vehicleDataList = JsonConvert.DeserializeObject<List<MotorVehicleStatementDataModel>>(item.VehicleDataList);
-
-                    bool didMediaUploadFinish = await FinishEndSessionMediaUploadAsync(item);
-
-                    if (didMediaUploadFinish)
+                    if (await SendReportAsync(item))
                     {
-                        if (await SendReportAsync(item))
+                        OnItemSent?.Invoke(this , new OfflineQueueEventArgs()
                         {
-                            OnItemSent?.Invoke(this , new OfflineQueueEventArgs()
-                            {
-                                CurrentQueueCount = DataAccess.Instance.GetItemCount<StatementDataDb>()
-                                                    + DataAccess.Instance.GetItemCount<AuditionOfflineDataDb>(),
-                            });
-                        }
-                        else
-                        {
-                            ShowAlertToast(LocalizationStrings.UnsuccesUploadedFormInBackground);
-                        }
+                            CurrentQueueCount = DataAccess.Instance.GetItemCount<StatementDataDb>()
+                                                + DataAccess.Instance.GetItemCount<AuditionOfflineDataDb>(),
+                        });
+                        DataAccess.Instance.DeleteItem(item);
                     }
-                }
-                finally
-                {
-                    DataAccess.Instance.DeleteItem(item);
+                    else
+                    {
+                        ShowAlertToast(LocalizationStrings.UnsuccesUploadedFormInBackground);
+                    }
                 }
             }
         }
@@ -294,7 +292,7 @@ namespace SafetyProduct.Data.Offline_Queue
 
             catch (Exception)
             {
-                var val = ReportData.SharedInstance.CurrentStatementData.VehicleDataList.Select(v => v.Answers).ToList();
+                var val = _vehicleDataList.Select(v => v.Answers).ToList();
 
                 if (newDictionary.ContainsKey("StatementMotorVehicles"))
                     newDictionary.Remove("StatementMotorVehicles");
@@ -365,7 +363,7 @@ namespace SafetyProduct.Data.Offline_Queue
                 dict.Remove(StatementProperties.PreventativeActionImagesIds);
             }
 
-            List<PhotoData> uploadedCapaPhotos = JsonConvert.DeserializeObject<List<PhotoData>>(item.UploadedCAPAPhotos ?? string.Empty);
+            List<PhotoData> uploadedCapaPhotos = JsonConvert.DeserializeObject<List<PhotoData>>(item.UploadedCAPAPhotos ?? string.Empty) ?? new List<PhotoData>();
             _unuploadedCapaImagesList?.AddRange(uploadedCapaPhotos);
             dict.Add(StatementProperties.PreventativeActionImagesIds, _unuploadedCapaImagesList?
                 .Where(img => img != null && img.ID != 0)
@@ -376,7 +374,7 @@ namespace SafetyProduct.Data.Offline_Queue
                 dict.Remove(StatementProperties.Citation.CompanyCitationImageIds);
             }
 
-            List<PhotoData> uploadedCompanyCitationPhotos = JsonConvert.DeserializeObject<List<PhotoData>>(item.UploadedCompanyCitationPhotos ?? string.Empty);
+            List<PhotoData> uploadedCompanyCitationPhotos = JsonConvert.DeserializeObject<List<PhotoData>>(item.UploadedCompanyCitationPhotos ?? string.Empty) ?? new List<PhotoData>();
 			_unuploadedEmployeeCitationImagesList?.AddRange(uploadedCompanyCitationPhotos);
             dict.Add(StatementProperties.Citation.CompanyCitationImageIds, _unuploadedEmployeeCitationImagesList?
 				.Where(img => img != null && img.ID != 0)
@@ -387,7 +385,7 @@ namespace SafetyProduct.Data.Offline_Queue
                 dict.Remove(StatementProperties.Citation.DriverCitationImageIds);
             }
 
-            List<PhotoData> uploaded3PartyCitationPhotos = JsonConvert.DeserializeObject<List<PhotoData>>(item.UploadedDriverCitationPhotos ?? string.Empty);
+            List<PhotoData> uploaded3PartyCitationPhotos = JsonConvert.DeserializeObject<List<PhotoData>>(item.UploadedDriverCitationPhotos ?? string.Empty) ?? new List<PhotoData>();
 			_unuploaded3PartyCitationImagesList?.AddRange(uploaded3PartyCitationPhotos);
             dict.Add(StatementProperties.Citation.DriverCitationImageIds, _unuploaded3PartyCitationImagesList?
 				.Where(img => img != null && img.ID != 0)
@@ -682,14 +680,15 @@ namespace SafetyProduct.Data.Offline_Queue
                         CurrentQueueCount = DataAccess.Instance.GetItemCount<StatementDataDb>()
                                             + DataAccess.Instance.GetItemCount<AuditionOfflineDataDb>(),
                     });
+                    DataAccess.Instance.DeleteItem(item);
                 }
                 else
                 {
                     item.UnsuccessCounter++;
                     ShowAlertToast(string.Format(LocalizationStrings.UnsuccesUploadedFormInBackground, auditForm.ID, response.ErrorMessage));
+                    DataAccess.Instance.SaveItem(item);
                 }
 
-                DataAccess.Instance.DeleteItem(item);
                 ClearedSavedLocallyFormState();
             }
             ClearTemporarySavedForms();
@@ -817,7 +816,7 @@ namespace SafetyProduct.Data.Offline_Queue
 
                 if (img is AuditPhotoDataOffline)
                 {
-                    DataAccess.Instance.DeleteItems(unuploadedPhotoData);
+                    DataAccess.Instance.DeleteItem(img);
                 }
 
                 result.Add(photoId);
