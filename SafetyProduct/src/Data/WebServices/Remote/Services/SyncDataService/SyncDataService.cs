@@ -27,11 +27,11 @@ namespace SafetyProduct.Data.WebServices.Remote.Services.SyncDataService
 
         public async Task SyncFormsAsync()
         {
+            if (_formsSyncing) return;
             try
             {
                 if (WebServices.HasNetworkConnection())
                 {
-                    if (_formsSyncing) return;
                     _formsSyncing = true;
 
                     var syncDataResult = await PaginationSyncDataAsync<AuditForm>(HttpMethods.GetAllFormsPagination, "lastTimeRequestForm", false);
@@ -77,11 +77,11 @@ namespace SafetyProduct.Data.WebServices.Remote.Services.SyncDataService
 
         public async Task SyncSavedFormsAsync()
         {
+            if (_savedFormsSyncing) return;
             try
             {
                 if (WebServices.HasNetworkConnection())
                 {
-                    if (_savedFormsSyncing) return;
                     _savedFormsSyncing = true;
 
                     var data = await GetDataAsync<PageResult<AuditForm>>(HttpMethods.GetSavedFormsPagination + "?page=1");
@@ -107,11 +107,11 @@ namespace SafetyProduct.Data.WebServices.Remote.Services.SyncDataService
 
         public async Task SyncAssetsAsync()
         {
+            if (_assetsSyncing) return;
             try
             {
                 if (WebServices.HasNetworkConnection())
                 {
-                    if (_assetsSyncing) return;
                     _assetsSyncing = true;
 
                     var assetData = await PaginationSyncDataAsync<AssetModelRmt>(HttpMethods.GetAssetsByPage, "lastTimeRequestAssets");
@@ -130,11 +130,11 @@ namespace SafetyProduct.Data.WebServices.Remote.Services.SyncDataService
 
         public async Task SyncEmployeeDataAsync()
         {
+            if (_employeeSyncing) return;
             try
             {
                 if (WebServices.HasNetworkConnection())
                 {
-                    if (_employeeSyncing) return;
                     _employeeSyncing = true;
 
                     var employeeData = await PaginationSyncDataAsync<EmployeeResponse>(HttpMethods.GetEmployeePagination, "lastTimeRequestEmployee");
