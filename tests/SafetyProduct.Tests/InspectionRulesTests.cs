@@ -84,6 +84,12 @@ namespace SafetyProduct.Tests
             Assert.Same(form, await app.WaitForAsync<AuditViewModel>());
             Assert.Equal(AuditAnswer.None, seal.Question.AuditAnswer);
             Assert.Equal(CategoryStatus.FailResolved, form.Categories.Single().Key.Status);
+
+            // resolved, elsewhere, by a contractor typed by name: on edit no listed contractor takes its place
+            (gauge.FailResult.ResolvedByID, gauge.FailResult.NewResolvedContractor) = (null, "Ace Scaffolding");
+            await gauge.ShowFailedIfAvailableAsync();
+            fail = await app.WaitForAsync<FailResultViewModel>();
+            Assert.Equal((0L, "Ace Scaffolding"), (fail.SelectedContractor.ID, fail.ContractorName));
         }
 
         [Fact]

@@ -353,6 +353,18 @@ namespace SafetyProduct.Tests
             number.GoToNextCommand.Execute(null);
             explanation = await app.WaitForAsync<ScoreExplanationPageViewModel>();
             explanation.Problem = "Drums stacked three high";
+            CameraHolds(1);
+            System.Environment.SetEnvironmentVariable("SAFETYPRODUCT_OFFLINE", "1");
+            try
+            {
+                app.Answer(LocalizationStrings.TakePhoto, "Leaning stack");
+                explanation.AddPhotoCommand.Execute(null);
+                Assert.True(await AppHarness.WaitAsync(() => Legacy.Data.Audit.DataAccess.Instance.GetItemCount<Legacy.Data.Audit.AuditQuestionFailPhotoData>() == 1));
+                Assert.True(await explanation.RemoveImage(explanation.Photos.Single().ImageURI));
+                await explanation.LoadImages();
+                Assert.Empty(explanation.Photos); // the photo taken and deleted offline does not come back from storage
+            }
+            finally { System.Environment.SetEnvironmentVariable("SAFETYPRODUCT_OFFLINE", null); }
             explanation.GoToNextCommand.Execute(null);
             var action = await app.WaitForAsync<ActionRequiredPageViewModel>();
             action.HowCanBeResolved = "Restack two high";
@@ -529,6 +541,26 @@ namespace SafetyProduct.Tests
             Assert.Same(form, await app.WaitForAsync<AuditViewModel>());
             var answer = await SavedPalletsAsync(app, form);
             Assert.Equal("P-001", (string)Assert.Single(answer["AssetModels"].AsArray())["SerialNumber"]);
+        }
+
+        [Fact]
+        public async Task OfflineThePalletProjectsComeFromStorageEachWithItsOwnAssetTemplates()
+        {
+            using var app = new AppHarness(seed: s => s.Projects[1].AssetTemplates.Add(new System.Text.Json.Nodes.JsonObject { ["value"] = 1, ["label"] = "Tote" }));
+            var (form, _) = await OpenPalletsAsync(app);
+            await Application.Current.MainPage.Navigation.ModalStack.Last().Navigation.PopAsync(); // back, the projects stored
+            Assert.Same(form, await app.WaitForAsync<AuditViewModel>());
+            System.Environment.SetEnvironmentVariable("SAFETYPRODUCT_OFFLINE", "1");
+            try
+            {
+                form.HeaderSelectedCommand.Execute(form.Categories.Single());
+                var assets = await app.WaitForAsync<MultiAssetPageViewModel>();
+                assets.ProjectsDropdownCommand.Execute(null);
+                await PickAsync("Spring inbound shipment");
+                assets.DefaultAssetTemplateCommand.Execute(null);
+                await PickAsync("Crate");
+            }
+            finally { System.Environment.SetEnvironmentVariable("SAFETYPRODUCT_OFFLINE", null); }
         }
 
         [Fact]

@@ -258,7 +258,7 @@ namespace SafetyProduct.ViewModels
                 }
                 else if (!string.IsNullOrEmpty(failResult.NewResolvedContractor))
                 {
-                    SelectedContractor = Contractors[1];
+                    SelectedContractor = Contractors[0];
                     ContractorName = failResult.NewResolvedContractor;
                 }
             }
@@ -278,7 +278,7 @@ namespace SafetyProduct.ViewModels
                 }
                 else if (!string.IsNullOrEmpty(failResult.NewAssignedContractor))
                 {
-                    SelectedContractor = Contractors[1];
+                    SelectedContractor = Contractors[0];
                     ContractorName = failResult.NewAssignedContractor;
                 }
             }
@@ -565,6 +565,7 @@ namespace SafetyProduct.ViewModels
                 var unuploadedPhoto = FailResult?.UnuploadedImageList?.FirstOrDefault(i => i.ImageURI == imageURL);
                 if (unuploadedPhoto != null)
                     FailResult.UnuploadedImageList.Remove(unuploadedPhoto);
+                DataAccess.Instance.DeleteItems(_unuploadedImageList.Where(i => i.ImageURI == imageURL).ToList());
                 _unuploadedImageList.RemoveAll(i => i.ImageURI == imageURL);
 
                 return true;

@@ -224,7 +224,7 @@ namespace SafetyProduct.Legacy.ViewModels
                 {
                     var assetTemplateResponse = new AssetTemplateResponse
                     {
-                        ID = project.Id + asset.Id,
+                        ID = ((long)project.Id << 32) + asset.Id,
                         AssetId = asset.Id,
                         Label = asset.Label,
                         ProjectId = project.Id

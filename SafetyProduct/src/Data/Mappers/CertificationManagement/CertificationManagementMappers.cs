@@ -210,6 +210,8 @@ namespace SafetyProduct.Data.Mappers.CertificationManagement
             {
               Id = model.Id,
               Name = model.Name,
+              FullName = model.FullName,
+              CustomUserId = model.CustomUserId,
               Facility = model.Facility,
               ImageId = model.ImageId,
               JobTitle = model.JobTitle,

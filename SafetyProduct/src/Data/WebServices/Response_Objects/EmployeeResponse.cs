@@ -113,7 +113,7 @@ namespace SafetyProduct.Data.WebServices.Response_Objects
         public EmployeeResponse(BaseCertifyEmployeeModel model)
         {
             ID = model.Id;
-            FacilityId = model.Id;
+            FacilityId = (model as CertifiedEmployeeModel)?.FacilityId ?? 0;
             FacilityName = model.Facility;
 
             if (!string.IsNullOrEmpty(model.CustomUserId))

@@ -287,6 +287,8 @@ namespace SafetyProduct.ViewModels.Inspections.Score
                 {
                     _scoreViewModel.ScoreItemFullModel.UnuploadedImageList.Remove(fileToDelete);
                 }
+                DataAccess.Instance.DeleteItems(_unuploadedImageList.Where(i => i.ImageURI == imageURL).ToList());
+                _unuploadedImageList.RemoveAll(i => i.ImageURI == imageURL);
 
 
                 return true;
