@@ -246,10 +246,11 @@ namespace SafetyProduct.Tests
             finally { Wizard.Forget(); }
         }
 
-        // A report as the wizard queues it when offline (QuestionNavigationPage.UploadDataAsync).
+        // The description of a report still queued.
         static string Description(StatementDataDb item) =>
             Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(item.AnswersData)[StatementProperties.IncidentActivityDescription];
 
+        // A report as the wizard queues it when offline (QuestionNavigationPage.UploadDataAsync).
         static StatementDataDb Queued(string description, bool emergency, string facility)
         {
             var data = new StatementData { FacilityId = facility };
