@@ -8,14 +8,8 @@ using Xamarin.Forms.Xaml;
 
 namespace SafetyProduct.Views.Tasks
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ActionTaskPage : ContentPage
     {
-        public ActionTaskPage()
-        {
-            InitializeComponent();
-        }
-
         private static DataTemplate CreateImageTemplate()
         {
             return new DataTemplate(() =>
